@@ -1,0 +1,13 @@
+namespace AR
+{
+	public class ARController
+	{
+		/// <summary>
+		/// Always returns null.
+		/// </summary>
+		public static IARController GetInstance()
+		{
+			return null;
+		}
+	}
+}

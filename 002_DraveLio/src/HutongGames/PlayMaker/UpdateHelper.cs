@@ -1,0 +1,12 @@
+namespace HutongGames.PlayMaker
+{
+	public class UpdateHelper
+	{
+		/// <summary>
+		/// The body is empty, so calling this has no effect.
+		/// </summary>
+		public static void SetDirty(Fsm fsm)
+		{
+		}
+	}
+}

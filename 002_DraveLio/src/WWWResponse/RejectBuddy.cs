@@ -1,0 +1,13 @@
+namespace WWWResponse
+{
+    using WWWCommand;
+
+    /// <summary>
+    /// Acknowledgement only.
+    /// </summary>
+    public class RejectBuddy : Empty
+    {
+        #region LOAD_PARAM                
+        #endregion LOAD_PARAM
+    }
+}

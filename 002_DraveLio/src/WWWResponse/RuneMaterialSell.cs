@@ -1,0 +1,14 @@
+namespace WWWResponse
+{
+    using WWWCommand;
+
+    /// <summary>
+    /// Inventory after the sale, together with the balances.
+    /// </summary>
+    public class RuneMaterialSell : Resource
+    {
+        #region LOAD_PARAM
+        public Login.Item[] inventory;
+        #endregion
+    }
+}

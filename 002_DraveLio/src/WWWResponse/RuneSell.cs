@@ -1,0 +1,14 @@
+namespace WWWResponse
+{
+    using WWWCommand;
+
+    /// <summary>
+    /// Inventory after the sale.
+    /// </summary>
+    public class RuneSell : Resource
+    {
+        #region LOAD_PARAM
+        public Login.EquipItem[] equipment_inventory;
+        #endregion
+    }
+}

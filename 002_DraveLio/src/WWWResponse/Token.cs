@@ -1,0 +1,10 @@
+namespace WWWResponse
+{
+    /// <summary>
+    /// Token reply.
+    /// </summary>
+    public class Token : Empty
+    {
+        public string token;
+    }
+}

@@ -1,0 +1,13 @@
+namespace WWWResponse
+{
+    using WWWCommand;
+
+    /// <summary>
+    /// Acknowledgement only.
+    /// </summary>
+    public class UpdateDeck : Empty
+    {
+        #region LOAD_PARAM
+        #endregion LOAD_PARAM
+    }
+}
