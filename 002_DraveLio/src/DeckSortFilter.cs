@@ -72,8 +72,7 @@ public class DeckSortFilter : MonoBehaviour
 		this.checkImgSquad.SetActive(IsFilterChecked(FilterEnum.SQUAD));
 		this.checkImgETC.SetActive(IsFilterChecked(FilterEnum.SUPPORT));
 
-		// The default -1 and other values leave the era labels unchanged. Light is 1; case 2 uses
-		// the number, not TeamType.None.
+		// The default -1 and other values leave the era labels unchanged.
 		switch (myTeam)
 		{
 			case (int)TeamType.Light:
@@ -81,7 +80,7 @@ public class DeckSortFilter : MonoBehaviour
 				this.era2MenuLabel.text = StringTable.Get(string.Format("ERA_{0}", (int)CardEraEnum.Galactic_Republic));
 				this.era3MenuLabel.text = StringTable.Get(string.Format("ERA_{0}", (int)CardEraEnum.Resistance));
 				break;
-			case 2:
+			case (int)TeamType.Dark:
 				this.era1MenuLabel.text = StringTable.Get(string.Format("ERA_{0}", (int)CardEraEnum.Galactic_Empire));
 				this.era2MenuLabel.text = StringTable.Get(string.Format("ERA_{0}", (int)CardEraEnum.Separatists));
 				this.era3MenuLabel.text = StringTable.Get(string.Format("ERA_{0}", (int)CardEraEnum.First_Order));

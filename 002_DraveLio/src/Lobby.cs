@@ -188,7 +188,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
 
             yield return MainSystem.RunSystemCoroutine
             (
-                MainSystem.ChangeLevel(SceneEnum.TrainingModeLobby, OnBeforeChangeScene: () =>
+                MainSystem.ChangeLevel(SceneEnum.TrainingModeLobby, OnClearPrevScene: () =>
                 {
                     MainSystem.ui.main.Model.Hide();
                 })
@@ -261,7 +261,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
 
             yield return MainSystem.RunSystemCoroutine
             (
-                MainSystem.ChangeLevel(SceneEnum.Training, OnBeforeChangeScene: () =>
+                MainSystem.ChangeLevel(SceneEnum.Training, OnClearPrevScene: () =>
                 {
                     MainSystem.ui.main.Model.Hide();
                     MainSystem.ui.main.UnloadMenu();
@@ -490,7 +490,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
             while ((MainSystem.user == null || MainSystem.user.arcade == null || MainSystem.user.arcade.modeDatas.Count <= 0) && (Time.realtimeSinceStartup - checkTime < 15f))
                 yield return new WaitForSeconds(1f);
             
-            yield return MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SceneEnum.ArcadeModeLobby, OnAfterChangeScene: () =>
+            yield return MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SceneEnum.ArcadeModeLobby, OnFinishLoad: () =>
             {
                 var arcadeModeLobby = MainSystem.ui.Get<ArcadeModeLobby>();
 

@@ -637,7 +637,7 @@ public class MainSystem : MonoBehaviour
         }
     }
 
-	public static IEnumerator ChangeLevel(SceneEnum _next, Action OnClearPrevScene, Action OnFinishLoad = null)
+	public static IEnumerator ChangeLevel(SceneEnum _next, Action OnClearPrevScene = null, Action OnFinishLoad = null)
 	{
 	    bool _isPvP = IsPvPMode();
         SceneEnum _current = GetCurScene();

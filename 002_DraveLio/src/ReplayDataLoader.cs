@@ -477,7 +477,7 @@ public class ReplayDataParser_V1 : ReplayDataParserImpl
         packetData.AddData(userInfo.usn);
         // The team is taken from the leader card ID in the first deck slot: 123456 / 100000 = 1
         // gives dark, while 234567 / 100000 = 2 gives light. An empty deck falls back to light.
-        TeamType assignedTeam = (TeamType)((userInfo.deckinfo.Count > 0 && (userInfo.deckinfo[0] / 100000) == 1) ? TeamType.TEAM_DARK : TeamType.TEAM_LIGHT);
+        TeamType assignedTeam = (TeamType)((userInfo.deckinfo.Count > 0 && (userInfo.deckinfo[0] / 100000) == 1) ? TeamType.Dark : TeamType.Light);
         // A faction of 1 or 2 overrides the deck-derived team by casting directly. Any other value
         // keeps the deck-derived team.
         TeamType team = (userInfo.faction == 1 || userInfo.faction == 2) ? (TeamType)userInfo.faction : assignedTeam;

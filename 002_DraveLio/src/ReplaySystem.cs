@@ -352,11 +352,11 @@ public class ReplaySystem
 
 	public static void SetTeamType(TeamType teamType)
 	{
-		// Without a real side, one of Red to Blue is picked at random; Range's upper bound is
+		// Without a real side, one of Dark to Light is picked at random; Range's upper bound is
 		// exclusive, hence the +1.
 		if (teamType == TeamType.Unknown || teamType == TeamType.Neutral)
 		{
-			teamType = (TeamType)UnityEngine.Random.Range((int)TeamType.Red, (int)TeamType.Blue + 1);
+			teamType = (TeamType)UnityEngine.Random.Range((int)TeamType.Dark, (int)TeamType.Light + 1);
 		}
 
 		mainTeamType = teamType;

@@ -4,12 +4,14 @@ using UnityEngine;
 /// </summary>
 public enum TeamType
 {
-    Dark = 0,
-    Light = 1,
-    None = 2,
+    Unknown = 0,
+    Dark = 1,
+    Light = 2,
+    Neutral = 3,
+    None = Neutral,
 };
 
-public static class TeamTypeExtension
+public static partial class TeamTypeExtension
 {
     public static int ToInt(this TeamType value)
     {
@@ -17,15 +19,15 @@ public static class TeamTypeExtension
     }
 
     /// <summary>
-    /// Flips bit 0, so Dark(0) and Light(1) swap; None(2) maps to 3, which is not a defined member.
+    /// Flips bits 0 and 1, so Dark(1) and Light(2) swap, and so do Unknown(0) and Neutral(3).
     /// </summary>
     public static TeamType Enemy(this TeamType value)
     {
-        return (TeamType)((int)value ^ 1);
+        return (TeamType)((int)value ^ 3);
     }
 
     public static int EnemyInt(this TeamType value)
     {
-        return ((int)value ^ 1);
+        return ((int)value ^ 3);
     }
 }

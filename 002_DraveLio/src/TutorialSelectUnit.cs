@@ -440,7 +440,7 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
 
             yield return MainSystem.RunSystemCoroutine
             (
-                MainSystem.ChangeLevel(SceneEnum.Tutorial_1, OnBeginNextLevel: delegate
+                MainSystem.ChangeLevel(SceneEnum.Tutorial_1, OnClearPrevScene: delegate
                 {
                     MainSystem.ui.main.Model.Hide();
                     MainSystem.ui.main.UnloadMenu();
@@ -470,7 +470,7 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
 
             yield return MainSystem.RunSystemCoroutine
             (
-                MainSystem.ChangeLevel(SceneEnum.Lobby, OnAfterPrevLevel: delegate
+                MainSystem.ChangeLevel(SceneEnum.Lobby, OnClearPrevScene: delegate
                 {
                     // Clears unit data left over from before, once the previous level has been
                     // unloaded.

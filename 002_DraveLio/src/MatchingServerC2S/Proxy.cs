@@ -98,11 +98,11 @@ namespace MatchingServerC2S
 			rmiContext.hostTag = hostTag;
 			rmiContext.encryptMode = pa.EncryptMode;
 			rmiContext.compressMode = pa.CompressMode;
-			global::MatchingServerC2S.PktMatchingRequest requestInfo;
+			global::PktMatchingRequest requestInfo;
 
 			// The request structure is read by grmar rather than the generic Marshaler, so its
 			// wire layout is defined there and both sides must agree on it.
-			global::MatchingServerC2S.grmar.Read(__msg,out requestInfo);
+			global::grmar.Read(__msg,out requestInfo);
 
 			
 			// Runs after all fields are read so the core can compare the consumed length with the
@@ -518,12 +518,12 @@ namespace MatchingServerC2S
 		public global::Nettention.Proud.RmiStub.BeforeRmiInvocationDelegate BeforeRmiInvocation = delegate (global::Nettention.Proud.BeforeRmiSummary summary) {  };
 		#endregion
 		#region Delegate definition and RMI function pointers.
-		public delegate bool MatchingRequestDelegate(global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext, global::MatchingServerC2S.PktMatchingRequest requestInfo );
+		public delegate bool MatchingRequestDelegate(global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext, global::PktMatchingRequest requestInfo );
 		/// <summary>
 		/// Each handler is a replaceable field; assign a delegate that returns true once the
 		/// message is handled, otherwise the stub reports it as not implemented.
 		/// </summary>
-		public MatchingRequestDelegate MatchingRequest = delegate (global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext, global::MatchingServerC2S.PktMatchingRequest requestInfo ) { return false; };
+		public MatchingRequestDelegate MatchingRequest = delegate (global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext, global::PktMatchingRequest requestInfo ) { return false; };
 		public delegate bool MatchingChangeDeckDelegate(global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext,  int deck_id );
 		public MatchingChangeDeckDelegate MatchingChangeDeck = delegate (global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext,  int deck_id ) { return false; };
 		public delegate bool MatchingFreeMatchingOptionDelegate(global::Nettention.Proud.HostID remote, global::Nettention.Proud.RmiContext rmiContext,  bool is_free_matching );

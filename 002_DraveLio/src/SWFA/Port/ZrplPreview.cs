@@ -57,7 +57,7 @@ namespace SWFA.Port {
             // The last payload must end exactly where the central directory starts. With the
             // cursor walk, this rules out hidden or overlapping data anywhere in the archive.
             Require(cursor==directoryOffset,"Unexpected ZIP payload."); Entry meta=entries["metadata.json"], replay=entries["replay.rpl"];
-            byte[] metaBytes=new byte[meta.Size+1]; if(meta.Method==0)Buffer.BlockCopy(data,meta.Offset,metaBytes,0,meta.Size);else metaBytes=SWFA.Replays.ZrplCompression.Inflate(data,meta.Offset,meta.Packed,meta.Size,true); CheckCrc(metaBytes,0,meta.Size,meta.Crc);
+            byte[] metaBytes=new byte[meta.Size+1]; if(meta.Method==0)Buffer.BlockCopy(data,meta.Offset,metaBytes,0,meta.Size);else metaBytes=JALVAVIO.Replays.ZrplCompression.Inflate(data,meta.Offset,meta.Packed,meta.Size,true); CheckCrc(metaBytes,0,meta.Size,meta.Crc);
             // The decoder throws on invalid UTF-8 instead of replacing it. BoundJson runs before
             // the parser so that deep nesting or huge token counts are rejected cheaply.
             string metaText=new UTF8Encoding(false,true).GetString(metaBytes,0,meta.Size); BoundJson(metaText); JsonData metadata=JsonMapper.ToObject(metaText);
@@ -148,7 +148,7 @@ namespace SWFA.Port {
             // return exactly the length seen at open.
             byte[] raw; using (FileStream stream=File.OpenRead(path)){Check(stream.Length>0&&stream.Length<=32505856);raw=new byte[(int)stream.Length];int count=0,r;while(count<raw.Length&&(r=stream.Read(raw,count,raw.Length-count))>0)count+=r;Check(count==raw.Length&&stream.ReadByte()==-1);}
             ZrplPreview result=new ZrplPreview{FilePath=path,IsRawRpl=true,MatchUtc=0,Metadata=new LitJson.JsonData()};
-            byte[] validated=SWFA.Replays.ZrplCompression.InflateBounded(raw,MaxRaw);
+            byte[] validated=JALVAVIO.Replays.ZrplCompression.InflateBounded(raw,MaxRaw);
             // The hash is of the file bytes as stored, not the inflated records.
             using(SHA256 sha=SHA256.Create())result.ReplayHash=BitConverter.ToString(sha.ComputeHash(raw)).Replace("-","").ToLowerInvariant();
             // Raw files have no metadata, so the values found in the recording are kept there for
@@ -160,7 +160,7 @@ namespace SWFA.Port {
         /// With discover false, the records are parsed again and every player, map and result field
         /// must equal what was already read. Package recordings must be version 23.
         /// </summary>
-        public static byte[] Validate(ZrplPreview file){ if(file.IsRawRpl && file.ValidatedRaw!=null)return file.ValidatedRaw; int expected=checked((int)Number(file.Metadata["replay_raw_byte_length"]));Check(expected>0&&expected<=MaxRaw);byte[] raw=SWFA.Replays.ZrplCompression.Inflate(file.RecordingBytes,0,file.RecordingBytes.Length,expected,false);ParseRecords(file,raw,false);return raw; }
+        public static byte[] Validate(ZrplPreview file){ if(file.IsRawRpl && file.ValidatedRaw!=null)return file.ValidatedRaw; int expected=checked((int)Number(file.Metadata["replay_raw_byte_length"]));Check(expected>0&&expected<=MaxRaw);byte[] raw=JALVAVIO.Replays.ZrplCompression.Inflate(file.RecordingBytes,0,file.RecordingBytes.Length,expected,false);ParseRecords(file,raw,false);return raw; }
         private static void ParseRecords(ZrplPreview file,byte[] raw,bool discover){file.RecordedUnits=new HashSet<int>();using(Reader reader=new Reader(raw,raw.Length)){
 // The first five records must come in this fixed order: version, players, level, entity snapshot,
 // float. Ticks never decrease.
@@ -218,7 +218,7 @@ default:Check(false);break;}}Check(sawEnd);}}
  // true.
  byte[] publicKey=Find(Official,issuer,key)??(development?Find(Development,issuer,key):null);
  if(publicKey==null)return "This replay was signed by an unknown server. Its signature cannot be checked by this app.";
- if(!SWFA.Replays.ZrplSignature.Verify(file.MetadataBytes,file.RecordingBytes,file.SignatureBytes,publicKey))
+ if(!JALVAVIO.Replays.ZrplSignature.Verify(file.MetadataBytes,file.RecordingBytes,file.SignatureBytes,publicKey))
   throw new InvalidDataException("Invalid replay signature. The file may have been changed or damaged.");
  // Null means the signature verified against a known key. A returned string is a warning to show,
  // and failures throw.
