@@ -85,4 +85,30 @@ namespace Nettention.Proud
         LeaveServer,
         Rmi,
     }
+
+    /// <summary>
+    /// One event the session thread queues for FrameMove: a join result with the server's reply,
+    /// a leave, or a received RMI (the whole message, its type byte first).
+    /// </summary>
+    internal sealed class PnEvent
+    {
+        public PnEventType Type;
+        public ErrorInfo Error;
+        public byte[] Data;
+
+        public static PnEvent Join(ErrorInfo error, byte[] reply)
+        {
+            return new PnEvent { Type = PnEventType.JoinServerComplete, Error = error, Data = reply };
+        }
+
+        public static PnEvent Leave(ErrorInfo error)
+        {
+            return new PnEvent { Type = PnEventType.LeaveServer, Error = error };
+        }
+
+        public static PnEvent Rmi(byte[] message)
+        {
+            return new PnEvent { Type = PnEventType.Rmi, Data = message };
+        }
+    }
 }

@@ -38,7 +38,7 @@ namespace Nettention.Proud
 
 		readonly string m_host;
 		readonly int m_port;
-		readonly Guid m_protocolVersion;
+		readonly System.Guid m_protocolVersion;
 		readonly int m_connectTimeoutMs;
 		readonly int m_reliablePingIntervalMs;
 		readonly int m_unreliablePingIntervalMs;
@@ -78,7 +78,7 @@ namespace Nettention.Proud
 		{
 			m_host = (param.serverIP ?? "").Trim();
 			m_port = param.serverPort;
-			m_protocolVersion = param.protocolVersion != null ? param.protocolVersion.m_value : Guid.Empty;
+			m_protocolVersion = param.protocolVersion != null ? param.protocolVersion.m_value : System.Guid.Empty;
 			m_connectTimeoutMs = Math.Max(ProudNetClientSettings.TcpConnectTimeoutMs, 1);
 			m_noReceiveTimeoutMs = Math.Max(ProudNetClientSettings.NoReceiveTimeoutMs, 1);
 			m_reliablePingIntervalMs = Math.Max(ProudNetClientSettings.ReliablePingIntervalMs, 100);

@@ -54,7 +54,7 @@ internal sealed class PnWriter
         return Raw(data, 0, n);
     }
 
-    public PnWriter Guid(Guid g)        { byte[] b = g.ToByteArray(); return Raw(b, 0, b.Length); }
+    public PnWriter Guid(System.Guid g) { byte[] b = g.ToByteArray(); return Raw(b, 0, b.Length); }
 
     public PnWriter EmptyFieldMap()     { return I32(0); }
 
@@ -154,7 +154,7 @@ internal sealed class PnReader
         return Encoding.Unicode.GetString(ba, 0, ba.Length);
     }
 
-    public Guid Guid() { return new Guid(Raw(16)); }
+    public System.Guid Guid() { return new System.Guid(Raw(16)); }
 
     public int SkipFieldMap() {
         int n = I32();
