@@ -3,6 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 if [ -f stubs/swfa_engine/build.sh ]; then bash stubs/swfa_engine/build.sh; fi
+if [ -f tests/Program.Tests/Engine/build.sh ]; then bash tests/Program.Tests/Engine/build.sh; fi
 dotnet build Program.sln -nologo -v q
 if [ "${1:-}" = "test" ]; then
   log=$(mktemp)

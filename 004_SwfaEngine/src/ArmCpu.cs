@@ -1918,8 +1918,8 @@ public sealed unsafe partial class ArmCpu : IDisposable
             case Op.VMovScalarToCore:
             {
                 var p = (byte*)(D + d.Rn) + d.Y;
-                if (d.X == 1) R[d.Rd] = (uint)(d.Amt == 0 ? *(sbyte*)p : *p);
-                else if (d.X == 2) R[d.Rd] = (uint)(d.Amt == 0 ? *(short*)p : *(ushort*)p);
+                if (d.X == 1) R[d.Rd] = (uint)(d.Amt == 0 ? (int)*(sbyte*)p : *p);
+                else if (d.X == 2) R[d.Rd] = (uint)(d.Amt == 0 ? (int)*(short*)p : *(ushort*)p);
                 else R[d.Rd] = *(uint*)p;
                 return;
             }

@@ -16,18 +16,18 @@ namespace SwfaEngine
         /// </summary>
         public static readonly Dictionary<string, Intercept> ByExport = new Dictionary<string, Intercept>
         {
-            { "__aeabi_uidiv", Intercept.DivUnsigned32 },  { "__udivsi3", Intercept.DivUnsigned32 },
-            { "__aeabi_idiv", Intercept.DivSigned32 },     { "__divsi3", Intercept.DivSigned32 },
-            { "__aeabi_uidivmod", Intercept.DivModUnsigned32 },
-            { "__aeabi_idivmod", Intercept.DivModSigned32 },
-            { "__umodsi3", Intercept.ModUnsigned32 },
-            { "__modsi3", Intercept.ModSigned32 },
-            { "__udivdi3", Intercept.DivUnsigned64 },
-            { "__divdi3", Intercept.DivSigned64 },
-            { "__umoddi3", Intercept.ModUnsigned64 },
-            { "__moddi3", Intercept.ModSigned64 },
-            { "__aeabi_uldivmod", Intercept.DivModUnsigned64 },
-            { "__aeabi_ldivmod", Intercept.DivModSigned64 },
+            { "__aeabi_uidiv", Intercept.UDiv32 },  { "__udivsi3", Intercept.UDiv32 },
+            { "__aeabi_idiv", Intercept.SDiv32 },   { "__divsi3", Intercept.SDiv32 },
+            { "__aeabi_uidivmod", Intercept.UDivMod32 },
+            { "__aeabi_idivmod", Intercept.SDivMod32 },
+            { "__umodsi3", Intercept.UMod32 },
+            { "__modsi3", Intercept.SMod32 },
+            { "__udivdi3", Intercept.UDiv64 },
+            { "__divdi3", Intercept.SDiv64 },
+            { "__umoddi3", Intercept.UMod64 },
+            { "__moddi3", Intercept.SMod64 },
+            { "__aeabi_uldivmod", Intercept.UDivMod64 },
+            { "__aeabi_ldivmod", Intercept.SDivMod64 },
         };
     }
 }

@@ -320,15 +320,15 @@ public sealed class Libc
     {
         // The subtraction is unsigned, so an address below EngineBase wraps to a huge offset and
         // fails the same range check as one past the end.
-        uint o = addr - GuestMemory.EngineBase;
-        if (o >= GuestMemory.EngineSize)
+        uint o = addr - GuestMemory.Base;
+        if (o >= GuestMemory.Size)
         {
             throw new GuestFault(string.Format("guest access outside memory: 0x{0:x8}", addr));
         }
 
         // This counts bytes to the end of guest memory, not to the end of the object at addr.
         // Scans bounded by it can run past the object until they find a terminator.
-        avail = GuestMemory.EngineSize - o;
+        avail = GuestMemory.Size - o;
         return mem.Host + o;
     }
 
@@ -338,7 +338,7 @@ public sealed class Libc
     {
         // Checked before the (uint) cast below, so a 64-bit length such as 4 * n for wide copies
         // cannot be truncated into a small in-range value.
-        if (n > GuestMemory.EngineSize)
+        if (n > GuestMemory.Size)
         {
             throw new GuestFault(string.Format("guest access outside memory: 0x{0:x8}+{1}", addr, n));
         }
@@ -1850,7 +1850,7 @@ public sealed class Libc
         ulong len = (ulong)size * n;
         if (len != 0)
         {
-            if (len > GuestMemory.EngineSize)
+            if (len > GuestMemory.Size)
             {
                 throw new GuestFault(string.Format("guest access outside memory: 0x{0:x8}+{1}", buf, len));
             }
@@ -1895,7 +1895,7 @@ public sealed class Libc
     private void Fwrite(Guest gg, uint p, uint size, uint n, uint f, uint sp)
     {
         ulong len = (ulong)size * n;
-        if (len > GuestMemory.EngineSize)
+        if (len > GuestMemory.Size)
         {
             throw new GuestFault(string.Format("guest access outside memory: 0x{0:x8}+{1}", p, len));
         }
@@ -1907,7 +1907,7 @@ public sealed class Libc
     // write(2): captured as output of the file descriptor
     private void Write(Guest gg, uint fd, uint p, uint n, uint a3, uint sp)
     {
-        if (n > GuestMemory.EngineSize)
+        if (n > GuestMemory.Size)
         {
             throw new GuestFault(string.Format("guest access outside memory: 0x{0:x8}+{1}", p, n));
         }
@@ -2168,7 +2168,7 @@ public sealed class Libc
     {
         // The offset is taken as a signed long, so a start address below the library base shows as
         // a negative offset instead of a wrapped one.
-        long off = (long)fn - GuestMemory.EngineBase; // offset from the library base, either sign
+        long off = (long)fn - GuestMemory.Base; // offset from the library base, either sign
         string offs = off < 0 ? $"-0x{-off:x}" : $"0x{off:x}";
         throw new HleFault($"pthread_create(start=0x{fn:x} (lib+{offs}), arg=0x{arg:x}): the engine tried to start a thread");
     }
@@ -2227,7 +2227,7 @@ public sealed class Libc
             mem.W32(pcount, g.Img.ExidxSize / 8);
         }
 
-        gg.SetR0(GuestMemory.EngineBase + g.Img.ExidxAddr);
+        gg.SetR0(GuestMemory.Base + g.Img.ExidxAddr);
     }
 
     private void DlIteratePhdr(Guest gg, uint cb, uint data, uint a2, uint a3, uint sp)
@@ -2236,9 +2236,9 @@ public sealed class Libc
         uint info = g.Heap.Malloc(32);
         // The reported module name is fixed, whatever image is loaded.
         uint name = StaticStr("libAiHelper.so");
-        mem.W32(info, GuestMemory.EngineBase);
+        mem.W32(info, GuestMemory.Base);
         mem.W32(info + 4, name);
-        mem.W32(info + 8, GuestMemory.EngineBase + g.Img.PhOff);
+        mem.W32(info + 8, GuestMemory.Base + g.Img.PhOff);
         mem.W16(info + 12, (ushort)g.Img.PhNum);
         // The callback gets info, a size of 16 and the caller's data. info is freed right after
         // the call, so the callback must not keep the pointer.

@@ -500,7 +500,7 @@ namespace SwfaEngine
             // A null string becomes an empty, NUL-terminated guest string rather than a null
             // pointer.
             byte[] b = s == null ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(s);
-            return rt.G.AllocBytes(b, zero: true);
+            return rt.G.AllocBytes(b, nul: true);
         }
 
         static uint Copy(byte[] data, int length = -1, [CallerMemberName] string caller = null)
