@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using ColorToolSet;
 
 /// <summary>
 /// HSV 컬러 계산 유틸리티.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Boomlagoon.JSON;
 
 public class Training : PVEBaseGame
 {
@@ -420,7 +419,7 @@ public class Training : PVEBaseGame
                     yield return null;
                 }
 
-                JSONObject json = _request.Data;
+                var json = _request.Data;
             }
         }
 

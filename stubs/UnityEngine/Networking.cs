@@ -1,0 +1,224 @@
+// Stands in for Unity's UnityWebRequest, its handlers, WWWForm and WWW's URL escaping: requests
+// go over the network through HttpClient; completion is reported on the player loop's thread.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        readonly List<(string name, byte[] data, string file, string mime)> fields = new List<(string, byte[], string, string)>();
+        readonly string boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
+        public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
+        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream");
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => fields.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
+        bool Multipart => fields.Any(f => f.file != null);
+        public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = Multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" };
+        public byte[] data
+        {
+            get
+            {
+                if (!Multipart)
+                    return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WWW.EscapeURL(f.name) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(f.data)))));
+                var ms = new MemoryStream();
+                void W(string s) { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); }
+                foreach (var f in fields)
+                {
+                    W("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"" + (f.file != null ? "; filename=\"" + f.file + "\"\r\nContent-Type: " + f.mime : "\r\nContent-Type: text/plain; charset=\"utf-8\"") + "\r\n\r\n");
+                    ms.Write(f.data, 0, f.data.Length);
+                    W("\r\n");
+                }
+                W("--" + boundary + "--\r\n");
+                return ms.ToArray();
+            }
+        }
+    }
+
+    public static class WWWTranscoder
+    {
+        public static string URLEncode(string s) => HttpUtility.UrlEncode(s ?? "", Encoding.UTF8);
+        public static string URLDecode(string s) => HttpUtility.UrlDecode(s ?? "", Encoding.UTF8);
+    }
+
+    public class WWW
+    {
+        public static string EscapeURL(string s) => WWWTranscoder.URLEncode(s);
+        public static string EscapeURL(string s, Encoding e) => HttpUtility.UrlEncode(s ?? "", e);
+        public static string UnEscapeURL(string s) => WWWTranscoder.URLDecode(s);
+        public static string UnEscapeURL(string s, Encoding e) => HttpUtility.UrlDecode(s ?? "", e);
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler : IDisposable
+    {
+        internal byte[] received;
+        public bool isDone { get; internal set; }
+        public virtual byte[] data => received;
+        public virtual string text => received == null ? null : Encoding.UTF8.GetString(received);
+        public string error { get; internal set; }
+        public void Dispose() { }
+        internal virtual void Receive(byte[] body) { received = body; isDone = true; }
+    }
+    public sealed class DownloadHandlerBuffer : DownloadHandler { }
+    public sealed class DownloadHandlerFile : DownloadHandler
+    {
+        readonly string path;
+        public DownloadHandlerFile(string path) { this.path = path; }
+        public bool removeFileOnAbort { get; set; }
+        internal override void Receive(byte[] body) { Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))); File.WriteAllBytes(path, body); isDone = true; }
+        public override byte[] data => null;
+        public override string text => null;
+    }
+    public sealed class DownloadHandlerTexture : DownloadHandler
+    {
+        public DownloadHandlerTexture() { }
+        public DownloadHandlerTexture(bool readable) { }
+        public Texture2D texture { get { var t = new Texture2D(2, 2); return received != null && t.LoadImage(received) ? t : null; } }
+        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
+    }
+
+    public class UploadHandler : IDisposable
+    {
+        internal byte[] payload;
+        public byte[] data => payload;
+        public string contentType { get; set; }
+        public void Dispose() { }
+    }
+    public sealed class UploadHandlerRaw : UploadHandler
+    {
+        public UploadHandlerRaw(byte[] data) { payload = data; }
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest { get; internal set; }
+        public override float progress => isDone ? 1f : 0.5f;
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
+        readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
+        Dictionary<string, string> responseHeaders;
+        CancellationTokenSource cancel;
+        UnityWebRequestAsyncOperation operation;
+
+        public UnityWebRequest() { }
+        public UnityWebRequest(string url) { this.url = url; }
+        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
+        public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
+        { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
+
+        public string url { get; set; }
+        public Uri uri { get => new Uri(url); set => url = value.ToString(); }
+        public string method { get; set; } = kHttpVerbGET;
+        public int timeout { get; set; }
+        public DownloadHandler downloadHandler { get; set; }
+        public UploadHandler uploadHandler { get; set; }
+        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
+        public bool disposeUploadHandlerOnDispose { get; set; } = true;
+        public bool chunkedTransfer { get; set; }
+        public bool useHttpContinue { get; set; } = true;
+        public int redirectLimit { get; set; } = 32;
+        public long responseCode { get; private set; }
+        public string error { get; private set; }
+        public Result result { get; private set; } = Result.InProgress;
+        public bool isDone => operation != null && operation.isDone;
+        public bool isNetworkError => result == Result.ConnectionError;
+        public bool isHttpError => result == Result.ProtocolError;
+        public bool isModifiable => operation == null;
+        public float downloadProgress => isDone ? 1f : 0f;
+        public float uploadProgress => isDone ? 1f : 0f;
+        public ulong downloadedBytes => (ulong)(downloadHandler?.received?.LongLength ?? 0);
+        public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.payload?.LongLength ?? 0) : 0;
+
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
+        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
+        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
+        public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
+        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
+        public static UnityWebRequest Post(string uri, WWWForm formData)
+        {
+            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
+            r.uploadHandler.contentType = formData.headers["Content-Type"];
+            return r;
+        }
+        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
+        {
+            var form = new WWWForm();
+            foreach (var kv in formFields) form.AddField(kv.Key, kv.Value);
+            return Post(uri, form);
+        }
+        public static UnityWebRequest Post(string uri, string postData, string contentType)
+        {
+            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
+            r.uploadHandler.contentType = contentType;
+            return r;
+        }
+        public static string EscapeURL(string s) => WWW.EscapeURL(s);
+        public static string UnEscapeURL(string s) => WWW.UnEscapeURL(s);
+
+        public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
+        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string v) ? v : null;
+        public string GetResponseHeader(string name) => responseHeaders?.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
+            operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
+            Task.Run(Run);
+            return operation;
+        }
+        [Obsolete("Use SendWebRequest")]
+        public UnityWebRequestAsyncOperation Send() => SendWebRequest();
+
+        async Task Run()
+        {
+            try
+            {
+                var msg = new HttpRequestMessage(new HttpMethod(method), url);
+                if (uploadHandler?.payload != null)
+                {
+                    msg.Content = new ByteArrayContent(uploadHandler.payload);
+                    msg.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
+                }
+                foreach (var h in requestHeaders)
+                    if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value)) { msg.Content ??= new ByteArrayContent(new byte[0]); msg.Content.Headers.Remove(h.Key); msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value); }
+                using HttpResponseMessage resp = await client.SendAsync(msg, cancel.Token);
+                byte[] body = await resp.Content.ReadAsByteArrayAsync(cancel.Token);
+                responseCode = (long)resp.StatusCode;
+                responseHeaders = resp.Headers.Concat(resp.Content.Headers).GroupBy(h => h.Key).ToDictionary(g => g.Key, g => string.Join(", ", g.SelectMany(x => x.Value)));
+                downloadHandler?.Receive(body);
+                if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase; }
+                else result = Result.Success;
+            }
+            catch (OperationCanceledException) { result = Result.ConnectionError; error = aborted ? "Request aborted" : "Request timeout"; }
+            catch (Exception e) { result = Result.ConnectionError; error = e is HttpRequestException h && h.InnerException != null ? h.InnerException.Message : e.Message; }
+            operation.CompleteFromWorker();
+        }
+
+        bool aborted;
+        public void Abort() { aborted = true; cancel?.Cancel(); }
+        public void Dispose()
+        {
+            if (operation != null && !operation.isDone) Abort();
+            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
+            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+        }
+    }
+}
