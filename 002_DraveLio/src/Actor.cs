@@ -1,9 +1,4 @@
 using UnityEngine;
-using MainData;
-using MainData.Packet;
-using SBHelperData;
-using ProudNet;
-using AN_RoomServer;
 
 public partial class Actor : MonoBehaviour, IActor
 {

@@ -1,10 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MainData;
-using MainData.Packet;
-using SBHelperData;
-using ProudNet;
-using AN_RoomServer;
 using DG.Tweening;
 
 [RequireComponent(typeof(SoundController))]

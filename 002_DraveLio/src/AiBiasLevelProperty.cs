@@ -1,9 +1,6 @@
 using System;
 using Debug = UnityEngine.Debug;
 using UnityEngine;
-using Cutscene;
-using SimpleJSON;
-using NovusPromotion;
 
 public class AiBiasLevelProperty : IProperty<int>
 {

@@ -1,4 +1,3 @@
-using JalvavioZrplSignature;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

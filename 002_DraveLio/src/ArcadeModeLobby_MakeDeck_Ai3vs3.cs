@@ -4,23 +4,8 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using DG.Tweening;
-using Multiverse.CollectionData;
-using Multiverse.Config;
-using Multiverse.CoreSDKCSharp;
 using Fenreto;
-using Fenreto.CharSupport;
-using Multiverse;
-using Multiverse.Lobby;
-using Multiverse.Network;
-using NSFoundation;
-using Real;
-using Stats;
-using Stats.Column;
-using Swfa.Networking;
 using SystemData;
-using NSFoundation.Json;
-using Multiverse.Utils;
-using Fenreto.DataSource.LowLatency;
 using static WWWResponse;
 
 public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base

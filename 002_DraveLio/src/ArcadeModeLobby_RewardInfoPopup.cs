@@ -58,7 +58,7 @@ public class ArcadeModeLobby_RewardInfoPopup : BasePopup
         modeData            = MainSystem.user.arcade.GetModeData(uniqueId);
 
         int modeId          = modeData.modeId;
-        int endTime         = modeData.endTime;
+        long endTime         = modeData.endTime;
 
         ArcadeModeSuccessFailCheck checkArcade  = GameBridge.GetArcadeModeSuccessFailCheck(modeData.challengeComplete);
 

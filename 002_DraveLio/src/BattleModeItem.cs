@@ -1,5 +1,4 @@
 using UnityEngine;
-using GraphicsUtil.Management;
 using TordeVia;
 using System;
 using System.Collections;

@@ -5,8 +5,6 @@ using UnityEngine;
 
 using DG.Tweening;
 using TordeVia;
-using Debug = TordeVia.SWDebug;
-using StringTable = TordeVia.SWStringTable;
 
 public class BoardGameEvent : SceneUIRoot
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using Predefine;
 
 /// <summary>
 /// 카메라 효과 Setting 데이터.

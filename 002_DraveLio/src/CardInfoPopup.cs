@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using SELVEVIK;
-using SELVEVIK.SWFA;
-using SELVEVIK.GameLogic;
 using System.Linq;
 
 public class CardInfoPopup : BasePopup

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using DG.Tweening;
 using TordeVia;
-using Swfa.Base;
-using Swfa.DB;
 using UnityEngine;
 
 /// <summary>

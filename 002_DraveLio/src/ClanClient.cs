@@ -587,7 +587,7 @@ public class ClanClient : TCPClient_
     void OnJoinServer(Nettention.Proud.ErrorInfo  info, Nettention.Proud.ByteArray replyFromServer) 
 	{
         // Check connection error
-        if (info.errorType == Nettention.Proud.ErrorType.Ok)
+        if (info.errorType == Nettention.Proud.ErrorType.ErrorType_Ok)
         {
             state = TCPClientConnectState.Connected;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using NmSUP;
 public class ClanData
 {
     public NmInt64 clanId = new NmInt64(0L);

@@ -1,4 +1,3 @@
-using Charite.CharacterSkill;
 using UnityEngine;
 using System.Collections.Generic;
 using DG.Tweening;

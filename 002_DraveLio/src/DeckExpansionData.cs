@@ -1,5 +1,4 @@
 using UnityEngine;
-using DraveLio.DataStructure.DataTable;
 
 public class DeckExpansionData : IProperty<int>
 {

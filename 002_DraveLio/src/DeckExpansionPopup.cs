@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using TordeVia;
-using TordeViaWebRequest;
-using GameDataEnum;
 
 public class DeckExpansionPopup : BasePopup
 {

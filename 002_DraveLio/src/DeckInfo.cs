@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TordeVia;
-using TordeViaWebRequest;
-using GameDataEnum;
 
 /// <summary>
 /// Ordered card slots of one deck; index 0 is always the leader, and era fields are recomputed on

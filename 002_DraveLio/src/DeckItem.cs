@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TordeVia;
-using TordeViaWebRequest;
-using GameDataEnum;
 
 public class DeckItem : MonoBehaviour
 {

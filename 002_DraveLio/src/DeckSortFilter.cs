@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using DraveLio.DataStructure.DataTable;
-using GameDataEnum;
 
 public class DeckSortFilter : MonoBehaviour
 {

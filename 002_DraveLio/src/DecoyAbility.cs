@@ -1,6 +1,5 @@
 using UnityEngine;
 using TordeVia;
-using GameDataEnum;
 
 public class DecoyAbility : Ability
 {

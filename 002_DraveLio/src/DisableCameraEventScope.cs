@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Rito;
 
 /// <summary>
 /// Reference-counted block on UI camera input. Each Lock must be paired with one Release or

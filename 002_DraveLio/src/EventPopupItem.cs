@@ -1,4 +1,3 @@
-using des;
 using UnityEngine;
 
 

@@ -1,5 +1,3 @@
-using Des;
-using Shop;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;

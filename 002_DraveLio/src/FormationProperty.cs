@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Fenreto;
-using Fenreto.Assets.Table;
 
 /// <summary>
 /// One formation table row keyed by FORM_ID, holding spacing, offsets and 26 location bytes.

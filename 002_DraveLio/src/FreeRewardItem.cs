@@ -1,4 +1,3 @@
-using DraveLio.Assets.Table;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Fenreto;
-using Fenreto.Assets.Table;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Log;
 using TordeVia;
 using SwfaEngine;
 using UnityEngine;

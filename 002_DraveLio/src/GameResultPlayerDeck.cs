@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Game;
-using Log;
+using static Game;
 using UnityEngine;
 using UnityEngine.Serialization;
 

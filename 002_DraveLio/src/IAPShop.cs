@@ -370,7 +370,7 @@ public class IAPShop
         if (WWWError.IsError(respons, WWWError.BattlePass_PremiumExtendMaxOver))
         {
             MainSystem.ui.main.Popup.CreateToastFormat(StringTable.Get("PACKSLOT_PREMIUM_MSG_EXTEND_ALERT_2"),
-                TimeUtil.GetTimeText(GameBridge.Setting.PREMIUM_EXTEND_MAX.MustInt() * NumberUtil.SEC_OF_1_HOUR));
+                TimeUtil.GetTimeText(GameBridge.Setting.PREMIUM_EXTEND_MAX * NumberUtil.SEC_OF_1_HOUR));
             return true;
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameResultPopupInfo;
 using UnityEngine;
 
 public class IngameObserverResult : PopupSystem

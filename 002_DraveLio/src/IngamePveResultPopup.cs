@@ -1,4 +1,3 @@
-using Melvezo;
 using DG.Tweening;
 using Mission;
 using System.Collections;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TordeVia;
-using ProudNetClient;
-using SWNetwork;
 using UnityEngine;
 
 public class IngameResultPopup : PopupSystem

@@ -1,4 +1,4 @@
-using Arcade;
+using static Arcade;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TABLE;
 
 /// <summary>
 /// An arrow from the own unit toward another leader, tinted by whether that leader is on the same

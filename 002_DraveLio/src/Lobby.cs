@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using DraveLio;
 using TordeVia;
-using ProudNetClient;
 using SWFA.Port;
 
 public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManager.IPreparedScene
@@ -337,7 +336,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
             {
                 if (client.state == TCPClientConnectState.LeftServer)
                 {
-                    if (error.errorType == Nettention.Proud.ErrorType.TimeOver)
+                    if (error.errorType == Nettention.Proud.ErrorType.ErrorType_ConnectServerTimeout)
                     {
                         // Forcing retryCount to 0 ends the retry loop after this attempt; a
                         // timeout clears the reconnect data without the LeftServer handling the

@@ -5,11 +5,9 @@ using System.IO;
 using System.Text;
 using DG.Tweening;
 using TordeVia;
-using synaptic.swfa.engine;
 using SWFA.Port;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Debug = TordeVia.Debug;
 
 public class MainSystem : MonoBehaviour
 {
@@ -25,7 +23,7 @@ public class MainSystem : MonoBehaviour
 			{
 				if (null != ui.Get<TutorialGame>() || null != ui.Get<UnitPreviewGame>() || null != ui.Get<Game_PVEMode>())
 				{
-					return StringExtension.HashString(GameBridge.GetUDID());
+					return (long)StringExtension.HashString(GameBridge.GetUDID());
 				}
 				return 0L;
 			}
@@ -401,9 +399,9 @@ public class MainSystem : MonoBehaviour
 	{
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-		AudioManager AudioManagerInstance = SingletonHideInstance<AudioManager>.Install();
-		Plugins PluginsInstance = SingletonHideInstance<Plugins>.Install();
-		WWWHelper WWWHelperInstance = SingletonHideInstance<WWWHelper>.Install();
+		SingletonHideInstance<AudioManager>.Install();
+		SingletonHideInstance<Plugins>.Install();
+		SingletonHideInstance<WWWHelper>.Install();
 
 		GameBridge.Initialize();
 

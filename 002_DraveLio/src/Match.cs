@@ -1,4 +1,3 @@
-using Peltevex.Trace;
 using DG.Tweening;
 using TordeVia;
 using Nettention.Proud;

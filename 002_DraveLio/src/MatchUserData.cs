@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using Util;
-using WebAPIProtocol.Ranking;
+using static Util;
 
 /// <summary>
 /// Per-player data shown on match screens; deck entries pack card id and level as id*100 plus

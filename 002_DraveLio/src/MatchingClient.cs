@@ -560,14 +560,14 @@ public class MatchingClient : TCPClient_
 			return false;
 		}
 		Debug.LogWarning("SendRequestFreeMatchingOption: Always true", null, LogFilter.SYSTEM);
-		return cs_proxy.MatchingFreeMatchingOption(HostID.HostID_Server, RmiContext.ReliableSend, isFreeMatching: true);
+		return cs_proxy.MatchingFreeMatchingOption(HostID.HostID_Server, RmiContext.ReliableSend, is_free_matching: true);
 	}
 
 	private void OnJoinServer(ErrorInfo info, ByteArray replyFromServer)
 	{
 		// When joining as a probe, pings are not started. The CheckServer request below is the
 		// only traffic.
-		if (info.errorType == ErrorType.Ok)
+		if (info.errorType == ErrorType.ErrorType_Ok)
 		{
 			state = TCPClientConnectState.Connected;
 			TCPClient_.Logging($"[I] Connect success Matching Server [{server_ip}:{server_port}].");

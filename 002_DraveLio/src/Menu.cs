@@ -2,6 +2,7 @@ using GraphicsUtil;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using TordeVia;
 using DG.Tweening;
 
 public class Menu : MonoBehaviour, IOnIdleStartListener

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.SceneManagement;
-using Protocol;
 
 public class Observer : MonoBehaviour
 {

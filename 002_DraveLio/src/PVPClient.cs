@@ -16,7 +16,7 @@ public class PVPClient : TCPClientBase
 
 	private GameRoomServerC2C.Proxy				p2p_proxy = null;
 	private GameRoomServerC2C.Stub				p2p_stub = null;
-	private Nettention.Proud.HostID           	p2p_group_id = null;
+	private Nettention.Proud.HostID           	p2p_group_id = HostID.HostID_None;
 
 	private SWCoroutine					updatePingRoutine;
 

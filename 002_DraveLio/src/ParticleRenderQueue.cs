@@ -1,7 +1,4 @@
-using Zrpl;
 using UnityEngine;
-using EnumNetwork4;
-using NMSSEnv;
 
 public class ParticleRenderQueue : MonoBehaviour
 {

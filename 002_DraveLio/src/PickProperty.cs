@@ -1,5 +1,3 @@
-using Zrpl;
-using NMSSEnv;
 
 /// <summary>
 /// Table row that maps a pick ID to one card ID.

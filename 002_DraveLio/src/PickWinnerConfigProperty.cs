@@ -1,5 +1,3 @@
-using Zrpl;
-using NMSSEnv;
 
 /// <summary>
 /// Holds a single config value. It has no key and does not implement IProperty.

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Zrpl;
-using NMSSEnv;
 
 /// <summary>
 /// Table row looked up by EVENT_ID through GetKey.

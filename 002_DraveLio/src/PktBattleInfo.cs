@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using EnumNetwork4;
 
 public class PktBattleInfo
 {

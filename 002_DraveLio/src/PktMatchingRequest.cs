@@ -1,4 +1,3 @@
-using EnumNetwork4;
 
 
 /// <summary>

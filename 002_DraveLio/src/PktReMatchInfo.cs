@@ -1,4 +1,3 @@
-using EnumNetwork4;
 
 /// <summary>
 /// All request fields, plus the matching server address also found on PktMatchingInfo.

@@ -1,5 +1,4 @@
 using Nettention.Proud;
-using NMSSEnv;
 
 public class PktRoomUserInfo
 {

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SwfaEngine;
-using Zrpl;
-using EnumNetwork4;
-using NMSSEnv;
 using UnityEngine;
-using Analytics;
 
 public class PlayMakerCallMethodImpl : MonoBehaviour
 {

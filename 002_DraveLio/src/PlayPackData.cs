@@ -1,4 +1,3 @@
-using Zrpl;
 
 public class PlayPackData
 {

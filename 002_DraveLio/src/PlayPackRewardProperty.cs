@@ -1,5 +1,3 @@
-using Zrpl;
-using NMSSEnv;
 
 public class PlayPackRewardProperty : IProperty<int>, System.IComparable<PlayPackRewardProperty>
 {

@@ -1,8 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using TordeVia;
-using GameEntityMajorType = DraveLio.Data.Enums.GameEntityMajorType;
-using TeamType = DraveLio.Data.Enums.TeamType;
 
 /// <summary>
 /// Level-up popup: shows the old and new level, then counts tower HP, tower attack and nexus HP up

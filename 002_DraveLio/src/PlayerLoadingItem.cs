@@ -1,4 +1,3 @@
-using DraveLio.Logic.Const;
 using UnityEngine;
 using UnityEngine.Serialization;
 using IEnumerator = System.Collections.IEnumerator;

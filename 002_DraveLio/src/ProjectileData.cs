@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using HorizonBasis.HorizonEvent;
 
 [Serializable]
 public class ProjectileData : EventData, ICloneable {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AnimationHelper;
 
 /// <summary>
 /// Skill state for a unit playing its defence clip; when the clip ends it hands the unit to stun,

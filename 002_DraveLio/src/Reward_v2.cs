@@ -1,4 +1,3 @@
-using BuiltinShopModule;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

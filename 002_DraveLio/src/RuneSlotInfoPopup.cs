@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using EquipInventory = InventorySystem.EquipInventory;
 
 /// <summary>
 /// Detail popup for one rune, identified by ISN. It offers upgrade, option reroll, and either

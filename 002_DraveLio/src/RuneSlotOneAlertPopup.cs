@@ -31,10 +31,10 @@ public class RuneSlotOneAlertPopup : AlertPricePopup
         NGUITools.SetActive(_SellInfo, false);
 
 
-        var Equip = InventorySystem.Equip.GetItem(InventorySystem.EquipInventory.Type.Rune, isn);
+        var Equip = InventorySystem.Equip.GetItem(EquipInventory.Type.Rune, isn);
         if (Equip != null)
         {
-            _runeItem.UpdateRuneUI(Equip as InventorySystem.EquipInventory.ItemRune, false);            
+            _runeItem.UpdateRuneUI(Equip as EquipInventory.ItemRune, false);            
         }
     }
 
@@ -57,9 +57,9 @@ public class RuneSlotOneAlertPopup : AlertPricePopup
         _btnToggle.Set(false, true);
 
 
-        var Equip = InventorySystem.Equip.GetItem(InventorySystem.EquipInventory.Type.Rune, isn);
+        var Equip = InventorySystem.Equip.GetItem(EquipInventory.Type.Rune, isn);
         if (Equip != null) {
-            _runeItem.UpdateRuneUI(Equip as InventorySystem.EquipInventory.ItemRune, false);
+            _runeItem.UpdateRuneUI(Equip as EquipInventory.ItemRune, false);
         }
     }
     #endregion

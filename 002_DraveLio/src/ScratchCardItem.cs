@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using BackOffice;
-using Pro.DataTable;
 using UnityEngine;
 
 public class ScratchCardItem : MonoBehaviour

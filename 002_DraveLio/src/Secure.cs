@@ -202,6 +202,8 @@ public class NmInt : NmIntImpl
 {
     public NmInt(int _value) : base(_value) { }
 
+    public static implicit operator NmInt(int _value) { return new NmInt(_value); }
+
     /// <summary>
     /// The cast narrows whatever integer type the base returns down to int.
     /// </summary>
@@ -229,6 +231,8 @@ public class NmInt : NmIntImpl
 public class NmInt64 : NmInt64Impl
 {
     public NmInt64(Int64 _value) : base(_value) { }
+
+    public static implicit operator NmInt64(Int64 _value) { return new NmInt64(_value); }
 
     protected override Int64 Get()
     {

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using DG.Tweening.Core;
 using UnityEngine;
-using Tile = SWEmap.Tile;
 using TordeVia;
-using TutorialEventManager = Tutorial.TutorialEventManager;
-using TutorialEventParameters = Tutorial.TutorialEventParameters;
 
 /// <summary>
 /// 카드 슬롯!!

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using DraveLio.Marketing.CashShop.Promotion;
 using System.Linq;
 using DraveLio.IAP;
 

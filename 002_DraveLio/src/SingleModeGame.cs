@@ -1,17 +1,12 @@
 using GalacticDisplay;
 using Fenreto;
 using TordeVia;
-using DraveLio3;
-using DraveLio3.LocalQueue;
-using ShadowDragon.Battle;
 using SWFA.Port.PcControls;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using Fenreto.Guild.Protocol;
-using DraveLioDK = global::DraveLioDK;
 
 public class SingleModeGame : SceneUIRoot
 {

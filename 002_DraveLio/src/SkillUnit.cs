@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Monster_db_Namespace;
 
 public class SkillUnit : MonoBehaviour
 {

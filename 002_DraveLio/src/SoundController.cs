@@ -1,4 +1,3 @@
-using SOC_EVENT;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using SOC_EVENT;
 using UnityEngine;
 
 public class SoundStateManager : StateManager 

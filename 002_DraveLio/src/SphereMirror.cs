@@ -1,4 +1,3 @@
-using SOC;
 using UnityEngine;
 
 public class SphereMirror : MonoBehaviour

@@ -3,9 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Nettention.Proud;
-using SWConsoleStateMachine;
 using TordeVia;
-using Game;
+using static Game;
 
 /// <summary>
 /// Client-side state and flows for friends, online parties, and Ranked 2v2.

@@ -4,7 +4,6 @@ using GraphicsUtil;
 using LitJson;
 using Nettention.Proud;
 using TordeVia;
-using DraveLioDK = DraveLio.DraveLioDK;
 using SWFA.Port;
 using UnityEngine;
 
@@ -245,7 +244,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 			{
 				if (client.state == TCPClientConnectState.LeftServer)
 				{
-					if(error.errorType == ErrorType.Transport_ConnectTimeOut)
+					if(error.errorType == ErrorType.ErrorType_ConnectServerTimeout)
 					{
 						Debug.LogWarning(Debug.Append("LostConnection() 재연결 - type : ErrorType.Transport_ConnectTimeOut / retry : ").Append(retryCount));
 						// Setting retryCount to 0 ends the retry loop after this pass and tells
@@ -1008,7 +1007,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 
 		GameBridge.LoadData(MainSystem.config);
 
-		string currentLanguage = DraveLioDK.Language;
+		var currentLanguage = DraveLioDK.Language;
 
 		StringTable.ExtractCsv(currentLanguage);
 		StringTable.LoadLanguage(currentLanguage);

@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using SWFA;
-using ProudNet;
-using Util;
+using static Util;
 
 /// <summary>
 /// Deck editor for a practice match. The player edits their own deck and the opponent's deck side

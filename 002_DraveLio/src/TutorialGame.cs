@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System;
 using DG.Tweening;
 using TordeVia;
-using Fenreto.SW;
-using Fenreto.SWID;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using CustomLib;
 using TORRALOR;
 
 //튜토리얼 유닛선택

@@ -2276,13 +2276,13 @@ public class Unit : MonoBehaviour
 		ClearSmoothLookAt();
 		if (playerData != null && !reserveRevive)
 		{
-			float num = MainSystem.level.stageConfig.Revive.StartReviveCoolTime;
+			float num = (float)MainSystem.level.stageConfig.Revive.StartReviveCoolTime;
 			if (playerData != null)
 			{
 				// The revive cool time grows with each death and is capped at the maximum. For
 				// example, with start 10, increase 2 and DeathCount 3, the value is min(10 + 6 -
 				// 1, max), which is 15.
-				num = Math.Min((float)MainSystem.level.stageConfig.Revive.StartReviveCoolTime + (float)MainSystem.level.stageConfig.Revive.ReviveCoolTimeIncrease * playerData.score.DeathCount - 1f, MainSystem.level.stageConfig.Revive.MaxReviveCoolTime);
+				num = Math.Min((float)MainSystem.level.stageConfig.Revive.StartReviveCoolTime + (float)MainSystem.level.stageConfig.Revive.ReviveCoolTimeIncrease * playerData.score.DeathCount - 1f, (float)MainSystem.level.stageConfig.Revive.MaxReviveCoolTime);
 			}
 			// The time already spent since the death was reserved is subtracted, so the unit
 			// revives at death_time plus the cool time. The wait passed in below also subtracts

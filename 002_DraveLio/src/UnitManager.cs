@@ -4,13 +4,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using TordeVia;
-using DraveLio.Logging;
-using DraveLio.Utils;
-using DraveLio.Collections;
 using AOT;
-using Packet8;
-using Common.Leader.UserData;
-using Common.Message;
 using Nettention.Proud;
 using SWFA.Port.PcControls;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Classes;
 
 /// <summary>
 /// Preview battle scene shown inside the unit preview popup; the popup's additive load and unload

@@ -1,9 +1,3 @@
-using Deploy;
-using HighFrequency;
-using MathematicsUtil;
-using ProtocolExtensions;
-using SWNetwork;
-using SWNetwork.PacketEncoding;
 
 public abstract class UnitStateUpdatorImpl
 {

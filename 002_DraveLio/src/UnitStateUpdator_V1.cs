@@ -1,6 +1,3 @@
-using Pathfinding;
-using ProudNetClient;
-using Sqrt;
 using System;
 using System.Collections.Generic;
 using System.Linq;

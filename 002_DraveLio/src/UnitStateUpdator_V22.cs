@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ClientDataStruct;
-using Stage;
 using UnityEngine;
 
 /// <summary>

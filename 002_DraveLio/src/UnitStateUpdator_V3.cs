@@ -1,5 +1,4 @@
 using System;
-using Stage;
 
 /// <summary>
 /// Handles projectile blocking and passes every other type to V2.

@@ -11,7 +11,6 @@ using DG.Tweening;
 using BestHTTP;
 
 using LitJson;
-using FenretoCrash;
 using TordeVia;
 
 public class WWWHelper : SingletonHideInstance<WWWHelper>

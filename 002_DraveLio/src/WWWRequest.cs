@@ -221,7 +221,7 @@ public class WWWRequest<T> : WWWRequest where T : WWWResponse.Empty, new()
             {
                 Debug.LogError(_request.Exception.ToString(), null);
                 //  Crash Log 보고
-                DraveLio.NMCrash.LogHandledException(_request.Exception);
+                NMCrash.LogHandledException(_request.Exception);
             }
         }
     }

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using SwfaEngine.Client;
-using TemplateData;
 using UnityEngine;
 
 public class WildCardPopup : BasePopup

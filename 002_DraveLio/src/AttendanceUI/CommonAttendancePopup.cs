@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameEventData;
+using static GameEventData;
 using UnityEngine;
 using WWWResponse;
 

@@ -1,4 +1,3 @@
-using ZalmeNex;
 using System;
 using UnityEngine;
 

@@ -35,7 +35,7 @@ namespace BuddyServerC2S
 			
 			Message __msg = pa.ReadOnlyMessage;
 			int __msgReadOffset = __msg.ReadOffset;
-			RmiID __rmiID = RmiID.None;
+			RmiID __rmiID = RmiID.RmiID_None;
 			// A message too short to hold an RmiID is rejected without dispatch.
 			if(!__msg.Read(out __rmiID))
 				return false;

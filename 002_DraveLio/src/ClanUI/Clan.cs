@@ -1,11 +1,9 @@
 using DG.Tweening;
 using TordeVia;
-using PlayerTooltip;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ClanUI.RankingUI;
-using UI.Popup;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -390,7 +388,7 @@ namespace ClanUI
                             // A ConnectFailed leave is not retried. Only the two known watch close
                             // reasons get a message; any other reason leaves msg empty and no
                             // toast is shown.
-                            if (error.errorType == Nettention.Proud.ErrorType.ConnectFailed)
+                            if (error.errorType == Nettention.Proud.ErrorType.ErrorType_TCPConnectFailure)
                             {
                                 retryCount = 0;
                                 string msg = string.Empty;

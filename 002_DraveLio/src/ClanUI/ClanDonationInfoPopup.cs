@@ -2,7 +2,7 @@ using DG.Tweening;
 using TORRALOR;
 using System.Collections.Generic;
 using UnityEngine;
-using Util;
+using static Util;
 namespace ClanUI
 {
     public class ClanDonationInfoPopup : BasePopup

@@ -1,6 +1,6 @@
 using TORRALOR;
 using UnityEngine;
-using Util;
+using static Util;
 namespace ClanUI
 {
     public class ClanDonationInfoPopupItem : MonoBehaviour

@@ -1,4 +1,3 @@
-using NetLoadingCommand;
 
 using WWWResponse;
 

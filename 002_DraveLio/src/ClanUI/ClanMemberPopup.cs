@@ -1,4 +1,3 @@
-using NetLoadingCommand;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

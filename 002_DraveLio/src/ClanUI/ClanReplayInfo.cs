@@ -1,4 +1,4 @@
-using Replay;
+using static Replay;
 using WWWResponse;
 
 namespace ClanUI

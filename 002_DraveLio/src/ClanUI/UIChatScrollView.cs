@@ -1,5 +1,3 @@
-using ExitGames.Client.Photon.LoadBalancing;
-using ZALTATEC;
 using System;
 using System.Collections;
 using System.Collections.Generic;

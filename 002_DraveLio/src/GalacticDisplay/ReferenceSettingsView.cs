@@ -384,7 +384,7 @@ namespace GalacticDisplay {
             using (UnityWebRequest request = UnityWebRequest.Get("https://game-portal.example/")) {
                 request.timeout = 12; yield return request.SendWebRequest();
                 if (request.result == UnityWebRequest.Result.Success) {
-                    Match invite = Regex.Match(request.downloadHandler.text ?? "",
+                    System.Text.RegularExpressions.Match invite = Regex.Match(request.downloadHandler.text ?? "",
                         @"https://(?:discord\.gg|discord\.com/invite)/[A-Za-z0-9_-]+",
                         RegexOptions.IgnoreCase);
                     if (invite.Success) target = invite.Value;

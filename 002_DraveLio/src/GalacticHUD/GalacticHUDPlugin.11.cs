@@ -4,8 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
-using BepInEx;
-using BepInEx.Configuration;
 using UnityEngine;
 
 namespace GalacticHUD

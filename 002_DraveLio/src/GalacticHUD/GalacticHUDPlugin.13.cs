@@ -1,7 +1,3 @@
-using Assets;
-using BepInEx;
-using BepInEx.Configuration;
-using Hst;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,3 @@
-using BepInEx;
-using BepInEx.Configuration;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

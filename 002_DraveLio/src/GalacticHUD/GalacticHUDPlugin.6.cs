@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using DG.Tweening;
 using GalacticDisplay;
-using Pro;
-using PushifyGame;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using BepInEx;
-using BepInEx.Configuration;
 using UnityEngine;
 
 namespace GalacticHUD

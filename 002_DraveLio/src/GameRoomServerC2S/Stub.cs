@@ -131,7 +131,7 @@ namespace GameRoomServerC2S
 			// The offset is saved before the RmiID is read, so a message that is not handled can
 			// be rewound to the exact byte it arrived at.
 			int msgOffset = __msg.ReadOffset;
-			RmiID rmiID = RmiID.None;
+			RmiID rmiID = RmiID.RmiID_None;
 			// If the ID cannot be read, for example because the message is empty or too short,
 			// nothing is dispatched and the code falls through to the rewind below.
 			if (__msg.Read(out rmiID))

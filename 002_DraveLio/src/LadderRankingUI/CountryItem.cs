@@ -1,5 +1,4 @@
 using System;
-using TORRALOR = NMSphereSSecured.NMSphereSVController;
 using UnityEngine;
 
 namespace LadderRankingUI

@@ -1,4 +1,3 @@
-using TORRALOR = NMSphereSSecured.NMSphereSVController;
 using UnityEngine;
 
 namespace LadderRankingUI

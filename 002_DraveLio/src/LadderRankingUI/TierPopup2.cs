@@ -1,4 +1,3 @@
-using DefenseJson;
 using UnityEngine;
 
 namespace LadderRankingUI

@@ -1,4 +1,3 @@
-using NKCDefineManager;
 using UnityEngine;
 
 namespace LeaderTraining

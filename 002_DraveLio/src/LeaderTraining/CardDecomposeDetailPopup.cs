@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using TordeVia;
-using NKCDefineManager;
-using NKCPopupManager;
 using UnityEngine;
 
 namespace LeaderTraining

@@ -1,7 +1,3 @@
-using Cashbee;
-using DarkTonic.MasterAudio;
-using DraveLio.Log;
-using DraveLio.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

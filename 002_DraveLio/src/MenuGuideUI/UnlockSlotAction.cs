@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using MenuGuideUI;
 using TordeVia;
 using System.Collections;

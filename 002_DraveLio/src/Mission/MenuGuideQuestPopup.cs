@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Mission;
 using TordeVia;
-using GameDataEnum;
-using RTZP.SecureData;
 
 
 using BestHTTP.Extensions;

@@ -2,8 +2,6 @@ using UnityEngine;
 using DG.Tweening;
 using System;
 using UnityEngine.UI;
-using SwfaEngine.EntityService;
-using NMSSS;
 
 namespace Mission
 {

@@ -1,6 +1,5 @@
 using LitJson;
 using System.Collections;
-using Debug = UnityEngine.Debug;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using RewardTable;
-using RewardTable.Data;
 
 namespace RewardData
 {

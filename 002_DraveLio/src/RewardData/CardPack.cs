@@ -1,7 +1,5 @@
 using PlatformSupport.Collections.ObjectModel;
 
-using RewardTable;
-using RewardTable.Data;
 
 namespace RewardData
 {

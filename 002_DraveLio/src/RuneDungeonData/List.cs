@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 
-using RuneDungeonTable;
-using RuneDungeonTable.Data;
 using PlatformSupport.Collections.ObjectModel;
 
 namespace RuneDungeonData

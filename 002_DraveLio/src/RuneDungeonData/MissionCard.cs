@@ -1,5 +1,3 @@
-using RuneDungeonTable;
-using RuneDungeonTable.Data;
 
 namespace RuneDungeonData
 {

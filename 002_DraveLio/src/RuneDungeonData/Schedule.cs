@@ -1,5 +1,3 @@
-using RuneDungeonTable;
-using RuneDungeonTable.Data;
 using PlatformSupport.Collections.ObjectModel;
 
 namespace RuneDungeonData

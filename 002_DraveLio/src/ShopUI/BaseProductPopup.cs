@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using DG.Tweening;
-using ProjectE.BilingLog;
-using ProtEnum;
 using UnityEngine;
 
 namespace ShopUI

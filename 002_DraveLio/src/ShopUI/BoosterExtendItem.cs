@@ -1,6 +1,5 @@
 using System;
 using TORRALOR;
-using ProtEnum;
 using UnityEngine;
 
 namespace ShopUI

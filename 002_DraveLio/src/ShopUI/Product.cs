@@ -7,7 +7,6 @@ using UnityEngine.Serialization;
 
 namespace ShopUI
 {
-	using Popup;
 
 	public class ProductCard : BaseProduct
 	{

@@ -19,7 +19,7 @@ namespace WWWResponse {
 		public long coin;
 		public long coin_id;
 		public WWWResponse.AddedCard[] card_list;
-		public WWWResponse.IRewardEquipItem[] rune_list;
+		public IRewardEquipItem[] rune_list;
 		public WWWResponse.CommonMaterial[] common_material_list;
 	}
 	

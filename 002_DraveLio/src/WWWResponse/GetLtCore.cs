@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Reply for turning a card into LT cores; it carries the Mission payload too, so mission

@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// One page of the inbox; message_count is the size of this page and total_message_count covers

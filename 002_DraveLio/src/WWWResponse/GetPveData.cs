@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Per-stage PvE progress for the player.

@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Identity check reply; it also carries the per-feature on/off switches.

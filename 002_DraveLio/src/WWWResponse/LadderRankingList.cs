@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
     using UnityEngine;
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// First full player snapshot after sign-in; most client state is seeded from here.

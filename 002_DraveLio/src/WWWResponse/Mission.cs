@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Base for replies that can change mission state. Every subclass carries these four blocks, so

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Active pick-winner events.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Rolling banner list with the checksum that RefreshInfo is compared against.

@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Acknowledgement only.

@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Common reward reply: new balances, added amounts, cards, runes and materials, plus the

@@ -1,4 +1,3 @@
-using WWWCommand;
 
 namespace WWWResponse
 {

@@ -2,7 +2,6 @@ using System;
 
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// PvE reward reply. Its balances default to zero, not long.MinValue, so zero cannot be told

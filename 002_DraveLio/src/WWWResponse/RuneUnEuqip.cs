@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Era info and inventory after unequipping.

@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Search result for one player.

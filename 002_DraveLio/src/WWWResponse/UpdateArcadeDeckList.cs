@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     //	아케이드 덱 리스트 업데이트
     public class UpdateArcadeDeckList : Empty

@@ -1,6 +1,5 @@
 namespace WWWResponse
 {
-    using WWWCommand;
 
     /// <summary>
     /// Wild card exchange result.

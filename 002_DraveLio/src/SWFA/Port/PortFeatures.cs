@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using BOSSSystem;
 using FriendsUI;
-using HptwSocketNet.Json;
 using LadderRankingUI;
 using UnityEngine;
-using Util;
-using WWWP;
+using static Util;
 
 namespace SWFA.Port
 {

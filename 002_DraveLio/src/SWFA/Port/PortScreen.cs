@@ -1,4 +1,3 @@
-using BOSSSystem;
 using UnityEngine;
 
 namespace SWFA.Port

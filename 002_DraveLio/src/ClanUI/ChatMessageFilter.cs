@@ -1,0 +1,9 @@
+namespace ClanUI
+{
+	public enum ChatMessageFilter
+	{
+		Chat = 0,
+		Battle = 1,
+		Replay = 2,
+	}
+}

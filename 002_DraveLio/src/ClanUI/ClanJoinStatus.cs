@@ -1,0 +1,8 @@
+namespace ClanUI
+{
+	public enum ClanJoinStatus
+	{
+		Reservation = 0,
+		Confirm = 1,
+	}
+}

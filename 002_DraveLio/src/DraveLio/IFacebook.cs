@@ -1,0 +1,7 @@
+namespace DraveLio
+{
+	public interface IFacebook
+	{
+		string VERSION { get; }
+	}
+}

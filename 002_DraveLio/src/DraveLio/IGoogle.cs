@@ -1,0 +1,7 @@
+namespace DraveLio
+{
+	public interface IGoogle
+	{
+		string VERSION { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace DraveLio
+{
+	public interface IPromotion
+	{
+		string VERSION { get; }
+
+		int MAIN { get; }
+	}
+}

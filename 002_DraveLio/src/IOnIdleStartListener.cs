@@ -1,0 +1,4 @@
+public interface IOnIdleStartListener
+{
+    void OnIdleStart();
+}

@@ -1,0 +1,4 @@
+public interface IProperty<TKey>
+{
+    TKey GetKey();
+}

@@ -1,0 +1,5 @@
+public interface IRewardCommonItem
+{
+    int RewardID { get; }
+    int RewardCount { get; }
+}

@@ -1,0 +1,5 @@
+public interface IRewardEquipItem
+{
+    int RewardID { get; }
+    long RewardISN { get; }
+}
