@@ -312,7 +312,7 @@ public partial class Actor : MonoBehaviour, IActor
     }
 
 
-    static public AnimationState PlayAnimation(IActor actor, string name, float animationSpeed, float blendTime)
+    static public AnimationState PlayAnimation(IActor actor, string name, float animationSpeed = 1f, float blendTime = 0.15f)
     {
         if (actor == null)
             return null;
@@ -326,7 +326,7 @@ public partial class Actor : MonoBehaviour, IActor
     /// actor accepts a new action only with forceFsm. Re-entering the current action is ignored
     /// except for skill, hit and jump, which restart.
     /// </summary>
-    public bool PlayAction(int actionCode, int atkCode, bool forceFsm = false)
+    public bool PlayAction(int actionCode, int atkCode = 0, bool forceFsm = false)
     {
         if (actionCode == Parameter.wait || actionCode == Parameter.walk || actionCode == Parameter.dash)
         {

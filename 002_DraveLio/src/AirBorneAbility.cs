@@ -63,7 +63,7 @@ public class AirBorneAbility : DynamicAbility
 			{
 				unit.OnPlayDieAction(keepDeathSkillID, -1);
 			}
-			else if (unit.abilityContainer.ContainsKey(ActiveEffect.Stun))
+			else if (unit.abilityContainer.ContainsKey((int)AbilityType.Stun))
 			{
 				unit.PlayAction(Parameter.stun, 0, false);
 			}

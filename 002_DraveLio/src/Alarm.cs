@@ -362,7 +362,7 @@ public class Alarm
     this.InvokeEvent(ALARM_CATEGORY.Clan);
   }
 
-  public void AddClanChatNews(int _count)
+  public void AddClanChatNews(int _count = 1)
   {
     // Accumulates until ClearClanChatNews; a negative count lowers the total.
     this.alarmDic[ALARM_CATEGORY.Clan][ALARM_DIVISION.Clan_Chat] += _count;
@@ -396,7 +396,7 @@ public class Alarm
     this.InvokeEvent(ALARM_CATEGORY.Clan);
   }
 
-  public void AddClanDonationRequireNews(int _count)
+  public void AddClanDonationRequireNews(int _count = 1)
   {
     this.alarmDic[ALARM_CATEGORY.Clan][ALARM_DIVISION.Clan_Donation_Require] += _count;
     this.InvokeEvent(ALARM_CATEGORY.Clan);
@@ -772,7 +772,7 @@ public class Alarm
       return (Alarm.DeckEditAlarm.AlarmItem) null;
     }
 
-    public void Check(int _cardId, int _position)
+    public void Check(int _cardId, int _position = 0)
     {
       Alarm.DeckEditAlarm.AlarmItem alarmItem = this.Find(_cardId);
       if (alarmItem == null)

@@ -84,7 +84,7 @@ public class AlertRoot : MonoBehaviour
     /// NoticePosition is cast to an index into alerts, so the list order in the inspector must
     /// match the enum.
     /// </summary>
-    public void AddMessage(string msg, NoticePosition noticePos)
+    public void AddMessage(string msg, NoticePosition noticePos = NoticePosition.Bottom)
     {
         alerts[(int)noticePos].SetAlertMessage(msg);
     }
@@ -94,12 +94,12 @@ public class AlertRoot : MonoBehaviour
         alerts[(int)noticePos].SetAlertMessage(msg, _showDuration);
     }
 
-    public void AddMessage(string msg, Color _color, int _activeObj, NoticePosition noticePos, Action onFinished = null)
+    public void AddMessage(string msg, Color _color, int _activeObj = 0, NoticePosition noticePos = NoticePosition.Middle, Action onFinished = null)
     {
         alerts[(int)noticePos].SetAlertMessage(msg, _color, _activeObj, onFinished);
     }
 
-    public void AddMessage(string msg, bool _isFirstMessage, bool _isClearListAndShow, float _showDuration, NoticePosition noticePos)
+    public void AddMessage(string msg, bool _isFirstMessage, bool _isClearListAndShow, float _showDuration = 1f, NoticePosition noticePos = NoticePosition.Bottom)
     {
         alerts[(int)noticePos].SetAlertMessage(msg, _isFirstMessage, _isClearListAndShow, _showDuration);
     }

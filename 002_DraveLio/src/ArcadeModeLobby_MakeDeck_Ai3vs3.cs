@@ -5,8 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using Fenreto;
-using SystemData;
-using static WWWResponse;
+using WWWResponse;
 
 public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
 {
@@ -611,7 +610,7 @@ public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
             return "D";
         }
 
-        if (_property.GRADE.Value == (int)CardGradeEnum.NORMAL)
+        if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
         {
             return "E";
         }
@@ -1309,7 +1308,7 @@ public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
             yield return new WaitForSeconds(1.0f);
         }
 
-        MainSystem.level.SetMode(SystemData.BattleEnum.Arcade_AI_3vs3);
+        MainSystem.level.SetMode(BattleEnum.Arcade_AI_3vs3);
         MainSystem.RunSystemCoroutine(NextLoadLevel());
     }
     
@@ -1323,7 +1322,7 @@ public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
         {
             MainSystem.ui.main.UnloadMenu();
             MainSystem.ui.main.Model.Hide();
-            MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SystemData.SceneEnum.Match));
+            MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SceneEnum.Match));
 
             yield return null;
         }

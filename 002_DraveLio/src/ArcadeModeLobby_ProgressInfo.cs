@@ -96,7 +96,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 		labelArcadeName.text = StringTable.Get(string.Format("MODE_TITLE_{0}", (int)mode.GetModeType()));
 		labelModeShowDeck.text = StringTable.Get(string.Format("MODE_{0}_DECK_BTN", (int)mode.GetModeType()));
 		// Overwrites the mode title set two lines up, so the title depends only on the paid type.
-		if (mode.GetPaidType() == ArcadePaidType.Normal)
+		if (mode.GetPaidType() == Arcade.PaidType.Free)
 			labelArcadeName.text = StringTable.Get("ARCADE_NORMAL_TITLE");
 		else
 			labelArcadeName.text = StringTable.Get("ARCADE_CHALLENGE_TITLE");
@@ -131,7 +131,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 			{
 				// The reward table and the user tier pick the tier rows. Rows with a zero reward
 				// value get no item, and only the last row in the sorted order is flagged as last.
-				var rewardList = GameBridge.GetArcadeModeRewardList((mode.GetPaidType() == ArcadePaidType.Normal)? modeData.normalReward : modeData.challengeReward, stateData.userTier);
+				var rewardList = GameBridge.GetArcadeModeRewardList((mode.GetPaidType() == Arcade.PaidType.Free)? modeData.normalReward : modeData.challengeReward, stateData.userTier);
 				if (rewardList != null && rewardList.Count > 0)
 				{
 					rewardList.Sort(SortRewardList);
@@ -152,7 +152,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 			bool isShowGiveUp = (stateData.winCount + stateData.loseCount + stateData.drawCount > 0);
 			// For normal runs the server feature flag can hide the give-up button even after games
 			// have been played.
-			if (mode.GetPaidType() == ArcadePaidType.Normal && MainSystem.server != null && !MainSystem.server.feature.arcade_mode_free_able_giveup) {
+			if (mode.GetPaidType() == Arcade.PaidType.Free && MainSystem.server != null && !MainSystem.server.feature.arcade_mode_free_able_giveup) {
 				isShowGiveUp = false;
 			}
 			giveUpBtn.SetActive(isShowGiveUp);
@@ -305,7 +305,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 				// dataId follows isChallenge, but the reward lookup below follows the lobby's paid
 				// type.
 				int dataId = (scene.StateData.isChallenge == 0)? modeData.normalReward : modeData.challengeReward;
-				var paidKind = scene.GetPaidType() == ArcadePaidType.Normal? modeData.normalReward : modeData.challengeReward;
+				var paidKind = scene.GetPaidType() == Arcade.PaidType.Free? modeData.normalReward : modeData.challengeReward;
 
 				int rewardValue = 0;
 				var rewardList = GameBridge.GetArcadeModeRewardList(paidKind, scene.StateData.userTier);
@@ -432,7 +432,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 
 			DraveLioDK.SetInt("Arcade.Win", mode.StateData.winCount);
 			DraveLioDK.SetInt("Arcade.Lose", mode.StateData.loseCount);
-			DraveLioDK.SetInt("Arcade.RewardId", (mode.GetPaidType() == ArcadePaidType.Normal)? modeData.normalReward : modeData.challengeReward);
+			DraveLioDK.SetInt("Arcade.RewardId", (mode.GetPaidType() == Arcade.PaidType.Free)? modeData.normalReward : modeData.challengeReward);
 			DraveLioDK.SetInt("Arcade.UserTier", mode.StateData.userTier);
 			DraveLioDK.SetInt("Arcade.IsChallenge", mode.StateData.isChallenge);
 		}

@@ -119,7 +119,7 @@ public class ArcadeModeLobby_TotalWarDeckEdit : ArcadeModeLobby_Base
         if (_isPaused &&
             dragging != null)
         {
-            dragging.OnPress(isDown: false);
+            dragging.OnPress(_isPressed: false);
             listAreaScroll.transform.localPosition = UnityEngine.Vector3.zero;
             listAreaScroll.GetComponent<UIPanel>().clipOffset = UnityEngine.Vector2.zero;
         }

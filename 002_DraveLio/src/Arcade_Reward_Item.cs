@@ -48,7 +48,7 @@ public class Arcade_Reward_Item : MonoBehaviour
     {
         rewardCard[_index].gameObject.SetActive(true);
         // The count slot always uses the normal-grade icon in white.
-        rewardCard[_index].spriteName = StringTable.GetGradeIconSprite((int)E_GRADE.normal);
+        rewardCard[_index].spriteName = StringTable.GetGradeIconSprite((int)CardGradeEnum.COMMON);
         rewardCard[_index].color = Color.white;
         rewardCount[_index].text = string.Format("x {0}", _amount);
     }

@@ -30,7 +30,7 @@ public class BasePopup : MonoBehaviour
         this.parent = _item;
     }
 
-    public void HidePopupRoot(bool isHide)
+    public void HidePopupRoot(bool isHide = true)
     {
         this.parent.HidePopupRoot(isHide);
     }

@@ -117,7 +117,7 @@ public static class BundleManager
             return false;
         }
 
-        public LoadAssetRequest LoadAsset<T>(string _path, bool _isAsync) where T : UnityEngine.Object
+        public LoadAssetRequest LoadAsset<T>(string _path, bool _isAsync = false) where T : UnityEngine.Object
         {
             if (bundle == null)
             {
@@ -1679,7 +1679,7 @@ public static class BundleManager
         return null;
     }
 
-    public static void UnloadBundle(bool _isLoaded)
+    public static void UnloadBundle(bool _isLoaded = false)
     {
         for (int i = 0; i < createTable.Count; i++)
         {
@@ -1689,7 +1689,7 @@ public static class BundleManager
     }
 
 
-    public static CreateBundleRequest LoadAssetBundle(string _path, bool _isAsync)
+    public static CreateBundleRequest LoadAssetBundle(string _path, bool _isAsync = false)
     {
         if (manifest != null)
         {

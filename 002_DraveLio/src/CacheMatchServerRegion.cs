@@ -28,7 +28,7 @@ public static class CacheMatchServerRegion
         CacheMatchServerRegion.InvalidateCache();
 
         Debug.LogWarning("Invalidate by Change Region Count.",
-            logFilter: LogFilter.SYSTEM);
+            filter: LogFilter.SYSTEM);
     }
 
     public static void InvalidateCache()
@@ -55,7 +55,7 @@ public static class CacheMatchServerRegion
             CacheMatchServerRegion.RegionName = CacheMatchServerRegion.CurrentRegion;
 
             Debug.LogWarning("Invalidate by Change Region Name.",
-                logFilter: LogFilter.SYSTEM);
+                filter: LogFilter.SYSTEM);
         }
 
         CacheMatchServerRegion.SuccessCount++;
@@ -71,7 +71,7 @@ public static class CacheMatchServerRegion
             CacheMatchServerRegion.InvalidateCache();
 
             Debug.LogWarning("Invalidate by Connection Failed.",
-                logFilter: LogFilter.SYSTEM);
+                filter: LogFilter.SYSTEM);
         }
     }
 

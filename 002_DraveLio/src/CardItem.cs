@@ -251,7 +251,7 @@ public class CardItem : MonoBehaviour
 	/// Binds the tile to a card. Each part is shown only if its flag is set in _info. Cost is
 	/// hidden for zero-cost cards, and the count bar is hidden for wild cards.
 	/// </summary>
-	public void UpdateUI(int _cardId, int _foilId, CardInfoEnum _info)
+	public void UpdateUI(int _cardId, int _foilId = 0, CardInfoEnum _info = CardInfoEnum.NONE)
 	{
 		cardProp = GameBridge.GetCardProperty(_cardId);
 		info = _info;

@@ -5,7 +5,7 @@ using System.Collections;
 /// <summary>
 /// A locked deck slot showing the tier it unlocks at, and a gauge animation that opens it.
 /// </summary>
-public class CardLockItem : MonoBehaviour
+public partial class CardLockItem : MonoBehaviour
 {
     [SerializeField]  private GameObject tierGroup;
     [SerializeField]  private UISprite   tierImg;

@@ -1,7 +1,7 @@
 /// <summary>
 /// Static card definition keyed by CARD_ID, with comparers for sorting card lists.
 /// </summary>
-public class CardProperty : IProperty<int>
+public partial class CardProperty : IProperty<int>
 {
 	public NmIntImpl CARD_ID;
 	public NmIntImpl FACTION;

@@ -175,7 +175,7 @@ public class Character : MonoBehaviour
             RunCoroutine(ref this.routine_load, LoadCoroutine(_key, _leaderCardId, _uniqueCardId));
     }
 
-    public void Load(PresetEnum _key, int _leaderCardId, int _uniqueCardId)
+    public void Load(PresetEnum _key, int _leaderCardId, int _uniqueCardId = 0)
     {
         if (leaderCardId != _leaderCardId || uniqueCardId != _uniqueCardId)
             RunCoroutine(ref this.routine_load, LoadCoroutine(_key, _leaderCardId, _uniqueCardId));

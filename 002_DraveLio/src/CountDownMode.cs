@@ -32,7 +32,7 @@ public class CountDownMode : MonoBehaviour {
     /// A negative time shows the root and does nothing else. termPlaySound must not be 0, because
     /// the modulo would throw.
     /// </summary>
-    public void SetCountDown(int _Time, bool isRed, float unitSec = 1f, int termPlaySound = 1)
+    public void SetCountDown(int _Time, bool isRed = false, float unitSec = 1f, int termPlaySound = 1)
     {
         curTime = _Time;
         

@@ -23,7 +23,7 @@ public class CustomRewardCard : IRewardCard
         private set;
     }
 
-    public CustomRewardCard(int _cardId, int _count, int _foilId)
+    public CustomRewardCard(int _cardId, int _count, int _foilId = 0)
     {
         RewardCardId = _cardId;
         RewardCount = _count;

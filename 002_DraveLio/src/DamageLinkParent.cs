@@ -45,11 +45,11 @@ public class DamageLinkParent : Ability
 		Unit unit = UnitManager.GetUnit(id);
 		if(null != unit)
 		{
-			if(unit.abilityContainer.ContainsKey((int)BATTLE_ABILITY.PARENT_LINK))
+			if(unit.abilityContainer.ContainsKey((int)AbilityType.DamageLinkParent))
 			{
 				// The as-cast yields null if another ability type occupies that slot, and then no
 				// redirect happens.
-				DamageLinkParent parentAbilty = unit.abilityContainer[(int)BATTLE_ABILITY.PARENT_LINK] as DamageLinkParent;
+				DamageLinkParent parentAbilty = unit.abilityContainer[(int)AbilityType.DamageLinkParent] as DamageLinkParent;
 				if(parentAbilty != null)
 				{
 					if(parentAbilty.isTargetLink)

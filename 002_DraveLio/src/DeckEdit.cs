@@ -412,7 +412,7 @@ public class DeckEdit : SceneUIRoot
         set { dragThreshold_Ratio = value; }
     }
 
-    public void UpdateUI(bool _isNeedAnimation, bool _isRedraw)
+    public void UpdateUI(bool _isNeedAnimation = false, bool _isRedraw = false)
     {
         UpdatePresetUI();
         UpdateDeckUI(_isNeedAnimation);
@@ -937,7 +937,7 @@ public class DeckEdit : SceneUIRoot
         // tier; for example tier 350 becomes 3 + 2 = 5.
         int currentTier = (MainSystem.user.CurrentTier / 100)+2;
 
-        return (CardLockItem.Tier)_property.UNLOCK_TIER <= (CardLockItem.Tier)currentTier;
+        return (CardLockItem.Tier)(int)_property.UNLOCK_TIER <= (CardLockItem.Tier)currentTier;
     }
 
     public void ChangeDeck(int _deckId)

@@ -51,7 +51,7 @@ public class DeckExpansionPopup : BasePopup
         {
             expansionDesc.text = string.Format(StringTable.Get("DECK_EXPANSION_DESC"), itme.FactionName);
 
-            expansionPriceIcon.spriteName = StringTable.GetPriceSprite((GameDataEnum.ProductPriceEnum)expansionData.PRICE_TYPE);
+            expansionPriceIcon.spriteName = StringTable.GetPriceSprite((ProductPriceEnum)expansionData.PRICE_TYPE);
             expansionPriceText.text = StringTable.GetNumber("N0", expansionData.PRICE_VALUE);
         }
     }
@@ -61,7 +61,7 @@ public class DeckExpansionPopup : BasePopup
         if(expansionData != null)
         {
             // The purchase request runs only as the callback, once the user can pay the price.
-            MainSystem.user.IsPurchasable((GameDataEnum.ProductPriceEnum)expansionData.PRICE_TYPE, expansionData.PRICE_VALUE, RequestDeckExpansion);
+            MainSystem.user.IsPurchasable((ProductPriceEnum)expansionData.PRICE_TYPE, expansionData.PRICE_VALUE, RequestDeckExpansion);
         }
     }
 

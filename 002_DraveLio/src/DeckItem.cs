@@ -51,7 +51,7 @@ public class DeckItem : MonoBehaviour
         DeckId = _deckId;
     }
 
-    public void UpdateLeaderUI(int _cardId, int _foilId)
+    public void UpdateLeaderUI(int _cardId, int _foilId = 0)
     {
         cardProp = GameBridge.GetCardProperty(_cardId);
         foilCard.SetPortraitC(_cardId, _foilId);

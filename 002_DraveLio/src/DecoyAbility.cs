@@ -33,13 +33,13 @@ public class DecoyAbility : Ability
 			OnSound();
 		}
 
-		var battleUI = TordeVia.MainSystem.ui.Get<SingleModeGame>();
+		var battleUI = MainSystem.ui.Get<SingleModeGame>();
 		if (battleUI != null)
 			battleUI.minimapHandler.UpdateMinimapEntity(target);
 
 		// The leader mark is copied only in modes with leaders, for leader parents whose ability
 		// has param1 equal to 0.
-		if (BattleEnumExtension.IsNoLeader(TordeVia.MainSystem.level.mode) == false && parent.UnitType == GameEntityMajorType.Entity_Leader)
+		if (BattleEnumExtension.IsNoLeader(MainSystem.level.mode) == false && parent.UnitType == GameEntityMajorType.Entity_Leader)
 		{
 			var abilitiy = GameBridge.GetAbility(GROUP_ID);
             if (abilitiy != null && abilitiy.ABIL_PARAM1.Value == 0f)

@@ -29,7 +29,7 @@ public class EnergyBoostIcon : EffectIcon
 		// including when none is found.
 		if (!(singleModeGame is Game) && !(singleModeGame is Replay) && !(singleModeGame is Training) && !(singleModeGame is RuneGame))
 		{
-			SetActive(activated: false);
+			SetActive(_active: false);
 		}
 	}
 
@@ -94,11 +94,11 @@ public class EnergyBoostIcon : EffectIcon
 			if (singleModeGame.ingameInfo.TimeMode == 1)
 			{
 				SetBoostValue(2);
-				SetActive(activated: true);
+				SetActive(_active: true);
 			}
 			else
 			{
-				SetActive(activated: false);
+				SetActive(_active: false);
 			}
 			break;
 		default:
@@ -108,7 +108,7 @@ public class EnergyBoostIcon : EffectIcon
 				break;
 			}
 			SetBoostValue(1);
-			SetActive(activated: false);
+			SetActive(_active: false);
 			break;
 		}
 	}
@@ -120,7 +120,7 @@ public class EnergyBoostIcon : EffectIcon
 		toolTipLabel.text = string.Format(StringTable.Get("ARCADE_SKILL_DESC_1"), boostValue);
 		// Always shows the icon, so callers that want it hidden must call SetActive(false) after
 		// this.
-		SetActive(activated: true);
+		SetActive(_active: true);
 	}
 
 	private void OnDrag(Vector2 _delta)

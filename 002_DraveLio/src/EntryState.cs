@@ -13,7 +13,7 @@ public class EntryState : FSMManager
 	public override void OnEnter(int _atkCode)
 	{
 		_OnEnter(_atkCode, defaultAnimName, "entry");
-		_OnUpdate(forceUpdate: true);
+		_OnUpdate(autoChangeWait: true);
 	}
 
 	public override void OnUpdate()
@@ -36,7 +36,7 @@ public class EntryState : FSMManager
 		}
 		else
 		{
-			_OnUpdate(forceUpdate: true);
+			_OnUpdate(autoChangeWait: true);
 		}
 	}
 

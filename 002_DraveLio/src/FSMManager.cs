@@ -305,7 +305,7 @@ public abstract class FSMManager
     /// <summary>
     /// 기본 업데이트 처리
     /// </summary>
-    protected void _OnUpdate(bool autoChangeWait)
+    protected void _OnUpdate(bool autoChangeWait = true)
     {
         if (actor.currentAnimationState != null && actor.messageDatas != null)
         {

@@ -32,7 +32,7 @@ public class FoilCardInfoPopup : BasePopup
 		{
 			Util.SetSpriteName(skillSprite, leaderTrainingInfoProperty.TRAINING_ICON + "_ON");
 			skillTitleLabel.text = string.Format(StringTable.Get("TRAINING_TITLE_FOIL"), StringTable.Get(leaderTrainingInfoProperty.TRAINING_TITLE));
-			skillDescLabel.text = LeaderTraining.Description.GetTrainingDesc(leaderTrainingInfoProperty.TRAINING_DESC, leaderTrainingInfoProperty.TRAINING_ID, leaderTrainingInfoProperty.TRAINING_1, leaderTrainingInfoProperty.TRAINING_F, _escapeRate: true);
+			skillDescLabel.text = LeaderTraining.Description.GetTrainingDesc(leaderTrainingInfoProperty.TRAINING_DESC, leaderTrainingInfoProperty.TRAINING_ID, leaderTrainingInfoProperty.TRAINING_1, leaderTrainingInfoProperty.TRAINING_F, _useColor: true);
 		}
 	}
 

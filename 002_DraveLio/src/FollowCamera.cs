@@ -1254,7 +1254,7 @@ public class FollowCamera : MonoBehaviour
 		}
 	}
 
-	public void OnSignal(CameraMoveData data, Actor actor)
+	public void OnSignal(CameraMoveData data, Actor actor = null)
 	{
 		eCameraSignalType type = data.camera_signal_type;
 
@@ -1489,7 +1489,7 @@ public class FollowCamera : MonoBehaviour
 		origPos = target != null? target.position : Vector3.zero;
 	}
 
-	public void SetCameraProperty( float _maxTime, float _tick )
+	public void SetCameraProperty( float _maxTime, float _tick = 0f )
 	{
 		maxTime = _maxTime;
 		elapsedTime = _tick;

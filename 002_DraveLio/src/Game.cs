@@ -402,7 +402,7 @@ public class Game : SingleModeGame, INetworkLatencySceneImpl
 				if (!string.IsNullOrEmpty(message))
 				{
 					DisableCameraEventScope.Clear();
-					Popup popup = MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, message, false, MainSystem.ReturnToTitle);
+					AlertPopup popup = MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, message, false, MainSystem.ReturnToTitle);
 					popup.SortOrder = 301;
 					// Scene coroutines are killed so that nothing else moves the scene while the
 					// popup waits for OK. The second Clear releases any camera lock that was taken

@@ -3009,12 +3009,12 @@ public static class GameBridge
         OsGameBridge.GameBridgeImpl.AiHelper_PrepareWorld(WorldId, levelId, stageId, redteamLevel, blueteamLevel, redteamFaction, blueteamFaction, gameMode, aiTeam, battlePointMultiple);
     }
 
-    public static void StartWorld(int WorldId, float timeScale)
+    public static void StartWorld(int WorldId, float timeScale = 1f)
     {
         OsGameBridge.GameBridgeImpl.AiHelper_StartWorld(WorldId, timeScale);
     }
 
-    public static void FinishWorld(int WorldId)
+    public static void FinishWorld(int WorldId = 0)
     {
         OsGameBridge.GameBridgeImpl.AiHelper_FinishWorld(WorldId);
     }
@@ -3033,7 +3033,7 @@ public static class GameBridge
         }
     }
 
-    public static float ElapsedTime(int WorldId)
+    public static float ElapsedTime(int WorldId = 0)
     {
         return OsGameBridge.GameBridgeImpl.AiHelper_ElapsedTime(WorldId);
     }
@@ -3146,7 +3146,7 @@ public static class GameBridge
         OsGameBridge.GameBridgeImpl.AiHelper_GoPositionEntity(worldId, entity_id, skillId, x, y, z, SmartArea);
     }
 
-    public static void UpdateEntity(int worldId, int entityId, int updateKind, byte[] data)
+    public static void UpdateEntity(int worldId, int entityId, int updateKind, byte[] data = null)
     {
         OsGameBridge.GameBridgeImpl.AiHelper_UpdateEntity(worldId, entityId, updateKind, data);
     }
@@ -3423,7 +3423,7 @@ public static class GameBridge
         }
     }
 
-    public static void StopRecording(bool discard)
+    public static void StopRecording(bool discard = false)
     {
         if (true == AudioManager.GetVideoRecording())
         {

@@ -1,8 +1,88 @@
 using System;
 
 /// <summary>
-/// Cards keep their major type in the hundreds digit of CARD_ID ((CARD_ID / 100) % 10, see SelectCardSystem),
-/// so every type a card can have lies in 0 to 9.
+/// Result codes of a bundle download (BundleManager); 0 is success.
+/// </summary>
+public static class BundleProcessCode
+{
+    public const int SUCCESS = 0;
+}
+
+/// <summary>
+/// Compared with a card property's TYPE.
+/// </summary>
+public enum CARD_TYPE
+{
+    LEADER = 1,
+    MELEE = 2,
+    RANGED = 3,
+}
+
+/// <summary>
+/// Compared with a card property's TYPE.
+/// </summary>
+public enum CardTypeEnum
+{
+    CHARACTER = 2,
+}
+
+/// <summary>
+/// Toast types for MissionToast.ShowMessage, which reads its type as a ProductEnum: Get shows gold received.
+/// </summary>
+public static class CurrencyToastType
+{
+    public const int Get = (int)ProductEnum.Gold;
+}
+
+public enum EntityStatusType
+{
+    EntityStatus_Shield = 1,
+    EntityStatus_Hacked = 2,
+}
+
+/// <summary>
+/// The world id that ReplaySystem passes when it replays the engine's entity callbacks.
+/// </summary>
+public static class EntityTypeEnum
+{
+    public const int Ai = 0;
+}
+
+/// <summary>
+/// Web result codes beside the WWWError ones, compared through WWWError.IsError (below 1000).
+/// </summary>
+public static class ErrorCode
+{
+    public const int ITEM_INVALID_AMOUNT = 201;
+    public const int NOT_ENOUGH_CONSUMED_ITEM = 202;
+    public const int RUNE_OPTION_MODIFY_COST_LACK = 203;
+}
+
+/// <summary>
+/// Sources of composed web result codes (WWWError.Make / IsSource); source 1 is the game server.
+/// </summary>
+public static class ErrorSourceEnum
+{
+    public const int NMS = 2;
+}
+
+/// <summary>
+/// Term ids for UserData.GetTermExpireTime; the premium booster term is 1 (UserData.IsTermActivated).
+/// </summary>
+public static class ExpireTermType
+{
+    public const int Package = 1;
+}
+
+public enum FactionEnumValue
+{
+    RED = 0,
+    BLUE = 1,
+}
+
+/// <summary>
+/// A card keeps its major type in the hundreds digit of CARD_ID ((CARD_ID / 100) % 10, see
+/// SelectCardSystem), so every type a card can have lies in 0 to 9.
 /// </summary>
 public enum GameEntityMajorType
 {
@@ -21,6 +101,11 @@ public enum GameEntityMajorType
     Entity_Nexus = 11,
     Entity_Soldier = 12,
     Entity_UserMinion = 13,
+}
+
+public enum GameMissionType
+{
+    Weekly = 2,
 }
 
 public delegate void GameOverDelegate(int worldId, IntPtr gameData, IntPtr leaderData);
@@ -46,11 +131,52 @@ public enum GlobalMenuEnum
     None = 7,
 }
 
+/// <summary>
+/// A drop's GOODS_TYPE, which holds ProductEnum values.
+/// </summary>
+public enum GoodsType
+{
+    EQUIP = (int)ProductEnum.EQUIPMENT,
+}
+
+public enum GradeType
+{
+    SR = 1,
+    EX = 2,
+}
+
 public enum IndicatorTransitionMode
 {
     None = 0,
     ActiveSkill = 1,
     DeactiveSkill = 2,
+}
+
+public enum IntersectType
+{
+}
+
+/// <summary>
+/// Values of the login answer's user_state: Join marks a newly created account.
+/// </summary>
+public static class JoinFlagEnum
+{
+    public const int Join = 1;
+}
+
+public enum LINK_ID
+{
+    PAGE = 1,
+    URL = 2,
+}
+
+/// <summary>
+/// Values of a leadership ability's TEXT_DISPLAY_TYPE.
+/// </summary>
+public static class LeaderShipAbilityTextType
+{
+    public const int Mound = 1;
+    public const int Half_Mound = 2;
 }
 
 public enum LeaderShipUIType
@@ -136,6 +262,32 @@ public enum MinimapIconState
     Unhide = 3,
 }
 
+/// <summary>
+/// A reward's reward_item_type, which holds ProductEnum values.
+/// </summary>
+public enum NMItemType
+{
+    Pack = (int)ProductEnum.Pack,
+}
+
+/// <summary>
+/// Premium booster term ids; SKill_Booster_Token is the premium booster term (UserData.IsTermActivated).
+/// They also pick the PACKSLOT_PREMIUM_MSG_EXTEND_{0} text.
+/// </summary>
+public static class NMPremium
+{
+    public const int SKill_Booster_Token = 1;
+    public const int General_Booster_Token = 2;
+}
+
+/// <summary>
+/// Update kinds the client sends through GameBridge.UpdateEntity beside EntityUpdateStateType.
+/// </summary>
+public enum NetAction
+{
+    CommandEntityKilled = 100,
+}
+
 public enum NetworkError
 {
     Unknown = 0,
@@ -164,6 +316,73 @@ public enum NoticePosition
     Thema = 4,
 }
 
+public static class NumberUtil
+{
+    public const int SEC_OF_1_HOUR = 3600;
+}
+
+public delegate bool OnRelaseDelegate();
+
+public enum PACK_TYPE
+{
+    Normal = 1,
+    Foil = 2,
+    SingleGrade = 3,
+    SingleCard = 4,
+    Normal_Personal = 5,
+    SingleGrade_Personal = 6,
+    SingleCard_Personal = 7,
+}
+
+/// <summary>
+/// Web result codes WWWHelper handles for every request, compared through WWWError.IsError (below 1000).
+/// </summary>
+public static class PacketEnum
+{
+    public const int InvalidTicket = 101;
+    public const int TooManyAccess = 102;
+    public const int TooManyBadAccess = 103;
+    public const int CertificationFailed = 104;
+    public const int NeedUpdate = 105;
+    public const int NeedMaintenance = 106;
+    public const int OfflineMatching = 107;
+    public const int HashParseError = 108;
+    public const int CheckSwordMasterRuneManageSlot = 109;
+    public const int NMSTokenInvalid = 110;
+}
+
+public enum PopupItemType
+{
+    AccountLoadPopup = 0,
+    AlertPopup = 1,
+    CardInfoPopup = 2,
+    CardLevelUpPopup = 3,
+    CardOpenPopup = 4,
+    CardPackPopup = 5,
+    ChargePopup = 6,
+    ClanInfoPopup = 7,
+    ClanManagePopup = 8,
+    CouponRewardPopup = 9,
+    DonationCardPopup = 10,
+    EventPopup = 11,
+    ExchangePopup = 12,
+    ICTierPopup = 13,
+    NoticePopup = 14,
+    OpenPopup = 15,
+    OptionPopup = 16,
+    PlayerInfoPopup = 17,
+    PlayerLevelUpPopup = 18,
+    RankingInfo = 19,
+    RevocatPopup = 20,
+    RuneDungeonUseClearticketPopup = 21,
+    ScratchCardOpenPopup = 22,
+    ScratchItemBuyPopup = 23,
+    ScratchPopup = 24,
+    SingleCardPopup = 25,
+    StarterPackagePopup = 26,
+    SupportPopup = 27,
+}
+
 public enum PresetEnum
 {
     LOBBY = 0,
@@ -180,16 +399,20 @@ public enum PriorityEnum
     BACKGROUND = 1,
 }
 
+/// <summary>
+/// Shop categories; each shop alarm division is 20200 plus its category (ALARM_DIVISION.Shop_Package
+/// to Shop_Cash).
+/// </summary>
 public enum ProductCategoryEnum
 {
     None = 0,
-    Card = 1,
-    CardPack = 2,
     Package = 3,
-    Gold = 4,
-    Cash = 5,
-    Mileage = 6,
-    TokenEvent = 7,
+    Card = 4,
+    CardPack = 6,
+    Mileage = 7,
+    Gold = 8,
+    Cash = 9,
+    TokenEvent = 10,
 }
 
 public enum ProductEnum
@@ -312,7 +535,43 @@ public enum PvEMissionEnum
     USING_CARD_COUNT = 8,
 }
 
+public enum PvPMatchingSequence
+{
+    LoadedField = 1,
+    ConstructedField = 2,
+}
+
 public delegate void RequestResourceStreamDelegate(StreamResource enumStream, string resourceName);
+
+/// <summary>
+/// Content sent as the mode of gamestartforpve, beside TrainingPvE.BattleMode.
+/// </summary>
+public enum RewardContents
+{
+    Rune_Dungeon = 3,
+}
+
+/// <summary>
+/// String table keys.
+/// </summary>
+public static class STRING_CATEGORY
+{
+    public const string BATTLELOG_MSG_ERROR_1 = "BATTLELOG_MSG_ERROR_1";
+    public const string BATTLELOG_MSG_ERROR_4 = "BATTLELOG_MSG_ERROR_4";
+    public const string BATTLELOG_REPLAY_SHARE_2 = "BATTLELOG_REPLAY_SHARE_2";
+    public const string BATTLELOG_REPLAY_SHARE_3 = "BATTLELOG_REPLAY_SHARE_3";
+    public const string CLAN_NOT = "CLAN_NOT";
+    public const string CONTENT_CLOSE_MSG_1 = "CONTENT_CLOSE_MSG_1";
+    public const string DUNGEON_TITLE_INGAME_RUNE = "DUNGEON_TITLE_INGAME_RUNE";
+    public const string DUNGEON_TITLE_INGAME_SET_EFFECT = "DUNGEON_TITLE_INGAME_SET_EFFECT";
+    public const string DUNGEON_TITLE_INGAME_SET_EFFECT_NONE = "DUNGEON_TITLE_INGAME_SET_EFFECT_NONE";
+    public const string DUNGEON_TITLE_INGAME_SET_EFFECT_OFF = "DUNGEON_TITLE_INGAME_SET_EFFECT_OFF";
+    public const string LEADER_TRAINING_EFFECT_NONE = "LEADER_TRAINING_EFFECT_NONE";
+    public const string LEADER_TRAINING_EFFECT_OFF = "LEADER_TRAINING_EFFECT_OFF";
+    public const string RESULT_DEFEAT = "RESULT_DEFEAT";
+    public const string RESULT_DRAW = "RESULT_DRAW";
+    public const string RESULT_VICTORY = "RESULT_VICTORY";
+}
 
 public enum ServerType
 {
@@ -327,6 +586,12 @@ public enum SettingGroup
     Unique = 1,
 }
 
+public enum SkillCastTargetType
+{
+    Position = 1,
+    PositionCount = 2,
+}
+
 public enum SkillSubType
 {
     PASSIVE = 0,
@@ -339,6 +604,17 @@ public enum SkillSubType
     SkillSubType_UserDoubleTab_Run = 7,
     SkillSubType_UserDoubleTab_Dash = 8,
     SkillSubType_UserDoubleTab_Skill = 9,
+}
+
+public enum SkillType
+{
+    NORMAL = 0,
+    DashSkill = 1,
+}
+
+public enum StaticItemEnum
+{
+    LT_CORE = 1,
 }
 
 /// <summary>
@@ -388,6 +664,16 @@ public enum TCPClientConnectState
     TryConnecting = 12,
     TryLogin = 13,
     Login = 14,
+}
+
+/// <summary>
+/// The TowerDamageAlert setting; 0, the default, alerts for the player's own towers.
+/// </summary>
+public enum TowerDamageAlertType
+{
+    Friendly = 0,
+    Enemy = 1,
+    Nothing = 2,
 }
 
 public delegate void UpdateAiEntityDelegate(int worldId, int entityId, int updateState, IntPtr data, long usn);
@@ -530,6 +816,30 @@ public enum WWWPacket
     usewildcard = 123,
 }
 
+/// <summary>
+/// Web result codes of the arcade requests, compared through WWWError.IsError (below 1000).
+/// </summary>
+public static class WWW_ERROR_CODE
+{
+    public const int NotEquip = 301;
+    public const int ArcadeDraftInvalidPlayerId = 302;
+    public const int ArcadeDraftNotHaveData = 303;
+}
+
+/// <summary>
+/// Parsed from DayOfWeek names, so names and values follow System.DayOfWeek.
+/// </summary>
+public enum WeeklyType
+{
+    Sunday = 0,
+    Monday = 1,
+    Tuesday = 2,
+    Wednesday = 3,
+    Thursday = 4,
+    Friday = 5,
+    Saturday = 6,
+}
+
 public enum eAfterTreatmen
 {
     SendMessage = 0,
@@ -636,6 +946,12 @@ public enum eErrorCode
     ErrorCode_Watch_RoomDestroy = 18,
 }
 
+public enum eFactionType
+{
+    DARK = 0,
+    LIGHT = 1,
+}
+
 public enum eHitAreaType
 {
     Box = 0,
@@ -657,6 +973,11 @@ public enum eMatchMode
     Clan_1vs1 = 301,
     Clan_2vs2 = 302,
     Clan_PvP = 303,
+}
+
+public enum eMissionRewardType
+{
+    NONE = 0,
 }
 
 public enum ePacketVersion
@@ -682,6 +1003,108 @@ public enum eSignalType
     Death = 9,
 }
 
+public enum eSkillCalcID
+{
+    VALUE_100 = 1,
+    VALUE_100_DIV3 = 2,
+    VALUE_ADD_100 = 3,
+    TIME_DIV_TICK = 4,
+}
+
+public enum eSkillRefID
+{
+    DAMAGE = 1,
+    TOTAL_DAMAGE = 2,
+    HIT_COUNT = 3,
+    LENGTH = 4,
+    SKILL_RANGE = 5,
+    TIME_0 = 6,
+    TIME_7 = 7,
+    TIME_8 = 8,
+    TICK_0 = 9,
+    TICK_7 = 10,
+    TICK_8 = 11,
+    PARAM1_0 = 12,
+    PARAM1_7 = 13,
+    PARAM1_8 = 14,
+    PARAM2_0 = 15,
+    PARAM2_7 = 16,
+    PARAM2_8 = 17,
+    PARAM3_0 = 18,
+    PARAM3_7 = 19,
+    PARAM3_8 = 20,
+    PARAM4_0 = 21,
+    PARAM4_7 = 22,
+    PARAM4_8 = 23,
+    PARAM5_0 = 24,
+    PARAM5_7 = 25,
+    PARAM5_8 = 26,
+    PARAM1_ATK_LV_0 = 27,
+    PARAM1_ATK_LV_7 = 28,
+    PARAM1_ATK_LV_8 = 29,
+    PARAM1_UNIT_COUNT_0 = 30,
+    PARAM1_UNIT_COUNT_7 = 31,
+    PARAM1_UNIT_COUNT_8 = 32,
+    COND1_0 = 33,
+    COND1_7 = 34,
+    COND1_8 = 35,
+    COND2_0 = 36,
+    COND2_7 = 37,
+    COND2_8 = 38,
+    COND3_0 = 39,
+    COND3_7 = 40,
+    COND3_8 = 41,
+}
+
+public enum eSkillSubType
+{
+    SUMMON_DEATH = 1,
+    DISPEL_DEATH = 2,
+    IGNORE_SHIELD = 3,
+}
+
+public enum eSkillType
+{
+    CLASS_1 = 1,
+    CLASS_2 = 2,
+    CLASS_3 = 3,
+    CLASS_4 = 4,
+}
+
+public enum eTierGradeType
+{
+    NORMAL_1 = 1,
+    NORMAL_2 = 2,
+    NORMAL_3 = 3,
+    BRONZE_1 = 4,
+    BRONZE_2 = 5,
+    SILVER_1 = 6,
+    SILVER_2 = 7,
+    GOLD_1 = 8,
+    GOLD_2 = 9,
+    PLATINUM_1 = 10,
+    PLATINUM_2 = 11,
+    DIAMOND_1 = 12,
+    DIAMOND_2 = 13,
+    DIAMOND_MASTER = 14,
+}
+
+public enum eTierLineNumber
+{
+    GOLD_1 = 1,
+    GOLD_2 = 2,
+    PLATINUM_1 = 3,
+    PLATINUM_2 = 4,
+}
+
+/// <summary>
+/// Web result code of changenickname, compared through WWWError.IsError (below 1000).
+/// </summary>
+public static class eWWWError
+{
+    public const int ALREADY_EXIST_NICK_NAME = 401;
+}
+
 public enum enumGameEntityProperty
 {
     enumGP_EntityMaxHp = 0,
@@ -696,6 +1119,15 @@ public enum enumGameEntityProperty
     enumGP_EntityLifeTime = 9,
     enumGP_EntityCreateTimeRatio = 10,
     enumGP_EntityCreateTimeRatio2 = 11,
+}
+
+/// <summary>
+/// Client-side status ids, set apart from the engine's; CardStatusAction finds them by name.
+/// </summary>
+public enum enumGameEntityStatus_onlyClient
+{
+    AiMode_Tutorial = 1000,
+    Skill_CoolTime_Block = 1001,
 }
 
 public enum enumLevelBiasRarity

@@ -23,6 +23,7 @@ public class GameEventData
         NewAttendance = 3,
         ReturnAttendance = 4,
         MonthlyAttendance = 101,
+        TimeLimitedAttendance = 102,
     }
     public class CommonData
     {

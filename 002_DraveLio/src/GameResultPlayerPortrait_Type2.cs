@@ -215,7 +215,7 @@ public class GameResultPlayerPortrait_Type2 : MonoBehaviour
   /// Keeps the current y and z and moves only along x. Each slot is delayed 0.2 s more than the
   /// last, after a 1.5 s base, e.g. slot 2 starts at 1.9 s.
   /// </summary>
-  public void PlayTween(bool forward)
+  public void PlayTween(bool forward = true)
   {
 		Vector3 prevPos = transform.localPosition;
 		tweenPos.from = new Vector3(tweenPos.from.x, prevPos.y, prevPos.z);

@@ -298,7 +298,7 @@ public class Game_PVEMode : PVEBaseGame
 	/// <summary>
 	/// The string table text is used as a format string, with param filling {0}.
 	/// </summary>
-	public void AddAletMessage(NoticePosition noticeType, Color color, string key, string param, System.Action finished)
+	public void AddAletMessage(NoticePosition noticeType, Color color, string key, string param, System.Action finished = null)
 	{
 		string message = string.Format(StringTable.Get(key), param);
 		ingameInfo.alert.AddMessage(message, color, 0, noticeType, finished);

@@ -94,7 +94,7 @@ public class HUDAbility : MonoBehaviour
         }
     }
 
-    public void SetAbilityText(string textKey, bool isBenefit)
+    public void SetAbilityText(string textKey, bool isBenefit = false)
     {
         int idx = 0;
         if (isBenefit)

@@ -56,7 +56,7 @@ public class IAPShop
     /// 로긴 완료 후 미처리 영수증 확인
     /// </summary>
     /// <param name="callback"></param>
-    public void GetNotApplyTransactions(GetRemainTransactionsDelegate callback)
+    public void GetNotApplyTransactions(GetRemainTransactionsDelegate callback = null)
     {
         List<string> notApplyTransactions = null;
         int sNotCount = 0;
@@ -192,7 +192,7 @@ public class IAPShop
         mGameCode = DraveLioDK.GameCode;
         countryCode = DraveLioDK.CountryCode;
 
-        IAP.setZone(Configuration.GetZone());
+        IAP.setZone(DraveLio.Configuration.GetZone());
         IAP.createIAP(storeType, true, mGameCode, OnResCreateIAP);
     }
 
@@ -361,7 +361,7 @@ public class IAPShop
         // 잘못된 주문
         if (WWWError.IsError(respons, WWWError.Shop_Invalid_Order))
         {
-            MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "SHOP_MSG_FAIL_5", isLocalizedText: true);
+            MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "SHOP_MSG_FAIL_5", _isCloseable: true);
 
             return true;
         }
@@ -512,7 +512,7 @@ public class IAPShop
                             shopName = data2.ProductName;
                         }
                     }
-                    MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, string.Format(StringTable.Get("SHOP_MSG_REMAIN_VERIFY_SUCCESS"), shopName), isLocalizedText: true);
+                    MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, string.Format(StringTable.Get("SHOP_MSG_REMAIN_VERIFY_SUCCESS"), shopName), _isCloseable: true);
 
                 }
                 else
@@ -534,7 +534,7 @@ public class IAPShop
                         });
                     };
 
-                    MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, string.Format(StringTable.Get("SHOP_MSG_REMAIN_VERIFY_FAIL"), result), isLocalizedText: true , ButtonCallback: ButtonCB );
+                    MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, string.Format(StringTable.Get("SHOP_MSG_REMAIN_VERIFY_FAIL"), result), _isCloseable: true , _onOkEvent: ButtonCB );
 
                 }
             }

@@ -121,7 +121,7 @@ public class IngameInfo : MonoBehaviour
 		mode = MainSystem.ui.Get<SingleModeGame>();
 		if ((bool)mode && mode.towerState != null)
 		{
-			mode.towerState.SetTimeTweener(enable: false);
+			mode.towerState.SetTimeTweener(isActive: false);
 		}
 		LowLatency.gameObject.SetActive(MainSystem.level.mode.IsPvPMode());
 	}
@@ -473,17 +473,17 @@ public class IngameInfo : MonoBehaviour
 						if (isSuddenDeath)
 						{
 							mode.towerState.LabelElapsed.text = $"{num3}";
-							mode.towerState.SetTimeTweener(enable: true);
+							mode.towerState.SetTimeTweener(isActive: true);
 							mode.towerState.countDownModeEnd.SetCountDown((int)num);
 							mode.towerState.LabelElapsed.color = Color.red;
 						}
-						mode.towerState.SetElapsedTimeAlphaTween(enable: true);
+						mode.towerState.SetElapsedTimeAlphaTween(isActive: true);
 						mode.towerState.PlayCountDownEffect(num);
 					}
 					else
 					{
-						mode.towerState.SetTimeTweener(enable: false);
-						mode.towerState.SetElapsedTimeAlphaTween(enable: false);
+						mode.towerState.SetTimeTweener(isActive: false);
+						mode.towerState.SetElapsedTimeAlphaTween(isActive: false);
 					}
 				}
 				// Alerts fire exactly when the value equals 12 or 61, so a skipped second would

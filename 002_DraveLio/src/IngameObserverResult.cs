@@ -57,7 +57,7 @@ public class IngameObserverResult : PopupSystem
                 ++rightCount;
             }
 
-            newPortrait.transform.SetTransform(parent);
+            newPortrait.transform.SetTransform(parent, Vector3.zero, Quaternion.identity, Vector3.one);
             // The slot index is zero-based within its own side: for two allies and one enemy the
             // allies get 0 and 1 and the enemy gets 0.
             newPortrait.initData(data, (isAlly? leftCount : rightCount)-1, isAlly, resultIndex);

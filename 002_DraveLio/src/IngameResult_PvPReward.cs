@@ -416,7 +416,7 @@ public class IngameResult_PvPReward : MonoBehaviour
 		AddedCardItem component = _obj.GetComponent<AddedCardItem>();
 		if (component != null)
 		{
-			component.ToggleCostUI(state: false);
+			component.ToggleCostUI(_active: false);
 		}
 		StartCoroutine(MoveToRewardTableAsync(_obj, rewardRoot_Single, _grade));
 	}
@@ -426,7 +426,7 @@ public class IngameResult_PvPReward : MonoBehaviour
 		AddedCardItem component = _obj.GetComponent<AddedCardItem>();
 		if (component != null)
 		{
-			component.ToggleCostUI(state: false);
+			component.ToggleCostUI(_active: false);
 		}
 		StartCoroutine(MoveToRewardTableAsync(_obj, rewardRoot_Multi, _grade, _lastItem));
 	}
@@ -540,7 +540,7 @@ public class IngameResult_PvPReward : MonoBehaviour
 	{
 		for (int i = 0; i < rewardItems.Count; i++)
 		{
-			rewardItems[i].EnableEffect(state: false);
+			rewardItems[i].EnableEffect(_active: false);
 		}
 	}
 
@@ -586,6 +586,6 @@ public class IngameResult_PvPReward : MonoBehaviour
 	private void ResetTooltip()
 	{
 		tooltip.gameObject.SetActive(value: false);
-		tooltip.SetUseFlip(_use: false);
+		tooltip.SetUseFlip(_enable: false);
 	}
 }

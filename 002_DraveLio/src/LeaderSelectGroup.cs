@@ -214,7 +214,7 @@ public class LeaderSelectGroup : MonoBehaviour
         return null;
     }
 
-    public void UpdateDeckUI(int _index, int _deckId, bool _isSelected, int _cardId, Action<DeckItem> OnDeckClick, Action<DeckItem> OnDeckLongPress)
+    public void UpdateDeckUI(int _index, int _deckId, bool _isSelected, int _cardId, Action<DeckItem> OnDeckClick, Action<DeckItem> OnDeckLongPress = null)
     {
         DeckItem _item = deckAreaItemList[_index];
         _item.UpdateIndexUI(_deckId);

@@ -296,7 +296,7 @@ public class LeadershipSystem : EffectIcon
 	/// The state before the first flash is saved only when no flash is running, so a repeated
 	/// trigger restores the original state, not the mid-flash one.
 	/// </summary>
-	public void SetEffect_Instant(float coolTime)
+	public void SetEffect_Instant(float coolTime = 0f)
 	{
 		if (procAbilityInstant == null)
 		{

@@ -131,7 +131,7 @@ public class Loading : MonoBehaviour
 		}
 	}
 
-	public static SWCoroutine FadeInTransition(float stayTime, float fadeTime, bool showLoading)
+	public static SWCoroutine FadeInTransition(float stayTime = 0f, float fadeTime = 0.5f, bool showLoading = true)
 	{
 		if (instance == null)
 		{
@@ -151,7 +151,7 @@ public class Loading : MonoBehaviour
 		return fadeRoutine;
 	}
 
-	public static SWCoroutine FadeOutTransition(float stayTime, float fadeTime, bool showLoading)
+	public static SWCoroutine FadeOutTransition(float stayTime = 0f, float fadeTime = 0.5f, bool showLoading = false)
 	{
 		if (instance == null)
 		{

@@ -639,7 +639,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
         infoAreaRankingPointLabel.text = StringTable.GetNumber("G", _value);
     }
 
-    public void StartBattle(BattleEnum _mode, bool tryReconnectPvP)
+    public void StartBattle(BattleEnum _mode, bool tryReconnectPvP = false)
     {
         AbortShowingLobbyPopup();
 
@@ -1412,7 +1412,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
 
         string message = string.Format(StringTable.Get("NETWORK_ERROR_DESCRIPTION"), NetworkError.LostConnection.GetErrorCode(ErrorGroup.Client));
 
-        MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, message, false, OnClick: () =>
+        MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, message, false, _onOkEvent: () =>
         {
             MainSystem.ReturnToTitle();
         });

@@ -606,7 +606,7 @@ public class MainSystem : MonoBehaviour
 			.Append(unloadAO.isDone).Append(",Duration:").Append(Time.realtimeSinceStartup - startTime));
 	}
 
-    public static IEnumerator ReloadLevel (Action OnClearPrevScene)
+    public static IEnumerator ReloadLevel (Action OnClearPrevScene = null)
     {
         using (DisableCameraEventScope cameraEvents = DisableCameraEventScope.Lock())
         {
@@ -1238,7 +1238,7 @@ public class MainSystem : MonoBehaviour
         }
     }
 
-    public static void ShowBackground(bool show, bool black = false)
+    public static void ShowBackground(bool show = true, bool black = false)
     {
         if (ui.main != null && ui.main.background != null)
         {

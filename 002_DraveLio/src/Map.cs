@@ -74,7 +74,7 @@ public class Map : MonoBehaviour
 		// Training and offline PVE skip this load; their own loaders run further down.
 		if (MainSystem.config.isSingleMode && MainSystem.level.mode != BattleEnum.Off_Training && MainSystem.level.mode != BattleEnum.Off_PVE_Mode)
 		{
-			GameBridge.LoadLevel(MainSystem.level.stageId, MainSystem.level.id, writeReplay: true);
+			GameBridge.LoadLevel(MainSystem.level.stageId, MainSystem.level.id, singleMode: true);
 		}
 		Info = MapInfo.Import(MainSystem.level.stageId);
 		_ = UnitManager.MyTeam;

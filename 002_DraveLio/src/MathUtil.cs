@@ -77,7 +77,7 @@ public static class MathUtil
         };
     }
 
-    public static SpringPanel ScrollPosition_wide(UIScrollView _scroll, Vector3 _position, float _strength)
+    public static SpringPanel ScrollPosition_wide(UIScrollView _scroll, Vector3 _position, float _strength = 13f)
     {
         _scroll.InvalidateBounds();
 
@@ -123,7 +123,7 @@ public static class MathUtil
         return SpringPanel.Begin(panel.gameObject, cachedTransform.localPosition + diff, _strength);
     }
 
-    public static SpringPanel ScrollPositionToLeft(UIScrollView _scroll, Vector3 _position, float _strength)
+    public static SpringPanel ScrollPositionToLeft(UIScrollView _scroll, Vector3 _position, float _strength = 13f)
     {
         _scroll.InvalidateBounds();
 
@@ -179,7 +179,7 @@ public static class MathUtil
         return cachedTransform.localPosition-diff;
     }
 
-    public static SpringPanel ScrollPosition(UIScrollView _scroll, Vector3 _position, float _strength, bool isTopLine = true)
+    public static SpringPanel ScrollPosition(UIScrollView _scroll, Vector3 _position, float _strength = 13f, bool isTopLine = true)
     {
         UIPanel panel = _scroll.panel;
         Vector3 tarPos = GetScrollTargetPosition(_scroll, _position, isTopLine);

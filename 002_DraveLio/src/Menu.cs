@@ -795,7 +795,7 @@ public class Menu : MonoBehaviour, IOnIdleStartListener
     }
 
     //보상 이펙트 패널추가
-    public float ShowRewardEffect(ProductEnum _type, GameObject _effect, long addCnt, float _delay, float _ratio)
+    public float ShowRewardEffect(ProductEnum _type, GameObject _effect, long addCnt, float _delay, float _ratio = 1f)
     {
         if (_effect == null)
             return 0;
@@ -890,7 +890,7 @@ public class Menu : MonoBehaviour, IOnIdleStartListener
         isShowRewardEffect = true;
     }
 
-    public void ShowRewardEffect(GameObject _effect, Vector3 _dest, float _delay)
+    public void ShowRewardEffect(GameObject _effect, Vector3 _dest, float _delay = 0f)
     {
         SWCoroutineManager.StartSWCoroutine(this, MoveRewardEffectRoutine(ProductEnum.None, FadeMenuEnum.None, _effect, null, _dest, _delay, 1f));
         isShowRewardEffect = true;

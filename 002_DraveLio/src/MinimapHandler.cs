@@ -398,7 +398,7 @@ public class MinimapHandler : MonoBehaviour
             // A missing unit is treated the same as a dead one.
             if (unit == null || unit.IsDeath)
             {
-                item.Value.SetActiveState(MinimapIconState.Deactive, minimapActiveOveride: true);
+                item.Value.SetActiveState(MinimapIconState.Deactive, withEffect: true);
 
                 MinimapIcon icon_type = item.Value.IconType;
 

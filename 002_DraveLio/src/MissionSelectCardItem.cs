@@ -38,12 +38,12 @@ public class MissionSelectCardItem : MonoBehaviour
 			if (card != null)
 			{
 				cardItem.UpdateUI(cardID, 0, CardInfoEnum.SELECT_CARD_KNOWN);
-				cardItem.UpdateNotFoundUI(_isDimed: false, _isEnable: true);
+				cardItem.UpdateNotFoundUI(false);
 			}
 			else
 			{
 				cardItem.UpdateUI(cardID, 0, CardInfoEnum.SELECT_CARD_UNKNOWN);
-				cardItem.UpdateNotFoundUI(_isDimed: true, _isEnable: false);
+				cardItem.UpdateNotFoundUI(true);
 			}
 			cardItem.UpdateLevelUI(card);
 			cardItem.UpdateCountUI(card);

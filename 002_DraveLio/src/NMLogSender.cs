@@ -93,7 +93,7 @@ public static class NMLogSender
         Send(1011, "cash", cash, "gold", gold, "mileage", mileage, "response", response, "data", data, "resourceData", resourceData);
     }
 
-    public static void CardBuy(object productId, long cash, long gold, long mileage, long num, object response)
+    public static void CardBuy(int productId, long cash, long gold, long mileage, long num, WWWResponse.Reward response)
     {
         Send(1012, "productId", productId, "cash", cash, "gold", gold, "mileage", mileage, "num", num, "response", response);
     }
@@ -118,7 +118,7 @@ public static class NMLogSender
         Send(1016, "cardId", cardId, "level", level, "level2", level2, "count", count, "count2", count2, "cash", cash, "cash2", cash2, "gold", gold, "gold2", gold2, "darkExp", darkExp, "dark_exp", dark_exp, "lightExp", lightExp, "light_exp", light_exp);
     }
 
-    public static void CashBuy(object productId, long cash, long gold, WWWResponse.BuyItem response)
+    public static void CashBuy(int productId, long cash, long gold, WWWResponse.BuyItem response)
     {
         Send(1017, "productId", productId, "cash", cash, "gold", gold, "response", response);
     }
@@ -128,7 +128,7 @@ public static class NMLogSender
         Send(1018, "info", info, "cash", cash, "gold", gold, "log", log);
     }
 
-    public static void CashExchange(object productId, long cash, long gold, long num, object response)
+    public static void CashExchange(int productId, long cash, long gold, long num, WWWResponse.Reward response)
     {
         Send(1019, "productId", productId, "cash", cash, "gold", gold, "num", num, "response", response);
     }
@@ -213,7 +213,7 @@ public static class NMLogSender
         Send(1034, "selectedList", selectedList, "originalGold", originalGold, "gold", gold, "value4", value4, "gold2", gold2, "curCount", curCount, "maxCount", maxCount);
     }
 
-    public static void CombatdataUnequip(int curEra, int curPageNo, int equipSlotNo, object isn, List<KeyValuePair<int, long>> changeRunes, List<KeyValuePair<int, long>> afterRunes, long gold, long cash, NmIntImpl unEquipCost, long cash2, int current, int max)
+    public static void CombatdataUnequip(int curEra, int curPageNo, int equipSlotNo, long isn, List<KeyValuePair<int, long>> changeRunes, List<KeyValuePair<int, long>> afterRunes, long gold, long cash, NmIntImpl unEquipCost, long cash2, int current, int max)
     {
         Send(1035, "curEra", curEra, "curPageNo", curPageNo, "equipSlotNo", equipSlotNo, "isn", isn, "changeRunes", changeRunes, "afterRunes", afterRunes, "gold", gold, "cash", cash, "unEquipCost", unEquipCost, "cash2", cash2, "current", current, "max", max);
     }
@@ -343,7 +343,7 @@ public static class NMLogSender
         Send(1059, "productId", productId, "storeId", storeId, "money", money, "productValue", productValue, "log", log);
     }
 
-    public static void LvupPackageReward(object productValue, int level, long beforeCash, long cash)
+    public static void LvupPackageReward(int productValue, int level, long beforeCash, long cash)
     {
         Send(1060, "productValue", productValue, "level", level, "beforeCash", beforeCash, "cash", cash);
     }
@@ -388,12 +388,12 @@ public static class NMLogSender
         Send(1068, "step", step, "status", status);
     }
 
-    public static void OpenCardPack(object productId, object productValue, long cash, long gold, long mileage, int correction_group_id, int update_chart, long num, object response)
+    public static void OpenCardPack(int productId, int productValue, long cash, long gold, long mileage, int correction_group_id, int update_chart, long num, WWWResponse.Reward response)
     {
         Send(1069, "productId", productId, "productValue", productValue, "cash", cash, "gold", gold, "mileage", mileage, "correction_group_id", correction_group_id, "update_chart", update_chart, "num", num, "response", response);
     }
 
-    public static void OpenRunePack(object productId, object productValue, long cash, long gold, long mileage, int correction_group_id, int update_chart, long value8, WWWResponse.BuyItem response)
+    public static void OpenRunePack(int productId, int productValue, long cash, long gold, long mileage, int correction_group_id, int update_chart, long value8, WWWResponse.BuyItem response)
     {
         Send(1070, "productId", productId, "productValue", productValue, "cash", cash, "gold", gold, "mileage", mileage, "correction_group_id", correction_group_id, "update_chart", update_chart, "value8", value8, "response", response);
     }

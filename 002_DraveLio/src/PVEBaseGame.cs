@@ -12,7 +12,7 @@ public class PVEBaseGame : SingleModeGame
     [SerializeField]
     protected IngamePveResultPopup ingamePveResult;
 
-    public IEnumerator ReqestGameOverRoutine(bool isComplete, float delay)
+    public IEnumerator ReqestGameOverRoutine(bool isComplete, float delay = 0f)
     {
         // Waits so the end of the battle can play out before the result goes to the server.
         yield return SWCoroutineManager.WaitForSeconds(delay);

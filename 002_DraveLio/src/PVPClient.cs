@@ -685,8 +685,8 @@ public class PVPClient : TCPClientBase
 			if (game != null)
 			{
 				game.InvokeRepeating("LatencyLog",
-					MainSystem.server.ping_log_feature.start_log, 
-					MainSystem.server.ping_log_feature.leave_freq);
+					(float)MainSystem.server.ping_log_feature.start_log, 
+					(float)MainSystem.server.ping_log_feature.leave_freq);
 			}
 		}
 		

@@ -67,7 +67,7 @@ public class PopupManager : MonoBehaviour
         return popupItem.CreatePopup<T>(this.parent, depth);
     }
 
-    public AlertPopup CreatePopup(AlertEnum _buttonType, string _key, bool _isCloseable, Action _onOkEvent = null, Action _onCancelEvent = null, Action _onCloseEvent = null, string _addString = null)
+    public AlertPopup CreatePopup(AlertEnum _buttonType, string _key, bool _isCloseable = true, Action _onOkEvent = null, Action _onCancelEvent = null, Action _onCloseEvent = null, string _addString = null)
     {
         AlertPopup alertPopup = this.CreatePopup<AlertPopup>();
         alertPopup.UpdateUI(_buttonType, _key, _isCloseable, _onOkEvent, _onCancelEvent, _onCloseEvent, _addString);

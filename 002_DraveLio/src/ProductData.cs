@@ -63,7 +63,7 @@ public class ProductData : LocalProductData
                 // pass through
                 return 0;
             }
-            switch ((GradeType)card.GRADE)
+            switch ((GradeType)(int)card.GRADE)
             {
                 case GradeType.EX:
                     return 10005;

@@ -30,7 +30,7 @@ public class RawTextureDownloader : MonoBehaviour
 		// directly from resources.
 		if (MainSystem.config.IsBundleEnabled)
 		{
-			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", _isCache: false);
+			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", instant: false);
 			UISprite _indicator = AttachSprite(_texture, indicatorSprite);
 			BinaryManager.BinaryData _binary = new BinaryManager.BinaryData();
 			yield return BinaryManager.LoadBannerAsync(_binary, _filename);
@@ -55,7 +55,7 @@ public class RawTextureDownloader : MonoBehaviour
 		}
 		// On failure a failed marker is attached and stays until the widget is destroyed; repeated
 		// failures add more.
-		UISprite failSprite = ResourceManager.Load<UISprite>("UI/Downloader/Failed.prefab", _isCache: false);
+		UISprite failSprite = ResourceManager.Load<UISprite>("UI/Downloader/Failed.prefab", instant: false);
 		AttachSprite(_texture, failSprite);
 		if (failAction != null)
 		{
@@ -78,7 +78,7 @@ public class RawTextureDownloader : MonoBehaviour
 		Texture2D resultTexture = null;
 		if (MainSystem.config.IsBundleEnabled)
 		{
-			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", _isCache: false);
+			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", instant: false);
 			UISprite _indicator = AttachSprite(_texture, indicatorSprite);
 			BinaryManager.BinaryData _binary = new BinaryManager.BinaryData();
 			// Bundle paths are lowercase under the gameresource folder; banners use their own
@@ -100,13 +100,13 @@ public class RawTextureDownloader : MonoBehaviour
 			_texture.mainTexture = resultTexture;
 			yield break;
 		}
-		UISprite failSprite = ResourceManager.Load<UISprite>("UI/Downloader/Failed.prefab", _isCache: false);
+		UISprite failSprite = ResourceManager.Load<UISprite>("UI/Downloader/Failed.prefab", instant: false);
 		AttachSprite(_texture, failSprite);
 	}
 
 	private Texture2D LoadTexture(string _filename)
 	{
-		return ResourceManager.Load<Texture2D>(_filename, _isCache: false);
+		return ResourceManager.Load<Texture2D>(_filename, instant: false);
 	}
 
 	/// <summary>

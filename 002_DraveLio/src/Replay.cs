@@ -78,7 +78,7 @@ public class Replay : SingleModeGame
 
     public static bool IsEnableMatchUI = false;
 
-    public static void PrepareReplay(string _id, PlayType _type, int _tier, long _date, int _mode, bool _isArEnabled)
+    public static void PrepareReplay(string _id, PlayType _type, int _tier, long _date, int _mode, bool _isArEnabled = false)
     {
         Replay.replayId = _id;
         Replay.replayType = _type;

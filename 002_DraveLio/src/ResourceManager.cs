@@ -233,7 +233,7 @@ public static class ResourceManager
 		return null;
 	}
 
-	public static System.Collections.IEnumerator LoadAsync<T>(string path, AsyncResource output, bool instant, bool asyncBundle) where T : Object
+	public static System.Collections.IEnumerator LoadAsync<T>(string path, AsyncResource output, bool instant = false, bool asyncBundle = true) where T : Object
 	{
 		IAsyncRequest request;
 		if (instant)
@@ -415,12 +415,12 @@ public static class ResourceManager
 		return GameObject.Instantiate(original, parent);
 	}
 
-	public static T Instantiate<T>(T original, Transform parent) where T : MonoBehaviour
+	public static T Instantiate<T>(this T original, Transform parent) where T : MonoBehaviour
 	{
 		return GameObject.Instantiate(original, parent);
 	}
 
-	public static T Instantiate<T>(T original) where T : MonoBehaviour
+	public static T Instantiate<T>(this T original) where T : MonoBehaviour
 	{
 		T obj = GameObject.Instantiate(original);
 		// GameObject original은 DontDestroyOnLoad에 정보가 남아있고 이게 남의 씬으로 끼어드는 문제가 있다.

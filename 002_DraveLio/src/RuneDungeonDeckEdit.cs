@@ -1464,7 +1464,7 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 
 		for (int i = 0; i < dropList.Count; ++i)
 		{
-			var goodsType = (GoodsType) dropList[i].GOODS_TYPE;
+			var goodsType = (GoodsType)(int) dropList[i].GOODS_TYPE;
 			if (goodsType == GoodsType.EQUIP)
 			{
 				StringBuilder builder = new StringBuilder();

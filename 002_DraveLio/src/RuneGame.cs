@@ -270,9 +270,9 @@ public class RuneGame : SingleModeGame
 	protected override IEnumerator FinishPresent()
 	{
 		yield return MainSystem.WaitSceneCoroutine(openResultDelayedTime);
-		ingameInfo.SetEnableResult(_bState: false);
-		Loading.ShowFade(_bState: false);
-		Loading.ShowLoading(_bState: false);
+		ingameInfo.SetEnableResult(_enable: false);
+		Loading.ShowFade(show: false);
+		Loading.ShowLoading(show: false);
 		introFSM.gameObject.SetActive(false);
 		// In the rune game scene, the result popup opens directly with no server request.
 		// Elsewhere the result is reported first, and the popup opens on success.
@@ -354,7 +354,7 @@ public class RuneGame : SingleModeGame
 		UnitManager.ShowExhibit(0);
 		UnitManager.ResetFollowExhibit();
 		GetRegenGauageSystem(UnitManager.playerEntityID).HideUseCost();
-		FollowCamera.Active.OnDragEnd(isClick: false);
+		FollowCamera.Active.OnDragEnd(resetToStartPos: false);
 	}
 
 	/// <summary>

@@ -110,7 +110,7 @@ public class RuneSlotInfoPopup : BasePopup
                         // default error handling.
                         return true;
                     }
-                    else if (WWWError.IsError(_response, WWWError.ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
+                    else if (WWWError.IsError(_response, ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
                        // A missing-material error ends the session by returning to the title
                        // screen.
                        MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "에러 처리 : 재료 없음.", false, MainSystem.ReturnToTitle);
@@ -191,7 +191,7 @@ public class RuneSlotInfoPopup : BasePopup
                         OnCloseClick();
                         return true;
                     }
-                    else if (WWWError.IsError(_response, WWWError.ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
+                    else if (WWWError.IsError(_response, ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
                         MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "에러 처리 : 재료 없음.", false, MainSystem.ReturnToTitle);
                         return true;
                     }
@@ -244,7 +244,7 @@ public class RuneSlotInfoPopup : BasePopup
                     });
                     return true;
                 }
-                else if (WWWError.IsError(_response, WWWError.ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
+                else if (WWWError.IsError(_response, ErrorCode.NOT_ENOUGH_CONSUMED_ITEM)) {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "에러 처리 : 재료 없음.", false, MainSystem.ReturnToTitle);
                     return true;
                 }

@@ -9,7 +9,7 @@ public class RuneSwapResultPopup : BasePopup {
     [SerializeField] UIToggle toggle;
     [SerializeField] float disableCameraEventTime = 1.0f;
     
-    public void UpdateUI(InventorySystem.EquipInventory.ItemRune _data) {
+    public void UpdateUI(EquipInventory.ItemRune _data) {
         listItem.UpdateRuneUI(_data, false);
         toggle.value = true;
 

@@ -19,7 +19,7 @@ public class RuntimeSignalData
         forced = false;
     }
 
-    public RuntimeSignalData(eSignalType type, string param, bool forced = false)
+    public RuntimeSignalData(eSignalType type, string param = null, bool forced = false)
     {
         this.type = type;
         this.param = param;

@@ -164,7 +164,7 @@ public class ScratchCardItem : MonoBehaviour
         effectSprite.SetActiveSelf(_enable);
     }
 
-    public void PlayLastBonusEffect(bool tf, bool isLong)
+    public void PlayLastBonusEffect(bool tf, bool isLong = false)
     {
         GameObject target = null;
 

@@ -546,26 +546,26 @@ public class ScratchPopup : BasePopup
     public void OnChargeGoldClick()
     {
         // With shop content closed, only a toast is shown.
-        if (false == MainSystem.contents.GetContentsState(Fenreto.Crusaders.MANAGED_CONTENTS.SHOP))
+        if (false == MainSystem.contents.GetContentsState(MANAGED_CONTENTS.SHOP))
         {
             MainSystem.ui.main.Popup.CreateToast(string.Format(StringTable.Get("CONTENT_CLOSE_MSG_1"), 1));
             return;
         }
 
         PopupManager.OpenPopupWithCheckBattleStatus(
-            () => { Fenreto.Crusaders.ShopUI.GoodsProductPopup.ShowGold(); });
+            () => { ShopUI.GoodsProductPopup.ShowGold(); });
     }
 
     public void OnChargeCashClick()
     {
-        if (false == MainSystem.contents.GetContentsState(Fenreto.Crusaders.MANAGED_CONTENTS.SHOP))
+        if (false == MainSystem.contents.GetContentsState(MANAGED_CONTENTS.SHOP))
         {
             MainSystem.ui.main.Popup.CreateToast(string.Format(StringTable.Get("CONTENT_CLOSE_MSG_1"), 1));
             return;
         }
 
         PopupManager.OpenPopupWithCheckBattleStatus(
-            () => { Fenreto.Crusaders.ShopUI.GoodsProductPopup.ShowCash(); });
+            () => { ShopUI.GoodsProductPopup.ShowCash(); });
     }
 
     public void OnClickMileage()

@@ -45,7 +45,7 @@ public class ScrollController<T> where T : MonoBehaviour, IScrollContollerItem {
     }
 
 
-    public void Initialize(Transform _parent, UIPanel _panel, UIScrollView _scroll, float _space)
+    public void Initialize(Transform _parent, UIPanel _panel, UIScrollView _scroll, float _space = 10f)
     {
         parent = _parent;
         scroll = _scroll;
@@ -460,7 +460,7 @@ public class ScrollController<T> where T : MonoBehaviour, IScrollContollerItem {
         return MathUtil.GetScrollTargetPosition(scroll, _position, true);
     }
 
-    public SpringPanel MoveTo(Vector3 _position, float _strength)
+    public SpringPanel MoveTo(Vector3 _position, float _strength = 13f)
     {
         return SpringPanel.Begin(panel.cachedGameObject, GetSpringPosition(_position), _strength);
     }

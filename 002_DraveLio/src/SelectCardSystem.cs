@@ -305,7 +305,7 @@ public class SelectCardSystem : MonoBehaviour
 				  0
 			  , UnitManager.GetPlayerUnit(true).EntityID
 			  , (((int)UnitManager.MyTeam) << 24) | m_CurSlotIndex
-			  , _position, vDir);
+			  , _position, vDir, MainSystem.usn);
 			}
 		}
 		else
@@ -314,7 +314,7 @@ public class SelectCardSystem : MonoBehaviour
 				  0
 			  , UnitManager.GetPlayerUnit(true).EntityID
 			  , (((int)UnitManager.MyTeam) << 24) | m_CurSlotIndex
-			  , _position, vDir);
+			  , _position, vDir, MainSystem.usn);
 		}
 
 		float curCharge = MainSystem.ui.Get<SingleModeGame>().GetRegenGauageSystem(ownerEntityId).CurCharge();

@@ -1172,7 +1172,7 @@ public class SingleModeGame : SceneUIRoot
     /// hpPercent is a 0-1 fraction. At or below ScreenAlertStartPercent and above 0 the alert runs,
     /// growing stronger and faster as HP drops; at 0 or above the threshold it stops.
     /// </summary>
-    public void SetScreenAlert(float hpPercent)
+    public void SetScreenAlert(float hpPercent = 1f)
     {
         if (null == this.screenAlertContainer)
         {

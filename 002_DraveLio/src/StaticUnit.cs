@@ -294,7 +294,7 @@ public class StaticUnit : Unit
     {
         if (!IsSameTeam())
         {
-            var area = GameObjectPool.New(ResourceManager.Load("Levels/Area.prefab"), checkActive: false);
+            var area = GameObjectPool.New(ResourceManager.Load("Levels/Area.prefab"), forced: false);
             area.name = "CantSummonArea";
             area.SetParent(transform);
             // The offset is rotated by the inverse of the tower rotation, so the world-space

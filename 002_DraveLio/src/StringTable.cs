@@ -160,7 +160,7 @@ public static class StringTable {
 	/// exists, so without it Get returns minimal entries or defaults.
 	/// </summary>
 	public static void LoadLanguage(Language _language) {
-		Configuration.SetLanguage(_language);
+		DraveLio.Configuration.SetLanguage(_language);
 		language = GetLanguageCode(_language);
 		culture = GetLanguageCulture(_language);
 		if ((UnityEngine.Object)SingletonForGameObject<GlobalFontManager>.Instance != (UnityEngine.Object)null) {
@@ -693,7 +693,7 @@ public static class StringTable {
 	/// Currency-like products share one name per type. Rune lookups that fail, and unlisted types,
 	/// return an empty string.
 	/// </summary>
-	public static string GetProductName(ProductEnum _type, int _value) {
+	public static string GetProductName(ProductEnum _type, int _value = 0) {
 		switch (_type) {
 		case ProductEnum.Gold:
 		case ProductEnum.Cash:

@@ -170,7 +170,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 		// overlay is still showing.
 		BundleManager.UnloadBundle();
 		if(Loading.Downloading.IsTipVisible) Loading.ShowFade(true);
-		else yield return Loading.FadeInTransition(autoFadeOut: true);
+		else yield return Loading.FadeInTransition();
 
 		yield return MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SceneEnum.Lobby, null, delegate()
 		{
@@ -189,7 +189,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 		
 			MainSystem.level.LoadLevel(MainSystem.level.stageId, MainSystem.level.id);
 		
-			yield return Loading.FadeInTransition(autoFadeOut: true);
+			yield return Loading.FadeInTransition();
 		
 			yield return MainSystem.RunSystemCoroutine(MainSystem.ChangeLevel(SceneEnum.Game, null, null));
 
@@ -393,7 +393,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 		using (BackButtonScope.Lock())
 		{
 			if(Loading.Downloading.IsTipVisible) Loading.ShowFade(true);
-			else yield return Loading.FadeInTransition(autoFadeOut: true);
+			else yield return Loading.FadeInTransition();
 			
 			BundleManager.UnloadBundle();
 

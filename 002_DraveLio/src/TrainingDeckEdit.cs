@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using SWFA;
+using Port = SWFA.Port;
 using static Util;
 
 /// <summary>
@@ -400,41 +401,41 @@ public class TrainingDeckEdit : SceneUIRoot
             case CardEraEnum.Galactic_Empire:
                 if (_property.IsLeader)
                     type = Dark_SortOrder.Galactic_Empire_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Dark_SortOrder.Galactic_Empire_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Dark_SortOrder.Galactic_Empire_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Dark_SortOrder.Galactic_Empire_Common;
                 break;
             case CardEraEnum.Separatists:
                 if (_property.IsLeader)
                     type = Dark_SortOrder.CIS_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Dark_SortOrder.CIS_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Dark_SortOrder.CIS_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Dark_SortOrder.CIS_Common;
                 break;
             case CardEraEnum.First_Order:
                 if (_property.IsLeader)
                     type = Dark_SortOrder.First_Order_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Dark_SortOrder.First_Order_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Dark_SortOrder.First_Order_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Dark_SortOrder.First_Order_Common;
                 break;
             case CardEraEnum.Dark_Side:
                 if (_property.IsLeader)
                     type = Dark_SortOrder.Etc_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Dark_SortOrder.Etc_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Dark_SortOrder.Etc_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Dark_SortOrder.Etc_Common;
                 break;
         }
@@ -451,41 +452,41 @@ public class TrainingDeckEdit : SceneUIRoot
             case CardEraEnum.Rebel_Alliance:
                 if (_property.IsLeader)
                     type = Light_SortOrder.Rebel_Alliance_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Light_SortOrder.Rebel_Alliance_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Light_SortOrder.Rebel_Alliance_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Light_SortOrder.Rebel_Alliance_Common;
                 break;
             case CardEraEnum.Galactic_Republic:
                 if (_property.IsLeader)
                     type = Light_SortOrder.Galactic_Republic_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Light_SortOrder.Galactic_Republic_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Light_SortOrder.Galactic_Republic_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Light_SortOrder.Galactic_Republic_Common;
                 break;
             case CardEraEnum.Resistance:
                 if (_property.IsLeader)
                     type = Light_SortOrder.Resistance_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Light_SortOrder.Resistance_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Light_SortOrder.Resistance_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Light_SortOrder.Resistance_Common;
                 break;
             case CardEraEnum.Light_Side:
                 if (_property.IsLeader)
                     type = Light_SortOrder.Etc_Leader;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Epic)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.EPIC)
                     type = Light_SortOrder.Etc_Epic;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Rare)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.RARE)
                     type = Light_SortOrder.Etc_Rare;
-                else if (_property.GRADE.Value == (int)CardGradeEnum.Common)
+                else if (_property.GRADE.Value == (int)CardGradeEnum.COMMON)
                     type = Light_SortOrder.Etc_Common;
                 break;
         }
@@ -1366,11 +1367,11 @@ public class TrainingDeckEdit : SceneUIRoot
         }
         else
         {
-            if (_property.GRADE == (int)CardGradeEnum.Epic)
+            if (_property.GRADE == (int)CardGradeEnum.EPIC)
                 return "C";
-            else if (_property.GRADE == (int)CardGradeEnum.Rare)
+            else if (_property.GRADE == (int)CardGradeEnum.RARE)
                 return "D";
-            else if (_property.GRADE == (int)CardGradeEnum.Common)
+            else if (_property.GRADE == (int)CardGradeEnum.COMMON)
                 return "E";
         }
 

@@ -433,9 +433,9 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
         using (DisableCameraEventScope.Lock())
         {
             BackButtonScope.Use = false;
-            BundleManager.UnloadBundle(isOnlyNonUseScene: false);
+            BundleManager.UnloadBundle(_isLoaded: false);
 
-            yield return Loading.FadeInTransition(0, 0.5f, isSkip: true);
+            yield return Loading.FadeInTransition(0, 0.5f, showLoading: true);
 
             yield return MainSystem.RunSystemCoroutine
             (
@@ -457,7 +457,7 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
         MainSystem.level.isChangeLevel = true;
         using (DisableCameraEventScope.Lock())
         {
-            BundleManager.UnloadBundle(isOnlyNonUseScene: false);
+            BundleManager.UnloadBundle(_isLoaded: false);
 
             // The lobby scene is requested explicitly as well as prepared so that the bundle
             // system can find it after all bundles are unloaded.

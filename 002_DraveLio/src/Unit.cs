@@ -209,7 +209,7 @@ public class Unit : MonoBehaviour
 				SingleModeGame singleModeGame = MainSystem.ui.Get<SingleModeGame>();
 				if (singleModeGame != null && singleModeGame.GetRegenGauageSystem(UnitManager.playerEntityID) != null && MainSystem.level.stageConfig != null)
 				{
-					singleModeGame.GetRegenGauageSystem(UnitManager.playerEntityID).SetRegenValue(MainSystem.level.stageConfig.BattlePoint.PenaltyRegenBattlePointPeriod);
+					singleModeGame.GetRegenGauageSystem(UnitManager.playerEntityID).SetRegenValue((float)MainSystem.level.stageConfig.BattlePoint.PenaltyRegenBattlePointPeriod);
 				}
 			}
 			death_time = Time.time;
@@ -1134,7 +1134,7 @@ public class Unit : MonoBehaviour
 		}
 		if ((bool)actor && (bool)actor.effectCtrl)
 		{
-			actor.effectCtrl.ShowCustomEffectData(toggle: true);
+			actor.effectCtrl.ShowCustomEffectData(show: true);
 		}
 		if (LeaderIndicator != null)
 		{
@@ -1149,7 +1149,7 @@ public class Unit : MonoBehaviour
 		SetTargetOutLine(outline: false);
 	}
 
-	public void PlayAction(int actionCode, int atkCode, bool forceFsm = false)
+	public void PlayAction(int actionCode, int atkCode = 0, bool forceFsm = false)
 	{
 		if (!(actor == null))
 		{
@@ -1200,7 +1200,7 @@ public class Unit : MonoBehaviour
 		}
 	}
 
-	public virtual void SetMoveDirection(Vector3 value, bool look, bool navi)
+	public virtual void SetMoveDirection(Vector3 value, bool look, bool navi = true)
 	{
 		if (navi)
 		{
@@ -1221,7 +1221,7 @@ public class Unit : MonoBehaviour
 		ClearSmoothLookAt();
 	}
 
-	public void SetPosition(Vector3 pos, bool navi)
+	public void SetPosition(Vector3 pos, bool navi = true)
 	{
 		position = pos;
 		if (navi)
@@ -2099,7 +2099,7 @@ public class Unit : MonoBehaviour
 		{
 			if (!MainSystem.IsObserver)
 			{
-				singleModeGame.GetSelectCardSystem(EntityID).EnableCardButton(isTrue: false);
+				singleModeGame.GetSelectCardSystem(EntityID).EnableCardButton(enable: false);
 			}
 			singleModeGame.GetSkillControlSystem(EntityID).DroppedPrimarySkill();
 			singleModeGame.GetLeadershipSystem(EntityID).Stop_LimitTimeBuff();
@@ -2111,7 +2111,7 @@ public class Unit : MonoBehaviour
 		singleModeGame.entryUserState.SetPortraitsDeath(EntityID);
 	}
 
-	public virtual void OnDeath(float _DeathTime, bool reconnect)
+	public virtual void OnDeath(float _DeathTime = 0f, bool reconnect = false)
 	{
 		UnlinkTargetOwnerLine();
 		OnDeathImpl(reconnect);
@@ -2244,14 +2244,14 @@ public class Unit : MonoBehaviour
 	{
 		if (!MainSystem.IsObserver && EntityID == UnitManager.playerEntityID && !MainSystem.ui.Get<Replay>())
 		{
-			FollowCamera.Active.SetBWEffect(state: true, 1f);
+			FollowCamera.Active.SetBWEffect(isActive: true, 1f);
 			FollowCamera.Active.SetTarget(UnitManager.GetPlayerUnit().transform);
 		}
 	}
 
 	public void ForceCameraEffect()
 	{
-		FollowCamera.Active.SetBWEffectEnable(isEnable: true);
+		FollowCamera.Active.SetBWEffectEnable(_enable: true);
 	}
 
 	protected IEnumerator DeathTimeOver(float time)
@@ -2295,7 +2295,7 @@ public class Unit : MonoBehaviour
 		else if (reserveRevive)
 		{
 			// A reserved revive skips the cool time and revives right away.
-			UnitManager.FindReviveHeroUnit(EntityID, hideMark: true);
+			UnitManager.FindReviveHeroUnit(EntityID, remove: true);
 			UnitManager.ProcessRevive(this, EntityID);
 		}
 	}
@@ -2497,7 +2497,7 @@ public class Unit : MonoBehaviour
 		{
 			return null;
 		}
-		data.SetHeroID(data.unitId, useEvolutionData: true);
+		data.SetHeroID(data.unitId, refresh: true);
 		Unit unit = MakeUnit(data.team, data.property, data);
 		if (unit == null)
 		{
@@ -2573,7 +2573,7 @@ public class Unit : MonoBehaviour
 		PlayerData playerData = UnitManager.GetPlayerData(_teamType, _unitId / 100, _parentId);
 		if (playerData != null)
 		{
-			playerData.SetHeroID(_unitId, useEvolutionData: true);
+			playerData.SetHeroID(_unitId, refresh: true);
 		}
 		GameEntityProperty gameEntityProperty = (playerData != null) ? playerData.property : new GameEntityProperty(_unitId, _parentId, null);
 		// A pooled unit of the same card is reused and fully re-initialised, so no new prefab is

@@ -1885,7 +1885,7 @@ public static class UnitManager
 
                 // Detector skills are left running so their self-destruct is not cut off by going
                 // idle.
-                if ((unit.actor.curFSM as SkillState) == null || (unit.actor.curFSM as SkillState).skillSubType != SkillSubType.DETECTOR)
+                if ((unit.actor.curFSM as SkillState) == null || (unit.actor.curFSM as SkillState).skillSubType != (int)SkillSubType.DETECTOR)
                 {
                     UpdateGameEntityAction(unit.EntityID, EntityActionStateType.Action_Idle);
                 }
@@ -2317,7 +2317,7 @@ public static class UnitManager
         }
 
         float remainCoolTime = property.CONDITION_COOLTIME;
-        switch ((LeaderShipUIType)property.LEADERSHIP_UI_TYPE)
+        switch ((LeaderShipUIType)(int)property.LEADERSHIP_UI_TYPE)
         {
             case LeaderShipUIType.Instant:
                 // 즉발 스탯 자속시간 표현. 이펙트 off로 표현. (현재 스크린 이펙트용)
@@ -3689,7 +3689,7 @@ public static class UnitManager
         }
     }
 
-    public static void UseSkill(int _skillId, Vector3 pos, bool isAutoPosition)
+    public static void UseSkill(int _skillId, Vector3 pos, bool isAutoPosition = false)
     {
         PcControlsDriver.ResumeStopForOrder(playerEntityID);
 
@@ -4088,7 +4088,7 @@ public static class UnitManager
             //카드 배치 시간
             case 1:
                 {
-                    mode.arcadeInfoState.StartTimer(MainSystem.level.stageConfig.Etc.UnitDepployTime);
+                    mode.arcadeInfoState.StartTimer((float)MainSystem.level.stageConfig.Etc.UnitDepployTime);
                     //알림 메시지 : 사령관님 명령을 기다리는 중입니다.
                     info.alert.AddMessage(StringTable.Get("ARCADE_207_TIP_01"), false, true);
                 }
@@ -4124,7 +4124,7 @@ public static class UnitManager
                         }
                     }
 
-                    info.alert.AddMessageTerm("INGAME_MSG_03", 10, NoticePosition.Start, 1, null, null);
+                    info.alert.AddMessageTerm("INGAME_MSG_03", 10, NoticePosition.Start, 1);
                 }
                 break;
 

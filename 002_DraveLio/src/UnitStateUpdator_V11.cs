@@ -48,7 +48,7 @@ public class UnitStateUpdator_V11 : UnitStateUpdator_V10
           unit.parentEntityId = unit.ownerEntityId = num3;
           // The team swap and HUD rebuild run only when the sent team differs from the current
           // one, so a repeated message does nothing.
-          if ((Team) num4 != unit.team)
+          if ((TeamType) num4 != unit.team)
           {
             unit.ChangeTeam();
             unit.HUD.SetTeam(unit);

@@ -359,18 +359,18 @@ public class UnitStateUpdator_V22 : UnitStateUpdator_V21
 						// present on the unit.
 						if (unit.abilityContainer.ContainsKey(219))
 						{
-							singleModeGame.minimapHandler.SetBlindSightRange(isActive: true);
+							singleModeGame.minimapHandler.SetBlindSightRange(_active: true);
 						}
 						else
 						{
-							singleModeGame.minimapHandler.SetBlindSightRange(isActive: false);
+							singleModeGame.minimapHandler.SetBlindSightRange(_active: false);
 						}
 					}
 					break;
 				}
 				case enumGameEntityProperty.enumGP_EntityCreateTimeRatio:
 				{
-					Unit playerUnit = UnitManager.GetPlayerUnit(entityId, includeObSpectator: true);
+					Unit playerUnit = UnitManager.GetPlayerUnit(entityId, always: true);
 					if (!(playerUnit == null))
 					{
 						playerUnit.property.UnitCreateTimeRatio = value;
@@ -379,7 +379,7 @@ public class UnitStateUpdator_V22 : UnitStateUpdator_V21
 				}
 				case enumGameEntityProperty.enumGP_EntityCreateTimeRatio2:
 				{
-					Unit playerUnit = UnitManager.GetPlayerUnit(entityId, includeObSpectator: true);
+					Unit playerUnit = UnitManager.GetPlayerUnit(entityId, always: true);
 					if (!(playerUnit == null))
 					{
 						playerUnit.property.UnitCreateTimeRatio2 = value;
@@ -440,7 +440,7 @@ public class UnitStateUpdator_V22 : UnitStateUpdator_V21
 				};
 				// The first hero id becomes the player's hero, so the payload must carry at least
 				// one nonzero id or the index fails.
-				playerData.SetHeroID(heroIds[0], firstInit: false);
+				playerData.SetHeroID(heroIds[0], refresh: false);
 				playerData.eraSkillId = Util.GetEraSkillId(heroIds.ToArray());
 				UnitManager.AddPlayerData(playerData);
 				break;

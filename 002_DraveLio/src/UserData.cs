@@ -1948,7 +1948,7 @@ public class UserData
 		ClanLastUpdateTime = TimerManager.currServerTime;
 	}
 
-	public void AddClanMember(WWWResponse.ClanJoinAccept.Member member, int week)
+	public void AddClanMember(WWWResponse.ClanJoinAccept.Member member, int week = 0)
 	{
 		ClanUI.ClanMemberInfo item = new ClanUI.ClanMemberInfo(member, week);
 		clanData.clanMembers.Add(item);
@@ -2173,7 +2173,7 @@ public class UserData
 						match.SetMatchMode(Match.MatchMode.RemoveClanBattle);
 						match.OnCancelClick();
 					}
-					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("CLAN_MSG_KICKED"), isBuy: true, null, null, null, null);
+					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("CLAN_MSG_KICKED"), _isCloseable: true, null, null, null, null);
 					MainSystem.clanClient.Disconnect();
 					MainSystem.user.clanData.Clear();
 					MainSystem.mission.CurrentGuildMission.Clear();
@@ -2291,7 +2291,7 @@ public class UserData
 			// In arcade 2vs2 without clan matching, the cancel notice is not shown.
 			if (MainSystem.level.mode != BattleEnum.Arcade_2vs2 || MainSystem.user.arcade.withClanMatch)
 			{
-				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("CLAN_MSG_FAIL_BATTLE_CANCEL_TEAM"), isBuy: false);
+				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("CLAN_MSG_FAIL_BATTLE_CANCEL_TEAM"), _isCloseable: false);
 			}
 			match.SetMatchMode(Match.MatchMode.RemoveClanBattle);
 			match.OnCancelClick();
@@ -2659,7 +2659,7 @@ public class UserData
 			}
 			else
 			{
-				clan2.GetClanDonationProc(_refresh: false);
+				clan2.GetClanDonationProc(_GotoMyDonation: false);
 			}
 		}
 	}
@@ -2878,11 +2878,11 @@ public class UserData
 	{
 		if (!GameEvent.Token.IsOngoing() || GameEvent.Token.CurrentEvent.CoinId != coin_id)
 		{
-			MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "COIN_EVENT_END_POP", isBuy: true);
+			MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "COIN_EVENT_END_POP", _isCloseable: true);
 		}
 		else if ((double)GameEvent.Token.CurrentEvent.BalanceCoin < (double)_price)
 		{
-			MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "COIN_EVENT_PURCHASE_FAIL", isBuy: true);
+			MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "COIN_EVENT_PURCHASE_FAIL", _isCloseable: true);
 		}
 		else
 		{
@@ -2921,7 +2921,7 @@ public class UserData
 			}
 			else
 			{
-				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "MILEAGESHOP_RM_SHORTAGE_POPUP_SUB", isBuy: true);
+				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "MILEAGESHOP_RM_SHORTAGE_POPUP_SUB", _isCloseable: true);
 			}
 			break;
 		}

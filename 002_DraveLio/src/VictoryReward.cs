@@ -11,7 +11,7 @@ internal class VictoryReward
     /// </summary>
     public enum RewardType { None = 0, Gold = 1, Cash = 2, Exp = 3, SingleCard = 6, CardPack = 7, OneGradeCard = 32, EventToken = 100 }
 
-    public static string GetRewardIcon(int _itemType, int _itemValue)
+    public static string GetRewardIcon(int _itemType, int _itemValue = 0)
     {
         RewardType type = (RewardType)_itemType;
         switch (type)

@@ -428,7 +428,7 @@ public class VictoryRewardStatus : MonoBehaviour
                 {
                     tooltip.SetOffset(new Vector2(330.0f, 70.0f));
                     PackProperty pack = GameBridge.GetPack(_itemValue, true);
-                    tooltip.UpdateUI(_pos, pack, boost, smallBoostFont: true);
+                    tooltip.UpdateUI(_pos, pack, boost, false, true);
                 }
                 break;
             default:

@@ -229,7 +229,7 @@ namespace AR
 			MainSystem.GetMatchUserData(MainSystem.FocusUsn, out _matchUserData);
 
 			// With no match data the viewer is treated as the red team.
-			bool _isMyTeam = ( _matchUserData != null ? _matchUserData.Value.team : EnviromentVariables.Team.RED ) == EnviromentVariables.Team.RED;
+			bool _isMyTeam = ( _matchUserData != null ? _matchUserData.Value.team : TeamType.Dark ) == TeamType.Dark;
 
 			Vector3 _screenDirection = planePosition - _arkitCtrl.GetPosition();
 			// Only the horizontal direction counts, so the camera's height does not tilt the map.

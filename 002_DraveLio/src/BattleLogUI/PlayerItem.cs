@@ -94,7 +94,7 @@ namespace BattleLogUI
 
 		public void OnLeaderClick()
 		{
-			CardInfoPopup.Show(data.GetCardId(0), data.foil_id, data.GetCardLevel(0));
+			CardInfoPopup.Show(data.GetCardId(0), data.foil_id, data.GetCardLevel(0), 0, CardInfoEnum.BATTLELOG_CARDINFO);
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace BettingUI
             // Cards the user does not own show basic info without level or count.
             if (cardData == null)
             {
-                CardInfoPopup.Show(cardId);
+                CardInfoPopup.Show(cardId, CardInfoEnum.NONE);
             }
             else
             {

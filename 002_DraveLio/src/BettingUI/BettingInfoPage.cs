@@ -341,12 +341,12 @@ namespace BettingUI
 		{
 			if (data.IsWaitingResult())
 			{
-				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_2", _addToQueue: true);
+				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_2", _isCloseable: true);
 				OnErrorOccur();
 			}
 			else if (TimerManager.currServerTime >= data.EventExpireTime)
 			{
-				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_3", _addToQueue: true);
+				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_3", _isCloseable: true);
 				OnErrorOccur();
 			}
 			else
@@ -435,23 +435,23 @@ namespace BettingUI
 				}
 				if (WWWError.IsError(_response, 5))
 				{
-					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_GRADE_ERROR", _addToQueue: true);
+					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_GRADE_ERROR", _isCloseable: true);
 					return true;
 				}
 				if (WWWError.IsError(_response, 54))
 				{
-					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_3", _addToQueue: true);
+					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_3", _isCloseable: true);
 					OnErrorOccur();
 					return true;
 				}
 				if (WWWError.IsError(_response, 56))
 				{
-					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_CHOICE_ERROR", _addToQueue: true);
+					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_CHOICE_ERROR", _isCloseable: true);
 					return true;
 				}
 				if (WWWError.IsError(_response, 57))
 				{
-					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_2", _addToQueue: true);
+					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_2", _isCloseable: true);
 					OnErrorOccur();
 					return true;
 				}
@@ -467,7 +467,7 @@ namespace BettingUI
 		{
 			if (!data.IsWaitingResult() || TimerManager.currServerTime < data.EventExpireTime || TimerManager.currServerTime >= data.RewardExpireTime)
 			{
-				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_4", _addToQueue: true);
+				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_4", _isCloseable: true);
 				OnErrorOccur();
 				return;
 			}

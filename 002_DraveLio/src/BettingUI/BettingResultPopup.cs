@@ -27,8 +27,8 @@ namespace BettingUI
 			}
 			AudioClip audioClip = ResourceManager.Load<AudioClip>("sound/BGM/BGM_RESULT_win.mp3", true);
 			AudioClip audioClip2 = ResourceManager.Load<AudioClip>("sound/BGM/BGM_RESULT_lose.mp3", true);
-			// Always passes a win with both clips; the widget picks which clip to play.
-			widget.UpdateUI(_isWin: true, audioClip, audioClip2);
+			// Always plays the full reveal with both clips; the widget picks which clip to play.
+			widget.UpdateUI(_isSkip: true, audioClip, audioClip2);
 		}
 
 		private void OnOkClick()

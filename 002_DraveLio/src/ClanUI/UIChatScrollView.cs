@@ -904,7 +904,7 @@ namespace ClanUI
             if(chat.messageType == MessageType.Chat_Team_Battle || chat.messageType == MessageType.Chat_Arcade_2vs2)
             {
                 var info = MainSystem.user.GetClanBattleInfo(chat.battleKey);
-                if(info == null || info.status >= ClanBattleStatus.BATTLE_END)
+                if(info == null || info.status >= eBattleStatus.BatttleEnd)
                 {
                     return false;
                 }

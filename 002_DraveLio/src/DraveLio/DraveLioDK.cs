@@ -57,18 +57,7 @@ public static class DraveLioDK
 
     // ------------------------------------------------------------------ configuration
 
-    private static IConfiguration configuration;
-    private static IConfiguration Config
-    {
-        get
-        {
-            if (configuration == null)
-            {
-                configuration = ClassLoader.GetTargetClass("Configuration") as IConfiguration;
-            }
-            return configuration;
-        }
-    }
+    private static IConfiguration Config { get { return DraveLio.Configuration.ConfigurationImpl; } }
 
     /// <summary>
     /// Sets the SDK up from the server data's dravelio block; call after MainSystem.server is

@@ -9,6 +9,8 @@ namespace DraveLio
 
 		string GetMarket();
 
+		string GetZone();
+
 		void SetZone(string zone);
 
 		void SetUseLog(bool use);

@@ -13,13 +13,13 @@ namespace FriendsUI
 		private void OnFacebookFriendsListResponse(string _json)
 		{
 			MainSystem.ui.main.Popup.CreatePopup(
-				type: AlertEnum.OK, 
-				content: string.Format("[facebook] {0}",_json), 
-				useMask: true, 
-				onClickYesCallback: null,
-				onClickNoCallback: null,
-				onClickCloseCallback: null,
-				closeText: null 
+				_buttonType: AlertEnum.OK, 
+				_key: string.Format("[facebook] {0}",_json), 
+				_isCloseable: true, 
+				_onOkEvent: null,
+				_onCancelEvent: null,
+				_onCloseEvent: null,
+				_addString: null 
 				);
 		}
 
@@ -29,13 +29,13 @@ namespace FriendsUI
 		private void OnFacebookGameRequestsResponse(string _json)
 		{
 			MainSystem.ui.main.Popup.CreatePopup(
-				type: AlertEnum.OK,
-				content: string.Format("[facebook] {0}",_json),
-				useMask: true,
-				onClickYesCallback: null,
-				onClickNoCallback: null,
-				onClickCloseCallback: null,
-				closeText: null );
+				_buttonType: AlertEnum.OK,
+				_key: string.Format("[facebook] {0}",_json),
+				_isCloseable: true,
+				_onOkEvent: null,
+				_onCancelEvent: null,
+				_onCloseEvent: null,
+				_addString: null );
 		}
 	}
 }

@@ -454,7 +454,7 @@ namespace GalacticHUD
             return best > 0f;
         }
 
-        private static bool SmartMove(HudPart p, Transform target, float x, float y, float degrees)
+        private static bool SmartMove(HudPart p, Transform target, float x, float y, float degrees = 0f)
         {
             SmartNode n = GetSmartNode(p, target);
             if (n == null) return false;

@@ -268,7 +268,7 @@ namespace GalacticHUD {
             }
             return new Vector2(cx - 0.014f * p.Scale, cy + TrayRowOffset(key) * _cardVerticalSpacing * p.Scale);
         }
-        private bool MoveTrayChild(HudPart part, string key, Transform t, float x, float y, float degrees) {
+        private bool MoveTrayChild(HudPart part, string key, Transform t, float x, float y, float degrees = 0f) {
             // An unlocked child adds its own user offset on top of the planned position.
             TrayChild self = Tray(key); if (self != null && self.Unlocked) { x += self.X; y += self.Y; }
             return SmartMove(part, t, x, y, degrees);

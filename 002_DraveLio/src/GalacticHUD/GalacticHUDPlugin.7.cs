@@ -88,7 +88,7 @@ namespace GalacticHUD
         {
             if (part.Id == "CardTrayGroup" && this._backdropVisualSprite)
             {
-                this.RestoreHudTransparency(part);
+                RestoreHudTransparency(part);
                 this.RestoreTrayChildren();
                 this.RestoreVisualBackdrop();
             }
@@ -105,7 +105,7 @@ namespace GalacticHUD
             if (had)
             {
                 // A reset means authored layout.
-                this.Restore(part);
+                Restore(part);
             }
         }
 
@@ -129,7 +129,7 @@ namespace GalacticHUD
                 // posing has not taken ownership; otherwise every class poll fights the strip.
                 if (this._backdropVisualSprite)
                 {
-                    this.RestoreHudTransparency(part);
+                    RestoreHudTransparency(part);
                     this.RestoreTrayChildren();
                     this.RestoreVisualBackdrop();
                 }
@@ -137,7 +137,7 @@ namespace GalacticHUD
                 // under child edits would undo them on every class poll.
                 if (!this.HasTrayChildEdits() && part.SmartNodes.Count > 0)
                 {
-                    this.RestoreSmart(part);
+                    RestoreSmart(part);
                 }
             }
 
@@ -187,7 +187,7 @@ namespace GalacticHUD
                 }
                 else
                 {
-                    node.Target.localPosition = this.TryLocalIconDefault(part, node, out Vector3 iconDefault)
+                    node.Target.localPosition = TryLocalIconDefault(part, node, out Vector3 iconDefault)
                         ? iconDefault : node.OriginalLocalPosition;
                 }
 
@@ -455,7 +455,7 @@ namespace GalacticHUD
                     part.Visibility = HudVisibility.Default;
                     part.HiddenSetting.Value = false;
                     part.VisibilitySetting.Value = HudVisibility.Default;
-                    this.ShowLive(part);
+                    ShowLive(part);
                 }
             }
             this._trayQuickTab = false;
@@ -465,7 +465,7 @@ namespace GalacticHUD
             {
                 // Visibility is restored before the flag is cleared, because the restore works
                 // from the hidden child.
-                if (child.Hidden) this.RestoreTrayVisibility(child);
+                if (child.Hidden) RestoreTrayVisibility(child);
                 child.Hidden = false;
                 child.Unlocked = false;
                 child.Detached = false;

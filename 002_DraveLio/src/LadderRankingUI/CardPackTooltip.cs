@@ -278,7 +278,7 @@ namespace LadderRankingUI
 		/// <returns>addStateCount</returns>
 		int UpdateGradeUI(int _index, int _grade, int _amount, float _boostValue = 1f)
 		{
-			if (_grade != (int)CardGradeEnum.NONE)
+			if (_grade != (int)CardGradeEnum.None)
 			{
 				fixGradeLabel[_index].text = string.Format("{0}", _amount);
 				fixGradeSprite[_index].spriteName = StringTable.GetGradeIconSprite(_grade);
@@ -313,7 +313,7 @@ namespace LadderRankingUI
 				goldAddedGroup.SetActive(true);
 				cashAddedGroup.SetActive(true);
 				
-				Reward reward = GameBridge.GetRewardConfig();
+				RewardData.Config reward = GameBridge.GetRewardConfig();
 				// A multiplier of 1.25 shows "+ 25%". This uses the configured PREMIUM_BOOST_1,
 				// not _boostValue.
 				int percent = (int)(reward.PREMIUM_BOOST_1.Value * 100f) - 100;

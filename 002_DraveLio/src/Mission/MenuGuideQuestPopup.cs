@@ -291,7 +291,7 @@ namespace Mission
                     isLockReceiveBtn = true;
 
                     MissionToast toast = MainSystem.ui.main.Popup.toastMission;
-                    toast.ShowMessage(msg.RewardType, msg.RewardAmount, msg.RewardID, true, callBack: () =>
+                    toast.ShowMessage(msg.RewardType, msg.RewardAmount, msg.RewardID, true, receiveCallback: () =>
                     {
                         ReceiveRewardEffect(msg.RewardType, toast.rewardRoot, msg.RewardAmount);
                     });
@@ -448,7 +448,7 @@ namespace Mission
             using (var scope = DisableCameraEventScope.Lock())
             {
                 // 화면 가리고
-                yield return Loading.FadeInTransition(initialDelay: 0.0f, time: 0.5f);
+                yield return Loading.FadeInTransition(stayTime: 0.0f, fadeTime: 0.5f);
 
                 // 원하는 장소로 이동
                 yield return MainSystem.RunSystemCoroutine(MainSystem.FadeLevel(scene, tab));

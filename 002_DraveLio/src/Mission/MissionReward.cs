@@ -58,7 +58,7 @@ namespace Mission
 
 		#endregion
 
-		public void UpdateUI(DailyMissionBonusData data, bool isSmall)
+		public void UpdateUI(DailyMissionBonusData data, bool isSmall = false)
 		{
 			UpdateUI(data.REWARD_TYPE, data.REWARD_ID, data.REWARD_VALUE, isSmall);
 		}
@@ -72,7 +72,7 @@ namespace Mission
 
 		public void UpdateUI(DailyMissionWrapper info, bool isSmall)
 		{
-			Ticket ticket = MainSystem.user.Ticket;
+			int ticket = MainSystem.user.Ticket;
 			string gachaIcon = string.Empty;
 
 			// Only type 12 uses a pack image named by the data; the others take theirs from the
@@ -85,7 +85,7 @@ namespace Mission
 			UpdateUI(info.REWARD_TYPE, info.REWARD_ID, info.REWARD_VALUE, isSmall, gachaIcon);
 		}
 
-		public void UpdateUI(MissionInfoData info, bool isSmall)
+		public void UpdateUI(MissionInfoData info, bool isSmall = false)
 		{
 			if (info != null)
 			{

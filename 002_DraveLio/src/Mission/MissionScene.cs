@@ -545,7 +545,7 @@ namespace Mission
 
             isShowMessage = false;
             CheckMessageQueue();
-            Debug.LogWarning("MissionPopup >> ChechEffectEnd() - Camera Unlock", LogFilter.SYSTEM);
+            Debug.LogWarning("MissionPopup >> ChechEffectEnd() - Camera Unlock", null, LogFilter.SYSTEM);
         }
 
         // 일일 로그인 미션

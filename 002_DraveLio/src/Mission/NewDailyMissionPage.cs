@@ -353,7 +353,7 @@ namespace Mission
       }
 
       DisableReceiveBTN();
-      MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, timeOutMsg, timeOutProc: delegate ()
+      MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, timeOutMsg, _onOkEvent: delegate ()
                                           {
                                             if (timeOutProc != null)
                                             {

@@ -35,7 +35,7 @@ namespace ShopUI
 			}
 			if (null != infoStockToggle)
 			{
-				if (SHOP_STOCK_TYPE.NONE == data.StockType)
+				if (ProductStockEnum.Unlimited == data.StockType)
 				{
 					infoStockToggle.SetActive(false);
 				}

@@ -451,7 +451,7 @@ namespace ShopUI
 
             if(null != infoStockToggle)
             {
-                if(data.StockType == eShopStockType.NONE)
+                if(data.StockType == ProductStockEnum.Unlimited)
                 {
                     infoStockToggle.SetActive(false);
                 }

@@ -206,7 +206,7 @@ namespace ShopUI
 
         // 상점 화면을 업데이트한다.
         // _isRefresh 가 true 이면 업데이트로 넘어가기 전에 stock_display_info 갱신 시킴
-        public void UpdateListUI(bool _isReposition, bool _isRefresh)
+        public void UpdateListUI(bool _isReposition = false, bool _isRefresh = false)
         {
             // null 이면 리턴~
             if (null == this)

@@ -103,7 +103,7 @@ namespace ShopUI
 			}
 
 			//재고부분.
-			if (data.PriceType == ProductPriceEnum.Money || data.StockType == ShopStockEnum.None || data.Stock == 1)
+			if (data.PriceType == ProductPriceEnum.Money || data.StockType == ProductStockEnum.Unlimited || data.Stock == 1)
 			{
 				// No stock line for money-priced items, untracked stock, or a stock of exactly 1.
 				stockRoot.SetActive(false);

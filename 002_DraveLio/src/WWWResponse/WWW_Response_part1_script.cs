@@ -238,7 +238,7 @@ namespace WWWResponse
 			/// Each cardDeck entry packs card id times 100 plus level, so 12305 gives id 123. This
 			/// split only holds while levels stay below 100.
 			/// </summary>
-			public int GetCardId(int _index)
+			public int GetCardId(int _index = 0)
 			{
 				return cardDeck[_index] / 100;
 			}

@@ -1,0 +1,6 @@
+namespace AR
+{
+	public enum CompatibilityEnum
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace RewardData
+{
+	public enum RankType
+	{
+		Number = 1,
+	}
+}
