@@ -18,9 +18,9 @@ public static class AbilityTriggerTypeExtension
 	/// </summary>
 	public static bool IsSignalType(this AbilityTriggerType type)
 	{
-		return type == AbilityTriggerType.UserElementHPValueUpper ||
-			type == AbilityTriggerType.UserElementHPValueLower ||
-			type == AbilityTriggerType.ReachDamage ||
+		return type == AbilityTriggerType.EntityHP ||
+			type == AbilityTriggerType.EntityLive ||
+			type == AbilityTriggerType.Score ||
 			type == AbilityTriggerType.EntitySecondHP;
 	}
 }

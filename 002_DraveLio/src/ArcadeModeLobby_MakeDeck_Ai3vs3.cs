@@ -767,14 +767,14 @@ public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
 
     private void OnCardClick(CardItem _card)
     {
-        CardInfoEnum _type = CardInfoEnum.PLAYERINFO_CARDINFO_NEW;
+        CardInfoEnum _type = CardInfoEnum.PLAYERINFO_CARDINFO_OTHER;
         if (MainSystem.user.IsCardInInventory(_card.CardId) == true)
         {
             _type = CardInfoEnum.PLAYERINFO_CARDINFO_MY;
         }
         else
         {
-            _type = CardInfoEnum.PLAYERINFO_CARDINFO_NEW;
+            _type = CardInfoEnum.PLAYERINFO_CARDINFO_OTHER;
         }
 
         CardInfoPopup.Show(_card, _type);

@@ -394,7 +394,7 @@ public class ArcadeModeLobby_ProgressInfo : ArcadeModeLobby_Base
 				rewardCardList.Add( new CustomRewardCard(_card_list[i].card_id, _card_list[i].added_cnt, 0) );
 			}
 
-			var msgWindow = OpenPopup.Show(OpenPopup.TYPE.CARD_REWARD, new CustomRewardCardPack(0, 0, 0, 0, 0, rewardCardList), ProductEnum.Pack, null);
+			var msgWindow = OpenPopup.Show(0, new CustomRewardCardPack(0, 0, 0, 0, 0, rewardCardList), ProductEnum.Pack, null);
 			while (msgWindow.IsClosed == false)
 			{
 				yield return null;

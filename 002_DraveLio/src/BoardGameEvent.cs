@@ -198,8 +198,8 @@ public class BoardGameEvent : SceneUIRoot
 
     private Coroutine timerCoroutine = null;
 
-    private LeftTimer leftEventTimer = null;
-    private LeftTimer leftMissionTimer = null;
+    private LeftTimer leftEventTimer = default;
+    private LeftTimer leftMissionTimer = default;
 
     private bool isMoving = false;
 

@@ -49,7 +49,7 @@ public class ContentsOff
 
 	bool GetContentsStateProc(int _active)
 	{
-		bool ret = _active == (int)CONTENTS_STATE.Open;
+		bool ret = _active == (int)CONTENTS_STATE.OPEN;
 		// An Undefined state counts as open, the same as Open.
 		if (_active == (int)CONTENTS_STATE.Undefined)
 		{

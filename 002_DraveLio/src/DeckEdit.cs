@@ -1136,8 +1136,8 @@ public class DeckEdit : SceneUIRoot
         {
             var popup = MainSystem.ui.main.Popup.CreatePopup<CardCommandPopup>();
             popup.UpdateUI(_card, (CardInfoEnum)(MainSystem.user.IsCardInInventory(_card.CardId) ?
-                                                 CardInfoEnum.INVENTORY :
-                                                 CardInfoEnum.UNKNOWN_CARD));
+                                                 CardInfoEnum.DECKEDIT_CARD_KNOWN :
+                                                 CardInfoEnum.DECKEDIT_CARD_UNKNOWN));
             popup.OnClose += () =>
             {
                 UpdateUI(false, true);

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public static class GameObjectExtension
 {
+    public static void SetActiveSelf(this GameObject o, bool state) { NGUITools.SetActiveSelf(o, state); }
+
     /// <summary>
     /// Re-parents the object while keeping its local position, rotation and scale, so it keeps its
     /// size and offset relative to the new parent. A null parent moves it to the root.

@@ -351,7 +351,7 @@ public class IAPShop
         }
 
         // 재화 체크
-        if (WWWError.IsError(respons, WWWError.Shop_Not_Enough_Cash))
+        if (WWWError.IsError(respons, WWWError.NotEnoughMoney))
         {
             MainSystem.ui.main.Popup.CreateErrorPopup(respons);
 
@@ -359,7 +359,7 @@ public class IAPShop
         }
 
         // 잘못된 주문
-        if (WWWError.IsError(respons, WWWError.Shop_Invalid_Order))
+        if (WWWError.IsError(respons, WWWError.InvalidRequest))
         {
             MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "SHOP_MSG_FAIL_5", _isCloseable: true);
 
@@ -367,7 +367,7 @@ public class IAPShop
         }
 
         //패키지 만료시간 연장 관련 Error 처리
-        if (WWWError.IsError(respons, WWWError.BattlePass_PremiumExtendMaxOver))
+        if (WWWError.IsError(respons, WWWError.Over))
         {
             MainSystem.ui.main.Popup.CreateToastFormat(StringTable.Get("PACKSLOT_PREMIUM_MSG_EXTEND_ALERT_2"),
                 TimeUtil.GetTimeText(GameBridge.Setting.PREMIUM_EXTEND_MAX * NumberUtil.SEC_OF_1_HOUR));

@@ -16,7 +16,7 @@ public class JumpState : FSMManager
 	public override void OnEnter(int _atkCode)
 	{
         SkillProperty skill = actor.parent.property.propertyPack.skillProperty[_atkCode];
-        string actorName = skill != null && !actor.parent.abilityContainer.ContainsKey((int)Ability.Combination_MoveToAvoidDashIce) ? skill.ACTOR_NAME : string.Empty;
+        string actorName = skill != null && !actor.parent.abilityContainer.ContainsKey((int)AbilityType.Dash) ? skill.ACTOR_NAME : string.Empty;
 		_OnEnter(_atkCode, actorName, string.Empty, 0.0f);
 		param.clear();
 		speed = 0.0f;
@@ -47,7 +47,7 @@ public class JumpState : FSMManager
         if(done || elapsedTime >= param.time)
         {
             //EX131 난입모드 대쉬얼음블럭 조합게임 마주욥 대쉬 종료 후 ai동작
-            if (actor.parent.abilityContainer.ContainsKey((int)Ability.Combination_MoveToAvoidDashIce) == true && actor.curFSM is JumpState)
+            if (actor.parent.abilityContainer.ContainsKey((int)AbilityType.Dash) == true && actor.curFSM is JumpState)
             {
                 if (actor.currSpeed > 0.0f)
                 {

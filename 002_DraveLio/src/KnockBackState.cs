@@ -56,7 +56,7 @@ public class KnockBackState : FSMManager
             if (actor.curFSM is KnockBackState)
             {
                 // 스턴 상태 게임에 적용된경우 스턴 상태에서 동작 하도록
-                if (actor.parent.abilityContainer.ContainsKey((int)Ability.Stun_MyHitStone_MyHitAyl) == true)
+                if (actor.parent.abilityContainer.ContainsKey((int)AbilityType.Stun) == true)
                 {
                     actor.PlayAction(Parameter.stun);
                 }

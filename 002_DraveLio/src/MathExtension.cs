@@ -7,7 +7,7 @@ public static class MathExtension
 	/// <summary>
 	/// Absolute tolerance, not scaled to the operands, so large values rarely compare equal.
 	/// </summary>
-	public static bool Approximately(float a, float b)
+	public static bool Approximately(this float a, float b)
 	{
 		return Mathf.Abs(a-b) < Epsilon;
 	}

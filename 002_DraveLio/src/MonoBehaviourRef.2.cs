@@ -23,7 +23,7 @@ public abstract class MonoBehaviourRef<T> : MonoBehaviourRef where T : MonoBehav
 				if (gameObject != null)
 				{
 					cache = gameObject.GetComponent<T>();
-					Debug.LogFormat("[MonoBehaviourRef] [{0}] path: {1}", typeof(T).Name, path);
+					Debug.Log(string.Format("[MonoBehaviourRef] [{0}] path: {1}", typeof(T).Name, path));
 				}
 				// Marked cached even when the load fails, so a missing resource is not reloaded on
 				// every call and link is returned instead.

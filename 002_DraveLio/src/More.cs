@@ -123,7 +123,7 @@ public class More : SceneUIRoot
 	{
 		if (MainSystem.user.HighestTier < GameBridge.PickWinnerConfig.OPEN_TIER)
 		{
-			MainSystem.ui.main.Popup.CreateToast(string.Format(StringTable.Get(StringTable.ID.PICK_WINNER_ERROR_1), GameBridge.PickWinnerConfig.OPEN_TIER));
+			MainSystem.ui.main.Popup.CreateToast(string.Format(StringTable.Get("PICK_WINNER_ERROR_1"), GameBridge.PickWinnerConfig.OPEN_TIER));
 		}
 		else
 		{
@@ -175,7 +175,7 @@ public class More : SceneUIRoot
 		}
 		else
 		{
-			MainSystem.ui.main.Popup.CreateToast(StringTable.Get(StringTable.ID.FRIEND_LOCK_MSG));
+			MainSystem.ui.main.Popup.CreateToast(StringTable.Get("FRIEND_LOCK_MSG"));
 		}
 	}
 

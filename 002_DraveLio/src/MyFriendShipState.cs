@@ -29,19 +29,19 @@ public class MyFriendShipState : MonoBehaviour
 		switch (battle.mode)
 		{
 		case BattleEnum.Clan_Friendly_1vs1:
-			title.text = StringTable.Get(StringTable.ID.CLAN_MENU_BATTLE_CLAN_1V1);
-			state.text = StringTable.Get(StringTable.ID.CLAN_CHAT_BATTLE_FRIENDLY_GUIDE);
+			title.text = StringTable.Get("CLAN_MENU_BATTLE_CLAN_1V1");
+			state.text = StringTable.Get("CLAN_CHAT_BATTLE_FRIENDLY_GUIDE");
 			num = 2;
 			break;
 		case BattleEnum.Clan_Friendly_2vs2:
-			title.text = StringTable.Get(StringTable.ID.CLAN_MENU_BATTLE_CLAN_2V2);
-			state.text = StringTable.Get(StringTable.ID.CLAN_CHAT_BATTLE_FRIENDLY_GUIDE);
+			title.text = StringTable.Get("CLAN_MENU_BATTLE_CLAN_2V2");
+			state.text = StringTable.Get("CLAN_CHAT_BATTLE_FRIENDLY_GUIDE");
 			num = 4;
 			break;
 		case BattleEnum.Arcade_2vs2:
 		case BattleEnum.Clan_Other_2vs2:
-			state.text = StringTable.Get(StringTable.ID.CLAN_CHAT_BATTLE_NORMAL_GUIDE);
-			title.text = StringTable.Get(StringTable.ID.CLAN_MSG_CHAT_BATTLE_NORMAL);
+			state.text = StringTable.Get("CLAN_CHAT_BATTLE_NORMAL_GUIDE");
+			title.text = StringTable.Get("CLAN_MSG_CHAT_BATTLE_NORMAL");
 			num = 2;
 			break;
 		}
@@ -53,7 +53,7 @@ public class MyFriendShipState : MonoBehaviour
 		else
 		{
 			// Every status except JoinWaiting shows the game-start text.
-			state.text = StringTable.Get(StringTable.ID.CLAN_CHAT_BATTLE_FRIENDLY_GAMESTART);
+			state.text = StringTable.Get("CLAN_CHAT_BATTLE_FRIENDLY_GAMESTART");
 		}
 	}
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 /// <summary>
 /// Removes any Unit entering the trigger at once, without a death sequence.

@@ -913,7 +913,7 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 							return true;
 						}
 						// 서버 데이터 갱신 필요
-						else if (WWWError.IsError(res, WWWError.ERROR_CODE.NEED_UPDATE))
+						else if (WWWError.IsError(res, WWWError.OldDataHash))
 						{
 							MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("DUNGEON_NOTICE_CHANGE"), true, RequestSyncDungeonInfo);
 							return true;
@@ -993,7 +993,7 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 			}
 
 			// 서버 데이터 갱신 필요
-			else if (WWWError.IsError(res, WWWError.ERROR_CODE.NEED_UPDATE))
+			else if (WWWError.IsError(res, WWWError.OldDataHash))
 			{
 				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get("DUNGEON_NOTICE_CHANGE"), true, RequestSyncDungeonInfo);
 				return true;
@@ -1028,7 +1028,7 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 	private void OnCardClick(CardItem _cardItem)
 	{
 		var cardInfo = MainSystem.ui.main.Popup.CreatePopup<CardCommandPopup>();
-		cardInfo.UpdateUI(_cardItem, MainSystem.user.IsCardInInventory(_cardItem.CardId) ? CardInfoEnum.DECKEDIT_CARD : CardInfoEnum.DECKEDIT_PREVIEW);
+		cardInfo.UpdateUI(_cardItem, MainSystem.user.IsCardInInventory(_cardItem.CardId) ? CardInfoEnum.RUNEDUNGEON_DECKEDIT : CardInfoEnum.DECKEDIT_CARD_UNKNOWN);
 
 		cardInfo.leaderTraining.OnDecompose += _cardID =>
 		{

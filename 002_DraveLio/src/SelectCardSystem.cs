@@ -269,8 +269,8 @@ public class SelectCardSystem : MonoBehaviour
 		if (createMajorType == GameEntityMajorType.Entity_Support || createMajorType == GameEntityMajorType.Entity_UniqueSupport)
 		{
 			TeamType myTeam = UnitManager.MyTeam;
-			// Any team other than Dark is treated as facing Dark. Dark faces Blue.
-			TeamType enemyTeam = myTeam != TeamType.Dark ? TeamType.Dark : TeamType.Blue;
+			// Any team other than Dark is treated as facing Dark. Dark faces Light.
+			TeamType enemyTeam = myTeam != TeamType.Dark ? TeamType.Dark : TeamType.Light;
 
 			Unit MyNexus = UnitManager.FindUnit(myTeam, GameEntityMajorType.Entity_Nexus);
 			Unit EnemyNexus = UnitManager.FindUnit(enemyTeam, GameEntityMajorType.Entity_Nexus);

@@ -1530,8 +1530,8 @@ public class SingleModeGame : SceneUIRoot
                     IngameInfo.GameOverSign sign = (WinnerTeam == TeamType.Neutral)
                         ? IngameInfo.GameOverSign.TimeOver
                         : (UnitManager.IsSameTeam(WinnerTeam))
-                            ? IngameInfo.GameOverSign.Win_TimeOver
-                            : IngameInfo.GameOverSign.Lose_TimeOver;
+                            ? IngameInfo.GameOverSign.Win
+                            : IngameInfo.GameOverSign.Lose;
                     this.ingameInfo.ActiveSign(sign);
                 }
                 else
@@ -1658,7 +1658,7 @@ public class SingleModeGame : SceneUIRoot
                 {
                     IngameInfo.GameOverSign sign =
                         (WinnerTeam == TeamType.Neutral) ? IngameInfo.GameOverSign.TimeOver :
-                            (UnitManager.IsSameTeam(WinnerTeam)) ? IngameInfo.GameOverSign.Win_TimeOver : IngameInfo.GameOverSign.Lose_TimeOver;
+                            (UnitManager.IsSameTeam(WinnerTeam)) ? IngameInfo.GameOverSign.Win : IngameInfo.GameOverSign.Lose;
                     this.ingameInfo.ActiveSign(sign);
                 }
                 else

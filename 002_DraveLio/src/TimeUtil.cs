@@ -29,6 +29,14 @@ static public class TimeUtil
         System.TimeSpan t = (dateTime - Epoch);
         return (long)t.TotalSeconds;
     }
+
+    /// <summary>
+    /// Seconds from the current server time to the next day, days turning at 00:00 UTC.
+    /// </summary>
+    public static long GetRemainNextDay()
+    {
+        return 86400L - TimerManager.currServerTime % 86400L;
+    }
     #endregion
     #region Time zone
 

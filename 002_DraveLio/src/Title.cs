@@ -255,7 +255,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 					}
 					else
 					{
-						Debug.LogWarning(Debug.Append("LostConnection() 재연결 - error_type : ").Append(error.errorType).Append(" / error_code : ").Append(error.errorCode).Append(" / retry : ").Append(retryCount), this, LogFilter.PVP);
+						Debug.LogWarning(Debug.Append("LostConnection() 재연결 - error_type : ").Append(error.errorType).Append(" / error_code : ").Append(error.detailType).Append(" / retry : ").Append(retryCount), this, LogFilter.PVP);
 						retryCount = 0;
 						MainSystem.reconnect = null;
 						MainSystem.isCurrentProcessReconnect = false;
@@ -299,9 +299,9 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 				MainSystem.level.SetId(level);
 				MainSystem.level.SetStageId(stageId);
 				
-				// Modes 7 and 8 both map to BattleEnum.No_Leader. Every other value is cast
+				// Modes 7 and 8 both map to BattleEnum.Arcade_TotalWar, the no-leader mode. Every other value is cast
 				// directly to BattleEnum.
-				BattleEnum mode = (MainSystem.reconnect.mode == 7 || MainSystem.reconnect.mode == 8) ? BattleEnum.No_Leader : (BattleEnum)MainSystem.reconnect.mode;
+				BattleEnum mode = (MainSystem.reconnect.mode == 7 || MainSystem.reconnect.mode == 8) ? BattleEnum.Arcade_TotalWar : (BattleEnum)MainSystem.reconnect.mode;
 				MainSystem.level.SetMode(mode);
 				
 				if(mode.IsNoLeader())

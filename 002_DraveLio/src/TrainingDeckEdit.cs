@@ -1424,7 +1424,7 @@ public class TrainingDeckEdit : SceneUIRoot
 
     void OnCardClick(CardItem _card)
     {
-        CardInfoPopup _popup = CardInfoPopup.Show(_card, CardInfoEnum.GARAGE_CARDINFO_TOTAL | (MainSystem.user.IsCardInInventory(_card.CardId) ? CardInfoEnum.PLAYERINFO_CARDINFO_MY : CardInfoEnum.PLAYERINFO_CARDINFO_OTHER));
+        CardInfoPopup _popup = CardInfoPopup.Show(_card, CardInfoEnum.TRAINING | (MainSystem.user.IsCardInInventory(_card.CardId) ? CardInfoEnum.PLAYERINFO_CARDINFO_MY : CardInfoEnum.PLAYERINFO_CARDINFO_OTHER));
         _popup.UpdateStatUI();
         MainSystem.alarm.Card.Clear(_card.CardId);
     }

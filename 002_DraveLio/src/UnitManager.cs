@@ -953,7 +953,7 @@ public static class UnitManager
         // unitId carries the card id in all but its last two decimal digits, so dividing by 100
         // gives the card property key.
         CardProperty property = GameBridge.GetCardProperty(unitId / 100);
-        GameEntityMajorType type = (GameEntityMajorType)property.TYPE;
+        GameEntityMajorType type = (GameEntityMajorType)(int)property.TYPE;
         Vector3 pos = Vector3Extension.FromNav(x, y, z);
         Unit unit = null;
 
@@ -2395,10 +2395,10 @@ public static class UnitManager
                     case (int)AbilityType.AirBorne:
                         ability = new AirBorneAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case (int)AbilityType.Shield:
+                    case (int)AbilityType.CreateShield:
                         ability = new CreateShieldAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case (int)AbilityType.Orbit:
+                    case (int)AbilityType.Oribit:
                         ability = new OribitAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.Teleport:
@@ -2407,7 +2407,7 @@ public static class UnitManager
                     case (int)AbilityType.Fly:
                         ability = new FlyAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case ((int)AbilityType.MindControl):
+                    case ((int)AbilityType.MindConrtrol):
                         ability = new MindControlAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.Freeze:
@@ -2417,28 +2417,28 @@ public static class UnitManager
                         ability = new StealthAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.TargetOff:
-                    case (int)AbilityType.TargetOff_UnSelect:
+                    case (int)AbilityType.TargetOff2:
                         ability = new TargetOffAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.Silence:
                         ability = new SilenceAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case (int)AbilityType.Silence_SilenceMotion:
+                    case (int)AbilityType.Silence2:
                         ability = new SilenceAbility2(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case (int)AbilityType.Teleport_Random:
+                    case (int)AbilityType.TeleportEx:
                         ability = new TeleportExAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.SkillCharge:
                         ability = new SkillChargeAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
-                    case (int)AbilityType.Heal_C_Time:
+                    case (int)AbilityType.DoHeal:
                         ability = new DoHealAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId, Mathf.Max(0.0f, remainSec));
                         break;
-                    case (int)AbilityType.Hack_C_Time:
+                    case (int)AbilityType.DoHack:
                         ability = new DoHackAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId, Mathf.Max(0.0f, remainSec));
                         break;
-                    case (int)AbilityType.FixedParent:
+                    case (int)AbilityType.FixedPosParent:
                         ability = new FixedPosParentAbility(unit.EntityID, casterEntityId, abilityId, abilityGroupId);
                         break;
                     case (int)AbilityType.DamageLinkParent:
@@ -2471,8 +2471,8 @@ public static class UnitManager
                 TargetOffAbility targetOffAbilityToPlayer = null;
                 if (unit.abilityContainer.ContainsKey((int)AbilityType.TargetOff))
                     targetOffAbilityToPlayer = unit.abilityContainer.Get((int)AbilityType.TargetOff) as TargetOffAbility;
-                if (unit.abilityContainer.ContainsKey((int)AbilityType.TargetOff_UnSelect))
-                    targetOffAbilityToPlayer = unit.abilityContainer.Get((int)AbilityType.TargetOff_UnSelect) as TargetOffAbility;
+                if (unit.abilityContainer.ContainsKey((int)AbilityType.TargetOff2))
+                    targetOffAbilityToPlayer = unit.abilityContainer.Get((int)AbilityType.TargetOff2) as TargetOffAbility;
 
                 // 타겟에게 유닛오프 능력이 걸리면, 해당 타겟의 모든 어빌리티 이펙트 숨김
                 if (targetOffAbilityToPlayer != null && targetOffAbilityToPlayer.IsHideUI())
@@ -2525,7 +2525,7 @@ public static class UnitManager
 
             // 리더쉽 종류 분류
             float remainCoolTime = abilityProperty.CONDITION_COOLTIME;            
-            switch ((LeaderShipUIType)abilityProperty.LEADERSHIP_UI_TYPE)
+            switch ((LeaderShipUIType)(int)abilityProperty.LEADERSHIP_UI_TYPE)
             {
                 case LeaderShipUIType.InfiniteBuff:
                     // 일반 이펙트
@@ -2801,7 +2801,7 @@ public static class UnitManager
                     AbilityProperty ability = GameBridge.GetAbility(abilList[i]);
                     if (ability != null)
                     {
-                        switch ((LeaderShipUIType)ability.LEADERSHIP_UI_TYPE)
+                        switch ((LeaderShipUIType)(int)ability.LEADERSHIP_UI_TYPE)
                         {
                             // 리더쉽 이펙트 즉발
                             case LeaderShipUIType.Instant:

@@ -152,7 +152,7 @@ public class UnitPreviewGame : SingleModeGame, BundleManager.IPreparedScene
     {
         // Team id goes in the top byte and unit id in the low 24 bits, e.g. team 1, unit 5 gives
         // 16777221. A unitId of 2^24 or more would spill into the team bits.
-        var _unit = UnitManager.CreateEntityFixed(0, 0, TeamId << 24 | unitId, _position, Vector3.zero, (int)aiMode, 0);
+        UnitManager.CreateEntityFixed(0, 0, TeamId << 24 | unitId, _position, Vector3.zero, (int)aiMode, 0);
     }
 
     /// <summary>

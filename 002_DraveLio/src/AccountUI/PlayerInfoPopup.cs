@@ -323,7 +323,7 @@ namespace AccountUI
 
 		private void OnCardClick(CardItem _item)
 		{
-			CardInfoPopup.Show(_item, (usn != MainSystem.user.Usn) ? (CardInfoEnum.REGALSKILL_TIP_ONLY | CardInfoEnum.LEADERSKILL_TIP_ONLY | CardInfoEnum.PLAYERINFO_CARD) : (CardInfoEnum.REGALSKILL_TIP_ONLY | CardInfoEnum.LEADERSKILL_TIP_ONLY | CardInfoEnum.PLAYERINFO_CARD));
+			CardInfoPopup.Show(_item, (usn != MainSystem.user.Usn) ? CardInfoEnum.PLAYERINFO_CARDINFO_OTHER : CardInfoEnum.PLAYERINFO_CARDINFO_MY);
 		}
 
 		public void OnNicknameChangeBtnClick()

@@ -375,7 +375,7 @@ namespace BettingUI
 		{
 			WWWHelper.DownloadReplay(_ldata.ReplayUrl, _ldata.ReplayKey, _ldata.ReplayIV, delegate(WWWHelper.DownloadReplayResultEnum _code)
 			{
-				if (_code == WWWHelper.DownloadReplayResultEnum.SUCCESS)
+				if (_code == WWWHelper.DownloadReplayResultEnum.Success)
 				{
 					MainSystem.FocusUsn = _ldata.GetFirstUsnOfTeam(data.PickFactionId);
 					Replay.PrepareReplay(_ldata.replay_id, Replay.PlayType.Betting, 0, _ldata.play_utc_time, _ldata.mode);

@@ -226,8 +226,9 @@ namespace CardBookUI
 			ListMap<int, Equipment.Property> foilList = GameBridge.GetEquipmentList(Equipment.SubType.FoilCard);
 			if ( foilList != null )
 			{
-				foreach ( Equipment.Property prop in foilList.GetValueEnumerator() )
+				for ( int i = 0; i < foilList.Count; i++ )
 				{
+					Equipment.Property prop = foilList.GetAt(i);
 					foilIdTable[prop.EQUIP_VALUE] = prop.EQUIP_ID;
 				}
 			}

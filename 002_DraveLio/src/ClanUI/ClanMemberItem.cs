@@ -67,7 +67,7 @@ namespace ClanUI
                     {
                         // Elapsed time is server time minus last access. A value of 0 or less
                         // shows the long-term absence text instead.
-                        lastAccessTime.text = Util.TimeUtil.GetTimeText(TimerManager.currServerTime - info.lastAccessTime);
+                        lastAccessTime.text = TimeUtil.GetTimeText(TimerManager.currServerTime - info.lastAccessTime);
                     }
                     break;
                 case OrderType.Donation:

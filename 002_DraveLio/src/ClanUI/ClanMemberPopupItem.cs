@@ -122,7 +122,7 @@ namespace ClanUI
                     }
                     else
                     {
-                        flowTime.text = Util.TimeUtil.GetTimeText(TimerManager.currServerTime - info.lastAccessTime);
+                        flowTime.text = TimeUtil.GetTimeText(TimerManager.currServerTime - info.lastAccessTime);
                     }
                     break;
                 case OrderType.Donation:

@@ -128,7 +128,7 @@ public static class DraveLioDK
         }
         else
         {
-            Fail("CreateSession", ManagedSdk.Fail(65537, 0, "no session"));
+            Fail("CreateSession", new Result("DRAVELIO_DOMAIN", 65537, "no session"));
         }
     }
 
@@ -142,7 +142,7 @@ public static class DraveLioDK
         {
             if (state == UIViewState.FAILED)
             {
-                Fail("CheckTerms", ManagedSdk.Fail(65538, 0, "terms view failed"));
+                Fail("CheckTerms", new Result("DRAVELIO_DOMAIN", 65538, "terms view failed"));
                 return;
             }
             Raise(OnTermsSucceedEvent);

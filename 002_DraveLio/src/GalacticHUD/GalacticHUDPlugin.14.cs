@@ -107,7 +107,7 @@ namespace GalacticHUD {
    }
    if(p.Id=="Score"){
     Transform scoreGroup=p.Nodes[0].Target,turretLeft=ChildDeep(scoreGroup,"LeftTeamGroup"),turretRight=ChildDeep(scoreGroup,"RightTeamGroup");if(turretLeft==null||turretRight==null){p.SmartStatus="Turret groups not uniquely identified";return;}
-    var left=SmartTurretChildren(turretLeft),right=SmartTurretChildren(turretRight);if(left.Count!=3||right.Count!=3){p.SmartStatus="Need exactly 3 turrets per team (found "+left.Count+"/"+right.Count+")";return;}
+    List<Transform> left=SmartTurretChildren(turretLeft),right=SmartTurretChildren(turretRight);if(left.Count!=3||right.Count!=3){p.SmartStatus="Need exactly 3 turrets per team (found "+left.Count+"/"+right.Count+")";return;}
     // Rows are placed at -4.14+r and 4.14-r row units from the centre, mirroring the two teams.
     // With shield generators, those sit at ±1.14, inside the tower rows.
     float cx=SmartCenterX(p),cy=SmartCenterY(p);float row=0.051954824f*_scoreVerticalSpacing*p.Scale;bool moved=true;

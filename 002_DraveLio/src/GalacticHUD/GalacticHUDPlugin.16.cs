@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 
 namespace GalacticHUD
 {
-    [DefaultExecutionOrder(-32000)]
     public sealed partial class GalacticHUDPlugin : MonoBehaviour
     {
         private void WriteScanReport()

@@ -72,10 +72,10 @@ namespace Mission
         /// </summary>
         public void LoadInitialize(WWWResponse.RefreshInfo.Term_mission_info[] termMissionInfo)
         {
-            if (termMissionInfo != null)
+            ListMap<int, MissionGroupData> groups = GameBridge.GetMissionGroups();
+            ListMap<int, MissionInfoData> infos = GameBridge.GetMissionInfos();
+            if (termMissionInfo != null && groups != null && infos != null)
             {
-                ListMap<int, MissionGroupData> groups = GameBridge.GetMissionGroups();
-                ListMap<int, MissionInfoData> infos = GameBridge.GetMissionInfos();
                 foreach (WWWResponse.RefreshInfo.Term_mission_info group in termMissionInfo)
                 {
                     MissionGroupData groupData;
@@ -112,7 +112,7 @@ namespace Mission
             characterGalleryMissions.Clear();
 
             ListMap<int, MissionGroupData> groups = GameBridge.GetMissionGroups();
-            for (int i = 0; i < groups.Count; i++)
+            for (int i = 0; groups != null && i < groups.Count; i++)
             {
                 MissionWrapper wrapper = new MissionWrapper(groups.GetAt(i));
                 wrappers.Add(wrapper);

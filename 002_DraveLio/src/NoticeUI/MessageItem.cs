@@ -450,8 +450,8 @@ namespace NoticeUI
         // [바로가기] 버튼 클릭
         public void OnShortcutClick()
         {
-            // Only SINGLE_MODE messages that have not expired can open a replay.
-            if (property == null || data.category != (int)MessageCategoryEnum.SINGLE_MODE || (TimerManager.currServerTime > data.expire_time))
+            // Only REPLAY messages that have not expired can open a replay.
+            if (property == null || data.category != (int)MessageCategoryEnum.REPLAY || (TimerManager.currServerTime > data.expire_time))
                 return;
 
             // 컨텐츠 오픈 체크
@@ -481,9 +481,9 @@ namespace NoticeUI
         // [x] 버튼 클릭
         public void OnDeleteClick()
         {
-            // Only unexpired SINGLE_MODE messages can be deleted here, and the server call runs
+            // Only unexpired REPLAY messages can be deleted here, and the server call runs
             // only after the player confirms.
-            if (data.category == (int)MessageCategoryEnum.SINGLE_MODE && TimerManager.currServerTime <= data.expire_time)
+            if (data.category == (int)MessageCategoryEnum.REPLAY && TimerManager.currServerTime <= data.expire_time)
             {
                 MainSystem.ui.main.Popup.CreatePopup (AlertEnum.YES_NO, "INBOX_MSG_DELETE", true, () => 
                 {

@@ -400,7 +400,7 @@ namespace ShopUI
                     {
                         if (MainSystem.user.IsTermActivated(PREMIUM_CARD_CATEGORY.BOOSTER) == true)
                         {
-                            MainSystem.ui.main.Popup.CreatePopup<DisplayBoosterExtendPopup>().UpdateUI();
+                            MainSystem.ui.main.Popup.CreatePopup<DisplayBoosterExtendPopup>().UpdateUI(NMPremium.General_Booster_Token);
                         }
                         else
                         {

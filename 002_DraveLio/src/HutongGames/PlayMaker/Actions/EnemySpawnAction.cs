@@ -141,7 +141,7 @@ namespace HutongGames.PlayMaker.Actions
 
                 // The entity id is the team shifted into bits 24 and up, combined with the full
                 // card code including level.
-                UnitManager.CreateEntityFixed((int)UnitKind.Hero, targetEntityID, ((int)cardTeam << 24) | this.GetCardCode(), createPosition, heading, (int)enableFlag);
+                UnitManager.CreateEntityFixed((int)UnitKind.Hero, targetEntityID, ((int)cardTeam << 24) | this.GetCardCode(), createPosition, heading, (int)enableFlag, MainSystem.usn);
             }
 
             this.Finish();
