@@ -54,16 +54,16 @@ public static class Debug
         Type _appType = AppDomain.CurrentDomain.GetType();
 
         // The field may be declared on a base type of the runtime's AppDomain class, so the search
-        // walks up BaseType; if no type in the chain declares it, BaseType ends up null and the
-        // loop throws.
-        while (_fieldInfo == null)
+        // walks up BaseType; if no type in the chain declares it (as on .NET, where the event
+        // lives in AppContext), the handler is subscribed the plain way below.
+        while (_fieldInfo == null && _appType != null)
         {
             _fieldInfo = _appType.GetField("UnhandledException", _flag);
             if (_fieldInfo == null)
                 _appType = _appType.BaseType;
         }
 
-        MulticastDelegate _delegates = (MulticastDelegate)_fieldInfo.GetValue(AppDomain.CurrentDomain);
+        MulticastDelegate _delegates = _fieldInfo == null ? null : (MulticastDelegate)_fieldInfo.GetValue(AppDomain.CurrentDomain);
 
         // No subscribers yet, so a normal subscription already makes this handler the first one.
         if (_delegates == null)

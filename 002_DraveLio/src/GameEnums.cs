@@ -3,6 +3,7 @@ using System;
 public enum ALARM_CATEGORY
 {
     None = 0,
+    All = 1,
     Deck = 2,
     Reward = 3,
     LadderReward = 4,
@@ -328,10 +329,28 @@ public enum BattleEnum
     Off_Rune = 406,
     Off_Rune_AT = 407,
     Replay = 9999,
+    /// <summary>
+    /// Modes the callers name that have no number of their own in this build; each takes a free
+    /// slot of its group.
+    /// </summary>
+    On_3vs3 = 103,
+    On_4vs4 = 104,
+    On_6vs6 = 105,
+    On_GlobalLeagueVersus = 107,
+    On_ChaosVersus = 108,
+    On_RankedMatch = 109,
+    Arcade_LeaderBattle = 210,
+    Arcade_LeaderBattle_2vs2 = 211,
+    Competition_1vs1 = 501,
+    Competition_2vs2 = 502,
+    TeamArena = 601,
+    RandomTeamArena = 602,
+    DoubleRulesArena = 603,
 }
 
 public enum CONTENTS_STATE
 {
+    Undefined = -1,
     OPEN = 0,
     CLOSE = 1,
     ANDROID_CLOSE = 2,

@@ -514,7 +514,7 @@ public class RuneManagePopup : BasePopup
 
                     return true;
                 }
-                else if (WWWError.IsError(_response, ProtoProvider.ERROR_CODE.MATERIAL_IS_NASTY))
+                else if (WWWError.IsError(_response, WWWError.Lack))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "에러 처리 : 재료 없음.", false, MainSystem.ReturnToTitle);
                     return true;
@@ -560,7 +560,7 @@ public class RuneManagePopup : BasePopup
 
                     return true;
                 }
-                else if (WWWError.IsError(_response, ProtoProvider.ERROR_CODE.MATERIAL_IS_NASTY))
+                else if (WWWError.IsError(_response, WWWError.Lack))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "에러 처리 : 재료 없음.", false, MainSystem.ReturnToTitle);
                     return true;
@@ -646,7 +646,7 @@ public class RuneManagePopup : BasePopup
                                 MainSystem.ui.main.Popup.CreateToastEx(StringTable.Get("RUNE_NOTICE_INVENTORY_EXTEND")).SetEnableRewardIcon(false);
                                 return true;
                             }
-                            else if (WWWError.IsError(_response, ProtoProvider.ERROR_CODE.MAX_EQUIP_INVENTORY_COUNT_IS_INVALID))
+                            else if (WWWError.IsError(_response, WWWError.NotExpendSlot))
                             {
                                 MainSystem.ui.main.Popup.CreateToast("에러 처러 : 더 이상 확장 할 수 없습니다.");
                                 return true;

@@ -7,6 +7,14 @@ using UnityEngine.SceneManagement;
 
 public class Unit : MonoBehaviour
 {
+	/// <summary>
+	/// Values of the property's RangeType; only Far is read.
+	/// </summary>
+	public static class RangeType
+	{
+		public const int Far = 2;
+	}
+
 	public static int physicsLayer = 0;
 
 	private string mName = string.Empty;

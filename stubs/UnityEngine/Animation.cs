@@ -10,8 +10,6 @@ namespace UnityEngine
 {
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend, Additive }
-    public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers }
 
     public class AnimationClip : Object
     {
@@ -32,10 +30,8 @@ namespace UnityEngine
         public float weight { get; set; } = 1f;
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
         public float time { get => playing ? (Time.time - startedAt) * speed : 0f; set => startedAt = Time.time - (speed == 0f ? 0f : value / speed); }
-        public float normalizedTime { get => length > 0f ? time / length : 1f; set => time = value * length; }
         internal bool Running => playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever || speed == 0f || Math.Abs(time) < length);
     }
 
@@ -45,11 +41,8 @@ namespace UnityEngine
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public AnimationCullingType cullingType { get; set; }
-        public bool animatePhysics { get; set; }
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name);
         public bool isPlaying => states.Any(s => s.Running);
-        public int GetClipCount() => states.Count;
         public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -57,7 +50,6 @@ namespace UnityEngine
             states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
         public void RemoveClip(string clipName) => states.RemoveAll(s => s.name == clipName);
-        public void RemoveClip(AnimationClip clip) => states.RemoveAll(s => s.clip == clip);
         public bool IsPlaying(string name) => this[name]?.Running ?? false;
         public bool Play() => clip != null ? Play(clip.name) : states.Count > 0 && Play(states[0].name);
         public bool Play(PlayMode mode) => Play();
@@ -70,10 +62,6 @@ namespace UnityEngine
             s.playing = true; s.startedAt = Time.time;
             return true;
         }
-        public void CrossFade(string animation) => Play(animation);
-        public void CrossFade(string animation, float fadeLength) => Play(animation);
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) => Play(animation, mode);
-        public AnimationState PlayQueued(string animation) => PlayQueued(animation, QueueMode.CompleteOthers);
         public AnimationState PlayQueued(string animation, QueueMode queue) { Play(animation); return this[animation]; }
         public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers) => PlayQueued(animation, queue);
         public void Stop() { foreach (AnimationState s in states) s.playing = false; }
@@ -85,26 +73,20 @@ namespace UnityEngine
         public IEnumerator GetEnumerator() => states.ToList().GetEnumerator();
     }
 
-    public class RuntimeAnimatorController : Object { }
 
     public class Animator : Behaviour
     {
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
         public bool isInitialized => gameObject != null && gameObject.activeInHierarchy;
         public static int StringToHash(string name) { unchecked { int h = (int)2166136261; foreach (char c in name) h = (h ^ c) * 16777619; return h; } }
         public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => parameters[id] = value;
         public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
-        public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0;
         public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
         public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
         public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void ResetTrigger(string name) => parameters.Remove(StringToHash(name));
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
-        public void Rebind() { }
     }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
@@ -117,7 +99,6 @@ namespace UnityEngine
             internal ParticleSystem ps;
             public float duration { get => ps.dur; set => ps.dur = value; }
             public bool loop { get => ps.loop; set => ps.loop = value; }
-            public float simulationSpeed { get => ps.speed; set => ps.speed = value; }
             public MinMaxGradient startColor { get => ps.startColorMain; set => ps.startColorMain = value; }
             public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
             public float startDelayMultiplier { get => ps.startDelay; set => ps.startDelay = value; }
@@ -142,10 +123,7 @@ namespace UnityEngine
         public MainModule main => new MainModule { ps = this };
         public float time => isPlaying ? (Time.time - startedAt) * speed : 0f;
         public bool isPlaying => startedAt >= 0f && (loop || (Time.time - startedAt) * speed < duration);
-        public bool isStopped => !isPlaying;
         public bool isPaused { get; private set; }
-        public bool isEmitting => isPlaying;
-        public int particleCount => 0;
         IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (ParticleSystem p in Tree(withChildren)) { p.startedAt = Time.time; p.isPaused = false; } }
@@ -156,7 +134,6 @@ namespace UnityEngine
         public void Pause(bool withChildren) { foreach (ParticleSystem p in Tree(withChildren)) p.isPaused = true; }
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { }
-        public void Simulate(float t, bool withChildren = true, bool restart = true) { foreach (ParticleSystem p in Tree(withChildren)) p.startedAt = Time.time - t; }
         public void Emit(int count) { }
         public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.isPlaying);

@@ -11,7 +11,6 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Korean = 23, Unknown = 42 }
 
     public static class Application
     {
@@ -37,13 +36,12 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static bool isFocused { get; internal set; } = true;
         public static bool isBatchMode => Array.IndexOf(Environment.GetCommandLineArgs(), "-batchmode") >= 0;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability =>
             System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 
-        public static void Quit() { quitRequested = true; quitting?.Invoke(); }
+        public static void Quit() => quitRequested = true;
+        internal static void RaiseQuitting() => quitting?.Invoke();
         public static void Quit(int exitCode) => Quit();
         // No browser is opened by the stand-in; the request is logged.
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
@@ -51,7 +49,9 @@ namespace UnityEngine
         internal static void RaiseLog(string condition, string stack, LogType type)
         {
             logMessageReceivedThreaded?.Invoke(condition, stack, type);
-            logMessageReceived?.Invoke(condition, stack, type);
+            // Unity raises logMessageReceived on the main thread only.
+            if (PlayerLoopHost.OnMainThread) logMessageReceived?.Invoke(condition, stack, type);
+            else PlayerLoopHost.Post(() => logMessageReceived?.Invoke(condition, stack, type));
         }
     }
 
@@ -63,7 +63,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         internal static float levelLoadTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get; internal set; }
@@ -71,7 +70,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)since.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => since.Elapsed.TotalSeconds;
 
         internal static void Advance(float real)
         {
@@ -113,9 +111,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi => 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToPortrait { get; set; }
@@ -143,7 +139,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
         public int tapCount { get; set; }
@@ -167,7 +162,6 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool touchPressureSupported => false;
         public static bool stylusTouchSupported => false;
-        public static bool touchSupported => false;
         public static DeviceOrientation deviceOrientation => DeviceOrientation.Unknown;
 
         internal static void SetKey(KeyCode key, bool down) { lock (pending) { if (down) pending.Add(key); else pending.Remove(key); } }
@@ -185,8 +179,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => held.Overlaps(held) && !before.IsSupersetOf(held);
 
         static Vector3 lastMouse;
         // Mouse X/Y are the pointer's movement since the last call; the keyboard axes come from the arrows and WASD.
@@ -202,7 +194,6 @@ namespace UnityEngine
                 default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
             }
         }
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
     }
 
     public enum KeyCode
@@ -241,10 +232,8 @@ namespace UnityEngine
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
         public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, Str(message));
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.ToString());
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void LogAssertion(object message) => Write(LogType.Assert, Str(message));

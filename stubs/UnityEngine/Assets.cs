@@ -22,15 +22,12 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public Vector2 texelSize => new Vector2(1f / width, 1f / height);
     }
 
     public class Texture2D : Texture
     {
         internal Color32[] pixels;
         public TextureFormat format { get; private set; }
-        public int mipmapCount => 1;
         public bool isReadable => true;
 
         internal override Object CloneObject() { var t = (Texture2D)base.CloneObject(); t.pixels = (Color32[])pixels.Clone(); return t; }
@@ -41,7 +38,6 @@ namespace UnityEngine
             Reinitialize(width, height, textureFormat, mipChain);
         }
         public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 16).ToArray()); return t; } }
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray()); return t; } }
 
         public bool Reinitialize(int width, int height) => Reinitialize(width, height, format, false);
         public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
@@ -103,16 +99,6 @@ namespace UnityEngine
                     SetPixel(destX + i, destY + j, c);
                 }
         }
-        public byte[] GetRawTextureData()
-        {
-            var b = new byte[pixels.Length * 4];
-            for (int i = 0; i < pixels.Length; i++) { b[i * 4] = pixels[i].r; b[i * 4 + 1] = pixels[i].g; b[i * 4 + 2] = pixels[i].b; b[i * 4 + 3] = pixels[i].a; }
-            return b;
-        }
-        public void LoadRawTextureData(byte[] data)
-        {
-            for (int i = 0; i < pixels.Length && i * 4 + 3 < data.Length; i++) pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
-        }
 
         /// <summary>Decodes PNG or JPG data into the texture (rows bottom-up, as Unity keeps them).</summary>
         public bool LoadImage(byte[] data) => LoadImage(data, false);
@@ -164,7 +150,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public int depth { get; set; }
         public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
@@ -175,7 +160,6 @@ namespace UnityEngine
         public bool IsCreated() => pixels != null;
         public bool Create() => true;
         public void Release() { }
-        public void DiscardContents() { }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default) =>
             new RenderTexture(width, height, depthBuffer, format, readWrite);
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -187,7 +171,6 @@ namespace UnityEngine
         internal static readonly Dictionary<int, object> globals = new Dictionary<int, object>();
         public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; } }
         public static Shader Find(string name) => new Shader { name = name };
-        public bool isSupported => true;
         public int maximumLOD { get; set; } = -1;
         public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
         public static void SetGlobalFloat(int id, float value) => globals[id] = value;
@@ -197,7 +180,6 @@ namespace UnityEngine
         public static void SetGlobalVector(int id, Vector4 value) => globals[id] = value;
         public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
         public static void SetGlobalTexture(int id, Texture value) => globals[id] = value;
-        public static float GetGlobalFloat(string name) => globals.TryGetValue(PropertyToID(name), out object v) && v is float f ? f : 0f;
     }
 
     public class ShaderVariantCollection : Object
@@ -210,21 +192,21 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<int, object> props = new Dictionary<int, object>();
+        readonly Dictionary<int, Vector2> offsets = new Dictionary<int, Vector2>(), scales = new Dictionary<int, Vector2>();
         readonly HashSet<string> keywords = new HashSet<string>();
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             shader = source.shader; name = source.name; renderQueue = source.renderQueue;
             foreach (var p in source.props) props[p.Key] = p.Value;
+            foreach (var p in source.offsets) offsets[p.Key] = p.Value;
+            foreach (var p in source.scales) scales[p.Key] = p.Value;
             keywords.UnionWith(source.keywords);
         }
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
-        public string[] shaderKeywords { get => keywords.ToArray(); set { keywords.Clear(); keywords.UnionWith(value); } }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
         T Get<T>(int id, T fallback) => props.TryGetValue(id, out object v) && v is T t ? t : fallback;
         public bool HasProperty(string name) => props.ContainsKey(Shader.PropertyToID(name));
         public bool HasProperty(int id) => props.ContainsKey(id);
@@ -233,6 +215,7 @@ namespace UnityEngine
         public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
         public float GetFloat(int id) => Get(id, 0f);
         public void SetInt(string name, int value) => SetFloat(name, value);
+        public void SetInt(int id, int value) => SetFloat(id, value);
         public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => props[id] = value;
@@ -246,16 +229,11 @@ namespace UnityEngine
         public void SetTexture(int id, Texture value) => props[id] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
         public Texture GetTexture(int id) => Get<Texture>(id, null);
-        public void SetTextureOffset(string name, Vector2 value) => props[Shader.PropertyToID(name + "_ST.offset")] = value;
-        public Vector2 GetTextureOffset(string name) => Get(Shader.PropertyToID(name + "_ST.offset"), Vector2.zero);
-        public void SetTextureScale(string name, Vector2 value) => props[Shader.PropertyToID(name + "_ST.scale")] = value;
-        public Vector2 GetTextureScale(string name) => Get(Shader.PropertyToID(name + "_ST.scale"), Vector2.one);
-        public void SetMatrix(string name, Matrix4x4 value) => props[Shader.PropertyToID(name)] = value;
-        public void EnableKeyword(string keyword) => keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-        public void CopyPropertiesFromMaterial(Material mat) { foreach (var p in mat.props) props[p.Key] = p.Value; }
-        public bool SetPass(int pass) => true;
+        public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
+        public void SetTextureOffset(int id, Vector2 value) => offsets[id] = value;
+        public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(Shader.PropertyToID(name), out Vector2 v) ? v : Vector2.zero;
+        public void SetTextureScale(string name, Vector2 value) => scales[Shader.PropertyToID(name)] = value;
+        public Vector2 GetTextureScale(string name) => scales.TryGetValue(Shader.PropertyToID(name), out Vector2 v) ? v : Vector2.one;
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -278,17 +256,10 @@ namespace UnityEngine
         public Material material { get; set; }
         public bool dynamic => true;
         public int fontSize { get; set; } = 16;
-        public int lineHeight => (int)(fontSize * 1.15f);
         public string[] fontNames { get; set; } = new string[0];
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size, fontNames = new[] { fontname } };
         public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size) => new Font(fontnames.FirstOrDefault() ?? "") { fontSize = size, fontNames = fontnames };
-        public static string[] GetOSInstalledFontNames() => new string[0];
         public bool HasCharacter(char c) => !char.IsControl(c);
-        public void RequestCharactersInTexture(string characters) { }
-        public void RequestCharactersInTexture(string characters, int size) { }
-        public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
-        public bool GetCharacterInfo(char ch, out CharacterInfo info) => GetCharacterInfo(ch, out info, fontSize, FontStyle.Normal);
-        public bool GetCharacterInfo(char ch, out CharacterInfo info, int size) => GetCharacterInfo(ch, out info, size, FontStyle.Normal);
         public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
         {
             if (size <= 0) size = fontSize;
@@ -321,18 +292,8 @@ namespace UnityEngine
         public int vertexCount => vertices.Length;
         public Bounds bounds { get; set; }
         public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; normals = new Vector3[0]; triangles = new int[0]; }
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) { bounds = default; return; }
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
-        public void RecalculateNormals() { }
-        public void MarkDynamic() { }
     }
 
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
 
     /// <summary>An audio clip: its length and sample data are kept, nothing is heard.</summary>
     public class AudioClip : Object
@@ -342,9 +303,6 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
         public bool SetData(float[] d, int offsetSamples) { Array.Copy(d, 0, data, offsetSamples * channels, Math.Min(d.Length, data.Length - offsetSamples * channels)); return true; }
@@ -369,11 +327,6 @@ namespace UnityEngine
             return new Hash128(a, b);
         }
         static byte Nib(char c) => (byte)(c >= '0' && c <= '9' ? c - '0' : c >= 'a' && c <= 'f' ? c - 'a' + 10 : c >= 'A' && c <= 'F' ? c - 'A' + 10 : 0);
-        public static Hash128 Compute(string data)
-        {
-            byte[] h = System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(data));
-            return new Hash128(BitConverter.ToUInt64(h, 0), BitConverter.ToUInt64(h, 8));
-        }
         public override string ToString()
         {
             var sb = new StringBuilder();

@@ -21,7 +21,6 @@ namespace UnityEngine
         public static Camera current { get; internal set; }
         public static Camera[] allCameras => Live.ToArray();
         public static int allCamerasCount => Live.Count();
-        public static int GetAllCameras(Camera[] cams) { Camera[] l = allCameras; int n = Math.Min(l.Length, cams.Length); Array.Copy(l, cams, n); return n; }
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -36,9 +35,6 @@ namespace UnityEngine
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public bool useOcclusionCulling { get; set; } = true;
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
         public Rect pixelRect
         {
             get { Rect r = rect; float w = targetTexture != null ? targetTexture.width : Screen.width, h = targetTexture != null ? targetTexture.height : Screen.height; return new Rect(r.x * w, r.y * h, r.width * w, r.height * h); }
@@ -48,7 +44,6 @@ namespace UnityEngine
         public int pixelHeight => (int)pixelRect.height;
         float aspectSet = -1f;
         public float aspect { get => aspectSet > 0f ? aspectSet : pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; set => aspectSet = value; }
-        public void ResetAspect() => aspectSet = -1f;
 
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * transform.worldToLocalMatrix;
         Matrix4x4? customProjection;
@@ -59,7 +54,6 @@ namespace UnityEngine
                 : Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane));
             set => customProjection = value;
         }
-        public void ResetProjectionMatrix() => customProjection = null;
         public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -91,12 +85,8 @@ namespace UnityEngine
 
         // Nothing is rendered: the camera's target keeps its pixels.
         public void Render() { }
-        public void RenderWithShader(Shader shader, string replacementTag) { }
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
     }
 
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
 
     public class Renderer : Component
     {
@@ -104,7 +94,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
@@ -127,17 +116,14 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh { get; set; }
         public SkinQuality quality { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
-        public Transform rootBone { get; set; }
     }
     public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
     public class ParticleSystemRenderer : Renderer { }
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[0];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public float widthMultiplier { get; set; } = 1f;
@@ -147,7 +133,6 @@ namespace UnityEngine
         public bool useWorldSpace { get; set; } = true;
         public void SetPosition(int index, Vector3 position) => points[index] = position;
         public Vector3 GetPosition(int index) => points[index];
-        public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
     }
     public class MeshFilter : Component
     {
@@ -161,7 +146,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
@@ -258,12 +242,9 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
-        public RigidbodyConstraints constraints { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void MovePosition(Vector3 position) => transform.position = position;
-        public void MoveRotation(Quaternion rot) => transform.rotation = rot;
-        public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
@@ -272,15 +253,12 @@ namespace UnityEngine
         public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
         public void WakeUp() { }
     }
-    [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity { get; set; }
         public Vector2 linearVelocity { get => velocity; set => velocity = value; }
-        public float angularVelocity { get; set; }
         public float gravityScale { get; set; } = 1f;
-        public bool isKinematic { get; set; }
         public bool simulated { get; set; } = true;
         public void WakeUp() { }
     }
@@ -344,7 +322,6 @@ namespace UnityEngine
         }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) =>
             Candidates(layerMask, q).Where(c => c.bounds.SqrDistance(position) <= radius * radius).ToArray();
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
             RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask, q);
@@ -387,26 +364,20 @@ namespace UnityEngine
         public float spatialBlend { get; set; }
         public bool spatialize { get; set; }
         public int priority { get; set; } = 128;
-        public bool ignoreListenerPause { get; set; }
         public bool ignoreListenerVolume { get; set; }
         public float time { get => isPlaying ? (Time.unscaledTime - startedAt) * pitch : 0f; set => startedAt = Time.unscaledTime - value / Math.Max(pitch, 1e-3f); }
         public bool isPlaying => startedAt >= 0f && clip != null && (loop || (Time.unscaledTime - startedAt) * Math.Abs(pitch) < clip.length);
         public void Play() => startedAt = Time.unscaledTime;
         public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => startedAt = Time.unscaledTime + delay;
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() => startedAt = -1f;
         public void Pause() => startedAt = -1f;
-        public void UnPause() => Play();
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
@@ -415,7 +386,6 @@ namespace UnityEngine
     public static class RectTransformUtility
     {
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : new Vector2(worldPoint.x, worldPoint.y);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             Vector3 p = cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;

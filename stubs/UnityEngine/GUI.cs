@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public static Event current { get; set; }
         public EventType type { get; set; }
-        public EventType rawType { get; internal set; }
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
         public int button { get; set; }
@@ -28,14 +27,10 @@ namespace UnityEngine
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
         public EventModifiers modifiers { get; set; }
-        public string commandName { get; set; }
         public bool shift => (modifiers & EventModifiers.Shift) != 0;
         public bool control => (modifiers & EventModifiers.Control) != 0;
-        public bool alt => (modifiers & EventModifiers.Alt) != 0;
         public bool command => (modifiers & EventModifiers.Command) != 0;
         public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag || type == EventType.ContextClick;
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isScrollWheel => type == EventType.ScrollWheel;
         public void Use() => type = EventType.Used;
         public EventType GetTypeForControl(int controlID) => type;
     }
@@ -167,9 +162,6 @@ namespace UnityEngine
             }
             return lines * lineHeight + padding.vertical;
         }
-        public void CalcMinMaxWidth(GUIContent content, out float minWidth, out float maxWidth) { minWidth = maxWidth = CalcSize(content).x; }
-        public Vector2 GetCursorPixelPosition(Rect position, GUIContent content, int cursorStringIndex) =>
-            new Vector2(position.x + padding.left + TextWidth(Visible(content?.text).Substring(0, Math.Min(cursorStringIndex, Visible(content?.text).Length))), position.y + padding.top);
         public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
         public void Draw(Rect position, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
     }
@@ -192,7 +184,6 @@ namespace UnityEngine
         public GUIStyle[] customStyles { get; set; } = new GUIStyle[0];
         IEnumerable<GUIStyle> All => new[] { box, label, button, toggle, textField, textArea, window, horizontalSlider, horizontalSliderThumb, verticalScrollbar, horizontalScrollbar, scrollView }.Concat(customStyles);
         public GUIStyle FindStyle(string styleName) => All.FirstOrDefault(s => s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase));
-        public GUIStyle GetStyle(string styleName) => FindStyle(styleName) ?? GUIStyle.none;
     }
 
     public static class GUIUtility
@@ -206,14 +197,9 @@ namespace UnityEngine
         public static int GetControlID(FocusType focus, Rect position) => ++nextId;
         public static void RotateAroundPivot(float angle, Vector2 pivotPoint) =>
             GUI.matrix = Matrix4x4.TRS(pivotPoint, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-pivotPoint, Quaternion.identity, Vector3.one) * GUI.matrix;
-        public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) =>
-            GUI.matrix = Matrix4x4.TRS(pivotPoint, Quaternion.identity, new Vector3(scale.x, scale.y, 1)) * Matrix4x4.TRS(-pivotPoint, Quaternion.identity, Vector3.one) * GUI.matrix;
-        public static Vector2 GUIToScreenPoint(Vector2 p) => GUI.matrix.MultiplyPoint3x4(p + GUI.Offset);
         public static Vector2 ScreenToGUIPoint(Vector2 p) => (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(p) - GUI.Offset;
-        public static void ExitGUI() => throw new ExitGUIException();
     }
 
-    public sealed class ExitGUIException : Exception { }
 
     public static class GUI
     {
@@ -301,7 +287,6 @@ namespace UnityEngine
             }
             return text;
         }
-        public static string TextArea(Rect position, string text) => TextField(position, text);
 
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) =>
             HorizontalSlider(position, value, leftValue, rightValue, skin.horizontalSlider, skin.horizontalSliderThumb);
@@ -342,9 +327,6 @@ namespace UnityEngine
         public static void EndScrollView(bool handleScrollWheel) => EndGroup();
         public static void DragWindow() { }
         public static void DragWindow(Rect position) { }
-        public static void FocusControl(string name) { }
-        public static void SetNextControlName(string name) { }
-        public static string GetNameOfFocusedControl() => "";
     }
 
     public sealed class GUILayoutOption { internal float value; internal int kind; }

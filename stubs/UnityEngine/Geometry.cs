@@ -22,26 +22,11 @@ namespace UnityEngine
         public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
         public static Color grey => gray;
         public static Color clear => new Color(0, 0, 0, 0);
-        public float this[int i]
-        {
-            get => i switch { 0 => r, 1 => g, 2 => b, 3 => a, _ => throw new IndexOutOfRangeException() };
-            set { switch (i) { case 0: r = value; break; case 1: g = value; break; case 2: b = value; break; case 3: a = value; break; default: throw new IndexOutOfRangeException(); } }
-        }
         public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
         public float maxColorComponent => Math.Max(Math.Max(r, g), b);
         public Color linear => new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a);
-        public Color gamma => new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a);
         public static Color Lerp(Color x, Color y, float t) => LerpUnclamped(x, y, Mathf.Clamp01(t));
         public static Color LerpUnclamped(Color x, Color y, float t) => new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        public static void RGBToHSV(Color c, out float H, out float S, out float V)
-        {
-            float max = c.maxColorComponent, min = Math.Min(Math.Min(c.r, c.g), c.b), d = max - min;
-            V = max; S = max > 0f ? d / max : 0f;
-            if (d <= 0f) { H = 0f; return; }
-            float h = max == c.r ? (c.g - c.b) / d : max == c.g ? 2f + (c.b - c.r) / d : 4f + (c.r - c.g) / d;
-            h /= 6f; if (h < 0f) h += 1f;
-            H = h;
-        }
         public static Color HSVToRGB(float H, float S, float V) => HSVToRGB(H, S, V, true);
         public static Color HSVToRGB(float H, float S, float V, bool hdr)
         {
@@ -116,7 +101,9 @@ namespace UnityEngine
         public bool Equals(Rect o) => mx == o.mx && my == o.my && mw == o.mw && mh == o.mh;
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(mx, my, mw, mh);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", mx, my, mw, mh);
+        public override string ToString() => ToString("F2");
+        public string ToString(string format) => string.Format(CultureInfo.InvariantCulture, "(x:{0}, y:{1}, width:{2}, height:{3})",
+            mx.ToString(format, CultureInfo.InvariantCulture), my.ToString(format, CultureInfo.InvariantCulture), mw.ToString(format, CultureInfo.InvariantCulture), mh.ToString(format, CultureInfo.InvariantCulture));
     }
 
     public struct Bounds : IEquatable<Bounds>
@@ -159,7 +146,8 @@ namespace UnityEngine
         public bool Equals(Bounds o) => c.Equals(o.c) && e.Equals(o.e);
         public override bool Equals(object o) => o is Bounds b && Equals(b);
         public override int GetHashCode() => HashCode.Combine(c, e);
-        public override string ToString() => "Center: " + c + ", Extents: " + e;
+        public override string ToString() => ToString("F2");
+        public string ToString(string format) => "Center: " + c.ToString(format) + ", Extents: " + e.ToString(format);
     }
 
     public struct Ray
@@ -178,7 +166,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
         public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-        public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(normal, p) + distance;
         public bool Raycast(Ray ray, out float enter)
         {
             float vd = Vector3.Dot(ray.direction, normal), nd = -Vector3.Dot(ray.origin, normal) - distance;
@@ -198,7 +185,6 @@ namespace UnityEngine
         // game first asks for them, since the project settings that name them are not here.
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] : "";
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -212,7 +198,6 @@ namespace UnityEngine
                 return i;
             }
         }
-        public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     public struct Keyframe
@@ -236,13 +221,9 @@ namespace UnityEngine
         public AnimationCurve() { }
         public Keyframe[] keys { get => list.ToArray(); set { list.Clear(); if (value != null) list.AddRange(value); list.Sort((a, b) => a.time.CompareTo(b.time)); } }
         public int length => list.Count;
-        public Keyframe this[int index] => list[index];
         public WrapMode preWrapMode { get; set; }
         public WrapMode postWrapMode { get; set; }
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
         public int AddKey(Keyframe key) { int i = list.FindIndex(k => k.time > key.time); if (i < 0) i = list.Count; list.Insert(i, key); return i; }
-        public void MoveKey(int index, Keyframe key) { list.RemoveAt(index); AddKey(key); }
-        public void RemoveKey(int index) => list.RemoveAt(index);
         public float Evaluate(float time)
         {
             if (list.Count == 0) return 0f;
@@ -268,6 +249,5 @@ namespace UnityEngine
         }
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
             new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) => Linear(timeStart, value, timeEnd, value);
     }
 }

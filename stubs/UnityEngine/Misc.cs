@@ -13,9 +13,7 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireMesh(Mesh mesh, Vector3 position = default, Quaternion rotation = default, Vector3 scale = default) { }
     }
 
@@ -67,7 +65,6 @@ namespace UnityEngine
         public static float fogEndDistance { get; set; } = 300f;
         public static Color ambientLight { get; set; } = Color.black;
         public static Rendering.AmbientMode ambientMode { get; set; }
-        public static Material skybox { get; set; }
     }
 
     public enum LightmapsMode { NonDirectional = 0, CombinedDirectional = 1 }
@@ -76,7 +73,6 @@ namespace UnityEngine
     {
         public Texture2D lightmapColor { get; set; }
         public Texture2D lightmapDir { get; set; }
-        public Texture2D shadowMask { get; set; }
     }
 
     public sealed class LightProbes : Object { public int count => 0; }
@@ -118,8 +114,6 @@ namespace UnityEngine
         public T Get<T>(string fieldName) => default;
         public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => default;
-        public void SetStatic<T>(string fieldName, T val) { }
-        public IntPtr GetRawObject() => IntPtr.Zero;
         public virtual void Dispose() { }
     }
 

@@ -18,7 +18,6 @@ namespace UnityEngine
         readonly string boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
         public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, "file.dat", "application/octet-stream");
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => fields.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
         bool Multipart => fields.Any(f => f.file != null);
         public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = Multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" };
@@ -74,7 +73,6 @@ namespace UnityEngine.Networking
     {
         readonly string path;
         public DownloadHandlerFile(string path) { this.path = path; }
-        public bool removeFileOnAbort { get; set; }
         internal override void Receive(byte[] body) { Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))); File.WriteAllBytes(path, body); isDone = true; }
         public override byte[] data => null;
         public override string text => null;
@@ -84,7 +82,6 @@ namespace UnityEngine.Networking
         public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
         public Texture2D texture { get { var t = new Texture2D(2, 2); return received != null && t.LoadImage(received) ? t : null; } }
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
     }
 
     public class UploadHandler : IDisposable
@@ -130,26 +127,17 @@ namespace UnityEngine.Networking
         public UploadHandler uploadHandler { get; set; }
         public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool chunkedTransfer { get; set; }
         public bool useHttpContinue { get; set; } = true;
         public int redirectLimit { get; set; } = 32;
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
         public bool isDone => operation != null && operation.isDone;
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public bool isModifiable => operation == null;
-        public float downloadProgress => isDone ? 1f : 0f;
-        public float uploadProgress => isDone ? 1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.received?.LongLength ?? 0);
-        public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.payload?.LongLength ?? 0) : 0;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
         public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
         public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
             var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
@@ -172,9 +160,6 @@ namespace UnityEngine.Networking
         public static string UnEscapeURL(string s) => WWW.UnEscapeURL(s);
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string v) ? v : null;
-        public string GetResponseHeader(string name) => responseHeaders?.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

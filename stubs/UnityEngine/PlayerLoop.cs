@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class PlayerLoopHost
     {
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -23,6 +23,10 @@ namespace UnityEngine
         static readonly Queue<Event> guiEvents = new Queue<Event>();
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         static double lastTick;
+        static readonly int mainThreadId;
+        // The thread that first touches the driver (the start's) is the main thread.
+        static PlayerLoopHost() { mainThreadId = Environment.CurrentManagedThreadId; }
+        internal static bool OnMainThread => Environment.CurrentManagedThreadId == mainThreadId;
         static bool orderDirty;
 
         class Invocation { public MonoBehaviour target; public string method; public float at, repeat; }
@@ -42,12 +46,14 @@ namespace UnityEngine
         }
 
         /// <summary>Runs the static [RuntimeInitializeOnLoadMethod] methods of the assembly that are
-        /// registered for this load type (a bare attribute counts as AfterSceneLoad).</summary>
+        /// registered for this load type (a bare attribute counts as AfterSceneLoad). Unity's order is
+        /// SubsystemRegistration, AfterAssembliesLoaded, BeforeSplashScreen, BeforeSceneLoad, then the
+        /// first scene (LoadFirstScene), then AfterSceneLoad.</summary>
         public static void RunHooks(Assembly assembly, RuntimeInitializeLoadType loadType)
         {
             Type[] types;
             try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-            foreach (Type t in types)
+            foreach (Type t in types.Where(t => !t.ContainsGenericParameters))
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
@@ -106,10 +112,12 @@ namespace UnityEngine
         /// <summary>True once the game called Application.Quit.</summary>
         public static bool QuitRequested => Application.quitRequested;
 
-        /// <summary>Sends OnApplicationQuit, destroys every object and saves PlayerPrefs.</summary>
+        /// <summary>Sends OnApplicationQuit, raises Application.quitting, destroys every object and
+        /// saves PlayerPrefs.</summary>
         public static void Shutdown()
         {
-            CallAll("OnApplicationQuit");
+            foreach (MonoBehaviour mb in behaviours.ToArray()) CallMessage(mb, "OnApplicationQuit");
+            Application.RaiseQuitting();
             foreach (GameObject go in GameObject.all.ToArray()) if (go.transform.parent == null) DestroyNow(go);
             PlayerPrefs.Save();
         }
@@ -149,24 +157,30 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        internal static MethodInfo Message(Type t, string name)
+        // The instance method of this name taking this many parameters, in the class or a base class.
+        internal static MethodInfo Message(Type t, string name, int parameters)
         {
             lock (methods)
             {
-                if (methods.TryGetValue((t, name), out MethodInfo m)) return m;
+                if (methods.TryGetValue((t, name, parameters), out MethodInfo m)) return m;
                 for (Type x = t; x != null && x != typeof(MonoBehaviour) && m == null; x = x.BaseType)
                     m = x.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(mi => mi.Name == name && mi.GetParameters().Length <= 1 && !mi.IsGenericMethod);
-                return methods[(t, name)] = m;
+                        .FirstOrDefault(mi => mi.Name == name && mi.GetParameters().Length == parameters && !mi.IsGenericMethod);
+                return methods[(t, name, parameters)] = m;
             }
         }
 
-        internal static MethodInfo FindMethod(Type t, string name, object arg) => Message(t, name);
+        // With an argument, a method taking one is preferred; one taking none ignores the argument.
+        internal static MethodInfo FindMethod(Type t, string name, bool withArg) =>
+            withArg ? Message(t, name, 1) ?? Message(t, name, 0) : Message(t, name, 0);
 
-        internal static bool CallMessage(object target, string name, object arg = null)
+        internal static bool CallMessage(object target, string name) => Call(target, FindMethod(target.GetType(), name, false), null);
+        internal static bool CallMessage(object target, string name, object arg) => Call(target, FindMethod(target.GetType(), name, true), arg);
+
+        static bool Call(object target, MethodInfo m, object arg)
         {
-            MethodInfo m = Message(target.GetType(), name);
             if (m == null) return false;
+            string name = m.Name;
             object[] args = m.GetParameters().Length == 0 ? null : new[] { arg };
             object r = null;
             Guard(() => r = m.Invoke(target, args));
@@ -174,7 +188,7 @@ namespace UnityEngine
             return true;
         }
 
-        internal static bool CallByName(MonoBehaviour mb, string name, object arg) => CallMessage(mb, name, arg);
+        internal static bool CallByName(MonoBehaviour mb, string name, object arg) => arg == null ? CallMessage(mb, name) || CallMessage(mb, name, null) : CallMessage(mb, name, arg);
 
         static void Guard(Action a)
         {
@@ -189,7 +203,7 @@ namespace UnityEngine
         {
             if (orderDirty) { var sorted = behaviours.OrderBy(Order).ToList(); behaviours.Clear(); behaviours.AddRange(sorted); orderDirty = false; }
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.live && mb.started && !mb.destroyed && Message(mb.GetType(), name) != null) CallMessage(mb, name);
+                if (mb.live && mb.started && !mb.destroyed && Message(mb.GetType(), name, 0) != null) CallMessage(mb, name);
         }
 
         // ---- activation ----
@@ -342,7 +356,7 @@ namespace UnityEngine
 
         static void RunGui()
         {
-            var list = behaviours.Where(mb => mb.started && Message(mb.GetType(), "OnGUI") != null).ToArray();
+            var list = behaviours.Where(mb => mb.started && Message(mb.GetType(), "OnGUI", 0) != null).ToArray();
             var events = new List<Event> { new Event { type = EventType.Layout } };
             while (guiEvents.Count > 0) events.Add(guiEvents.Dequeue());
             events.Add(new Event { type = EventType.Repaint });

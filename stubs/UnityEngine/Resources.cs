@@ -63,12 +63,6 @@ namespace UnityEngine
             r.Complete();
             return r;
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).Distinct().ToArray();
-        }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
         public static Object[] FindObjectsOfTypeAll(Type type)
         {
@@ -76,7 +70,6 @@ namespace UnityEngine
             lock (cache) list.AddRange(cache.Values.Where(o => Object.Alive(o) && type.IsInstanceOfType(o)));
             return list.ToArray();
         }
-        public static void UnloadAsset(Object assetToUnload) { lock (cache) foreach (var k in cache.Where(p => p.Value == (object)assetToUnload).Select(p => p.Key).ToList()) cache.Remove(k); }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
@@ -97,16 +90,12 @@ namespace UnityEngine
         }
         public static AssetBundle LoadFromMemory(byte[] binary) { Debug.LogError("Unable to read header from archive in memory"); return null; }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { var r = new AssetBundleCreateRequest { bundle = LoadFromFile(path) }; r.Complete(); return r; }
-        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary) { var r = new AssetBundleCreateRequest { bundle = LoadFromMemory(binary) }; r.Complete(); return r; }
         public T LoadAsset<T>(string name) where T : Object => null;
         public Object LoadAsset(string name, Type type) => null;
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { var r = new AssetBundleRequest(); r.Complete(); return r; }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest(); r.Complete(); return r; }
-        public string[] GetAllAssetNames() => new string[0];
-        public string[] GetAllScenePaths() => new string[0];
         public bool Contains(string name) => false;
         public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -117,14 +106,11 @@ namespace UnityEngine
 
     public class AssetBundleRequest : ResourceRequest
     {
-        public Object[] allAssets => asset != null ? new[] { asset } : new Object[0];
     }
 
     public class AssetBundleManifest : Object
     {
-        public string[] GetAllAssetBundles() => new string[0];
         public string[] GetAllDependencies(string assetBundleName) => new string[0];
-        public string[] GetDirectDependencies(string assetBundleName) => new string[0];
         public Hash128 GetAssetBundleHash(string assetBundleName) => default;
     }
 
@@ -163,7 +149,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-        public static void DeleteAll() { lock (gate) Values.Clear(); }
         public static void Save()
         {
             lock (gate)

@@ -17,9 +17,7 @@ namespace UnityEngine.SceneManagement
         SceneManager.Info I => SceneManager.Get(handle);
         public string name => I?.name;
         public string path => I?.path;
-        public int buildIndex => I?.buildIndex ?? -1;
         public bool isLoaded => I != null && I.loaded;
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => I != null;
         public GameObject[] GetRootGameObjects()
         {
@@ -53,7 +51,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount => scenes.Count;
-        public static int sceneCountInBuildSettings => 0;
         public static Scene GetActiveScene() => new Scene(active);
         public static bool SetActiveScene(Scene scene)
         {
@@ -64,15 +61,7 @@ namespace UnityEngine.SceneManagement
             return true;
         }
         public static Scene GetSceneAt(int index) => new Scene(scenes[index].handle);
-        public static Scene GetSceneByName(string name) => new Scene(scenes.FirstOrDefault(s => s.name == name || s.path == name)?.handle ?? 0);
         public static Scene GetSceneByPath(string scenePath) => new Scene(scenes.FirstOrDefault(s => s.path == scenePath)?.handle ?? 0);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(scenes.FirstOrDefault(s => s.buildIndex == buildIndex)?.handle ?? 0);
-        public static Scene CreateScene(string sceneName)
-        {
-            Scene s = OpenScene(sceneName);
-            sceneLoaded?.Invoke(s, LoadSceneMode.Additive);
-            return s;
-        }
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");
@@ -85,7 +74,12 @@ namespace UnityEngine.SceneManagement
         {
             var info = new Info { path = pathOrName, name = Path.GetFileNameWithoutExtension(pathOrName), buildIndex = buildIndex, loaded = true, handle = nextHandle++ };
             scenes.Add(info);
-            if (active == 0) active = info.handle;
+            if (active == 0)
+            {
+                // Objects made before any scene existed (by start hooks) land in the first one.
+                active = info.handle;
+                foreach (GameObject g in GameObject.all) if (g.ownScene.handle == 0) g.ownScene = new Scene(info.handle);
+            }
             return new Scene(info.handle);
         }
 

@@ -1,13 +1,14 @@
 namespace NoticeUI
 {
 	/// <summary>
-	/// REPLAY is 11 and no member is 13; DAILY_SUPPLY_DAILY ends at 20.
+	/// REPLAY is 11 and CRAFT 13; DAILY_SUPPLY_DAILY ends at 20.
 	/// </summary>
 	public enum MessageCategoryEnum
 	{
 		CUSTOM = 10,
 		REPLAY,
 		LADDER_RANKING_REWARD,
+		CRAFT,
 		DAILY_SUPPLY = 14,
 		PICK_WINNER,
 		PACKAGE,

@@ -234,7 +234,7 @@ namespace NoticeUI
 				for (int i = 0; i < rewardStampTweener.Length; ++i)
 				{
 					rewardStampTweener[i].tweenFactor = 1.0f;
-					rewardStampTweener[i].Play(forward: true);
+					rewardStampTweener[i].Play(isForward: true);
 				}
 			}
 
@@ -490,7 +490,7 @@ namespace NoticeUI
 					// the factor to 1 so a notice that was already claimed shows the finished
 					// stamp.
 					rewardStampTweener[i].tweenFactor = 0.0f;
-					rewardStampTweener[i].Play(forward: true);
+					rewardStampTweener[i].Play(isForward: true);
 				}
 
 				if (MainSystem.ui.current is DeckEdit)
@@ -518,7 +518,7 @@ namespace NoticeUI
 				for (int i = 0; i < rewardStampTweener.Length; ++i)
 				{
 					rewardStampTweener[i].tweenFactor = 0.0f;
-					rewardStampTweener[i].Play(forward: true);
+					rewardStampTweener[i].Play(isForward: true);
 				}
 
 				OnBadgeChangeEvent?.Invoke();

@@ -120,6 +120,12 @@ public class BetterList<T> : IEnumerable<T>
 		buffer[size++] = item;
 	}
 
+	public bool Contains(T item)
+	{
+		for (int i = 0; i < size; ++i) if (EqualityComparer<T>.Default.Equals(buffer[i], item)) return true;
+		return false;
+	}
+
 	public bool Remove(T item)
 	{
 		for (int i = 0; i < size; ++i) if (EqualityComparer<T>.Default.Equals(buffer[i], item)) { RemoveAt(i); return true; }
