@@ -35,7 +35,7 @@ namespace UnityEngine
         internal bool Running => playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever || speed == 0f || Math.Abs(time) < length);
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         readonly List<AnimationState> states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
@@ -50,9 +50,7 @@ namespace UnityEngine
             states.Add(new AnimationState { clip = clip, name = newName, wrapMode = clip.wrapMode != WrapMode.Default ? clip.wrapMode : wrapMode });
         }
         public void RemoveClip(string clipName) => states.RemoveAll(s => s.name == clipName);
-        public bool IsPlaying(string name) => this[name]?.Running ?? false;
         public bool Play() => clip != null ? Play(clip.name) : states.Count > 0 && Play(states[0].name);
-        public bool Play(PlayMode mode) => Play();
         public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
         public bool Play(string animation, PlayMode mode)
         {
@@ -65,12 +63,7 @@ namespace UnityEngine
         public AnimationState PlayQueued(string animation, QueueMode queue) { Play(animation); return this[animation]; }
         public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers) => PlayQueued(animation, queue);
         public void Stop() { foreach (AnimationState s in states) s.playing = false; }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.playing = false; }
-        public void Rewind() { foreach (AnimationState s in states) s.startedAt = Time.time; }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.startedAt = Time.time; }
         public void Sample() { }
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { AnimationState s = this[animation]; if (s != null) { s.weight = targetWeight; if (!s.playing) { s.playing = true; s.startedAt = Time.time; } } }
-        public IEnumerator GetEnumerator() => states.ToList().GetEnumerator();
     }
 
 
@@ -80,16 +73,8 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool isInitialized => gameObject != null && gameObject.activeInHierarchy;
         public static int StringToHash(string name) { unchecked { int h = (int)2166136261; foreach (char c in name) h = (h ^ c) * 16777619; return h; } }
-        public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => parameters[id] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b;
-        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f;
         public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
-
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
     public class ParticleSystem : Component
     {
@@ -99,10 +84,8 @@ namespace UnityEngine
             internal ParticleSystem ps;
             public float duration { get => ps.dur; set => ps.dur = value; }
             public bool loop { get => ps.loop; set => ps.loop = value; }
-            public MinMaxGradient startColor { get => ps.startColorMain; set => ps.startColorMain = value; }
             public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
             public float startDelayMultiplier { get => ps.startDelay; set => ps.startDelay = value; }
-            public bool playOnAwake { get => ps.playOnAwake; set => ps.playOnAwake = value; }
         }
         public struct MinMaxGradient
         {
@@ -121,7 +104,6 @@ namespace UnityEngine
         public float startRotation { get; set; }
         public float startSize { get; set; } = 1f;
         public MainModule main => new MainModule { ps = this };
-        public float time => isPlaying ? (Time.time - startedAt) * speed : 0f;
         public bool isPlaying => startedAt >= 0f && (loop || (Time.time - startedAt) * speed < duration);
         public bool isPaused { get; private set; }
         IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -129,13 +111,10 @@ namespace UnityEngine
         public void Play(bool withChildren) { foreach (ParticleSystem p in Tree(withChildren)) { p.startedAt = Time.time; p.isPaused = false; } }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren) { foreach (ParticleSystem p in Tree(withChildren)) p.startedAt = -1f; }
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop(withChildren);
         public void Pause() => Pause(true);
         public void Pause(bool withChildren) { foreach (ParticleSystem p in Tree(withChildren)) p.isPaused = true; }
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { }
-        public void Emit(int count) { }
-        public bool IsAlive() => IsAlive(true);
         public bool IsAlive(bool withChildren) => Tree(withChildren).Any(p => p.isPlaying);
     }
 }

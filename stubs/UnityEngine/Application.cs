@@ -122,7 +122,6 @@ namespace UnityEngine
         public static Rect safeArea => new Rect(0, 0, width, height);
         public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo { width = currentResolution.width, height = currentResolution.height, name = "Display 1" };
         public static Vector2Int mainWindowPosition { get; private set; }
-        public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
         public static void SetResolution(int width, int height, FullScreenMode mode) { SetSize(width, height); fullScreenMode = mode; }
         public static AsyncOperation MoveMainWindowTo(in DisplayInfo display, Vector2Int position)
         {
@@ -140,13 +139,11 @@ namespace UnityEngine
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
         public float pressure { get; set; }
         public float maximumPossiblePressure { get; set; }
         public TouchType type { get; set; }
-        public float radius { get; set; }
     }
 
     /// <summary>Keys and buttons held now and in the previous frame (set through PlayerLoopHost);
@@ -174,8 +171,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
-        public static bool GetKey(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKey(k);
-        public static bool GetKeyDown(string name) => Enum.TryParse(name, true, out KeyCode k) && GetKeyDown(k);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
@@ -229,7 +224,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(LogType.Log, Str(message));
         public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message));
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, Str(message));
@@ -244,13 +238,10 @@ namespace UnityEngine
         public static void Assert(bool condition, Object context) => Assert(condition);
         public static void Assert(bool condition, object message) { if (!condition) LogAssertion(message); }
         public static void Assert(bool condition, string message) { if (!condition) LogAssertion(message); }
-        public static void Assert(bool condition, object message, Object context) => Assert(condition, message);
         public static void Break() { }
         public static void DebugBreak() { }
         public static void ClearDeveloperConsole() { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
     }
 
@@ -298,9 +289,7 @@ namespace UnityEngine
         public static int antiAliasing { get; set; }
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
         public static SkinWeights skinWeights { get; set; } = SkinWeights.FourBones;
-        public static string[] names => new[] { "Low", "Medium", "High" };
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = index;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
     }
 }

@@ -38,16 +38,12 @@ namespace UnityEngine
             Reinitialize(width, height, textureFormat, mipChain);
         }
         public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); t.SetPixels32(Enumerable.Repeat(new Color32(255, 255, 255, 255), 16).ToArray()); return t; } }
-
-        public bool Reinitialize(int width, int height) => Reinitialize(width, height, format, false);
         public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
         {
             base.width = width; base.height = height; this.format = format;
             pixels = new Color32[width * height];
             return true;
         }
-        public bool Resize(int width, int height) => Reinitialize(width, height);
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) => Reinitialize(width, height, format, hasMipMap);
 
         public Color GetPixel(int x, int y)
         {
@@ -65,26 +61,11 @@ namespace UnityEngine
         }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
         public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) r[j * blockWidth + i] = pixels[(y + j) * width + x + i];
-            return r;
-        }
         public void SetPixels(Color[] colors) { for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i]; }
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
-        }
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
         public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
-        }
         // Nothing is uploaded: the pixels held are what the texture shows.
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         // Nothing is rendered, so the render target is blank: the block reads as transparent black.
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
@@ -136,8 +117,6 @@ namespace UnityEngine
     public static class ImageConversion
     {
         public static bool LoadImage(Texture2D tex, byte[] data) => tex.LoadImage(data);
-        public static bool LoadImage(Texture2D tex, byte[] data, bool markNonReadable) => tex.LoadImage(data, markNonReadable);
-        public static byte[] EncodeToPNG(Texture2D tex) => tex.EncodeToPNG();
     }
 
     public class Cubemap : Texture { }
@@ -157,7 +136,6 @@ namespace UnityEngine
             base.width = width; base.height = height; this.depth = depth; this.format = format;
             pixels = new Color32[width * height];
         }
-        public bool IsCreated() => pixels != null;
         public bool Create() => true;
         public void Release() { }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default) =>
@@ -173,13 +151,9 @@ namespace UnityEngine
         public static Shader Find(string name) => new Shader { name = name };
         public int maximumLOD { get; set; } = -1;
         public static void SetGlobalFloat(string name, float value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalFloat(int id, float value) => globals[id] = value;
         public static void SetGlobalColor(string name, Color value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalColor(int id, Color value) => globals[id] = value;
         public static void SetGlobalVector(string name, Vector4 value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalVector(int id, Vector4 value) => globals[id] = value;
         public static void SetGlobalTexture(string name, Texture value) => globals[PropertyToID(name)] = value;
-        public static void SetGlobalTexture(int id, Texture value) => globals[id] = value;
     }
 
     public class ShaderVariantCollection : Object
@@ -214,9 +188,7 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => props[id] = value;
         public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
         public float GetFloat(int id) => Get(id, 0f);
-        public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetInt(int id, int value) => SetFloat(id, value);
-        public int GetInt(string name) => (int)GetFloat(name);
         public void SetColor(string name, Color value) => props[Shader.PropertyToID(name)] = value;
         public void SetColor(int id, Color value) => props[id] = value;
         public Color GetColor(string name) => Get(Shader.PropertyToID(name), Color.white);
@@ -224,7 +196,6 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => props[Shader.PropertyToID(name)] = value;
         public void SetVector(int id, Vector4 value) => props[id] = value;
         public Vector4 GetVector(string name) => Get(Shader.PropertyToID(name), Vector4.zero);
-        public Vector4 GetVector(int id) => Get(id, Vector4.zero);
         public void SetTexture(string name, Texture value) => props[Shader.PropertyToID(name)] = value;
         public void SetTexture(int id, Texture value) => props[id] = value;
         public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
@@ -253,8 +224,6 @@ namespace UnityEngine
     {
         public Font() { }
         public Font(string name) { this.name = name; }
-        public Material material { get; set; }
-        public bool dynamic => true;
         public int fontSize { get; set; } = 16;
         public string[] fontNames { get; set; } = new string[0];
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size, fontNames = new[] { fontname } };
@@ -277,7 +246,6 @@ namespace UnityEngine
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => Encoding.UTF8.GetString(data);
         public byte[] bytes => data;
-        public long dataSize => data.LongLength;
         public override string ToString() => text;
     }
 
@@ -289,9 +257,6 @@ namespace UnityEngine
         public Color32[] colors32 { get; set; } = new Color32[0];
         public Vector3[] normals { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
-        public int vertexCount => vertices.Length;
-        public Bounds bounds { get; set; }
-        public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; colors32 = new Color32[0]; normals = new Vector3[0]; triangles = new int[0]; }
     }
 
 
@@ -303,10 +268,6 @@ namespace UnityEngine
         public int channels { get; private set; } = 1;
         public int frequency { get; private set; } = 44100;
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
-        public bool SetData(float[] d, int offsetSamples) { Array.Copy(d, 0, data, offsetSamples * channels, Math.Min(d.Length, data.Length - offsetSamples * channels)); return true; }
-        public bool GetData(float[] d, int offsetSamples) { Array.Copy(data, offsetSamples * channels, d, 0, Math.Min(d.Length, data.Length - offsetSamples * channels)); return true; }
     }
 
     public struct Hash128 : IEquatable<Hash128>
@@ -314,18 +275,6 @@ namespace UnityEngine
         ulong a, b;
         public Hash128(ulong u64_0, ulong u64_1) { a = u64_0; b = u64_1; }
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { a = u32_0 | (ulong)u32_1 << 32; b = u32_2 | (ulong)u32_3 << 32; }
-        public bool isValid => a != 0 || b != 0;
-        public static Hash128 Parse(string hashString)
-        {
-            string s = (hashString ?? "").PadRight(32, '0');
-            ulong a = 0, b = 0;
-            for (int i = 0; i < 16; i++)
-            {
-                ulong x = (ulong)(Nib(s[i * 2]) << 4 | Nib(s[i * 2 + 1]));
-                if (i < 8) a |= x << (i * 8); else b |= x << ((i - 8) * 8);
-            }
-            return new Hash128(a, b);
-        }
         static byte Nib(char c) => (byte)(c >= '0' && c <= '9' ? c - '0' : c >= 'a' && c <= 'f' ? c - 'a' + 10 : c >= 'A' && c <= 'F' ? c - 'A' + 10 : 0);
         public override string ToString()
         {
@@ -333,8 +282,6 @@ namespace UnityEngine
             foreach (ulong v in new[] { a, b }) for (int i = 0; i < 8; i++) { byte x = (byte)(v >> (i * 8)); sb.Append("0123456789abcdef"[x >> 4]).Append("0123456789abcdef"[x & 15]); }
             return sb.ToString();
         }
-        public static bool operator ==(Hash128 x, Hash128 y) => x.Equals(y);
-        public static bool operator !=(Hash128 x, Hash128 y) => !x.Equals(y);
         public bool Equals(Hash128 o) => a == o.a && b == o.b;
         public override bool Equals(object o) => o is Hash128 h && Equals(h);
         public override int GetHashCode() => HashCode.Combine(a, b);

@@ -18,7 +18,6 @@ namespace UnityEngine
         static IEnumerable<Camera> Live => cameras.Where(c => Alive(c) && c.isActiveAndEnabled);
 
         public static Camera main => Live.FirstOrDefault(c => c.CompareTag("MainCamera"));
-        public static Camera current { get; internal set; }
         public static Camera[] allCameras => Live.ToArray();
         public static int allCamerasCount => Live.Count();
 
@@ -92,7 +91,6 @@ namespace UnityEngine
     {
         Material[] mats = new Material[0];
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
@@ -116,10 +114,8 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer
     {
-        public SkinQuality quality { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
     }
-    public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
     public class ParticleSystemRenderer : Renderer { }
     public class LineRenderer : Renderer
     {
@@ -132,7 +128,6 @@ namespace UnityEngine
         public Color endColor { get; set; } = Color.white;
         public bool useWorldSpace { get; set; } = true;
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
     }
     public class MeshFilter : Component
     {
@@ -144,15 +139,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default;
-            if (!enabled || !bounds.IntersectRay(ray, out float d) || d > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = this };
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
@@ -192,9 +179,7 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public Vector3 center { get; set; }
         public Vector3 velocity { get; private set; }
-        public bool isGrounded { get; private set; }
         // No physics world: the move is applied as asked.
         public CollisionFlags Move(Vector3 motion)
         {
@@ -202,7 +187,6 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
     }
     [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -230,27 +214,13 @@ namespace UnityEngine
         }
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 linearVelocity { get => velocity; set => velocity = value; }
-        public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
-        public float drag { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
         public bool detectCollisions { get; set; } = true;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 position) => transform.position = position;
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            if (isKinematic) return;
-            velocity += mode switch { ForceMode.Impulse => force / mass, ForceMode.VelocityChange => force, ForceMode.Acceleration => force * Time.fixedDeltaTime, _ => force / mass * Time.fixedDeltaTime };
-        }
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
         public void WakeUp() { }
     }
 
@@ -272,7 +242,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     /// <summary>Queries over the colliders' bounds; there is no physics simulation.</summary>
@@ -328,9 +297,6 @@ namespace UnityEngine
             hitInfo = hits.FirstOrDefault();
             return hits.Length > 0;
         }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, q);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out _, maxDistance, layerMask);
     }
 
     public enum LightType { Spot, Directional, Point, Area }
@@ -340,9 +306,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public LightShadows shadows { get; set; }
     }
-    public enum LightShadows { None, Hard, Soft }
 
     public class AudioListener : Behaviour
     {
@@ -359,26 +323,21 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
         public bool spatialize { get; set; }
         public int priority { get; set; } = 128;
         public bool ignoreListenerVolume { get; set; }
-        public float time { get => isPlaying ? (Time.unscaledTime - startedAt) * pitch : 0f; set => startedAt = Time.unscaledTime - value / Math.Max(pitch, 1e-3f); }
         public bool isPlaying => startedAt >= 0f && clip != null && (loop || (Time.unscaledTime - startedAt) * Math.Abs(pitch) < clip.length);
         public void Play() => startedAt = Time.unscaledTime;
         public void Play(ulong delay) => Play();
-        public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() => startedAt = -1f;
-        public void Pause() => startedAt = -1f;
     }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
-        public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1f;
     }
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -386,11 +345,6 @@ namespace UnityEngine
     public static class RectTransformUtility
     {
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : new Vector2(worldPoint.x, worldPoint.y);
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
-        {
-            Vector3 p = cam != null ? cam.ScreenToWorldPoint(screenPoint) : (Vector3)screenPoint;
-            return rect.rect.Contains((Vector2)rect.InverseTransformPoint(p));
-        }
     }
 }
 

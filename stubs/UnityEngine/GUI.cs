@@ -14,7 +14,6 @@ namespace UnityEngine
         DragUpdated = 9, DragPerform = 10, DragExited = 15, Ignore = 11, Used = 12, ValidateCommand = 13, ExecuteCommand = 14,
         ContextClick = 16, MouseEnterWindow = 20, MouseLeaveWindow = 21, TouchDown = 30, TouchUp = 31, TouchMove = 32, TouchEnter = 33, TouchLeave = 34, TouchStationary = 35
     }
-    [Flags] public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64 }
 
     public sealed class Event
     {
@@ -26,10 +25,6 @@ namespace UnityEngine
         public int clickCount { get; set; } = 1;
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
-        public EventModifiers modifiers { get; set; }
-        public bool shift => (modifiers & EventModifiers.Shift) != 0;
-        public bool control => (modifiers & EventModifiers.Control) != 0;
-        public bool command => (modifiers & EventModifiers.Command) != 0;
         public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag || type == EventType.ContextClick;
         public void Use() => type = EventType.Used;
         public EventType GetTypeForControl(int controlID) => type;
@@ -45,8 +40,6 @@ namespace UnityEngine
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
         public int vertical => top + bottom;
-        public Rect Add(Rect r) => new Rect(r.x - left, r.y - top, r.width + horizontal, r.height + vertical);
-        public Rect Remove(Rect r) => new Rect(r.x + left, r.y + top, r.width - horizontal, r.height - vertical);
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -94,7 +87,6 @@ namespace UnityEngine
         static GUIStyleState Copy(GUIStyleState s) => new GUIStyleState { background = s.background, textColor = s.textColor, scaledBackgrounds = s.scaledBackgrounds };
         static RectOffset Copy(RectOffset o) => new RectOffset(o.left, o.right, o.top, o.bottom);
         public static GUIStyle none => new GUIStyle();
-        public static implicit operator GUIStyle(string str) => GUI.skin.FindStyle(str) ?? new GUIStyle();
 
         public string name { get; set; } = "";
         public Font font { get; set; }
@@ -162,8 +154,6 @@ namespace UnityEngine
             }
             return lines * lineHeight + padding.vertical;
         }
-        public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
-        public void Draw(Rect position, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) { }
     }
 
     public sealed class GUISkin : ScriptableObject
@@ -183,7 +173,6 @@ namespace UnityEngine
         public GUIStyle scrollView { get; set; } = new GUIStyle { name = "scrollview" };
         public GUIStyle[] customStyles { get; set; } = new GUIStyle[0];
         IEnumerable<GUIStyle> All => new[] { box, label, button, toggle, textField, textArea, window, horizontalSlider, horizontalSliderThumb, verticalScrollbar, horizontalScrollbar, scrollView }.Concat(customStyles);
-        public GUIStyle FindStyle(string styleName) => All.FirstOrDefault(s => s != null && string.Equals(s.name, styleName, StringComparison.OrdinalIgnoreCase));
     }
 
     public static class GUIUtility
@@ -193,7 +182,6 @@ namespace UnityEngine
         public static int keyboardControl { get; set; }
         public static string systemCopyBuffer { get; set; } = "";
         public static int GetControlID(FocusType focus) => ++nextId;
-        public static int GetControlID(int hint, FocusType focus) => ++nextId;
         public static int GetControlID(FocusType focus, Rect position) => ++nextId;
         public static void RotateAroundPivot(float angle, Vector2 pivotPoint) =>
             GUI.matrix = Matrix4x4.TRS(pivotPoint, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-pivotPoint, Quaternion.identity, Vector3.one) * GUI.matrix;
@@ -239,38 +227,21 @@ namespace UnityEngine
             }
             return false;
         }
-
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Label(Rect position, GUIContent content) { }
         public static void Label(Rect position, GUIContent content, GUIStyle style) { }
-        public static void Label(Rect position, Texture image) { }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, GUIContent content) { }
         public static void Box(Rect position, GUIContent content, GUIStyle style) { }
-        public static void Box(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image) { }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
-        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords, bool alphaBlend) { }
         public static bool Button(Rect position, string text) => Click(position);
         public static bool Button(Rect position, string text, GUIStyle style) => Click(position);
-        public static bool Button(Rect position, GUIContent content) => Click(position);
         public static bool Button(Rect position, GUIContent content, GUIStyle style) => Click(position);
-        public static bool Button(Rect position, Texture image) => Click(position);
-        public static bool Button(Rect position, Texture image, GUIStyle style) => Click(position);
         public static bool Toggle(Rect position, bool value, string text) => Click(position) ? !value : value;
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) => Click(position) ? !value : value;
-        public static bool Toggle(Rect position, bool value, GUIContent content) => Click(position) ? !value : value;
-        public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) => Click(position) ? !value : value;
-        public static bool Toggle(Rect position, bool value, Texture image) => Click(position) ? !value : value;
-
-        public static string TextField(Rect position, string text) => TextField(position, text, -1, skin.textField);
         public static string TextField(Rect position, string text, int maxLength) => TextField(position, text, maxLength, skin.textField);
-        public static string TextField(Rect position, string text, GUIStyle style) => TextField(position, text, -1, style);
         // Focus comes from a press inside; while focused, typed characters are added and Backspace removes one.
         public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
         {
@@ -309,8 +280,6 @@ namespace UnityEngine
         }
 
         public static void BeginGroup(Rect position) => groups.Push(Offset + position.position);
-        public static void BeginGroup(Rect position, GUIStyle style) => BeginGroup(position);
-        public static void BeginGroup(Rect position, GUIContent content, GUIStyle style) => BeginGroup(position);
         public static void EndGroup() { if (groups.Count > 0) groups.Pop(); }
         public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect)
         {
@@ -322,10 +291,7 @@ namespace UnityEngine
             groups.Push(Offset + position.position - scrollPosition);
             return scrollPosition;
         }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) => BeginScrollView(position, scrollPosition, viewRect);
-        public static void EndScrollView() => EndGroup();
         public static void EndScrollView(bool handleScrollWheel) => EndGroup();
-        public static void DragWindow() { }
         public static void DragWindow(Rect position) { }
     }
 
@@ -344,10 +310,5 @@ namespace UnityEngine
             y += size.y + 4f;
             return r;
         }
-        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Button(Next(GUI.skin.button, new GUIContent(text), options), text);
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Button(Next(style, new GUIContent(text), options), text, style);
-        public static void Label(string text, params GUILayoutOption[] options) => Next(GUI.skin.label, new GUIContent(text), options);
-        public static GUILayoutOption Width(float width) => new GUILayoutOption { value = width, kind = 0 };
-        public static GUILayoutOption Height(float height) => new GUILayoutOption { value = height, kind = 1 };
     }
 }

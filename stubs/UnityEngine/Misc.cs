@@ -37,7 +37,6 @@ namespace UnityEngine
             if (src != null && dest != null && dest.pixels.Length == src.Length) Array.Copy(src, dest.pixels, src.Length);
         }
         public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest);
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) => Blit(source, dest);
     }
 
     public static class ScreenCapture
@@ -75,7 +74,7 @@ namespace UnityEngine
         public Texture2D lightmapDir { get; set; }
     }
 
-    public sealed class LightProbes : Object { public int count => 0; }
+    public sealed class LightProbes : Object { }
 
     public static class LightmapSettings
     {
@@ -87,7 +86,6 @@ namespace UnityEngine
     public static class StaticBatchingUtility
     {
         public static void Combine(GameObject staticBatchRoot) { }
-        public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
     }
 
     public class UnityException : Exception
@@ -111,8 +109,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) => default;
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) => default;
-        public T Get<T>(string fieldName) => default;
-        public void Set<T>(string fieldName, T val) { }
         public T GetStatic<T>(string fieldName) => default;
         public virtual void Dispose() { }
     }

@@ -17,8 +17,6 @@ namespace UnityEngine
         readonly List<(string name, byte[] data, string file, string mime)> fields = new List<(string, byte[], string, string)>();
         readonly string boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N").Substring(0, 16);
         public void AddField(string fieldName, string value) => fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) => fields.Add((fieldName, contents, fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
         bool Multipart => fields.Any(f => f.file != null);
         public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = Multipart ? "multipart/form-data; boundary=\"" + boundary + "\"" : "application/x-www-form-urlencoded" };
         public byte[] data
@@ -50,9 +48,7 @@ namespace UnityEngine
     public class WWW
     {
         public static string EscapeURL(string s) => WWWTranscoder.URLEncode(s);
-        public static string EscapeURL(string s, Encoding e) => HttpUtility.UrlEncode(s ?? "", e);
         public static string UnEscapeURL(string s) => WWWTranscoder.URLDecode(s);
-        public static string UnEscapeURL(string s, Encoding e) => HttpUtility.UrlDecode(s ?? "", e);
     }
 }
 
@@ -64,7 +60,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; internal set; }
         public virtual byte[] data => received;
         public virtual string text => received == null ? null : Encoding.UTF8.GetString(received);
-        public string error { get; internal set; }
         public void Dispose() { }
         internal virtual void Receive(byte[] body) { received = body; isDone = true; }
     }
@@ -77,17 +72,10 @@ namespace UnityEngine.Networking
         public override byte[] data => null;
         public override string text => null;
     }
-    public sealed class DownloadHandlerTexture : DownloadHandler
-    {
-        public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
-        public Texture2D texture { get { var t = new Texture2D(2, 2); return received != null && t.LoadImage(received) ? t : null; } }
-    }
 
     public class UploadHandler : IDisposable
     {
         internal byte[] payload;
-        public byte[] data => payload;
         public string contentType { get; set; }
         public void Dispose() { }
     }
@@ -120,7 +108,6 @@ namespace UnityEngine.Networking
         { this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.ToString(); }
         public string method { get; set; } = kHttpVerbGET;
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
@@ -132,32 +119,15 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
-        public bool isDone => operation != null && operation.isDone;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
             var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(formData.data));
             r.uploadHandler.contentType = formData.headers["Content-Type"];
             return r;
         }
-        public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-        {
-            var form = new WWWForm();
-            foreach (var kv in formFields) form.AddField(kv.Key, kv.Value);
-            return Post(uri, form);
-        }
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.uploadHandler.contentType = contentType;
-            return r;
-        }
         public static string EscapeURL(string s) => WWW.EscapeURL(s);
-        public static string UnEscapeURL(string s) => WWW.UnEscapeURL(s);
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
 
@@ -169,8 +139,6 @@ namespace UnityEngine.Networking
             Task.Run(Run);
             return operation;
         }
-        [Obsolete("Use SendWebRequest")]
-        public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
         async Task Run()
         {

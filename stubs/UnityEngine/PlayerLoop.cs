@@ -487,7 +487,6 @@ namespace UnityEngine
         Action<AsyncOperation> onDone;
         public bool isDone => finished;
         public virtual float progress => finished ? 1f : 0f;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {

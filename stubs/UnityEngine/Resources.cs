@@ -43,7 +43,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             string key = systemTypeInstance.FullName + ":" + path;
@@ -56,7 +55,6 @@ namespace UnityEngine
             }
         }
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
         public static ResourceRequest LoadAsync(string path, Type type)
         {
             var r = new ResourceRequest { loaded = Load(path, type) };
@@ -91,10 +89,7 @@ namespace UnityEngine
         public static AssetBundle LoadFromMemory(byte[] binary) { Debug.LogError("Unable to read header from archive in memory"); return null; }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path) { var r = new AssetBundleCreateRequest { bundle = LoadFromFile(path) }; r.Complete(); return r; }
         public T LoadAsset<T>(string name) where T : Object => null;
-        public Object LoadAsset(string name, Type type) => null;
         public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { var r = new AssetBundleRequest(); r.Complete(); return r; }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { var r = new AssetBundleRequest(); r.Complete(); return r; }
-        public bool Contains(string name) => false;
         public void Unload(bool unloadAllLoadedObjects) => destroyed = true;
     }
 

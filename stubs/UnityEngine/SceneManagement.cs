@@ -24,7 +24,6 @@ namespace UnityEngine.SceneManagement
             int h = handle;
             return GameObject.all.Where(g => g.transform.parent == null && g.ownScene.handle == h && !g.destroyed).ToArray();
         }
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene o) => handle == o.handle;
@@ -133,16 +132,10 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) => Load(sceneName, -1, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Load(sceneName, -1, mode);
         public static void LoadScene(int sceneBuildIndex) => Load("Scene" + sceneBuildIndex, sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Load("Scene" + sceneBuildIndex, sceneBuildIndex, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Load(sceneName, -1, LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Load(sceneName, -1, mode);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Load("Scene" + sceneBuildIndex, sceneBuildIndex, mode);
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadLater(scenes.FirstOrDefault(s => s.path == sceneName || s.name == sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadLater(scenes.FirstOrDefault(s => s.buildIndex == sceneBuildIndex));
         public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadLater(scenes.FirstOrDefault(s => s.handle == scene.handle));
         [Obsolete("Use UnloadSceneAsync")]
         public static bool UnloadScene(Scene scene) { Info i = scenes.FirstOrDefault(s => s.handle == scene.handle); if (i == null) return false; Unload(i); return true; }
-        [Obsolete("Use UnloadSceneAsync")]
-        public static bool UnloadScene(string sceneName) { Info i = scenes.FirstOrDefault(s => s.path == sceneName || s.name == sceneName); if (i == null) return false; Unload(i); return true; }
     }
 }
