@@ -2,7 +2,6 @@
 // no pose or particle is computed; states keep their time, speed and weight and advance on the
 // player loop's clock, so "is playing" ends when a clip's length has passed.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -66,7 +65,6 @@ namespace UnityEngine
         public void Sample() { }
     }
 
-
     public class Animator : Behaviour
     {
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
@@ -87,20 +85,13 @@ namespace UnityEngine
             public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
             public float startDelayMultiplier { get => ps.startDelay; set => ps.startDelay = value; }
         }
-        public struct MinMaxGradient
-        {
-            public Color color { get; set; }
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
-        }
         internal float dur = 5f, speed = 1f;
         public float duration => dur;
         public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;
-        internal MinMaxGradient startColorMain = new MinMaxGradient(Color.white);
         internal float startDelay;
         public int maxParticles { get; set; } = 1000;
-        public Color startColor { get => startColorMain.color; set => startColorMain = value; }
+        public Color startColor { get; set; } = Color.white;
         public float startRotation { get; set; }
         public float startSize { get; set; } = 1f;
         public MainModule main => new MainModule { ps = this };

@@ -167,7 +167,6 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> props = new Dictionary<int, object>();
         readonly Dictionary<int, Vector2> offsets = new Dictionary<int, Vector2>(), scales = new Dictionary<int, Vector2>();
-        readonly HashSet<string> keywords = new HashSet<string>();
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
@@ -175,7 +174,6 @@ namespace UnityEngine
             foreach (var p in source.props) props[p.Key] = p.Value;
             foreach (var p in source.offsets) offsets[p.Key] = p.Value;
             foreach (var p in source.scales) scales[p.Key] = p.Value;
-            keywords.UnionWith(source.keywords);
         }
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
@@ -259,15 +257,10 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
     }
 
-
-    /// <summary>An audio clip: its length and sample data are kept, nothing is heard.</summary>
+    /// <summary>An audio clip. The stand-in decodes no audio, so no clip holds samples: its length is 0.</summary>
     public class AudioClip : Object
     {
-        float[] data = new float[0];
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
+        public float length => 0f;
     }
 
     public struct Hash128 : IEquatable<Hash128>
@@ -275,7 +268,6 @@ namespace UnityEngine
         ulong a, b;
         public Hash128(ulong u64_0, ulong u64_1) { a = u64_0; b = u64_1; }
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3) { a = u32_0 | (ulong)u32_1 << 32; b = u32_2 | (ulong)u32_3 << 32; }
-        static byte Nib(char c) => (byte)(c >= '0' && c <= '9' ? c - '0' : c >= 'a' && c <= 'f' ? c - 'a' + 10 : c >= 'A' && c <= 'F' ? c - 'A' + 10 : 0);
         public override string ToString()
         {
             var sb = new StringBuilder();

@@ -86,7 +86,6 @@ namespace UnityEngine
         public void Render() { }
     }
 
-
     public class Renderer : Component
     {
         Material[] mats = new Material[0];

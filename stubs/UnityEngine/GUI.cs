@@ -1,4 +1,4 @@
-// Stands in for Unity's immediate-mode GUI (GUI, GUILayout, GUIUtility, GUIStyle, GUIContent,
+// Stands in for Unity's immediate-mode GUI (GUI, GUIUtility, GUIStyle, GUIContent,
 // GUISkin, Event). Nothing is drawn; controls answer the current Event as Unity's do: a button
 // is clicked by a mouse press and release inside its rect (after GUI.matrix and groups), a text
 // field takes typed characters while it has keyboard focus, a slider follows the pointer.
@@ -172,7 +172,6 @@ namespace UnityEngine
         public GUIStyle horizontalScrollbar { get; set; } = new GUIStyle { name = "horizontalscrollbar" };
         public GUIStyle scrollView { get; set; } = new GUIStyle { name = "scrollview" };
         public GUIStyle[] customStyles { get; set; } = new GUIStyle[0];
-        IEnumerable<GUIStyle> All => new[] { box, label, button, toggle, textField, textArea, window, horizontalSlider, horizontalSliderThumb, verticalScrollbar, horizontalScrollbar, scrollView }.Concat(customStyles);
     }
 
     public static class GUIUtility
@@ -187,7 +186,6 @@ namespace UnityEngine
             GUI.matrix = Matrix4x4.TRS(pivotPoint, Quaternion.Euler(0, 0, angle), Vector3.one) * Matrix4x4.TRS(-pivotPoint, Quaternion.identity, Vector3.one) * GUI.matrix;
         public static Vector2 ScreenToGUIPoint(Vector2 p) => (Vector2)GUI.matrix.inverse.MultiplyPoint3x4(p) - GUI.Offset;
     }
-
 
     public static class GUI
     {
@@ -207,7 +205,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             GUIUtility.nextId = 0; groups.Clear(); matrix = Matrix4x4.identity; color = Color.white;
-            backgroundColor = Color.white; contentColor = Color.white; enabled = true; changed = false; GUILayout.Reset();
+            backgroundColor = Color.white; contentColor = Color.white; enabled = true; changed = false;
         }
 
         static Event E => Event.current ?? new Event { type = EventType.Ignore };
@@ -293,22 +291,5 @@ namespace UnityEngine
         }
         public static void EndScrollView(bool handleScrollWheel) => EndGroup();
         public static void DragWindow(Rect position) { }
-    }
-
-    public sealed class GUILayoutOption { internal float value; internal int kind; }
-
-    /// <summary>Controls stacked top to bottom from the top-left corner, one row each.</summary>
-    public static class GUILayout
-    {
-        static float y;
-        internal static void Reset() => y = 0f;
-        static Rect Next(GUIStyle style, GUIContent content, GUILayoutOption[] options)
-        {
-            Vector2 size = style.CalcSize(content);
-            foreach (GUILayoutOption o in options ?? new GUILayoutOption[0]) if (o.kind == 0) size.x = o.value; else size.y = o.value;
-            var r = new Rect(0, y, size.x, size.y);
-            y += size.y + 4f;
-            return r;
-        }
     }
 }

@@ -14,6 +14,7 @@ namespace UnityEngine
 {
     public static class JsonUtility
     {
+        // References to engine objects are written as {"instanceID":N}, as Unity writes them.
         const BindingFlags Inst = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         static IEnumerable<FieldInfo> Fields(Type t)
@@ -33,7 +34,8 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
             Type e = Element(t);
             if (e != null) return Element(e) == null && Serializable(e);
-            if (typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
+            if (typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
             return t.IsDefined(typeof(SerializableAttribute)) || t.Namespace == "UnityEngine" && t.IsValueType;
         }
 
@@ -63,6 +65,7 @@ namespace UnityEngine
             if (t == typeof(float)) { w.WriteRawValue(((float)v).ToString("R", CultureInfo.InvariantCulture)); return; }
             if (t == typeof(double)) { w.WriteRawValue(((double)v).ToString("R", CultureInfo.InvariantCulture)); return; }
             if (t.IsPrimitive || t == typeof(decimal)) { w.WriteRawValue(Convert.ToString(v, CultureInfo.InvariantCulture)); return; }
+            if (typeof(Object).IsAssignableFrom(t)) { w.WriteStartObject(); w.WriteNumber("instanceID", v is Object o && o ? o.GetInstanceID() : 0); w.WriteEndObject(); return; }
             Type e = Element(t);
             if (e != null)
             {
@@ -118,6 +121,9 @@ namespace UnityEngine
                     var list = (IList)Activator.CreateInstance(t);
                     foreach (object x in items) list.Add(x);
                     return list;
+                case JsonValueKind.Object when typeof(Object).IsAssignableFrom(t):
+                    Object found = v.TryGetProperty("instanceID", out JsonElement idEl) && idEl.TryGetInt32(out int id) && id != 0 ? Object.FindById(id) : null;
+                    return t.IsInstanceOfType(found) ? found : null;
                 case JsonValueKind.Object:
                     if (t.IsPrimitive || t == typeof(string) || t.IsEnum || Element(t) != null) return current;
                     return Fill(v, current ?? Activator.CreateInstance(t, true));

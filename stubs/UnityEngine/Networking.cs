@@ -97,7 +97,6 @@ namespace UnityEngine.Networking
 
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
-        Dictionary<string, string> responseHeaders;
         CancellationTokenSource cancel;
         UnityWebRequestAsyncOperation operation;
 
@@ -155,7 +154,6 @@ namespace UnityEngine.Networking
                 using HttpResponseMessage resp = await client.SendAsync(msg, cancel.Token);
                 byte[] body = await resp.Content.ReadAsByteArrayAsync(cancel.Token);
                 responseCode = (long)resp.StatusCode;
-                responseHeaders = resp.Headers.Concat(resp.Content.Headers).GroupBy(h => h.Key).ToDictionary(g => g.Key, g => string.Join(", ", g.SelectMany(x => x.Value)));
                 downloadHandler?.Receive(body);
                 if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase; }
                 else result = Result.Success;

@@ -13,9 +13,23 @@ namespace UnityEngine
     public class Object
     {
         static int lastId;
+        static readonly Dictionary<int, WeakReference<Object>> byId = new Dictionary<int, WeakReference<Object>>();
         internal int id = --lastId;
         internal bool destroyed;
         string objName;
+
+        public Object() => Track(this);
+        // Instance ids lead back to their objects (JsonUtility writes references as ids).
+        static void Track(Object o)
+        {
+            lock (byId)
+            {
+                if ((byId.Count & 4095) == 4095)
+                    foreach (var dead in byId.Where(p => !p.Value.TryGetTarget(out _)).Select(p => p.Key).ToList()) byId.Remove(dead);
+                byId[o.id] = new WeakReference<Object>(o);
+            }
+        }
+        internal static Object FindById(int id) { lock (byId) return byId.TryGetValue(id, out var w) && w.TryGetTarget(out Object o) ? o : null; }
 
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => objName ?? "";
@@ -54,6 +68,7 @@ namespace UnityEngine
         {
             Object o = IsScript ? (Object)Activator.CreateInstance(GetType(), true) : (Object)MemberwiseClone();
             o.id = --lastId; o.destroyed = false; o.objName = objName; o.hideFlags = hideFlags;
+            Track(o);
             return o;
         }
 

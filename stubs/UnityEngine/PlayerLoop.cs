@@ -69,7 +69,7 @@ namespace UnityEngine
             Scene s = SceneManager.OpenScene(path);
             SceneManager.SetActiveScene(s);
             populate?.Invoke();
-            SceneManager.RaiseLoaded(s, LoadSceneMode.Single);
+            Guard(() => SceneManager.RaiseLoaded(s, LoadSceneMode.Single));
             return s;
         }
 
@@ -276,7 +276,7 @@ namespace UnityEngine
                 go.destroyed = true;
                 GameObject.all.Remove(go);
             }
-            else if (obj is Transform t) DestroyNow(t.gameObject);
+            else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
             else if (obj is Component c) { DestroyComponent(c); c.gameObject?.components.Remove(c); }
             else { obj.destroyed = true; if (obj is ScriptableObject) CallMessage(obj, "OnDestroy"); obj.OnDestroyed(); }
         }

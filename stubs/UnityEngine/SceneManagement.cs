@@ -93,9 +93,8 @@ namespace UnityEngine.SceneManagement
                     foreach (Info old in scenes.ToArray()) Unload(old);
                 Scene s = OpenScene(pathOrName, buildIndex);
                 if (mode == LoadSceneMode.Single) SetActiveScene(s);
-                Time.levelLoadTime = Time.time;
-                sceneLoaded?.Invoke(s, mode);
-                op.Complete();
+                try { sceneLoaded?.Invoke(s, mode); }
+                finally { op.Complete(); }
             });
             return op;
         }
@@ -115,7 +114,7 @@ namespace UnityEngine.SceneManagement
         {
             if (info == null) return null;
             var op = new AsyncOperation();
-            pending.Add(() => { Unload(info); op.Complete(); });
+            pending.Add(() => { try { Unload(info); } finally { op.Complete(); } });
             return op;
         }
 
@@ -125,7 +124,11 @@ namespace UnityEngine.SceneManagement
             {
                 Action[] work = pending.ToArray();
                 pending.Clear();
-                foreach (Action a in work) a();
+                foreach (Action a in work)
+                {
+                    try { a(); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
             }
         }
 
