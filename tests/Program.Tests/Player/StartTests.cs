@@ -19,13 +19,14 @@ public class StartTests {
         Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
         Application.logMessageReceived += onLog;
         try {
+            int firstFrame = Time.frameCount;
             Assert.True(global::Player.Program.Start(new[] { "-frames", "20", "-persistentDataPath", persistent }));
             global::Player.Program.Play();
             Assert.Empty(exceptions);
 
             // Hooks before the scene: the cache marker, the PC graphics settings; after it: the PC controls.
             Assert.Equal(SWFA.Port.PortCacheMigration.CacheFormat, File.ReadAllText(Path.Combine(persistent, "swfa64_cache.txt")).Trim());
-            Assert.True(File.Exists(SWFA.Port.PcControls.PcGraphics.SettingsPath));
+            Assert.NotNull(SWFA.Port.PcControls.PcGraphics.Instance);
             Assert.NotNull(SWFA.Port.PcControls.PcControlsDriver.Instance);
             // The engine wiring hands the engine the battle library from Resources.
             Assert.NotEmpty(SwfaEngine.ManagedAiHelper.LibraryProvider());
@@ -37,7 +38,7 @@ public class StartTests {
             Assert.NotNull(MainSystem.ui.main);
             Assert.NotNull(MainSystem.ui.camera);
             Assert.True(SceneManager.GetSceneByPath(SceneEnum.Logo).IsValid());
-            Assert.Equal(20, Time.frameCount);
+            Assert.Equal(firstFrame + 20, Time.frameCount);
         }
         finally {
             global::Player.Program.Stop();
