@@ -5,8 +5,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Static entry point for replay playback: owns the single loader and packet buffer and turns each
-/// recorded packet back into game state.
+/// Static entry point for replay playback and recording: owns the single loader, recorder and packet
+/// buffer and turns each recorded packet back into game state.
 /// </summary>
 public class ReplaySystem
 {
@@ -38,6 +38,7 @@ public class ReplaySystem
 	{
 		packetData = new IngamePacketData();
 		loader = new ReplayDataLoader(packetData);
+		recorder = new ReplayDataRecorder_V7();
 	}
 
 	/// <summary>
