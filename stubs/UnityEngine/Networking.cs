@@ -158,7 +158,7 @@ namespace UnityEngine.Networking
                 if (responseCode >= 400) { result = Result.ProtocolError; error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase; }
                 else result = Result.Success;
             }
-            catch (OperationCanceledException) { result = Result.ConnectionError; error = aborted ? "Request aborted" : "Request timeout"; }
+            catch (OperationCanceledException) { result = Result.ConnectionError; error = aborted ? "Request aborted" : "Request timed out"; }
             catch (Exception e) { result = Result.ConnectionError; error = e is HttpRequestException h && h.InnerException != null ? h.InnerException.Message : e.Message; }
             operation.CompleteFromWorker();
         }
