@@ -22,7 +22,7 @@ namespace SWFA.Port
         {
             // The small tolerance lets sizes that round to 4:3, like 1366 x 1024, still count as
             // 4:3.
-            return width > 0f && height > 0f && width / height <= MinLayoutAspect + 0.0001f;
+            return width > 0f && height > 0f && width / height <= MinLayoutAspect + 0.001f;
         }
 
         // Returns manualHeight unchanged at 4:3 and wider.
