@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using DraveLio;
+using Program.Tests.Clients;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests.Core {
+// The scenes' UI roots as the game registers them (SceneUIRoot's Awake and OnDestroy) under the main UI that Main
+// set, and looked up as the game looks them up (MainSystem.ui.current, Get<T>).
+[Collection("Game")]
+public class UITests : IClassFixture<StartedGame> {
+    sealed class MenuRoot : SceneUIRoot { }
+    sealed class BattleRoot : SceneUIRoot { }
+
+    [Fact]
+    public void SceneRootsRegisterOnAwakeTheLastIsCurrentAndADestroyedOneIsForgotten() {
+        Assert.NotNull(MainSystem.ui.main);
+        var menu = new GameObject("menu");
+        var sceneCamera = new GameObject("camera");
+        sceneCamera.AddComponent<UICamera>();
+        sceneCamera.transform.parent = menu.transform;
+        MenuRoot menuRoot = menu.AddComponent<MenuRoot>();
+        BattleRoot battleRoot = new GameObject("battle").AddComponent<BattleRoot>();
+        Main main = MainSystem.ui.main;
+        try {
+            Assert.Same(battleRoot, MainSystem.ui.current);
+            Assert.Same(menuRoot, MainSystem.ui.Get<MenuRoot>());
+            Assert.Same(battleRoot, MainSystem.ui.Get<SceneUIRoot>());
+            // The scene's own UI camera gives way to the main UI's.
+            Assert.False(sceneCamera.activeSelf);
+
+            // OnDestroy clears the main UI's mission toast, a prefab the player stand-in does not make: the roots
+            // are destroyed here as after the main UI has gone.
+            MainSystem.ui.main = null;
+            UnityEngine.Object.DestroyImmediate(battleRoot.gameObject);
+            Assert.Same(menuRoot, MainSystem.ui.current);
+            Assert.Null(MainSystem.ui.Get<BattleRoot>());
+        }
+        finally {
+            if (battleRoot != null) UnityEngine.Object.DestroyImmediate(battleRoot.gameObject);
+            UnityEngine.Object.DestroyImmediate(menu);
+            MainSystem.ui.main = main;
+        }
+        Assert.Null(MainSystem.ui.Get<MenuRoot>());
+    }
+}
+
+// The game's data tables as the server's CSV sync loads them (GameBridge.SyncCSVData -> CSV.Read): the header row
+// names the columns, each later line is a row split on plain commas.
+[Collection("Game")]
+public class DataTableTests {
+    static List<string> Errors(Action load) {
+        var errors = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+        Application.logMessageReceived += onLog;
+        try { load(); } finally { Application.logMessageReceived -= onLog; }
+        return errors;
+    }
+
+    [Fact]
+    public void TheSyncedTableIsReadByHeaderNameIntoTheGamesLookups() {
+        List<string> errors = Errors(() => GameBridge.SyncCSVData(new WWWResponse.SyncClientCSV.ClientCSV {
+            MISSION_LIST = "MISSION_Value,MISSION_List_ID,MISSION_Group_ID,MISSION_REWARD_TYPE\r\n7,301,30,0\r\n9,309,30,1\r\n",
+        }));
+        Assert.Empty(errors);
+        Assert.Equal(7, GameBridge.GetMissionInfoData(301).MISSION_Value);
+        Assert.Equal(309, GameBridge.GetGroupMissionID(30));
+        Assert.Null(GameBridge.GetMissionInfoData(999));
+    }
+
+    [Fact]
+    public void UnknownColumnsBlankLinesBadCellsAndRepeatedKeysAreReadAsTheGameMeans() {
+        List<string> errors = Errors(() => GameBridge.SyncCSVData(new WWWResponse.SyncClientCSV.ClientCSV {
+            MISSION_LIST = "MISSION_List_ID,NOTE,MISSION_Value,MISSION_Type\n\n401,x,abc,3\n\n402,y,,4\n402,z,6,5\n",
+        }));
+        // An unknown column is skipped; a blank line is no row; a cell that fails is logged and left at its
+        // default, the rest of its row still read; an empty cell is 0; a repeated key keeps the last row.
+        Assert.Single(errors);
+        Assert.Contains("column: MISSION_Value", errors[0]);
+        MissionInfoData bad = GameBridge.GetMissionInfoData(401);
+        Assert.Equal((0, 3), (bad.MISSION_Value, bad.MISSION_Type));
+        Assert.Equal((6, 5), (GameBridge.GetMissionInfoData(402).MISSION_Value, GameBridge.GetMissionInfoData(402).MISSION_Type));
+        Assert.Equal(2, GameBridge.GetMissionInfos().Count);
+    }
+}
+
+// The extracted language file as Title loads it (StringTable.LoadLanguage): rows "TAG,text" indexed by byte
+// offset and read on demand.
+[Collection("Game")]
+public class StringTableTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void LoadedRowsAreReadByTagWithTheirWholeTextAndMissingTagsFallBack() {
+        string file = Path.Combine(MainSystem.GetDataPath(), "string", "language", StringTable.GetLanguageCode(Language.English).ToLower() + ".csv");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllBytes(file, Encoding.UTF8.GetBytes("TIME_DAY,{0} days\r\nGREETING,안녕, 친구\\nwelcome\r\n\r\nTIME_DAY,again\nLAST,end"));
+        var errors = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Error) errors.Add(text); };
+        Application.logMessageReceived += onLog;
+        try {
+            StringTable.LoadLanguage(Language.English);
+            Assert.Equal("안녕, 친구\nwelcome", StringTable.Get("GREETING"));
+            Assert.Equal("end", StringTable.Get("LAST"));
+            // A repeated tag keeps its first row and is logged.
+            Assert.Equal("{0} days", StringTable.Get("TIME_DAY"));
+            Assert.Single(errors);
+            Assert.Equal("NO_SUCH_TAG", StringTable.Get("NO_SUCH_TAG"));
+            Assert.Equal("fallback", StringTable.Get("NO_SUCH_TAG", "fallback"));
+        }
+        finally {
+            Application.logMessageReceived -= onLog;
+            StringTable.Close();
+        }
+    }
+}
+
+// Action codes are the animator hashes of the actions' animation names (Actor_Common compares codes, SimpleActor
+// plays Parameter.ToString(code)); days turn at 00:00 UTC of the server time.
+[Collection("Game")]
+public class ParameterAndTimeTests {
+    [Fact]
+    public void AnActionCodeIsTheAnimatorHashOfItsNameAndTurnsBackIntoIt() {
+        Assert.Equal(Animator.StringToHash("attack"), Parameter.attack);
+        Assert.Equal("walk", Parameter.ToString(Parameter.walk));
+        Assert.Equal("freeze", Parameter.ToString(Animator.StringToHash("freeze")));
+        Assert.Null(Parameter.ToString(Animator.StringToHash("not an action")));
+    }
+
+    [Fact]
+    public void TheRemainderOfTheDayRunsToTheNextMidnightUtcOfTheServerTime() {
+        long saved = TimerManager.lastServerTime;
+        try {
+            long midnight = TimeUtil.ConvertToTimestamp(new DateTime(2027, 3, 1, 0, 0, 0, DateTimeKind.Utc));
+            TimerManager.lastServerTime = midnight - 90;
+            Assert.InRange(TimeUtil.GetRemainNextDay(), 89, 90);
+            TimerManager.lastServerTime = midnight;
+            Assert.InRange(TimeUtil.GetRemainNextDay(), 86399, 86400);
+        }
+        finally { TimerManager.lastServerTime = saved; }
+    }
+}
+}
