@@ -33,11 +33,12 @@ public class WebTests : IDisposable {
 
     [Fact]
     public void ARequestPostsItsQueryToTheWebServerAndReadsTheAnswer() {
-        using var server = new LocalServer(r => r.Path == "/SW/identifypid" ? (200, "{\"resultCode\":0,\"nick\":\"Rey\"}") : (404, ""));
+        // The server's code for a player it does not know, which Title takes for a new player.
+        using var server = new LocalServer(r => r.Path == "/SW/identifypid" ? (200, "{\"code\":100023,\"nick\":\"Rey\"}") : (404, ""));
 
         WWWResponse.IdentifyPID answer = Ask<WWWResponse.IdentifyPID>(cb => WWWHelper.IdentifyPID("p 1&2", cb));
 
-        Assert.Equal((0, "Rey"), (answer.resultCode, answer.nick));
+        Assert.Equal((false, true, "Rey"), (WWWError.IsSuccess(answer), WWWError.IsError(answer, WWWError.UnregisteredPID), answer.nick));
         LocalServer.Request request = server.At("/SW/identifypid").Single();
         Assert.Equal("POST", request.Method);
         Assert.StartsWith("?pid=p+1%262&t=", request.Query);
@@ -65,8 +66,8 @@ public class WebTests : IDisposable {
     [Fact]
     public void APurchaseTheServerStartedIsAnsweredUnpaidByTheStoreAndNeverVerified() {
         using var server = new LocalServer(r => r.Path == "/SW/billingstart"
-            ? (200, "{\"resultCode\":0,\"resCode\":0,\"transactionId\":\"T1\",\"productId\":\"sku.gems\",\"amount\":1}")
-            : r.Path == "/SW/billingverify" ? (200, "{\"resultCode\":0}") : (404, ""));
+            ? (200, "{\"code\":0,\"resCode\":0,\"transactionId\":\"T1\",\"productId\":\"sku.gems\",\"amount\":1}")
+            : r.Path == "/SW/billingverify" ? (200, "{\"code\":0}") : (404, ""));
         // A server that takes plain requests.
         MainSystem.server.encreq_yn = false;
         IAPShop shop = MainSystem.IAP;
