@@ -298,9 +298,9 @@ public class MatchingClient : TCPClient_
 					}
 					break;
 				}
-				// This relies on the enum order. Any state ordered at or below Connected at this
-				// point counts as a failed probe.
-				if (test_match.state <= TCPClientConnectState.Connected)
+				// This relies on the enum order. Any state ordered below Connected at this point
+				// counts as a failed probe; a joined probe (Connected) waits for its answer.
+				if (test_match.state < TCPClientConnectState.Connected)
 				{
 					CacheMatchServerRegion.FailConnect();
 					break;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Nettention.Proud;
+using Program.Tests.Sdk;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests.Clients {
@@ -9,7 +11,8 @@ namespace Program.Tests.Clients {
 [Collection("Game")]
 public class MatchingClientTests : IClassFixture<StartedGame>, IDisposable {
     // MatchingServerC2S and MatchingServerS2C ids.
-    const int MatchingRequest = 7001, Ping = 7005, LoginResult = 6001, ConnectToServer = 6002, CloseReason = 6008;
+    const int MatchingRequest = 7001, Ping = 7005, CheckServer = 7008, LoginResult = 6001, ConnectToServer = 6002,
+        CloseReason = 6008, CheckServerResult = 6009;
 
     readonly GameRun game = new GameRun();
     readonly MatchingClient client = MainSystem.matchClient;
@@ -17,15 +20,15 @@ public class MatchingClientTests : IClassFixture<StartedGame>, IDisposable {
 
     public void Dispose() { game.Dispose(); }
 
-    // As the Match scene does (Match.Start): a fresh client, its handlers, then the server picked from the
-    // matching server list.
+    // As the Match scene does (Match.Start): a fresh client, its handlers, then the server known, or with none
+    // (port 0) the one picked from the web server's matching server list.
     void Connect(int port) {
         client.Init();
         client.onConnect += c => events.Add("connect:" + client.state);
         client.onLeaveServer += (c, e) => events.Add("leave:" + e.errorType + ":" + client.state);
         client.onLoginResult += c => events.Add("login:" + client.state);
         client.onConnectToServer += (c, ip, port2, uuid) => events.Add("room:" + ip + ":" + port2 + ":" + uuid);
-        client.Connect("127.0.0.1", port);
+        if (port == 0) client.ConnectWithList(); else client.Connect("127.0.0.1", port);
     }
 
     [Fact]
@@ -131,6 +134,71 @@ public class MatchingClientTests : IClassFixture<StartedGame>, IDisposable {
         game.Server.Disconnect(game.Server.GetClientHostIDs()[0]);
         game.Until(() => events.Count > 1);
         Assert.Equal(eErrorCode.ErrorCode_Disconnect_Unknown, client.CloseReason);
+    }
+
+    // The Match scene's root (not written): ConnectWithList runs its probes as the current scene's coroutine.
+    sealed class MatchRoot : SceneUIRoot { }
+
+    // A matching server answering a probe's CheckServer with its load (of 100) and ping, then closing with
+    // ErrorCode_CheckServer, and a login with success.
+    static Func<HostID, int, Message, string> Answering(GameRun run, int users, double pingSec) => (remote, id, msg) => {
+        var answer = GameRun.Rmi(id == CheckServer ? CheckServerResult : LoginResult);
+        if (id == CheckServer) {
+            Assert.True(Marshaler.Read(msg, out int key));
+            Marshaler.Write(answer, users);
+            Marshaler.Write(answer, 100);
+            Marshaler.Write(answer, pingSec);
+            Marshaler.Write(answer, pingSec);
+            Marshaler.Write(answer, key);
+            run.Server.Send(remote, answer);
+            var reason = GameRun.Rmi(CloseReason);
+            grmar.Write(reason, eErrorCode.ErrorCode_CheckServer);
+            run.Server.Send(remote, reason);
+            run.Server.Disconnect(remote);
+            return key.ToString();
+        }
+        if (id != MatchingRequest) return null;
+        grmar.Write(answer, eErrorCode.ErrorCode_Ok);
+        grmar.Write(answer, new Dictionary<int, int>());
+        Marshaler.Write(answer, 0L);
+        run.Server.Send(remote, answer);
+        return null;
+    };
+
+    // Lobby.StartBattle -> Match -> ConnectWithList with the server data's match_feature on: each server of the
+    // list is probed (the Match scene's coroutine), and of those not overloaded the lowest ping is connected to.
+    [Fact]
+    public void TheListedServersAreProbedAndTheClientLogsInToTheLowestPing() {
+        Assert.True(MainSystem.server.match_feature.yn);
+        game.Login(4242, "hash-1", "ts-1");
+        using var other = new GameRun();
+        game.OnRmi(Answering(game, 10, 0.09));
+        other.OnRmi(Answering(other, 60, 0.03));
+        // The web server as Title sets it, one that takes plain requests.
+        WWWHelper.url = MainSystem.server.web_server;
+        MainSystem.server.encreq_yn = false;
+        string list = "{\"resultCode\":0,\"matching_server_list\":[" + string.Join(",", Array.ConvertAll(new[] { game, other },
+            r => "{\"ip\":\"127.0.0.1\",\"port\":" + r.Server.Port + ",\"user_cnt\":1,\"region\":\"kr\"}")) + "]}";
+        using var web = new LocalServer(r => r.Path == "/SW/matchingserverlist" ? (200, list) : (404, ""));
+        var scene = new GameObject("match").AddComponent<MatchRoot>();
+        Main main = MainSystem.ui.main;
+        try {
+            Connect(0);
+            game.Until(() => events.Count > 0);
+            Assert.Equal(new[] { "connect:Connected" }, events);
+            Assert.True(game.Saw(CheckServer + ":1") && other.Saw(CheckServer + ":2"));
+            Assert.Equal(other.Server.Port, client.server_port);
+            Assert.True(client.SendLogin());
+            game.Until(() => events.Count > 1);
+            Assert.Equal("login:Login", events[1]);
+            Assert.True(other.Saw(MatchingRequest.ToString()) && !game.Saw(MatchingRequest.ToString()));
+        }
+        finally {
+            // As in UITests: the root's OnDestroy wants the main UI's mission toast, which the player does not make.
+            MainSystem.ui.main = null;
+            UnityEngine.Object.DestroyImmediate(scene.gameObject);
+            MainSystem.ui.main = main;
+        }
     }
 }
 }
