@@ -177,7 +177,7 @@ public class MatchingClientTests : IClassFixture<StartedGame>, IDisposable {
         // The web server as Title sets it, one that takes plain requests.
         WWWHelper.url = MainSystem.server.web_server;
         MainSystem.server.encreq_yn = false;
-        string list = "{\"resultCode\":0,\"matching_server_list\":[" + string.Join(",", Array.ConvertAll(new[] { game, other },
+        string list = "{\"code\":0,\"matching_server_list\":[" + string.Join(",", Array.ConvertAll(new[] { game, other },
             r => "{\"ip\":\"127.0.0.1\",\"port\":" + r.Server.Port + ",\"user_cnt\":1,\"region\":\"kr\"}")) + "]}";
         using var web = new LocalServer(r => r.Path == "/SW/matchingserverlist" ? (200, list) : (404, ""));
         var scene = new GameObject("match").AddComponent<MatchRoot>();
