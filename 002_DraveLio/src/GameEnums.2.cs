@@ -618,28 +618,28 @@ public enum StaticItemEnum
 }
 
 /// <summary>
-/// Engine tables lie in enumSR_CardTable..enumSR_EquipmentSkillTable; GameBridge re-sends that range
-/// when a replay is imported.
+/// Numbered as replays carry the tables (GameBridge.BeginImportedReplay, ZrplHistory.Read); GameBridge
+/// re-sends enumSR_CardTable..enumSR_EquipmentSkillTable when a replay is imported.
 /// </summary>
 public enum StreamResource
 {
     enumSR_NaviConfig = 0,
-    enumSR_StageConfig = 1,
-    enumSR_CardTable = 2,
-    enumSR_UnitTable = 3,
-    enumSR_SkillTable = 4,
-    enumSR_EraSkillTable = 5,
-    enumSR_AbilityTable = 6,
-    enumSR_UnitSpawnTable = 7,
-    enumSR_AiInfoTable = 8,
-    enumSR_StageTable = 9,
-    enumSR_AiTrainingTable = 10,
-    enumSR_WaveSpawnTable = 11,
-    enumSR_EquipmentSkillTable = 12,
-    enumSR_BehaviorUnitTable = 13,
-    enumSR_BehaviorLeaderTable = 14,
-    enumSR_BehaviorCardTable = 15,
-    enumSR_BehaviorModuleTable = 16,
+    enumSR_StageConfig = 13,
+    enumSR_CardTable = 1,
+    enumSR_UnitTable = 2,
+    enumSR_SkillTable = 3,
+    enumSR_EraSkillTable = 11,
+    enumSR_AbilityTable = 4,
+    enumSR_UnitSpawnTable = 5,
+    enumSR_AiInfoTable = 9,
+    enumSR_StageTable = 12,
+    enumSR_AiTrainingTable = 14,
+    enumSR_WaveSpawnTable = 15,
+    enumSR_EquipmentSkillTable = 16,
+    enumSR_BehaviorUnitTable = 6,
+    enumSR_BehaviorLeaderTable = 7,
+    enumSR_BehaviorCardTable = 8,
+    enumSR_BehaviorModuleTable = 10,
 }
 
 /// <summary>

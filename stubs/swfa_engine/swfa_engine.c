@@ -141,19 +141,18 @@ static void Spawn(int worldId, int parentId, int unit, float x, float y, float z
     if (id <= 0) id = w->nextId;
     if (id >= w->nextId) w->nextId = id + 1;
 
-    /* the team comes from the player the usn names, else from the parent entity */
+    /* the game's entity flag is (team << 24) | unit */
     struct player *p = P(w, usn, false);
-    struct entity *parent = E(w, parentId);
     memset(e, 0, sizeof *e);
     e->alive = true;
-    e->id = id; e->parent = parentId; e->unit = unit; e->flag = flag; e->usn = usn;
-    e->team = p ? p->team : parent ? parent->team : 0;
+    e->id = id; e->parent = parentId; e->unit = unit & 0xffffff; e->flag = flag; e->usn = usn;
+    e->team = (unsigned)unit >> 24;
     e->pos[0] = x; e->pos[1] = y; e->pos[2] = z;
     e->dir[0] = dx; e->dir[1] = dy; e->dir[2] = dz;
     /* the stand-in has no unit tables: every entity starts with the same full health */
     e->data.hp = e->data.maxHp = 100.0f;
     if (p && parentId == 0 && p->entity == 0) p->entity = id;
-    if (onCreate) onCreate(worldId, parentId, id, e->team, unit, x, y, z, dx, dy, dz, usn, 0.0f, &e->data);
+    if (onCreate) onCreate(worldId, parentId, id, e->team, e->unit, x, y, z, dx, dy, dz, usn, 0.0f, &e->data);
 }
 
 static void Remove(int worldId, struct entity *e)

@@ -18,11 +18,11 @@ namespace NoticeUI
 
 	/// <summary>
 	/// The faction value of a ladder ranking reward message; Ranked stands for ranked battle rather
-	/// than a faction.
+	/// than a faction, so it takes a value no TeamType uses.
 	/// </summary>
 	public enum Faction
 	{
-		Ranked = 2,
+		Ranked = 4,
 	}
 
 	public static class Common

@@ -57,14 +57,15 @@ public class BattleTests {
             OsGameBridge.GameBridgeImpl.AiHelper_ReceiveEntityList(0, 77, 0, 4, 1, new[] { 10101 }, 0, 0, (int)TeamType.Dark, -1, 0, -1, 0, null);
             OsGameBridge.GameBridgeImpl.AiHelper_ReceiveEntityList(0, 88, 1, 4, 1, new[] { 20101 }, 0, 0, (int)TeamType.Light, -1, 0, -1, 0, null);
             GameBridge.StartWorld(0);
-            GameBridge.CreateEntity(0, 0, 500, 1f, 0f, 2f, 1f, 0f, 0f, 77);
+            // Each leader's entity flag as the game joins team and unit (Util.GetEntityFlag; Map.StartGame alike).
+            GameBridge.CreateEntity(0, 0, Util.GetEntityFlag((int)TeamType.Dark, 500), 1f, 0f, 2f, 1f, 0f, 0f, 77);
             GameBridge.DeltaMoveEntity(0, 1, 0.5f, 0f, 0f);
 
             // Frames: the navigation hook the game adds to Plugins.onUpdate steps the engine on its thread; a call
             // that waits for it (creating an entity) sits between the two.
             GameBridge.StartNavigation();
             global::Plugins.onUpdate(0.25f);
-            GameBridge.CreateEntity(0, 0, 600, 9f, 0f, 2f, -1f, 0f, 0f, 88);
+            GameBridge.CreateEntity(0, 0, Util.GetEntityFlag((int)TeamType.Light, 600), 9f, 0f, 2f, -1f, 0f, 0f, 88);
             global::Plugins.onUpdate(0.25f);
             Assert.True(GameBridge.ForceRemoveEntity(0, TeamType.Dark, (GameEntityMajorType)500));
             Assert.Equal(new[] { (1, 1, 500, 77L, 100f), (2, 2, 600, 88L, 100f) }, created);
@@ -91,6 +92,43 @@ public class BattleTests {
         }
     }
 
+    // A PvE stage's FSM spawns a unit with the game's EnemySpawnAction into the world the PvE battle runs in
+    // (Game_PVEMode.LoadPVELevel prepares world 0); the library creates it with the unit and team the action joined.
+    [Fact]
+    public void ThePvESpawnActionsUnitIsCreatedInThePvEWorld() {
+        var created = new List<(int world, int team, int unit)>();
+        var errors = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { lock (errors) if (type == LogType.Error) errors.Add(text); };
+        string persistent = Path.Combine(Path.GetTempPath(), "battle-" + Guid.NewGuid().ToString("N"));
+        TeamType myTeam = UnitManager.MyTeam;
+        Application.logMessageReceivedThreaded += onLog;
+        MainSystem.level.SetMode(BattleEnum.Off_PVE_Mode);
+        try {
+            PlayerLoopHost.SetFolders(Assets, persistent, Path.Combine(Assets, "StreamingAssets"), Path.Combine(persistent, "cache"));
+            GameBridge.DestroyNavigation();
+            PlayerLoopHost.RunHooks(typeof(MainSystem).Assembly, RuntimeInitializeLoadType.SubsystemRegistration);
+            GameBridge.Initialize();
+            GameBridge.RegisterCreateEntity((w, parent, id, team, unit, x, y, z, dx, dy, dz, usn, cool, data) => created.Add((w, team, unit)));
+            GameBridge.RegisterGameBridgeLogger(GameBridge.ListenGameBridgeLogger);
+            GameBridge.SyncCSVData(new WWWResponse.SyncClientCSV.ClientCSV { CARD_LIST = "CARD_ID,TYPE,FACTION\n2001,2,0" });
+            UnitManager.ChooseTeam(TeamType.Light);
+            GameBridge.PrepareWorld(0, 3, 4, 1, 1, 1, 2, (int)BattleEnum.Off_PVE_Mode, 0, 1);
+            GameBridge.StartWorld(0);
+
+            var spawn = new HutongGames.PlayMaker.Actions.EnemySpawnAction { cardCode = 200105 };
+            spawn.OnEnter();
+            Assert.True(spawn.Finished);
+            Assert.Equal((0, (int)TeamType.Light, 200105), Assert.Single(created));
+            Assert.True(errors.Count == 0, string.Join("\n", errors));
+        } finally {
+            GameBridge.DestroyNavigation();
+            Application.logMessageReceivedThreaded -= onLog;
+            MainSystem.level.SetMode(BattleEnum.Off_None);
+            UnitManager.ChooseTeam(myTeam);
+            Directory.Delete(persistent, true);
+        }
+    }
+
     // The library asks for a table it keeps under a file name; the game's listener, registered as MainSystem registers
     // it, gets the StreamResource and name, loads the stage configuration from Resources and hands it back from
     // inside the callback.
@@ -113,7 +151,7 @@ public class BattleTests {
             Assert.True(OsGameBridge.GameBridgeImpl.AiHelper_SetResourceStream("{}", StreamResource.enumSR_StageConfig, "stage7.json"));
 
             GameBridge.PrepareWorld(0, 3, 7, 1, 1, 1, 2, 0, 0, 1);
-            Assert.Equal(new[] { "Log stream 1 'stage7.json': 2 bytes", "Log stream 1 'stage7.json': 13 bytes" }, log.Where(l => l.Contains("stage7")));
+            Assert.Equal(new[] { "Log stream 13 'stage7.json': 2 bytes", "Log stream 13 'stage7.json': 13 bytes" }, log.Where(l => l.Contains("stage7")));
             Assert.DoesNotContain(log, l => l.StartsWith("Error"));
         } finally {
             GameBridge.DestroyNavigation();

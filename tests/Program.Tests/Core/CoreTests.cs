@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using DraveLio;
 using Program.Tests.Clients;
@@ -112,6 +113,40 @@ public class StringTableTests : IClassFixture<StartedGame> {
         finally {
             Application.logMessageReceived -= onLog;
             StringTable.Close();
+        }
+    }
+
+    // An inbox ladder reward as NoticePopup shows it (MessageItem.UpdateUI): its title names the faction the
+    // message's first parameter gives.
+    [Fact]
+    public void ALightFactionLadderRewardIsTitledWithTheFactionsName() {
+        string file = Path.Combine(MainSystem.GetDataPath(), "string", "language", StringTable.GetLanguageCode(Language.English).ToLower() + ".csv");
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, "LADDER_TITLE,{0} season reward\nFACTION_2,Light Side\nLOBBY_MODE_CATEGORY_RANKED_BATTLE,Ranked battle");
+        GameBridge.SyncCSVData(new WWWResponse.SyncClientCSV.ClientCSV { INBOX_LIST = "MSG_CATEGORY,MSG_TYPE,TITLE_KEY,DESC_KEY\n12,0,LADDER_TITLE,LADDER_DESC" });
+        // The item's serialized parts, as its prefab holds them.
+        var go = new GameObject("message");
+        go.SetActive(false);
+        var item = go.AddComponent<NoticeUI.MessageItem>();
+        void Set(string field, object value) => typeof(NoticeUI.MessageItem).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, value);
+        UILabel title = go.AddComponent<UILabel>();
+        Set("titleLabel", title);
+        foreach (string label in new[] { "messageLabel", "timeLabel", "itemLabel" }) Set(label, go.AddComponent<UILabel>());
+        foreach (string toggle in new[] { "timeToggle", "itemToggle", "itemDefaultToggle", "itemCardToggle", "itemCardSelectToggle", "replayToggle" }) Set(toggle, new GameObject(toggle));
+        Set("runeIconToggle", go.AddComponent<UIToggle>());
+        var sprite = go.AddComponent<PackImgSetting>();
+        sprite.SetSprite(go.AddComponent<UISprite>());
+        Set("itemDefaultSprite", sprite);
+        Set("timeColor", new Color[3]);
+        go.SetActive(true);
+        try {
+            StringTable.LoadLanguage(Language.English);
+            item.UpdateUI(new WWWResponse.GetMessageList.Message { category = 12, type = 0, parameter = "[\"2\",\"5\"]", expire_time = TimerManager.currServerTime + 3600 });
+            Assert.Equal("Light Side season reward", title.text);
+        }
+        finally {
+            StringTable.Close();
+            UnityEngine.Object.DestroyImmediate(go);
         }
     }
 }

@@ -70,8 +70,9 @@ public class ManagedAiHelperTests {
         ManagedAiHelper.ReceiveEntityList(0, 77, 0, 4, 3, new[] { 101, 102, 103 }, 0, 0, 1, 0, 0, 0, 0, null);
         ManagedAiHelper.ReceiveEntityList(0, 88, 1, 4, 1, new[] { 201 }, 0, 0, 2, 0, 0, 0, 0, null);
         ManagedAiHelper.StartWorld(0, 1f);
-        ManagedAiHelper.CreateEntity(0, 0, 500, 1f, 0f, 2f, 1f, 0f, 0f, 77);
-        ManagedAiHelper.CreateEntity(0, 0, 600, 9f, 0f, 2f, -1f, 0f, 0f, 88);
+        // Entity flags as the game joins them: team << 24 | unit.
+        ManagedAiHelper.CreateEntity(0, 0, 1 << 24 | 500, 1f, 0f, 2f, 1f, 0f, 0f, 77);
+        ManagedAiHelper.CreateEntity(0, 0, 2 << 24 | 600, 9f, 0f, 2f, -1f, 0f, 0f, 88);
         Assert.Equal(new[] { (1, 1, 500, 77L, 100f), (2, 2, 600, 88L, 100f) }, created);
         var cards = new int[3];
         ManagedAiHelper.GetUnitEntityList(0, 77, cards);

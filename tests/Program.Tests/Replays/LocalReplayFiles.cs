@@ -58,7 +58,7 @@ static class LocalReplayFiles {
 
     // The balance tables a package carries (ZrplHistory, GameBridge.BeginImportedReplay): every required
     // table with one row, the stage's game config and its level text.
-    static readonly (int type, string name, string text)[] Tables = {
+    public static readonly (int type, string name, string text)[] Tables = {
         (1, "", "CARD_ID,TYPE,UNIT_SIZE,ERA,FACTION\n1001,1,1,1,1"), (2, "", "CARD_ID,SIGHT,MASS,LIFE_TIME,LIFE_TIME_GROWTH\n1001,10,1,0,0"),
         (3, "", "SKILL_ID\n100100"), (4, "", "ABIL_GROUP_ID\n1"), (5, "", "FORM_ID\n1"), (9, "", "AI_ID\n1"),
         (11, "", "SKILL_ID,ERA\n900001,1"), (12, "", "STAGE_ID,JSON,GAME_CONFIG\n" + Stage + ",level7.json,config7.json"),

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Program.Tests.Engine;
 using SWFA.Port;
+using UnityEngine;
 using Xunit;
 using static Program.Tests.Replays.LocalReplayFiles;
 
@@ -20,6 +23,39 @@ public class LocalReplayTests : IDisposable {
     void ImportTables() {
         byte[] raw = Recording(23), packed = Zlib(raw);
         GameBridge.BeginImportedReplay(ZrplPreview.Read(Write("tables.zrpl", Package(Metadata(packed, raw.Length), packed)), true));
+    }
+
+    // The tables the battle library had live are pushed again from the package, each under the type the package
+    // carries it as (GameBridge's re-send loop), and the library's request for the stage's configuration by
+    // name is answered from the package (GameBridge.ListenRequestResourceStream).
+    [Fact]
+    public void ImportedTablesReachTheBattleLibraryUnderTheTypesThePackageNames() {
+        string assets = Path.Combine(EngineFiles.Root, "002_DraveLio", "Assets");
+        var pushed = new List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { lock (pushed) if (text.StartsWith("stream ")) pushed.Add(text); };
+        Application.logMessageReceivedThreaded += onLog;
+        try {
+            PlayerLoopHost.SetFolders(assets, Path.Combine(folder, "persistent"), assets, Path.Combine(folder, "cache"));
+            GameBridge.DestroyNavigation();
+            PlayerLoopHost.RunHooks(typeof(MainSystem).Assembly, RuntimeInitializeLoadType.SubsystemRegistration);
+            GameBridge.Initialize();
+            GameBridge.RegisterRequestResourceStream(GameBridge.ListenRequestResourceStream);
+            GameBridge.RegisterGameBridgeLogger(GameBridge.ListenGameBridgeLogger);
+            // The live tables as the server's CSV sync pushes them, and the stage configuration the library keeps.
+            GameBridge.SyncCSVData(new WWWResponse.SyncClientCSV.ClientCSV {
+                CARD_LIST = "CARD_ID\n1", UNIT_LIST = "CARD_ID\n1", AI_INFO = "AI_ID\n1", STAGE_LIST = "STAGE_ID,GAME_CONFIG\n1,live.json" });
+            Assert.True(OsGameBridge.GameBridgeImpl.AiHelper_SetResourceStream("{ }", StreamResource.enumSR_StageConfig, "config7.json"));
+            GameBridge.PrepareWorld(0, Level, Stage, 1, 1, 1, 2, Mode, 0, 1);
+            pushed.Clear();
+
+            ImportTables();
+            GameBridge.PrepareWorld(0, Level, Stage, 1, 1, 1, 2, Mode, 0, 1);
+            string[] expected = Tables.Where(t => t.type is 1 or 2 or 9 or 12 or 13).Select(t => $"stream {t.type} '{t.name}': {t.text.Length} bytes").ToArray();
+            Assert.Equal(expected, pushed.Where(expected.Contains));
+        } finally {
+            GameBridge.DestroyNavigation();
+            Application.logMessageReceivedThreaded -= onLog;
+        }
     }
 
     [Fact]

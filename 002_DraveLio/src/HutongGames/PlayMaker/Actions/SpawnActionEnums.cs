@@ -37,8 +37,11 @@ namespace HutongGames.PlayMaker.Actions
 		Loading = 1,
 	}
 
+	/// <summary>
+	/// The world argument of the PvE spawns: PvE battles run in world 0 (Game_PVEMode.LoadPVELevel).
+	/// </summary>
 	public enum UnitKind
 	{
-		Hero = 1,
+		Hero = 0,
 	}
 }
