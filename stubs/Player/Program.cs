@@ -28,8 +28,8 @@ namespace Player
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; PlayerLoopHost.Post(Application.Quit); };
             Play();
             Stop();
-            // Unity's player ends the process on quit, whatever threads the game left running.
-            Environment.Exit(0);
+            // Unity's player ends the process on quit with the game's exit code, whatever threads the game left running.
+            Environment.Exit(PlayerLoopHost.ExitCode);
         }
 
         /// <summary>Sets the folders, runs the start-up hooks and opens the main scene.</summary>

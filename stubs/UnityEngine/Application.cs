@@ -15,6 +15,7 @@ namespace UnityEngine
     public static class Application
     {
         internal static volatile bool quitRequested;
+        internal static int exitCode;
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
@@ -42,7 +43,7 @@ namespace UnityEngine
 
         public static void Quit() => quitRequested = true;
         internal static void RaiseQuitting() => quitting?.Invoke();
-        public static void Quit(int exitCode) => Quit();
+        public static void Quit(int exitCode) { Application.exitCode = exitCode; Quit(); }
         // No browser is opened by the stand-in; the request is logged.
         public static void OpenURL(string url) => Console.WriteLine("[OpenURL] " + url);
 

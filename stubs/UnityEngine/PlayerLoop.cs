@@ -112,6 +112,9 @@ namespace UnityEngine
         /// <summary>True once the game called Application.Quit.</summary>
         public static bool QuitRequested => Application.quitRequested;
 
+        /// <summary>The exit code the game gave Application.Quit (0 when it gave none).</summary>
+        public static int ExitCode => Application.exitCode;
+
         /// <summary>Sends OnApplicationQuit, raises Application.quitting, destroys every object and
         /// saves PlayerPrefs.</summary>
         public static void Shutdown()

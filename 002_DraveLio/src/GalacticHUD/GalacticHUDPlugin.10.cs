@@ -238,6 +238,11 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
         UpdateIntegratedEditor();
     }
 
+        private void OnGUI()
+    {
+        DrawActive();
+    }
+
     public void IxtetoShowEditor()
     {
         // A second show call does nothing, so the shield and window are not rebuilt twice.

@@ -48,6 +48,27 @@ public class HudEditorTests : IClassFixture<StartedGame>, IDisposable {
         Assert.False(GalacticHUDPlugin.IsEditing);
     }
 
+    // As played: the button, frames with Enter on the drawn warning, and the editor drawn with its art.
+    [Fact]
+    public void EnterOnTheDrawnWarningOpensTheEditorAndItDraws() {
+        GalacticHUDPlugin hud = Installed;
+        var problems = new System.Collections.Generic.List<string>();
+        Application.LogCallback onLog = (text, stack, type) => { if (type != LogType.Log && text.Contains("[Custom HUD]")) problems.Add(text); };
+        Application.logMessageReceived += onLog;
+        try {
+            pause.OnCustomHudClick();
+            PlayerLoopHost.Step(0.02f);
+            PlayerLoopHost.SetKey(KeyCode.Return, true);
+            PlayerLoopHost.Step(0.02f);
+            PlayerLoopHost.SetKey(KeyCode.Return, false);
+            PlayerLoopHost.Step(0.02f);
+        }
+        finally { Application.logMessageReceived -= onLog; }
+        Assert.True((bool)Get(hud, "_open"));
+        Assert.Empty(problems);
+        Assert.NotNull(Get(hud, "conceptSkin"));
+    }
+
     [Fact]
     public void DiscardingTheDraftRestoresTheLayoutAndLeavesTheFileAlone() {
         GalacticHUDPlugin hud = Installed;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -13,7 +14,7 @@ public class GameCollection { }
 [Collection("Game")]
 public class StartTests {
     [Fact]
-    public void StartRunsTheHooksAndTheMainSceneAndBeginsTheChangeToTheLogoScene() {
+    public void StartRunsTheHooksAndTheMainSceneAndBeginsTheChangeToTheLogoSceneAndAQuitEndsItWithTheGamesCode() {
         string persistent = Path.Combine(Path.GetTempPath(), "player-start-" + Guid.NewGuid().ToString("N"));
         var exceptions = new System.Collections.Generic.List<string>();
         Application.LogCallback onLog = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
@@ -39,6 +40,12 @@ public class StartTests {
             Assert.NotNull(MainSystem.ui.camera);
             Assert.True(SceneManager.GetSceneByPath(SceneEnum.Logo).IsValid());
             Assert.Equal(firstFrame + 20, Time.frameCount);
+
+            // The PC controls self-test quits with 1 when a check failed: the loop ends, and the Player exits with it.
+            typeof(SWFA.Port.PcControls.PcControlsSelfTest).GetMethod("Quit", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { 1 });
+            global::Player.Program.Play();
+            Assert.Equal(firstFrame + 20, Time.frameCount);
+            Assert.Equal(1, PlayerLoopHost.ExitCode);
         }
         finally {
             global::Player.Program.Stop();
