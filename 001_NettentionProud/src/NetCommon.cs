@@ -102,15 +102,19 @@ namespace Nettention.Proud
 	{
 		private static object timeCritSec = new object();
 		static long baseTime = 0;
+		private static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
 		public static long GetTimeMs()
 		{
 			// The lock ensures the base time is set exactly once when several threads make the
 			// first call concurrently.
 			lock (timeCritSec)
 			{
+				// The stopwatch is monotonic, so clock adjustments do not affect it.
+				if (!clock.IsRunning)
+					clock.Start();
 				// C# uses 100ns Tick
-				long tickTime = DateTime.Now.Ticks;
-				// Zero marks "no base yet". DateTime.Now.Ticks is never 0 for a current date.
+				long tickTime = clock.Elapsed.Ticks;
+				// Zero marks "no base yet". The stopwatch starts on the first call, so the base is at most a few ticks.
 				if (baseTime == 0)
 					baseTime = tickTime;
 
