@@ -241,9 +241,13 @@ namespace AR
 			selectorItem = ResourceManager.Instantiate(selectorPrefab).transform;
 			selectorItem.localPosition = Vector3.zero;
 			selectorItem.localRotation = !_isMyTeam ? Quaternion.Euler(0f, 180f, 0f) : Quaternion.identity;
-			// Zero scale keeps the selector invisible; it is still used as the touch target until
-			// detection completes.
-			selectorItem.localScale = Vector3.zero;
+			// Switched-off renderers keep the selector invisible; it is still used as the touch
+			// target until detection completes.
+			selectorItem.localScale = selectorPrefab.transform.localScale;
+			foreach( Renderer _renderer in selectorItem.GetComponentsInChildren<Renderer>() )
+			{
+				_renderer.enabled = false;
+			}
 
 			while( !guideItem.IsSelectionComplete() )
 			{
