@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 // 능력 베이스 클래스.
 public class Ability : IAbility
@@ -14,6 +15,8 @@ public class Ability : IAbility
     CommonEffectData commonEffectData = null;
 	private bool effectPlayed;
     GameObject iconUI;
+    // Shared icon per owner and prefab path, so whichever ability brings the count to zero can return it.
+    static readonly Dictionary<string, GameObject> sharedIconUI = new Dictionary<string, GameObject>();
 
 
     /// <summary>
@@ -299,6 +302,7 @@ public class Ability : IAbility
                 owner.HUD.onUpdateAbilityTable();
 
                 owner.HUD.abilityTableDic.Add(commonEffectData.uiPrefabPath, 1);
+                sharedIconUI[OwnerID + "|" + commonEffectData.uiPrefabPath] = iconUI;
             }
         }
     }
@@ -316,6 +320,10 @@ public class Ability : IAbility
         owner.HUD.abilityTableDic[commonEffectData.uiPrefabPath]--;
         if (owner.HUD.abilityTableDic[commonEffectData.uiPrefabPath] <= 0)
         {
+            string iconKey = OwnerID + "|" + commonEffectData.uiPrefabPath;
+            GameObject sharedIcon;
+            if (iconUI == null && sharedIconUI.TryGetValue(iconKey, out sharedIcon)) iconUI = sharedIcon;
+            sharedIconUI.Remove(iconKey);
             if (iconUI != null)
             {
                 iconUI.SetActive(false);
