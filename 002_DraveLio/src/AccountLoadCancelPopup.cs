@@ -9,8 +9,19 @@ public class AccountLoadCancelPopup : BasePopup
 	{
 		DraveLioDK.OnConnectingChannelSucceedEvent += OnChannelConnected;
 		// A chosen connect option also counts as connected; its type is ignored.
-		DraveLioDK.OnSelectingChannelConnectOptionSucceedEvent += (_type) => OnChannelConnected();
+		DraveLioDK.OnSelectingChannelConnectOptionSucceedEvent += OnChannelConnectOptionSelected;
     }
+
+	void OnDestroy()
+	{
+		DraveLioDK.OnConnectingChannelSucceedEvent -= OnChannelConnected;
+		DraveLioDK.OnSelectingChannelConnectOptionSucceedEvent -= OnChannelConnectOptionSelected;
+	}
+
+	private void OnChannelConnectOptionSelected<T>(T _type)
+	{
+		OnChannelConnected();
+	}
 
 	// 계정연결이 성공했을 때 호출됨.
 	private void OnChannelConnected()
