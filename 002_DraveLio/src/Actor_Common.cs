@@ -421,7 +421,7 @@ public partial class Actor : MonoBehaviour, IActor
     public void MoveNextPosition()
     {
         if (parent == null)
-            transform.position += parent.direction * currSpeed * TimerManager.deltaTime;
+            return;
 
         parent.MoveNextPosition();
     }
