@@ -19,12 +19,15 @@ public class AirBorneAbility : DynamicAbility
 			return;
 		}
 		Unit playerUnit = UnitManager.GetPlayerUnit(true);
-		// Unlike the later uses, unit is not null-checked from here on.
-		if (playerUnit != null && playerUnit.selectTarget == unit.EntityID)
+		// As in the later uses, unit is null-checked from here on.
+		if (unit != null && playerUnit != null && playerUnit.selectTarget == unit.EntityID)
 		{
 			unit.HideTargetEffect();
 		}
-		unit.PlayAction(Parameter.airborne, 0, false);
+		if (unit != null)
+		{
+			unit.PlayAction(Parameter.airborne, 0, false);
+		}
 		OnEffect(true);
 		OnMaterial(true);
 		OnSound();
