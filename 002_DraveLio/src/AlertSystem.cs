@@ -56,8 +56,7 @@ public class AlertSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// onFinishedAction is replaced by every call, so the callback that runs belongs to the latest
-    /// message queued, not the one ending.
+    /// Each message keeps its own callback, which runs when that message ends.
     /// </summary>
     public void SetAlertMessage(string _string, bool _isFirstMessage, bool _isClearListAndShow, float _showDuration, Color _color, int _activeObj = -1, Action onFinished = null)
     {
@@ -65,7 +64,7 @@ public class AlertSystem : MonoBehaviour
         _messageUnit.message = _string;
         _messageUnit.color = _color;
         _messageUnit.activeObj = _activeObj;
-        onFinishedAction = onFinished;
+        _messageUnit.onFinished = onFinished;
 
         // Long queues shorten new messages: more than 5 waiting gives 1 s, 4 or 5 gives 2 s,
         // otherwise _showDuration.
@@ -119,6 +118,7 @@ public class AlertSystem : MonoBehaviour
         // The stored message is looked up in StringTable again at display time.
         m_AlertLabel.text = StringTable.Get(messageUnitList[0].message);
         m_AlertLabel.color = messageUnitList[0].color;
+        onFinishedAction = messageUnitList[0].onFinished;
 
         if (messageUnitList[0].activeObj != -1)
         {
@@ -137,6 +137,7 @@ public class AlertSystem : MonoBehaviour
         {
             onFinishedAction();
         }
+        onFinishedAction = null;
 
         messageUnitList.RemoveAt(0);
         m_AlertTweener.gameObject.SetActive(false);
@@ -197,6 +198,7 @@ public class AlertSystem : MonoBehaviour
         public float messageDuration;
         public Color color = Color.white;
         public int activeObj = -1;
+        public Action onFinished;
     }
 
     List<messageUnit> messageUnitList = new List<messageUnit>();

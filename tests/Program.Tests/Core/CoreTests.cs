@@ -176,4 +176,58 @@ public class ParameterAndTimeTests {
         finally { TimerManager.lastServerTime = saved; }
     }
 }
+
+// Music as the screens change it (AudioManager.PlayBGM fades the playing track out, then the next one in); while a
+// video is recorded the music's level is 0.
+[Collection("Game")]
+public class MusicTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ATrackChangedWhileAVideoIsRecordedStillPlaysTheNextTrack() {
+        var manager = UnityEngine.Object.FindObjectOfType<AudioManager>();
+        var bgm = (AudioSource)typeof(AudioManager).GetField("bgmPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        var lobby = new AudioClip { name = "lobby" };
+        var battle = new AudioClip { name = "battle" };
+        try {
+            AudioManager.PlayBGM(lobby);
+            for (int i = 0; i < 60; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+            Assert.Same(lobby, bgm.clip);
+            // Recording starts and the screen changes before the music's level was polled down to 0.
+            AudioManager.videoRecording = true;
+            AudioManager.PlayBGM(battle);
+            for (int i = 0; i < 60; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+            Assert.Same(battle, bgm.clip);
+            Assert.True(bgm.isPlaying);
+        }
+        finally {
+            AudioManager.videoRecording = false;
+            AudioManager.StopBGM();
+            for (int i = 0; i < 30; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+        }
+    }
+}
+
+// In-game notices as a scripted PVE step posts them (Game_PVEMode.AddAletMessage -> AlertSystem): the messages show
+// in turn, and when one's tween ends (EndTweener) the callback it was posted with runs, so the step can go on.
+[Collection("Game")]
+public class AlertTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void EachQueuedMessageRunsItsOwnCallbackWhenItEnds() {
+        var go = new GameObject("alert");
+        var tween = new GameObject("tween");
+        tween.transform.parent = go.transform;
+        AlertSystem alert = go.AddComponent<AlertSystem>();
+        alert.m_AlertLabel = go.AddComponent<UILabel>();
+        alert.m_AlertTweener = tween.AddComponent<TweenAlpha>();
+        var ended = new List<string>();
+        try {
+            alert.SetAlertMessage("STEP_GOAL", Color.white, 0, () => ended.Add("goal"));
+            alert.SetAlertMessage("TOWER_HIT", Color.red, 1);
+            alert.EndTweener();
+            Assert.Equal(new[] { "goal" }, ended);
+            alert.EndTweener();
+            Assert.Equal(new[] { "goal" }, ended);
+        }
+        finally { UnityEngine.Object.DestroyImmediate(go); }
+    }
+}
 }
