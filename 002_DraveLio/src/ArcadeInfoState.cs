@@ -18,8 +18,8 @@ public class ArcadeInfoState : MonoBehaviour
     }
 
     /// <summary>
-    /// Unity never calls a method named Destroy on its own, so this only runs when something calls
-    /// it directly; StopTimer does the same work.
+    /// Unity never calls a method named Destroy on its own, so OnDestroy calls it; StopTimer does
+    /// the same work.
     /// </summary>
     void Destroy()
     {
@@ -28,6 +28,11 @@ public class ArcadeInfoState : MonoBehaviour
             SWCoroutineManager.StopSWCoroutine(this, timerEnumerator);
             timerEnumerator = null;
         }
+    }
+
+    void OnDestroy()
+    {
+        Destroy();
     }
 
     public void UpdateUI()
