@@ -514,8 +514,10 @@ public class ArcadeModeLobby_Info : ArcadeModeLobby_Base
 
 		labelEndTime.gameObject.SetActive(false);
         endTimer.SetActive(false);
-        // InitUI starts a new countdown without stopping any earlier one, so the countdown field
+        // InitUI stops any earlier countdown before starting a new one, so the countdown field
         // only tracks the latest run.
+        if (endTimeProc != null)
+            StopCoroutine(endTimeProc);
         endTimeProc = StartCoroutine(EndTimeProc());
 
 		base.InitUI();
