@@ -116,13 +116,14 @@ public class ArcadeModeLobby_MakeDeck : ArcadeModeLobby_Base
         selectTeam = TeamType.Unknown;
         selectMark_Light.SetActive(false);
         selectMark_Dark.SetActive(false);
-        // cardList holds only the picked cards, which were added in the press handlers.
+        // cardList holds only the picked cards, which were added in the press handlers or restored
+        // in InitUI_SelectCard_CardList.
         for (int i = 0; i < cardList.Count; ++i)
         {
             // Each card is detached first so that it no longer counts under its slot root once the
             // list is rebuilt.
             cardList[i].transform.parent = null;
-            GameObject.Destroy(cardList[i]);
+            GameObject.Destroy(cardList[i].gameObject);
         }
         cardList.Clear();
         EraSkillToggle.SetActive(false);
@@ -246,6 +247,7 @@ public class ArcadeModeLobby_MakeDeck : ArcadeModeLobby_Base
             card.transform.localPosition = Vector3.zero;
             card.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
             card.UpdateUI(cardId, 0, CardInfoEnum.COST);
+            cardList.Add(card);
         }
     }
 
