@@ -25,7 +25,7 @@ public class AttackState : SkillState
 
         // A Nexus skill with subtype 6 removes that team's tower shield.
         if (actor.parent.UnitType == GameEntityMajorType.Entity_Nexus 
-            && skill.SKILL_SUBTYPE == 6)
+            && skill != null && skill.SKILL_SUBTYPE == 6)
         {
             var game = MainSystem.ui.Get<SingleModeGame>();
             if (game != null && game.towerState != null)

@@ -69,8 +69,8 @@ public class SkillState : FSMManager
         base._OnEnter(_atkCode, skill != null ? skill.ACTOR_NAME : string.Empty, string.Empty, 0f);
         param.clear();
 
-        // Dereferences skill with no null check, so a nexus needs a valid skill at this index.
-        if (actor.parent.UnitType == GameEntityMajorType.Entity_Nexus && skill.SKILL_SUBTYPE == 6)
+        // A Nexus skill with subtype 6 removes that team's tower shield.
+        if (actor.parent.UnitType == GameEntityMajorType.Entity_Nexus && skill != null && skill.SKILL_SUBTYPE == 6)
         {
             var singleMode = MainSystem.ui.Get<SingleModeGame>();
             if (singleMode != null && singleMode.towerState != null)
