@@ -296,7 +296,7 @@ internal class CardCommandPopup : BasePopup
             }
         }
         
-        base.OpenPopupAsync(parameter);
+        yield return base.OpenPopupAsync(parameter);
         yield return null;
     }
 }

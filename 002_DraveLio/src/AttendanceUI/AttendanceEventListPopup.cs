@@ -83,7 +83,7 @@ namespace AttendanceUI
 
             // The base method is an iterator; calling it without yielding or starting it does not
             // run its body.
-            base.OpenPopupAsync(parameter);
+            yield return base.OpenPopupAsync(parameter);
             yield return null;
         }
         #endregion ### 인스턴스 메서드들 ###

@@ -117,7 +117,7 @@ namespace LadderRankingUI
         public override IEnumerator OpenPopupAsync(string parameter)
         {            
             UpdateUI(MainSystem.user.CurrentTier);
-            base.OpenPopupAsync(parameter);
+            yield return base.OpenPopupAsync(parameter);
             yield return null;
         }
 
