@@ -60,6 +60,8 @@ namespace AttendanceUI
 
         private bool reserveTooltip;
 
+        private GameObject fxInstance;
+
         public void SetAttedanceManager(CommonAttendancePopup manager)
         {
             this.attendanceManger = manager;
@@ -152,6 +154,7 @@ namespace AttendanceUI
             }
 
             GameObject instance = ResourceManager.Instantiate(fxPrefab);
+            fxInstance = instance;
 
             // 센터 노드가 달려있는 경우, 무조건 해당 센터 노드에 붙이는 식으로 동작한다. (위치무시)
             if (this.fxCenter != null)
@@ -177,6 +180,12 @@ namespace AttendanceUI
             data = _data;
             // Resets the stamp, timer and playing state, because cells are reused across weeks.
             IsPlaying = false;
+
+            if (fxInstance != null)
+            {
+                Destroy(fxInstance);
+                fxInstance = null;
+            }
 
             if (infoAreaRewardedToggle != null)
             {
