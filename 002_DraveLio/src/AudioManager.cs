@@ -468,7 +468,7 @@ public class AudioManager : SingletonHideInstance<AudioManager>
 
         // Fades at a constant rate so the full volume is gone in fadeTime; e.g. volume 1 falls 2
         // per second and takes 0.5 s.
-        float v = bgmVolume / fadeTime;
+        float v = instance.bgmPlayer.volume / fadeTime;
         while (true)
         {
             instance.bgmPlayer.volume -= TimerManager.deltaTime * v;

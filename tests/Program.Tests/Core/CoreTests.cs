@@ -230,4 +230,5 @@ public class AlertTests : IClassFixture<StartedGame> {
         finally { UnityEngine.Object.DestroyImmediate(go); }
     }
 }
+
 }
