@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 [RequireComponent(typeof(AudioSource))]
@@ -11,21 +12,35 @@ public class AudioSourceDestroyer : MonoBehaviour
         audioSource = GetComponent<AudioSource>();
     }
 
-    void OnEanble()
+    void OnEnable()
     {
         isDestroy = false;
     }
 
     /// <summary>
     /// The isDestroy flag keeps the object from being returned to the pool twice when LateUpdate
-    /// already returned it.
+    /// already returned it. When the pool switches the object itself off it is already being
+    /// returned and must not be re-entered, so only a parent or a scene change switching it off
+    /// sends it back, a frame later, as the hierarchy cannot change while the parent switches off.
     /// </summary>
-    void OnDisble()
+    void OnDisable()
     {
-        if (!isDestroy)
+        if (!isDestroy && gameObject.activeSelf)
         {
             isDestroy = true;
-            GameObjectPool.Delete(gameObject);
+            MainSystem.RunSystemCoroutine(ReturnToPool(gameObject));
+        }
+    }
+
+    /// <summary>
+    /// Skipped when the object was destroyed, switched on again or taken back by the pool meanwhile.
+    /// </summary>
+    static IEnumerator ReturnToPool(GameObject _object)
+    {
+        yield return null;
+        if (_object != null && _object.activeSelf && !_object.activeInHierarchy)
+        {
+            GameObjectPool.Delete(_object);
         }
     }
 
