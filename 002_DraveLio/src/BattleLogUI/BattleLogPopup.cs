@@ -417,10 +417,11 @@ public class BattleLogPopup : BasePopup {
 			// Each tier's list is fetched once and cached until the reset timer clears topList; a
 			// null tv_arena is stored as empty so the wait below ends.
 			if (!topList.TryGetValue(topTier, out list)) {
-				WWWHelper.TvArenaList(topTier, delegate (WWWResponse.TvArenaList _response) {
+				int requestTier = topTier;
+				WWWHelper.TvArenaList(requestTier, delegate (WWWResponse.TvArenaList _response) {
 					if (WWWError.IsSuccess(_response)) {
 						WWWResponse.BattleLog[] r = _response.tv_arena ?? new WWWResponse.BattleLog[0];
-						topList[topTier] = r;
+						topList[requestTier] = r;
 						list = r;
 						return true;
 					}
