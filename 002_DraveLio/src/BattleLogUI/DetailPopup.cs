@@ -50,10 +50,14 @@ public class DetailPopup : BasePopup {
 				item.gameObject.SetActive(false);
 			}
 		}
-		// Only the leader-mode grids are repositioned here.
+		// Both the leader-mode and the total war grids are repositioned here.
 		for(int i = 0; i < infoPlayerGrid.Length; ++i)
 		{
 			infoPlayerGrid[i].Reposition();
+		}
+		for(int i = 0; i < infoPlayerTotalWarGrid.Length; ++i)
+		{
+			infoPlayerTotalWarGrid[i].Reposition();
 		}
 
 		int darkScore = data.DarkScore;
@@ -71,8 +75,12 @@ public class DetailPopup : BasePopup {
 
 	private PlayerItem GetPlayer(int _index, bool _isNoLeaderMode) {
 		PlayerItem item;
-		// Unlike DetailItem, a mismatched item is replaced without destroying the old object.
+		// A mismatched item is replaced, and the old object is hidden and destroyed.
 		if (!playerTable.TryGetValue(_index, out item) || item.IsTotalWarItem() != _isNoLeaderMode) {
+			if (item != null) {
+				item.gameObject.SetActive(false);
+				Destroy(item.gameObject);
+			}
 			item = playerTable[_index] = ResourceManager.Instantiate<PlayerItem>(_isNoLeaderMode ? infoPlayerTotalWarPrefab : infoPlayerPrefab);
 		}
 		return item;
