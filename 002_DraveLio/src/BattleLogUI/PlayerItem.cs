@@ -63,18 +63,24 @@ namespace BattleLogUI
 				else
 					card.UpdateLockUI(i + 1);
 			}
+			// Cards may have moved between the total war grids, so both are laid out again.
+			if (IsTotalWarItem()) {
+				cardGrid.repositionNow = true;
+				supportCardAreaGrid.repositionNow = true;
+			}
 		}
 
 		private CardItem GetCard(int _index)
 		{
 			CardItem card;
-			// Cards are created once per slot and reused, so later calls only refresh their
-			// contents and never rebuild the grids.
-			if (false == cardTable.TryGetValue(_index, out card)) {
-				card = cardTable[_index] = ResourceManager.Instantiate(this.cardPrefab);
-				// The grid is chosen only when the card is first created, from the card in that
-				// slot at that moment; a card whose type is neither deploy nor support, or has no
-				// property, stays unparented.
+			// Cards are created once per slot and reused; total war items pick the grid again on
+			// every call because the card type in a slot can differ between players.
+			bool isNew = (false == cardTable.TryGetValue(_index, out card));
+			if (isNew || IsTotalWarItem()) {
+				if (isNew)
+					card = cardTable[_index] = ResourceManager.Instantiate(this.cardPrefab);
+				// The grid is chosen from the card now in that slot; a new card whose type is
+				// neither deploy nor support, or has no property, stays unparented.
 				if (IsTotalWarItem()) {
 					CardProperty cardProperty = GameBridge.GetCardProperty(data.GetCardId(_index));
 					if (cardProperty != null) {
