@@ -27,7 +27,7 @@ namespace BestHTTP
         {
             try
             {
-                using (FileStream fs = new FileStream(CurrentRequest.CurrentUri.LocalPath, FileMode.Open))
+                using (FileStream fs = new FileStream(CurrentRequest.CurrentUri.LocalPath, FileMode.Open, FileAccess.Read))
                 {
                     using (StreamList fsv = new StreamList(new MemoryStream(), fs))
                     {
