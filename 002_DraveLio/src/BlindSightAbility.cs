@@ -68,7 +68,7 @@ public class BlindSightAbility : Ability
         }
 
         SingleModeGame game = MainSystem.ui.Get<SingleModeGame>();
-        if (game.minimapHandler != null)
+        if (game && game.minimapHandler != null)
         {
             game.minimapHandler.ActiveBlindSight(true);
         }
