@@ -168,6 +168,8 @@ public class BoardGameCompleteReward : MonoBehaviour
                 }
             }
         }
+
+        isInitialized = true;
     }
 
     public void OnClickTooltipMessage_ON()
