@@ -1047,6 +1047,8 @@ public class BoardGameEvent : SceneUIRoot
 
             UpdateMissionList();        //역 초기화 하지만 원래 처음 보드로 감.
 
+            MainSystem.user.ApplyResource(_response);
+
         }
         else
         {
@@ -1071,7 +1073,7 @@ public class BoardGameEvent : SceneUIRoot
             yield return StartCoroutine(SWCoroutineManager.WaitForSeconds(0.5f));
             UpdateMissionList();
 
-            // Applied only on the normal path, after the reward toasts.
+            // Applied after the reward toasts.
             MainSystem.user.ApplyResource(_response);
         }
     }
@@ -1233,8 +1235,8 @@ public class BoardGameEvent : SceneUIRoot
     }
 
     /// <summary>
-    /// Shows the base reward. Every path that shows nothing except the all-zero case leaves the
-    /// buttons locked, since unlocking happens only in popup or toast callbacks.
+    /// Shows the base reward. Apart from a missing base, every path that shows nothing unlocks the
+    /// buttons at once; otherwise unlocking happens in popup or toast callbacks.
     /// </summary>
     private void GetDestinationReward(WWWResponse.BoardGamePlay _response)
     {
@@ -1299,12 +1301,16 @@ public class BoardGameEvent : SceneUIRoot
                                      LockButtonClick(false);
                                  });
             }
+            else
+            {
+                LockButtonClick(false);
+            }
         }
     }
 
     /// <summary>
     /// Same branching as the base reward but for the landed station, read by the server location. A
-    /// missing row skips the unlock entirely.
+    /// missing row unlocks the buttons at once.
     /// </summary>
     private void GetStationReward(WWWResponse.BoardGamePlay _response)
     {
@@ -1365,8 +1371,16 @@ public class BoardGameEvent : SceneUIRoot
                                               LockButtonClick(false);
                                           });
                     }
+                    else
+                    {
+                        LockButtonClick(false);
+                    }
                 }
             }
+        }
+        else
+        {
+            LockButtonClick(false);
         }
 
         UpdateCompleteRewardList(MainSystem.user.GameEvent.BoardGame.CompleteCount);
@@ -1550,6 +1564,12 @@ public class BoardGameEvent : SceneUIRoot
                                   , delegate ()
                                   {
                                       ReceiveRewardEffect(data.REWARD_TYPE, toast.rewardRoot, data.REWARD_VALUE);
+
+                                      if (data.REWARD_TYPE != (int)ProductEnum.Fuel)
+                                      {
+                                          UpdateMissionList();
+                                          LockButtonClick(false);
+                                      }
                                   });
 
                 MainSystem.alarm.CheckBoardGameMission();
@@ -1557,6 +1577,7 @@ public class BoardGameEvent : SceneUIRoot
                 return true;
             }
 
+            LockButtonClick(false);
             return false;
         });
     }
