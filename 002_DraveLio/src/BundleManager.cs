@@ -560,6 +560,7 @@ public static class BundleManager
                             this.error = job.errorCode;
                             if (this.error != 0)
                             {
+                                downloadBundle.Code = this.error;
                                 i++;
                                 continue;
                             }
@@ -1415,6 +1416,8 @@ public static class BundleManager
         {
             zip.Delete();
         }
+        offset = 0;
+        _crc32 = 0;
 
         _state.Stream = new FileStream(path, FileMode.Append);
 
