@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Reflection;
+using System.Globalization;
 
 /// <summary>
 /// The first line is a header naming public fields or properties of T, and every later line is one
@@ -34,8 +35,8 @@ public class CSV
 
     static object ReadValue(Type _type, string _value)
     {
-        // An empty cell gives 0 or the default value instead of a parse error. Number, float and
-        // DateTime parsing uses the current culture.
+        // An empty cell gives 0 or the default value instead of a parse error. Integer and
+        // DateTime parsing uses the current culture; float and double use the invariant culture.
         bool isEmpty = string.IsNullOrEmpty(_value);
         
         if (_type == typeof(int))
@@ -49,9 +50,9 @@ public class CSV
         if (_type == typeof(ulong))
             return (ulong)(isEmpty ? 0 : ulong.Parse(_value));
         if (_type == typeof(float))
-            return isEmpty ? 0f : float.Parse(_value);
+            return isEmpty ? 0f : float.Parse(_value, CultureInfo.InvariantCulture);
         if (_type == typeof(double))
-            return isEmpty ? 0d : double.Parse(_value);
+            return isEmpty ? 0d : double.Parse(_value, CultureInfo.InvariantCulture);
         // Each Nm*Impl column type is filled with the matching Nm* object built from the parsed
         // value.
         if (_type == typeof(NmIntImpl))
@@ -65,9 +66,9 @@ public class CSV
         if (_type == typeof(NmUInt64Impl))
             return new NmUInt64((ulong)(isEmpty ? 0 : ulong.Parse(_value)));
         if (_type == typeof(NmFloatImpl))
-            return new NmFloat(isEmpty ? 0f : float.Parse(_value));
+            return new NmFloat(isEmpty ? 0f : float.Parse(_value, CultureInfo.InvariantCulture));
         if (_type == typeof(NmDoubleImpl))
-            return new NmDouble(isEmpty ? 0d : double.Parse(_value));
+            return new NmDouble(isEmpty ? 0d : double.Parse(_value, CultureInfo.InvariantCulture));
         if (_type == typeof(DateTime))
             return isEmpty ? default(DateTime) : DateTime.Parse(_value);
         if (_type == typeof(string))
@@ -106,7 +107,7 @@ public class CSV
             }
             catch
             {
-                Debug.LogError($"[read csv error] table: {typeof(T)} column: {memberInfo.Name}, column_type: {memberInfo.MemberType}, column_value: {valueList[i]}");
+                Debug.LogError($"[read csv error] table: {typeof(T)} column: {memberInfo.Name}, column_type: {memberInfo.MemberType}, column_value: {(i < valueList.Length ? valueList[i] : null)}");
             }
         }
         
