@@ -36,6 +36,7 @@ public class CameraMoveData : EventData, ICloneable
             name = this.name,
 
             camera_signal_type = camera_signal_type,
+            OnlyApplyMe = OnlyApplyMe,
             curve_x = curve_x,
             curve_y = curve_y,
             curve_z = curve_z,
