@@ -14,11 +14,11 @@ public class CaptureTexture : IDisposable
 
     public CaptureTexture()
     {
-        // Uses the smallest power of two that is at least Screen.width, capped at 4096. A width of
-        // 1080 gives 2048. Height is not taken into account.
+        // Uses the smallest power of two that is at least the larger of Screen.width and
+        // Screen.height, capped at 4096. A largest side of 1080 gives 2048.
         int size = 2;
         
-        while (size < Screen.width)
+        while (size < Mathf.Max(Screen.width, Screen.height))
         {
             size *= 2;
             
