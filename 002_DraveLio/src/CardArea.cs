@@ -55,7 +55,7 @@ public struct CardArea
                 defL = TouchHelper.GetLenght_FromLineToPoint(boundMaxPix.x, boundMinPix.y, boundMaxPix.x, boundMaxPix.y, touchPos);
         }
 
-        if (touchPos.x <= boundMinPix.x)
+        else if (touchPos.x <= boundMinPix.x)
         {
             if (touchPos.y >= boundMaxPix.y)
                 defL = TouchHelper.GetLenght_FromPointToPoint(boundMinPix.x, boundMaxPix.y, touchPos);
