@@ -606,10 +606,10 @@ namespace CardBookUI
 		public void OnEraClick(UIToggle _toggle)
 		{
 			// Era and faction filters exclude each other, so picking an era clears every faction
-			// toggle.
+			// toggle, except that era "all" turns on faction "all".
 			for ( int i = 0; i < factionToggle.Length; i++ )
 			{
-				factionToggle[i].value = false;
+				factionToggle[i].value = (i == 0 && _toggle == eraToggle[0]);
 			}
 
 			UpdateEraToggle(eraToggle, _toggle);
