@@ -239,7 +239,10 @@ public class CardItem : MonoBehaviour
 		costToggle.SetActive(false);
 		levelToggle.SetActive(false);
 		countToggle.SetActive(false);
-		wildCountToggle.SetActive(false);
+		if (wildCountToggle != null)
+		{
+			wildCountToggle.SetActive(false);
+		}
 		infoLeaderToggle.SetActive(false);
 		badgeToggle.SetActive(false);
 		infoRestrictToggle.SetActive(false);
