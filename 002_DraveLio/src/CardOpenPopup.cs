@@ -107,9 +107,9 @@ public class CardOpenPopup : BasePopup
                 }
 
                 CardProperty        property = GameBridge.GetCardProperty(itemValue);
-                // The upgrade lookup uses property before the null check below, so the property
-                // must exist for every card id shown.
-                CardUpgradeProperty upgrade = GameBridge.GetCardUpgrade(property.GRADE, level);
+                // The upgrade lookup runs only when the property exists; otherwise upgrade stays
+                // null.
+                CardUpgradeProperty upgrade = property != null ? GameBridge.GetCardUpgrade(property.GRADE, level) : null;
                 if (property != null)
                 {
                     isUnique = property.IsUnique;
