@@ -264,7 +264,7 @@ public class CharacterCachingManager
             }
         }
         // Effect caching runs only when the server feature flag is on.
-        if (MainSystem.server.feature.fxcaching_yn)
+        if (MainSystem.server.feature.fxcaching_yn && pribject != null)
             FxCaching(pribject);
         if (MainSystem.IsPvPMode())
         {
