@@ -87,8 +87,8 @@ public class CameraSetting
             // When the root is already at the target, any tween that is running is left alone.
             if (cameraRoot.localPosition != pos)
             {
-                // A duration of 0.01 s or less applies at once. Otherwise DOKill first stops an
-                // earlier tween so two tweens do not drive the same transform.
+                // A duration of 0.01 s or less applies at once. Either way DOKill first stops an
+                // earlier tween so it does not drive the same transform.
                 if (_duration > 0.01f)
                 {
                     cameraRoot.DOKill();
@@ -97,6 +97,7 @@ public class CameraSetting
                 else
                 {
                     // camera_root.
+                    cameraRoot.DOKill();
                     cameraRoot.localPosition = pos;
                 }
             }
@@ -117,6 +118,7 @@ public class CameraSetting
             }
             else
             {
+                trRot.DOKill();
                 trRot.localRotation = Quaternion.Euler(Rotation);
             }
         }
@@ -136,6 +138,7 @@ public class CameraSetting
             {
                 // The instant path sets the shader global here, since no OnUpdate callback runs
                 // for it.
+                cameraFov.DOKill();
                 cameraFov.fieldOfView = Fov;
                 Shader.SetGlobalFloat("_GlobalCamFov", Fov);
             }

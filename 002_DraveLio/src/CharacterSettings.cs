@@ -68,9 +68,13 @@ public class CharacterSetting
         }
         else
         {
+            targetTransform.DOKill();
             targetTransform.localPosition = Position;
             if (lightsTransform != null)
+            {
+                lightsTransform.DOKill();
                 lightsTransform.localPosition = Position;
+            }
             targetTransform.localRotation = Quaternion.Euler(Rotation);
             targetTransform.localScale = Scale;
         }
