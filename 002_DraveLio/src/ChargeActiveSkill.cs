@@ -60,8 +60,9 @@ public class ChargeActiveSkill : MonoBehaviour
         {
             chargeTimeLabel.text = string.Empty;
         }
-        // Runs before UpdateUI has set property, so it depends on property being assigned by then.
-        ChargCountEffect(0, property.MaximumChargeCount, true);
+        // May run before UpdateUI has set property; segments are then set up later by SyncData.
+        if (property != null)
+            ChargCountEffect(0, property.MaximumChargeCount, true);
 
         onActiveIcon.gameObject.SetActive(false);
         onEffect.SetActive(false);
