@@ -137,7 +137,7 @@ namespace ClanUI
                 int cardId = playerData.GetCardId(0);
                 var cardProperty = GameBridge.GetCardProperty(cardId);
                 // リーダー非表示設定の場合は仮定アイコン表示
-                if (((BattleEnum)data.log.mode).IsNoLeader())
+                if (((BattleEnum)data.log.mode).IsNoLeader() && cardProperty != null)
                 {
                     cardId = cardProperty.FACTION == 1 ? 8002 : 8003;
                 }
