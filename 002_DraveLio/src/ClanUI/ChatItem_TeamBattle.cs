@@ -23,6 +23,10 @@ namespace ClanUI
         public override void UpdateUI(ChatDisplayInfo data)
         {
             chatInfo = data.info;
+            if (chatInfo == null)
+            {
+                return;
+            }
             // The battle state is looked up by key each refresh; without a match the item stays as
             // it was and is not activated.
             battleInfo = MainSystem.user.GetClanBattleInfo(chatInfo.battleKey);
