@@ -337,6 +337,8 @@ namespace ClanUI
                 yield return null;
                 if (_loadlevel_coroutine != null)
                     yield return _loadlevel_coroutine;
+                else
+                    isLoadNextLevel = false;
             }
         }
 
