@@ -54,14 +54,19 @@ namespace ClanUI
         bool isOpenMemberList = true;
         public BoxCollider2D[] memberListColliders;
         public GameObject memberList;
-        /// <summary>
-        /// Awake only starts the 30-second retry loop when the last PvP connect failed; any running
-        /// loop is stopped first so two never poll at once.
-        /// </summary>
         private void Awake()
         {
             input.defaultText = StringTable.Get("CLAN_CHAT_DEFAULT_MSG");
             input.onValidate = new UIInput.OnValidate(OnInputValidate);
+        }
+
+        /// <summary>
+        /// Each time the page is shown, the 30-second retry loop is started when the last PvP
+        /// connect failed, since hiding the page stops it; any running loop is stopped first so
+        /// two never poll at once.
+        /// </summary>
+        private void OnEnable()
+        {
             if (MainSystem.gameStartInfo.failRetryConnectPvPServer)
             {
                 if(checkPlayableCoroutine != null)
@@ -86,10 +91,10 @@ namespace ClanUI
             if (filterDropdown.Selected == null && filterDropdown.OptionList.Count > 0)
             {
                 filterDropdown.OptionList[0].Select();
-
-                filterDropdown.OnOptionSelectedEvent -= OnChatFilterSelected;
-                filterDropdown.OnOptionSelectedEvent += OnChatFilterSelected;
             }
+
+            filterDropdown.OnOptionSelectedEvent -= OnChatFilterSelected;
+            filterDropdown.OnOptionSelectedEvent += OnChatFilterSelected;
 
             // This callback is removed in OnDestroy, so the page must not outlive
             // MainSystem.contents without that cleanup.
