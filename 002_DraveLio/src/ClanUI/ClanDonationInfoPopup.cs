@@ -34,7 +34,7 @@ namespace ClanUI
             // gaps; on a later call the existing items are reused.
             for (int i = startTierId; i <= endTierId; i++)
             {
-                if (donationDataList.Count <= i)
+                if (donationDataList.Count < i)
                 {
                     ClanDonationInfoPopupItem donationInfo = ResourceManager.Instantiate(prefab, grid.transform);
                     donationInfo.transform.localScale = Vector3.one;
