@@ -117,7 +117,8 @@ namespace ClanUI
                 SWCoroutineManager.StopSWCoroutine(this, processDonationRoutine);
 
                 // 기부 횟수만큼 기부하자.
-                WWWHelper.ClanCardDonations(this.donations);
+                WWWHelper.ClanCardDonations(new List<DonationCache>(this.donations));
+                this.donations.Clear();
             }
 
             // This also stops the timer and expiry coroutines, so they must be restarted through
@@ -464,7 +465,8 @@ namespace ClanUI
                 SWCoroutineManager.StopSWCoroutine(this, processDonationRoutine);
 
                 // 기부 횟수만큼 기부하자.
-                WWWHelper.ClanCardDonations(this.donations);
+                WWWHelper.ClanCardDonations(new List<DonationCache>(this.donations));
+                this.donations.Clear();
             }
 
             SWCoroutineManager.StopAllSWCoroutines(this);
@@ -766,8 +768,7 @@ namespace ClanUI
                     }
 
                     // Removal happens only while the donation page is open. Otherwise the expired
-                    // entry stays, and because the loop has no wait in that case it comes straight
-                    // back to the same entry.
+                    // entry stays and is checked again on the next frame.
                     Clan _clanUI = MainSystem.ui.current as Clan;
                     if (null != _clanUI &&
                         ClanUIPage.ClanDonation == _clanUI.CurrentPage)
@@ -780,6 +781,10 @@ namespace ClanUI
                         MainSystem.user.clanData.donationInfo.donation_list.RemoveAll((item) => { return item.usn == firstDonationInfo.usn; });
 
                         _clanUI.clanDonation.RemoveChat(_info);
+                    }
+                    else
+                    {
+                        yield return null;
                     }
                 }
             }
