@@ -80,21 +80,25 @@ namespace ClanUI
 			// told data was dropped.
 			var num = EndPage - StartPage;
 			var isDeleted = false;
-			if (num > loadCount)
+			if (num >= loadCount)
 			{
-				EndPage = StartPage + loadCount;
+				EndPage = StartPage + loadCount - 1;
 				isDeleted = true;
 			}
 
 			int startIndex = maximum - loadDataSize;
-			// New entries are appended only while under maximum; once full, the page is not added.
+			// New entries are inserted at the front while under maximum; when full, the last page is dropped first.
+			while (isDeleted && clans.Count > startIndex)
+			{
+				clans.RemoveAt(clans.Count - 1);
+			}
 			if (clans.Count < maximum)
 			{
 				startIndex = clans.Count;
                 for (int global = 0; global < clanDatas.Length; ++global)
                 {
                     ClanInfo info = new ClanInfo(clanDatas[global], false);
-                    clans.Add(info);
+                    clans.Insert(global, info);
                 }
 			}
 
@@ -127,10 +131,10 @@ namespace ClanUI
 			var num = EndPage - StartPage;
 			var isDeleted = false;
 			// Reaching loadCount pages drops the oldest page, e.g. StartPage 1 and page 4 with
-			// loadCount 3 moves StartPage to 1.
+			// loadCount 3 moves StartPage to 2.
 			if (num >= this.loadCount)
 			{
-				StartPage = EndPage - loadCount;
+				StartPage = EndPage - loadCount + 1;
 				isDeleted = true;
 			}
 

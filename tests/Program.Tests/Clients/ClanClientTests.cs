@@ -99,5 +99,37 @@ public class ClanClientTests : IClassFixture<StartedGame>, IDisposable {
         Assert.Equal(TCPClientConnectState.LeftServer, client.state);
         Assert.Equal(eErrorCode.ErrorCode_Disconnect_Unknown, client.CloseReason);
     }
+
+    // The clan list's window (ClanListPage: Clear, AddToHead for a search, AddToTail scrolling down, AddToHead
+    // scrolling up) keeps loadCount pages: a fourth page drops the first, and the first comes back at the head.
+    [Fact]
+    public void TheClanListWindowKeepsThreePagesInOrderScrollingDownAndBackUp() {
+        var buffer = new ClanUI.ClanListBuffer();
+        buffer.init(3, 2);
+        buffer.Clear();
+        buffer.AddToHead(Page(1), 1);
+        buffer.AddToTail(Page(2), 2);
+        buffer.AddToTail(Page(3), 3);
+        Assert.True(buffer.AddToTail(Page(4), 4));
+        Assert.Equal((2, 4), (buffer.StartPage, buffer.EndPage));
+        Assert.Equal(new long[] { 21, 22, 31, 32, 41, 42 }, Codes(buffer));
+
+        Assert.True(buffer.AddToHead(Page(1), 1));
+        Assert.Equal((1, 3), (buffer.StartPage, buffer.EndPage));
+        Assert.Equal(new long[] { 11, 12, 21, 22, 31, 32 }, Codes(buffer));
+    }
+
+    static WWWResponse.ClanList.ClanInfo[] Page(int page) {
+        var clans = new WWWResponse.ClanList.ClanInfo[2];
+        for (int i = 0; i < clans.Length; i++)
+            clans[i] = new WWWResponse.ClanList.ClanInfo { clan_no = page * 10 + i + 1, clan_name = "", nick = "", country_code = "", emblem = "", notice = "" };
+        return clans;
+    }
+
+    static long[] Codes(ClanUI.ClanListBuffer buffer) {
+        var codes = new long[buffer.Count];
+        for (int i = 0; i < codes.Length; i++) codes[i] = buffer.GetClanData(i).clanCode;
+        return codes;
+    }
 }
 }
