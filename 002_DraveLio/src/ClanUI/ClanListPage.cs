@@ -98,7 +98,7 @@ namespace ClanUI
 			// Page 0 is passed for the application list, which is not paged.
 			clans.AddToHead(res.request_clan_list, 0);
 			clans.SetAttemptClan(isReqestList);
-			applicationScrollView.Init(clans.Count, SetPrefab, GetPrevList, GetNextList);
+			applicationScrollView.Init(clans.Count, SetPrefab);
 
             this.UpdateFirstJoinReward();
 
