@@ -34,6 +34,7 @@ namespace ClanUI
 
         private Coroutine updateTimeCoroutine;
         private Coroutine changeStepCoroutine;
+        private Coroutine rewardCoroutine;
 
         private bool isAlertLocked = false;
 
@@ -88,7 +89,10 @@ namespace ClanUI
             {
                 // Starts the reward request, which first waits for the mission to leave Complete
                 // and for popups to close.
-                StartCoroutine(RequestClanMissionRewardAsync(mission));
+                if (rewardCoroutine == null)
+                {
+                    rewardCoroutine = StartCoroutine(RequestClanMissionRewardAsync(mission));
+                }
             }
 
             // 시간 반영
@@ -332,6 +336,7 @@ namespace ClanUI
             }
 
             isPending = false;
+            rewardCoroutine = null;
 
             UpdateUI();
 
@@ -374,6 +379,7 @@ namespace ClanUI
             // Deactivating the object stops its coroutines, so the flags and locks are reset here.
             // Otherwise the page would stay pending and locked.
             changeStepCoroutine = null;
+            rewardCoroutine = null;
 
             EndStageAlert();
             
