@@ -28,14 +28,14 @@ namespace ClanUI
         /// </summary>
         public void UpdateUI()
         {
-            // FindTier's result is used before the null check in UpdateRequestCardLabel.
+            // FindTier can return null; limitGrade then stays COMMON.
             myTierInfo = GameBridge.FindTier(MainSystem.user.CurrentHighTier);
 	        limitGrade = CardGradeEnum.COMMON;
-			if (myTierInfo.REQUIRE_CARD_GRADE3_VALUE > 0)
+			if (myTierInfo != null && myTierInfo.REQUIRE_CARD_GRADE3_VALUE > 0)
 			{
 				limitGrade = CardGradeEnum.EPIC;
 			}
-			else if (myTierInfo.REQUIRE_CARD_GRADE2_VALUE > 0)
+			else if (myTierInfo != null && myTierInfo.REQUIRE_CARD_GRADE2_VALUE > 0)
 			{
 				limitGrade = CardGradeEnum.RARE;
 			}
