@@ -79,8 +79,9 @@ namespace ClanUI
                     joinBtn.SetActive(false);
 
                 nickName.text = StringTable.Get("CLAN_MSG_CHAT_BATTLE_WAIT");
-                // topRank is used here without the null check that UpdateUI makes.
-                topRank.gameObject.SetActive(false);
+                // topRank is optional here, as in UpdateUI.
+                if( topRank != null )
+                    topRank.gameObject.SetActive(false);
                 table.gameObject.SetActive(true);
                 table.Reposition();
             }
