@@ -92,15 +92,15 @@ namespace ClanUI
                 // The shown score is capped at 4, e.g. 6 displays as 4.
                 score = Mathf.Min( teamScore, 4 ).ToString();
 
-                // Info.detail is read here without the null check made above.
-                if( Info.detail.win_faction == TeamType.Neutral.ToInt() )
+                // With no detail, equal summary scores count as a draw.
+                if( Info.detail == null ? teamScore == oppTeamScore : Info.detail.win_faction == TeamType.Neutral.ToInt() )
                 {
                     status = StringTable.Get( "RESULT_DRAW" );
                     // gameResultColor is indexed 0 victory, 1 draw, 2 defeat, so it needs at least
                     // three entries.
                     statusColor = gameResultColor[1];
                 }
-                else if( Info.detail.win_faction == winFaction )
+                else if( Info.detail != null && Info.detail.win_faction == winFaction )
                 {
                     status = StringTable.Get("RESULT_VICTORY");
                     statusColor = gameResultColor[0];
