@@ -173,8 +173,8 @@ namespace ClanUI.RankingUI
             }
 
             WWWResponse.ClanRankingList pageData = GetPageData();
-            // On a failed request the callback returns false and pageData stays null. The
-            // dereference after the wait depends on that.
+            // On a failed request the callback returns false and pageData stays null. The load
+            // stops after the wait in that case.
             if (pageData == null)
             {
                 WWWRequest request = WWWHelper.ClanRankingList((int)pageType, (int)seasonType, _arg0 =>
@@ -190,6 +190,11 @@ namespace ClanUI.RankingUI
                 while(request.IsDone == false)
                 {
                     yield return null;
+                }
+
+                if (pageData == null)
+                {
+                    yield break;
                 }
 
                 // A missing list is normalised to an empty array. This lets the later Length
