@@ -227,6 +227,7 @@ namespace ClanUI
             {
                 ChatNode _node = GetChatItemNode(ChatHistory.Count - 1);
                 m_UseItemList.Add(_node);
+                SetPrefab(_node, ChatHistory.Count - 1);
             }
             var springPanel = gameObject.GetComponent<SpringPanel>();
             if (null != springPanel)
