@@ -497,9 +497,8 @@ public class DeckEdit : SceneUIRoot
             item.UpdateAvailableUniqueUI(false);
             item.UpdateRestrictUI(false);
             item.UpdateTrainingUI(trainingStep);
-            // card is null for an unowned card, so this line needs every drawn deck card to be
-            // owned.
-            bool isAvailableBase = (curPerformanceSkillEraId == card.CardProp.ERA);
+            // The era is read from the card table, so unowned deck cards are drawn as well.
+            bool isAvailableBase = (curPerformanceSkillEraId == GameBridge.GetCardProperty(data.CardId).ERA);
 
             item.UpdateAvailableBaseEraUIProc(isAvailableBase);
             if (_isNeedAnimation)
@@ -1522,7 +1521,7 @@ public class DeckEdit : SceneUIRoot
                 }
                 else
                 {
-                    CardProperty property = FindAvailableCard(cardIdList, _fromCardId, false);
+                    CardProperty property = FindAvailableCard(cardIdList, leader.CardId, false);
                     cardIdList[i] = property != null ? property.CARD_ID.Value : 0;
                 }
             }
