@@ -97,7 +97,10 @@ public class DeckInfo
         if (0 <= idx && idx < this.cardList.Count)
         {
             this.cardList.RemoveAt(idx);
-            CheckEraSet();
+            if (this.cardList.Count == 0)
+                Clear();
+            else
+                CheckEraSet();
         }
     }
     public void Remove(DeckData data)
@@ -105,7 +108,10 @@ public class DeckInfo
         if (null != data && this.cardList.Contains(data))
         {
             this.cardList.Remove(data);
-            CheckEraSet();
+            if (this.cardList.Count == 0)
+                Clear();
+            else
+                CheckEraSet();
         }
     }
     public void Clear()
