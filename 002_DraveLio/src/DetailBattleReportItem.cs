@@ -262,8 +262,8 @@ public class DetailBattleReportItem : MonoBehaviour
         else
         {
             BettingRewardWrapper eventData = MainSystem.user.LastBettingReward;
-            // Reads playerData.team without a null check, unlike the block above.
-            pickToggle.SetActive(playerData.team.ToInt() == eventData.PickFactionId);
+            // Reads playerData.team only when the player was found, like the block above.
+            pickToggle.SetActive(playerData != null && playerData.team.ToInt() == eventData.PickFactionId);
         }
 
         UpdateUI();
