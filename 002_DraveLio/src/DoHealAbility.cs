@@ -12,6 +12,8 @@ public class DoHealAbility : Ability
 
 	private float remain_sec;
 
+	private bool stamina_shown;
+
 	public DoHealAbility(int targetID, int casterID, int abilityID, int abilityGroupID, float remainSec)
 		: base(targetID, casterID, abilityID, abilityGroupID)
 	{
@@ -25,6 +27,7 @@ public class DoHealAbility : Ability
 		if (unit != null && unit.HUD != null && !unit.HUD.AbilityStaminaVisible)
 		{
 			unit.HUD.AbilityStaminaVisible = true;
+			stamina_shown = true;
 		}
 	}
 
@@ -42,6 +45,12 @@ public class DoHealAbility : Ability
 				unit.PlayAction(Parameter.wait);
 			}
 		}
+		// Hidden only when OnEnter showed it, so a bar shown for the unit itself stays.
+		if (stamina_shown && unit != null && unit.HUD != null)
+		{
+			unit.HUD.AbilityStaminaVisible = false;
+		}
+		stamina_shown = false;
 		base.OnExit();
 	}
 }
