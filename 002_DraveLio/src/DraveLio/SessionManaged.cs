@@ -65,7 +65,7 @@ namespace DraveLio
             {
                 { "deviceKey", ManagedSdk.GetOrCreate(ManagedSdk.AuthFile, "DraveLio.DeviceKey") },
                 { "gameCode", ManagedSdk.GameCode },
-                { "playerId", playerId },
+                { "playerId", GetPlayerId() },
                 { "nmDeviceKey", PortPlatform.AndroidId() },
                 // Stored from the constants response.
                 { "countryCode", PortPrefs.GetString(ManagedSdk.AuthFile, "DraveLio.CountryCode", string.Empty) },
