@@ -177,7 +177,7 @@ public class EffectController : EffectStateManager
         {
             if (data.target == eEffectTarget.Target)
             {
-                Unit targetUnit = UnitManager.GetUnit(unit.targetID);
+                Unit targetUnit = unit == null ? null : UnitManager.GetUnit(unit.targetID);
                 if (targetUnit != null)
                 {
                     if (targetUnit.actor != null && targetUnit.actor.effectCtrl != null)
@@ -218,7 +218,7 @@ public class EffectController : EffectStateManager
         {
             if (data.target == eEffectTarget.Target)
             {
-                Unit targetUnit = UnitManager.GetUnit(unit.targetID);
+                Unit targetUnit = unit == null ? null : UnitManager.GetUnit(unit.targetID);
                 if (targetUnit != null)
                 {
                     if (targetUnit.actor != null && targetUnit.actor.effectCtrl != null)
@@ -255,7 +255,7 @@ public class EffectController : EffectStateManager
         {
             if (data.target == eEffectTarget.Target)
             {
-                Unit targetUnit = UnitManager.GetUnit(unit.targetID);
+                Unit targetUnit = unit == null ? null : UnitManager.GetUnit(unit.targetID);
                 if (targetUnit != null)
                 {
                     if (targetUnit.actor != null && targetUnit.actor.effectCtrl != null)
@@ -296,7 +296,7 @@ public class EffectController : EffectStateManager
         {
             if (data.target == eEffectTarget.Target)
             {
-                Unit targetUnit = UnitManager.GetUnit(unit.targetID);
+                Unit targetUnit = unit == null ? null : UnitManager.GetUnit(unit.targetID);
                 if (targetUnit != null)
                 {
                     if (targetUnit.actor != null && targetUnit.actor.effectCtrl != null)
@@ -406,15 +406,15 @@ public class EffectController : EffectStateManager
         // not found.
         Transform targetTransform = actor.GetNode(efx.data.followNode, unit != null ? unit.transform : actor.transform);
 
-        if (data.applyParentScale)
-        {
-            // Multiplies by the node's world scale per axis; for example a 2x node and a 0.5
-            // prefab give 1.
-            efx.transform.localScale = new Vector3(targetTransform.lossyScale.x * efx.transform.localScale.x, targetTransform.lossyScale.y * efx.transform.localScale.y, targetTransform.lossyScale.z * efx.transform.localScale.z);
-        }
-
         if (CalculatePosition(efx, efx.transform, targetTransform) == true)
         {
+            if (data.applyParentScale && efx.transform.parent != targetTransform)
+            {
+                // Multiplies by the node's world scale per axis; for example a 2x node and a 0.5
+                // prefab give 1.
+                efx.transform.localScale = new Vector3(targetTransform.lossyScale.x * efx.transform.localScale.x, targetTransform.lossyScale.y * efx.transform.localScale.y, targetTransform.lossyScale.z * efx.transform.localScale.z);
+            }
+
             if (inverseRot == true)
             {
                 efx.transform.localEulerAngles = new Vector3(efx.transform.localEulerAngles.x, efx.transform.localEulerAngles.y + 180.0f, efx.transform.localEulerAngles.z);
@@ -470,13 +470,13 @@ public class EffectController : EffectStateManager
         
         Transform targetTransform = actor.GetNode(efx.data.followNode, unit != null ? unit.transform : actor.transform);
 
-        if (data.applyParentScale)
-        {
-            efx.transform.localScale = new Vector3(targetTransform.lossyScale.x * efx.transform.localScale.x, targetTransform.lossyScale.y * efx.transform.localScale.y, targetTransform.lossyScale.z * efx.transform.localScale.z);
-        }
-
         if (CalculatePosition(efx, efx.transform, targetTransform) == true)
         {
+            if (data.applyParentScale && efx.transform.parent != targetTransform)
+            {
+                efx.transform.localScale = new Vector3(targetTransform.lossyScale.x * efx.transform.localScale.x, targetTransform.lossyScale.y * efx.transform.localScale.y, targetTransform.lossyScale.z * efx.transform.localScale.z);
+            }
+
             // Set after CalculatePosition so the given rotation replaces whatever rotation it
             // applied.
             efx.transform.rotation = rot;
