@@ -476,7 +476,7 @@ public class EmotionController : MonoBehaviour
 			Emotion emotion = emotions.Dequeue();
 			emotion.gameObject.SetActive(value: false);
 			emotion.transform.parent = null;
-			UnityEngine.Object.Destroy(emotion);
+			UnityEngine.Object.Destroy(emotion.gameObject);
 		}
 		if (messagePool.Count > 0)
 		{
