@@ -91,7 +91,7 @@ public class EnergyBoostIcon : EffectIcon
 			}
 			break;
 		case BattleEnum.Arcade_TotalWar:
-			if (singleModeGame.ingameInfo.TimeMode == 1)
+			if (singleModeGame != null && singleModeGame.ingameInfo.TimeMode == 1)
 			{
 				SetBoostValue(2);
 				SetActive(_active: true);
