@@ -70,6 +70,7 @@ public class EntityProperty : IProperty<int>, ICloneable
 		{
 			CARD_ID = new NmInt(CARD_ID.Value),
 			CREATE_TIME = new NmFloat(CREATE_TIME.Value),
+			COLLISION_RANGE = new NmFloat(COLLISION_RANGE.Value),
 			DEF_TYPE = new NmInt(DEF_TYPE.Value),
 			DEF_TYPE_SUBTYPE = new NmInt(DEF_TYPE_SUBTYPE.Value),
 			MOVE_TYPE = new NmInt(MOVE_TYPE.Value),
@@ -83,6 +84,7 @@ public class EntityProperty : IProperty<int>, ICloneable
 			BARRIER = new NmFloat(BARRIER.Value),
 			UNIT_ATK = new NmFloat(UNIT_ATK.Value),
 			STRUCTURE_ATK = new NmFloat(STRUCTURE_ATK.Value),
+			ATK_DELAY = new NmFloat(ATK_DELAY.Value),
 			MOVE_SPEED = new NmFloat(MOVE_SPEED.Value),
 			DASH_SPEED = new NmFloat(DASH_SPEED.Value),
 			SIGHT = new NmFloat(SIGHT.Value),
