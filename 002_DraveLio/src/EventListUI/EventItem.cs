@@ -233,6 +233,7 @@ namespace EventListUI
                         else
                         {
                             DisableCameraEventScope.Clear();
+                            BackButtonScope.Use = true;
                             MainSystem.ui.main.Popup.CreateToast(StringTable.Get("COIN_EVENT_END_POP"));
                         }
                     }
@@ -272,6 +273,7 @@ namespace EventListUI
             }
 
             DisableCameraEventScope.Clear();
+            BackButtonScope.Use = true;
             return false;
         }
     }
