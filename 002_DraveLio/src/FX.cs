@@ -64,7 +64,7 @@ public class FX : MonoBehaviour
 
         // Mass values above Normal map to the list from index 0 up: Mass 2 gives index 0 and Mass
         // 3 gives index 1; values below that clamp to 0.
-        int index = Mass - 1;
+        int index = Mass - 2;
         if(index <= 0)
         {
             index = 0;
@@ -419,9 +419,16 @@ public class FX : MonoBehaviour
 
 	public IEnumerator StopEmitAndDestroy ()
     {
-		// Only emission stops, so particles already spawned live out their lifetime before the
-		// object goes back to the pool.
+		// Emission stops and mesh renderers are hidden, so particles already spawned live out
+		// their lifetime before the object goes back to the pool.
 		this.StopParticleEmit ();
+		if ( mRenderer != null )
+		{
+			for ( int i = 0; i < mRenderer.Length; i++ )
+			{
+				mRenderer[i].enabled = false;
+			}
+		}
 
 		while ( this.Alive () )
 			yield return null;
