@@ -42,8 +42,24 @@ namespace Fenreto.GlobalFont
                 return false;
             }
 
-            // A font prefab takes priority over a plain Font when both are set.
-            bool result = (mgr.CurrentFontPrefab != null) ? SetFontInLabel(mgr.CurrentFontPrefab) : SetFontInLabel(mgr.CurrentFont);
+            // A font prefab takes priority over a plain Font when both are set, unless the label
+            // cannot take a prefab.
+            bool result;
+            if (mgr.CurrentFontPrefab != null)
+            {
+                try
+                {
+                    result = SetFontInLabel(mgr.CurrentFontPrefab);
+                }
+                catch (System.InvalidCastException)
+                {
+                    result = SetFontInLabel(mgr.CurrentFont);
+                }
+            }
+            else
+            {
+                result = SetFontInLabel(mgr.CurrentFont);
+            }
 
             if (result)
             {
