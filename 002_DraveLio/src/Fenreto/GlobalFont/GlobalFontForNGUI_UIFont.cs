@@ -5,7 +5,7 @@ namespace Fenreto.GlobalFont
     public class GlobalFontForNGUI_UIFont : GlobalFont
     {
         /// <summary>
-        /// Expects a GameObject carrying a UIFont. Returns false when the UILabel is missing.
+        /// Expects a GameObject carrying a UIFont, or a plain Font. Returns false when the UILabel is missing.
         /// </summary>
         protected override bool SetFontInLabel(object font)
         {
@@ -15,7 +15,15 @@ namespace Fenreto.GlobalFont
                 return false;
             }
 
-            label.bitmapFont = ((GameObject)font).GetComponent<UIFont>();
+            GameObject fontObject = font as GameObject;
+            if (fontObject != null)
+            {
+                label.bitmapFont = fontObject.GetComponent<UIFont>();
+            }
+            else
+            {
+                label.trueTypeFont = font as Font;
+            }
 
             return true;
         }
