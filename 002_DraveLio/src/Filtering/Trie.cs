@@ -55,6 +55,11 @@ namespace Filtering
 		public bool IsFinished;
 
 		/// <summary>
+		/// Length of the longest banned word ending at this node, or 0 when none ends here.
+		/// </summary>
+		internal int WordLength;
+
+		/// <summary>
 		/// Get child node of current node.
 		/// </summary>
 		/// <param name="_key"> child key character. </param>
@@ -183,6 +188,7 @@ namespace Filtering
 				cursor++;
 			}
             node.IsFinished = true;
+            node.WordLength = length;
         }
 
         /// <summary>
@@ -223,7 +229,10 @@ namespace Filtering
 					// A node inherits the finish flag when its failure target ends a word, so
 					// words inside other words are still found.
 					if (node.IsFinished == false)
+					{
 						node.IsFinished = subNode.IsFinished;
+						node.WordLength = subNode.WordLength;
+					}
 				}
 			}
         }
@@ -279,8 +288,8 @@ namespace Filtering
 
 			StringBuilder builder = new StringBuilder(_text);
 
-			// Start index of the current match run; it resets to -1 on any miss, so a masked span
-			// always starts where the run began.
+			// Start index of the current match run; it resets to -1 on any miss. A masked span
+			// starts where the matched banned word begins.
 			int lastFinishedIndex = -1;
 
 			int i = 0;
@@ -308,9 +317,9 @@ namespace Filtering
 
 					if (current.IsFinished)
 					{
-						// Masks from the run's start through i, so with "bad" banned, "xbad"
+						// Masks from the banned word's start through i, so with "bad" banned, "xbad"
 						// becomes "x***".
-						for (int cursor = lastFinishedIndex; cursor <= i; cursor++)
+						for (int cursor = i - current.WordLength + 1; cursor <= i; cursor++)
 							builder[cursor] = '*';
 					}
 
@@ -359,7 +368,8 @@ namespace Filtering
 
 					if (current.IsFinished)
 					{
-						int beforeIndex = lastFinishedIndex - 1;
+						int wordStart = i - current.WordLength + 1;
+						int beforeIndex = wordStart - 1;
 						int afterIndex = i + 1;
 
 						// Only whole words count: a match is masked only when it is bounded by
@@ -368,7 +378,7 @@ namespace Filtering
 							(afterIndex >= _text.Length || char.IsWhiteSpace(_text[afterIndex])));
 						if (sideEmpty)
 						{
-							for (int cursor = lastFinishedIndex; cursor <= i; cursor++)
+							for (int cursor = wordStart; cursor <= i; cursor++)
 								deletedArray[cursor] = 1;
 						}
 					}
