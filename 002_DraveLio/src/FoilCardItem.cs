@@ -226,6 +226,8 @@ public class FoilCardItem : MonoBehaviour
   private void AttachFrontEffect(bool _isGray)
   {
     this.RemoveFrontRenderEvent();
+    if (this.effectBack.rendererList != null)
+      this.AddBackRenderEvent();
     this.effectPortrait.Clear();
     this.effectFrame.Clear();
     if (this.resourceId == 0)
