@@ -56,12 +56,12 @@ public class FreeRewardItem : MonoBehaviour
                 labelCount.text = string.Format("X {0}", _count);
                 break;
             case ProductEnum.Card:
-                // Card rewards have no dedicated icon; the card is parented under the gold
-                // sprite's transform at unit scale, and labelCount takes an X prefix for cards and
+                // Card rewards have no dedicated icon; the card is parented under this cell at the
+                // gold sprite's position at unit scale, and labelCount takes an X prefix for cards and
                 // packs only.
                 CardItem instance = ResourceManager.Instantiate<CardItem>(cardPrefab);
-                instance.transform.parent = imgRewardGold.transform;
-                instance.transform.localPosition = Vector3.zero;
+                instance.transform.parent = transform;
+                instance.transform.position = imgRewardGold.transform.position;
                 instance.transform.localScale = Vector3.one;
 
                 instance.UpdateUI(_value, 0, CardInfoEnum.NONE);
