@@ -59,10 +59,10 @@ public class FreeRewardPopup : BasePopup
 
                     // Reward data is updated before the notification is scheduled, since the delay
                     // uses its new possibleTime.
-                    MainSystem.user.RewardData.SetData(response.reward_info);
+                    if (MainSystem.user.RewardData != null) MainSystem.user.RewardData.SetData(response.reward_info);
 
                     StartCoroutine(RewardProc(response.reward_value, _rewardItem));
-                    DraveLioDK.SetLocalNotification(LocalNotificationEnum.FREE_PACK, MainSystem.user.RewardData.freeReward.possibleTime - TimerManager.currServerTime);
+                    if (MainSystem.user.RewardData != null) DraveLioDK.SetLocalNotification(LocalNotificationEnum.FREE_PACK, MainSystem.user.RewardData.freeReward.possibleTime - TimerManager.currServerTime);
                     #region Battle Log
                     // Gold and cards are logged only when cards were granted; otherwise both stay
                     // 0 and null.
