@@ -17,6 +17,7 @@ public static class SettingsTheme {
     /// </summary>
     public static Texture2D ConceptArt { get { if (concept == null) { concept = Resources.Load<Texture2D>("ConceptSettings/approved-palette"); if (concept == null) { string source = Path.Combine(Application.streamingAssetsPath, "ConceptSettings", "approved-palette.png"); if (File.Exists(source)) { concept = new Texture2D(2,2,TextureFormat.RGBA32,false); ImageConversion.LoadImage(concept, File.ReadAllBytes(source)); concept.wrapMode=TextureWrapMode.Clamp; } } } return concept; } }
     private static Texture2D HoverArt(Texture2D source, float amount) {
+        if (source == null) return null;
         Texture2D result = new Texture2D(source.width,source.height,TextureFormat.RGBA32,false); result.hideFlags = HideFlags.HideAndDontSave; result.wrapMode=TextureWrapMode.Clamp;
         Color[] colors = source.GetPixels();
         // Each channel is shifted by the same amount and clamped, so a negative amount darkens;
@@ -30,6 +31,7 @@ public static class SettingsTheme {
     /// </summary>
     public static void Art(Rect target, Rect source) { Texture2D a=ConceptArt; if (a==null) return; GUI.DrawTextureWithTexCoords(target,a,new Rect(source.x/a.width,1f-(source.y+source.height)/a.height,source.width/a.width,source.height/a.height),true); }
     private static Texture2D ButtonArt(Rect rect, bool preserveShine = false) {
+        if (ConceptArt == null) return null;
         Texture2D result=new Texture2D(preserveShine?(int)rect.width:44,(int)rect.height,TextureFormat.RGBA32,false); result.hideFlags=HideFlags.HideAndDontSave; result.wrapMode=TextureWrapMode.Clamp; result.filterMode=FilterMode.Bilinear;
         for(int y=0;y<result.height;y++) for(int x=0;x<result.width;x++) {
             // With preserveShine the full width is copied, but inside a 14 px side margin, below
