@@ -102,7 +102,7 @@ namespace GalacticHUD {
             float clockBottomOffset = 20f * Screen.height / 1440f * score.Scale;
             // The clock rect has y measured from the top, so the target is flipped into Unity
             // screen space where y grows upward.
-            Vector2 target = new Vector2(clock.center.x, Screen.height - (clock.center.y - clockBottomOffset));
+            Vector2 target = new Vector2(clock.center.x, Screen.height - (clock.center.y + clockBottomOffset));
             foreach (Transform effect in effects) {
                 if (effect == null || effect.parent == null || !effect.gameObject.activeInHierarchy) continue;
                 Camera camera = FindNGUICamera(effect); if (camera == null) continue;
