@@ -243,7 +243,7 @@ namespace GalacticHUD
                     parsedParts[p.Id] = new[] { px, py, ps };
                     parsedHidden[p.Id] = v[4] == "1";
                     // Rows with five fields carry no orientation and default to 0.
-                    int parsedOrientation = v.Length > 5 ? int.Parse(v[5], CultureInfo.InvariantCulture) : 0;
+                    int parsedOrientation = v.Length > 5 && v[0] == p.Id ? int.Parse(v[5], CultureInfo.InvariantCulture) : 0;
                     // The allowed orientation range depends on the part: Minimap accepts 0 to 2,
                     // Score and CardTrayGroup accept 0 or 1, and every other part accepts only 0.
                     if (parsedOrientation < 0 || parsedOrientation > (p.Id == "Minimap" ? 2 : (p.Id == "Score" || p.Id == "CardTrayGroup") ? 1 : 0)) throw new InvalidDataException("Invalid orientation for " + p.Label);

@@ -166,6 +166,31 @@ public class HudEditorTests : IClassFixture<StartedGame>, IDisposable {
         }
         finally { Drop(hud); }
     }
+
+    [Fact]
+    public void AnOlderPresetWithATurnedMinimapLoadsAndTheZoomButtonFollowsItUnturned() {
+        var hud = New();
+        string presets = Path.Combine(ConfigDir, "GalacticHUD", "Presets"), file = Path.Combine(presets, "E turned map.hudlayout");
+        string saved = File.Exists(ConfigFile) ? File.ReadAllText(ConfigFile) : null;
+        try {
+            Directory.CreateDirectory(presets);
+            // Saved before the zoom button had a row of its own.
+            File.WriteAllText(file, "GALACTIC_HUD_LAYOUT_V3\nMinimap\t0.25\t0\t1\t0\t1\n");
+            Call(hud, "RefreshPresets");
+            var files = (System.Collections.Generic.List<string>)Get(hud, "_presetFiles");
+            Set(hud, "_presetIndex", files.IndexOf(file));
+            Call(hud, "LoadPreset");
+            Assert.Equal("Loaded preset: E turned map", Get(hud, "_message"));
+            Assert.Equal(1, Get(Part(hud, "Minimap"), "Orientation"));
+            Assert.Equal(0, Get(Part(hud, "MinimapZoom"), "Orientation"));
+            Assert.Equal(0.25f, F(Part(hud, "MinimapZoom"), "DX"));
+        }
+        finally {
+            File.Delete(file); Drop(hud);
+            // Loading saves the layout; the next tests start from the one before.
+            if (saved != null) File.WriteAllText(ConfigFile, saved);
+        }
+    }
 }
 
 // The editor's layout math, with the cases its comments give.
