@@ -306,7 +306,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
                 } else Fill(LocalSourceRect(p,view),new Color(.03f,.05f,.08f,.89f));
             }
             foreach(var p in _parts){
-                if(p.Hidden || (!IsPreviewShifted(p) && !(p.Id=="Minimap"&&p.HasLiveBounds) && !(p.Id=="CardTrayGroup"&lockHorizontalTray))) continue;
+                if(p.Hidden || (!IsPreviewShifted(p) && !(p.Id=="Minimap"&&p.HasLiveBounds) && !(p.Id=="CardTrayGroup"&&(lockHorizontalTray||(_trayQuickTab&&_parts[_selected].Id=="CardTrayGroup"))))) continue;
                 if(p.Id=="CardTrayGroup"&&_trayQuickTab&&_parts[_selected].Id=="CardTrayGroup"){DrawTrayChildrenOnlyPreview(p,view);continue;}
                 if(p.Id=="CardTrayGroup"&&lockHorizontalTray){DrawMeasuredHorizontalCardPreview(p,view);continue;}
                 if(p.Orientation==1&&p.Id=="CardTrayGroup") DrawSmartCardPreview(p,view);
