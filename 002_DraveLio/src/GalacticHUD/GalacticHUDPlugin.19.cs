@@ -166,7 +166,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
     }
     yield return null;
    }
-  } finally {if(ReferenceEquals(settingsTrainingPending,request))settingsTrainingPending=null;}
+  } finally {if(ReferenceEquals(settingsTrainingPending,request))settingsTrainingPending=null;if(ReferenceEquals(settingsTrainingTransition,request))settingsTrainingTransition=null;}
  }
 
  static float HullCross(Vector2 a,Vector2 b,Vector2 c){return(b.x-a.x)*(c.y-a.y)-(b.y-a.y)*(c.x-a.x);}
