@@ -257,7 +257,6 @@ namespace GalacticHUD
                     var energy = Tray("Energy"); var target = energy == null ? null : TrayTarget(item.Part, energy);
                     if (target != null && (source.transform == target || source.transform.IsChildOf(target))) show = false;
                 }
-                show = show && !hidden;
                 visual.gameObject.SetActive(show);
                 if (!show) continue;
                 // Sync only after source and clone are both active.
