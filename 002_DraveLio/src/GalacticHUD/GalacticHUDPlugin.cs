@@ -372,7 +372,7 @@ namespace GalacticHUD
             }
             // The arrow is drawn at a fixed 26x42 around the centre of the target, whatever the
             // target's size.
-            GUI.DrawTexture(new Rect(target.center.x - 13f, target.center.y - 21f, 26f, 42f), left ? conceptArrowRight : conceptArrowLeft);
+            GUI.DrawTexture(new Rect(target.center.x - 13f, target.center.y - 21f, 26f, 42f), left ? conceptArrowLeft : conceptArrowRight);
         }
         string SelectedHudDescription() {
             switch (Selected.Id) {
