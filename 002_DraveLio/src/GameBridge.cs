@@ -1383,7 +1383,7 @@ public static class GameBridge
             }
         }
 
-        return rankingRewardDic[rankingRewardDic.Count - 1].REWARD_ID;
+        return rankingRewardDic.GetAt(rankingRewardDic.Count - 1).REWARD_ID;
     }
 
     public static RankingRewardData GetRankingRewardData(int id)
@@ -1425,7 +1425,7 @@ public static class GameBridge
                 }
             }
         }
-        return rankingRewardDic[rankingRewardDic.Count - 1];
+        return rankingRewardDic.GetAt(rankingRewardDic.Count - 1);
     }
 
     #endregion

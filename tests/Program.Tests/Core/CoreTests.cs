@@ -86,6 +86,22 @@ public class DataTableTests {
         Assert.Equal((6, 5), (GameBridge.GetMissionInfoData(402).MISSION_Value, GameBridge.GetMissionInfoData(402).MISSION_Type));
         Assert.Equal(2, GameBridge.GetMissionInfos().Count);
     }
+
+    [Fact]
+    public void ARankPastEveryThresholdGetsTheLastRankingReward() {
+        FieldInfo field = typeof(GameBridge).GetField("rankingRewardDic", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = field.GetValue(null);
+        var table = new ListMap<int, RankingRewardData>();
+        foreach (var (id, rank) in new[] { (1, 1), (2, 10), (3, 100) })
+            table[id] = new RankingRewardData { REWARD_ID = id, RANK_TYPE = (int)RewardData.RankType.Number, RANK = rank };
+        field.SetValue(null, table);
+        try {
+            Assert.Equal(2, GameBridge.GetRankingRewardID(7, 0f));
+            Assert.Equal(3, GameBridge.GetRankingRewardID(500, 0f));
+            Assert.Equal(3, GameBridge.GetRankingRewardData(500, 0f).REWARD_ID);
+        }
+        finally { field.SetValue(null, old); }
+    }
 }
 
 // The extracted language file as Title loads it (StringTable.LoadLanguage): rows "TAG,text" indexed by byte
