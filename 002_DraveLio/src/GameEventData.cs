@@ -216,6 +216,9 @@ public class GameEventData
                 return 31536000L;
 
             _expireTime = EndTime - TimerManager.currServerTime;
+            // A never-ending (negative) or already passed end time has no pending expiry.
+            if (EndTime < 0 || _expireTime < 0)
+                return 31536000L;
             return _expireTime;
         }
     }

@@ -191,6 +191,23 @@ public class ParameterAndTimeTests {
         }
         finally { TimerManager.lastServerTime = saved; }
     }
+
+    // The attendance refresh (GameEventData.ReserverNextAttandanceRewardByCached) waits as long as
+    // GetExpireTimeByCached says: a 7-day attendance that has ended, or never ends, has no expiry to wait for.
+    [Fact]
+    public void AnEndedOrEndlessAttendanceHasNoExpiryToRefreshAt() {
+        long saved = TimerManager.lastServerTime;
+        try {
+            TimerManager.lastServerTime = 1800000000;
+            var events = new GameEventData();
+            foreach (var (end, min, max) in new[] { (1800000600L, 599L, 600L), (1799999940L, 31536000L, 31536000L), (-1L, 31536000L, 31536000L) }) {
+                events.SevenDaysAttendance.ReadFromResponse(new WWWResponse.RefreshInfo.Event.Attendance {
+                    exist_event = 1, event_end_time = end, title_text = "title", event_msg = "message" });
+                Assert.InRange(events.GetExpireTimeByCached(), min, max);
+            }
+        }
+        finally { TimerManager.lastServerTime = saved; }
+    }
 }
 
 // Music as the screens change it (AudioManager.PlayBGM fades the playing track out, then the next one in); while a
