@@ -284,7 +284,7 @@ public static class GameObjectPool
                     continue;
                 }
 
-                if (!tempSearchList[i].gameObject.activeSelf)
+                if (!tempSearchList[i].gameObject.activeSelf && tempSearchList[i].destroyDelay <= 0f)
                 {
                     tempSearchList[i].used = false;
                 }

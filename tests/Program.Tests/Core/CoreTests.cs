@@ -264,4 +264,27 @@ public class AlertTests : IClassFixture<StartedGame> {
     }
 }
 
+// The pool of game objects (GameObjectPool) as effects use it: an FX with a destroy delay (FX.cs) stays in use until
+// its delayed delete has run, also when it was already inactive when deleted.
+[Collection("Game")]
+public class GameObjectPoolTests {
+    [Fact]
+    public void AnInactiveObjectDeletedWithADelayIsNotHandedOutAgainAtOnce() {
+        var prefab = new GameObject("pooled fx");
+        bool quitting = MainSystem.isDestroyingApplication;     // an earlier test's Stop leaves the game quitting
+        MainSystem.isDestroyingApplication = false;
+        try {
+            GameObject fx = GameObjectPool.New(prefab);
+            GameObjectPool.SetDestroyDelayTime(fx, 1f);
+            fx.SetActive(false);
+            GameObjectPool.Delete(fx);
+            Assert.NotSame(fx, GameObjectPool.New(prefab));
+        }
+        finally {
+            GameObjectPool.Clear(prefab);
+            UnityEngine.Object.DestroyImmediate(prefab);
+            MainSystem.isDestroyingApplication = quitting;
+        }
+    }
+}
 }
