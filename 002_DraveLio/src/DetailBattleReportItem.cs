@@ -174,8 +174,8 @@ public class DetailBattleReportItem : MonoBehaviour
                 Array.Copy(matchData.Value.decks, deck, deck.Length);
                 // Deck entries encode card id*100+level, e.g. 4507 is card 45 at level 7. Sort is
                 // by grade descending, then by the encoded value ascending for a stable,
-                // repeatable order.
-                Array.Sort(deck, (item1, item2) =>
+                // repeatable order. Entry 0, the leader, keeps its place.
+                Array.Sort(deck, 1, deck.Length - 1, System.Collections.Generic.Comparer<int>.Create((item1, item2) =>
                     {
                         CardProperty item1Property = GameBridge.GetCardProperty(item1 / 100);
                         CardProperty item2Property = GameBridge.GetCardProperty(item2 / 100);
@@ -186,10 +186,10 @@ public class DetailBattleReportItem : MonoBehaviour
                         }
 
                         return item2Property.GRADE.Value.CompareTo(item1Property.GRADE.Value);
-                    });
+                    }));
 
-                // Starts at 1, so the first sorted deck entry gets no card item; slots past the
-                // deck's length are filled with lock items up to the deck maximum.
+                // Starts at 1 because entry 0 is the leader; slots past the deck's length are
+                // filled with lock items up to the deck maximum.
                 for (int i = 1; i < MainSystem.CARD_IN_DECK_MAX_COUNT; i++)
                 {
                     if (i < deck.Length)

@@ -101,7 +101,7 @@ public class GameResultPlayerDeck : MonoBehaviour
 		Array.Copy(userMaybe.Value.decks, decks, decks.Length);
 		// A copy is sorted so the shared match data keeps its order. Cards are sorted by grade
 		// from high to low, and equal grades by packed value from low to high.
-		Array.Sort(decks, (item1, item2) =>
+		Array.Sort(decks, 1, decks.Length - 1, Comparer<int>.Create((item1, item2) =>
 		{
 			var item1info = GameBridge.GetCardProperty(item1 / 100);
 			var item2info = GameBridge.GetCardProperty(item2 / 100);
@@ -112,7 +112,7 @@ public class GameResultPlayerDeck : MonoBehaviour
 			}
 
 			return item2info.GRADE.Value.CompareTo(item1info.GRADE.Value);
-		});
+		}));
 
 		// Starts at 1 because slot 0 is shown as the leader. Slots past the end of the deck are
 		// filled with lock placeholders, so the grid always shows the maximum count minus one.
