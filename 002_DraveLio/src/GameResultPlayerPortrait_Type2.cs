@@ -168,9 +168,9 @@ public class GameResultPlayerPortrait_Type2 : MonoBehaviour
     towerKillLabel.text = playerData.score.DestroyTower.ToString();
     leaderKillLabel.text = playerData.score.KillCount.ToString();
 
-    if (topRankingUI != null)
+    if (topRankingUI != null && _muData != null)
     {
-      // If the player has no match data, _muData.Value throws here.
+      // Ranking is shown only when the player has match data.
       topRankingUI.UpdateUI(_muData.Value.ranking);
     }
 
