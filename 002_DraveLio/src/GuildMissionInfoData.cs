@@ -13,13 +13,13 @@ public class GuildMissionInfoData : IProperty<int>
     public int		MISSION_SUM_Value;
 
     /// <summary>
-    /// The looked-up text is a format string, with the mission id filling {0}.
+    /// The lookup key is a format string, with the mission id filling {0}.
     /// </summary>
     public string Title
     {
         get
         {
-            return string.Format(StringTable.Get(TitleFormat), GUILD_MISSION_ID);
+            return StringTable.Get(string.Format(TitleFormat, GUILD_MISSION_ID));
         }
     }
 
