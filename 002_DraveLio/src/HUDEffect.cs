@@ -37,14 +37,15 @@ public class HUDEffect : MonoBehaviour
         }
 
         // The first visible call is skipped so the tweens started by init are not reset; later
-        // ones stop and rewind them.
+        // ones rewind and replay them.
         if (isCallVisible)
         {
             var effects = transform.GetComponentsInChildren<UITweener>();
             for (int i = 0; i < effects.Length; ++i)
             {
-                effects[i].enabled = false;
+                effects[i].enabled = true;
                 effects[i].ResetToBeginning();
+                effects[i].PlayForward();
             }
         }
 
