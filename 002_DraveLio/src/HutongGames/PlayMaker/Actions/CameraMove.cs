@@ -26,6 +26,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
+            elapsedTime = 0f;
             FollowCamera camera = FollowCamera.Active;
             
             // Returns without finishing, so with no camera the first OnUpdate finishes the action
