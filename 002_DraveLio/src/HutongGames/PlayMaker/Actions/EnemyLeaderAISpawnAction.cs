@@ -32,6 +32,7 @@ namespace HutongGames.PlayMaker.Actions
             // The enemy's USN is derived from the player's own USN. For example, usn 5000 with
             // ai_id 12 gives 5012.
             long spawnUSN = MainSystem.usn + ai_id;
+            Vector3 spawnPosition = position;
 
             // 튜토리얼 상에서는 리더가 겹치는 경우가 없도록 USN + 1 처리해준다.
             TutorialGame tutorial = MainSystem.ui.current as TutorialGame;
@@ -51,9 +52,9 @@ namespace HutongGames.PlayMaker.Actions
                 tutorial.equalEnemyLeaderID.Add(spawnUSN);
 
                 // Spawn Position Reverse
-                position.x *= tutorial.PosReverse.x;
-                position.y *= tutorial.PosReverse.y;
-                position.z *= tutorial.PosReverse.z;
+                spawnPosition.x *= tutorial.PosReverse.x;
+                spawnPosition.y *= tutorial.PosReverse.y;
+                spawnPosition.z *= tutorial.PosReverse.z;
             }
 
             // The enemy always takes whichever of Dark and Light the player does not hold.
@@ -70,7 +71,7 @@ namespace HutongGames.PlayMaker.Actions
 
 		    // The entity id packs the team into bits 24 and up above the unit id. For example,
 		    // team 2 gives 0x02000000 | unitId, so unitId must fit in 24 bits.
-		    UnitManager.CreateEntity((int)UnitKind.Hero, playerData.slotIndex, ((int)teamType << 24) | playerData.unitId, position, Vector3.zero, spawnUSN);
+		    UnitManager.CreateEntity((int)UnitKind.Hero, playerData.slotIndex, ((int)teamType << 24) | playerData.unitId, spawnPosition, Vector3.zero, spawnUSN);
             GameBridge.ActivateAiLeader_LevelofDifficulty(0, spawnUSN, true, (int)AiPlayType.PvEStage, difficulty);
 
             this.Finish();

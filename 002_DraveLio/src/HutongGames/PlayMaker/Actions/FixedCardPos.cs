@@ -22,12 +22,13 @@ namespace HutongGames.PlayMaker.Actions
 			if(singleMode != null)
 			{
                 // PVP 블루팀 좌표 barrier 에 맞춰 반전 (Ex. 기존 12.3 -> -12.3 바뀜)
-                pos.x *= singleMode.PosReverse.x;
-                pos.y *= singleMode.PosReverse.y;
-                pos.z *= singleMode.PosReverse.z;
+                Vector3 reversedPos = pos;
+                reversedPos.x *= singleMode.PosReverse.x;
+                reversedPos.y *= singleMode.PosReverse.y;
+                reversedPos.z *= singleMode.PosReverse.z;
                 
                 // The position is set on the card selection system of the player's own entity.
-                singleMode.GetSelectCardSystem(UnitManager.playerEntityID).fixedCardPos = pos;
+                singleMode.GetSelectCardSystem(UnitManager.playerEntityID).fixedCardPos = reversedPos;
 			}
 
 			this.Finish();
