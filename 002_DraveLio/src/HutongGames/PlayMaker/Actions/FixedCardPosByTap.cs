@@ -19,11 +19,12 @@ namespace HutongGames.PlayMaker.Actions
             if (singleMode != null)
             {
                 // PVP 블루팀 좌표 barrier 에 맞춰 반전 (Ex. 기존 12.3 -> -12.3 바뀜)
-                pos.x *= singleMode.PosReverse.x;
-                pos.y *= singleMode.PosReverse.y;
-                pos.z *= singleMode.PosReverse.z;
+                Vector3 tapPos = pos;
+                tapPos.x *= singleMode.PosReverse.x;
+                tapPos.y *= singleMode.PosReverse.y;
+                tapPos.z *= singleMode.PosReverse.z;
 
-                singleMode.GetSelectCardSystem(UnitManager.playerEntityID).fixedCardPosByTap = pos;
+                singleMode.GetSelectCardSystem(UnitManager.playerEntityID).fixedCardPosByTap = tapPos;
             }
 
             this.Finish();
