@@ -31,7 +31,7 @@ namespace HutongGames.PlayMaker.Actions
 				// ID로 찾기
 				if(go.property.CardId == id)
 				{
-					go.HUD.UpdateVisiblity(go, HUDItem.enumUpdateVisiblity.UV_User_On, true);
+					go.HUD.UpdateVisiblity(go, isVisible ? HUDItem.enumUpdateVisiblity.UV_User_On : HUDItem.enumUpdateVisiblity.UV_User_Off, true);
 				}
 			}
 
