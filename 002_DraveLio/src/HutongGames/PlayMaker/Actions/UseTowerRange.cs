@@ -17,7 +17,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
             // Only towers on the Dark team are affected.
             List<Unit> unit_list = UnitManager.TeamUnitList(TeamType.Dark);
-            if (unit_list == null) return;
+            if (unit_list == null) { Finish(); return; }
 
             for (int i = 0; i < unit_list.Count; i++)
             {
