@@ -92,6 +92,7 @@ public class IngameBattleReport : MonoBehaviour
 
   private void OnDestroy()
   {
+    UICamera.onPress -= new UICamera.BoolDelegate(this.OnUICameraPress);
     if (this.procUpdateUI == null)
       return;
     SWCoroutineManager.StopSWCoroutine((MonoBehaviour) this, this.procUpdateUI);
