@@ -57,6 +57,7 @@ public class IngameLeaderReviveItem : MonoBehaviour
 					break;
 				}
 				TeamColor.fillAmount = 1f;
+				SWCoroutineManager.StopAllSWCoroutines(this);
 				SWCoroutineManager.StartSWCoroutine(this, StartCountDown(unit, FriendOrFoe == 0));
 			}
 			entityId = ((unit != null) ? unit.EntityID : 0);
