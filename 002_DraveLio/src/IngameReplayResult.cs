@@ -186,6 +186,10 @@ public class IngameReplayResult : PopupSystem
             scene.ResetPlayDaya();
             MainSystem.RunSystemCoroutine(scene.ReLoadLevel());
         }
+
+        leftSidePortraitGrid.RemoveAllChild();
+        rightSidePortraitGrid.RemoveAllChild();
+        portraits.Clear();
     }
 
     public void OnClick_Like()
