@@ -187,6 +187,7 @@ public class IngameResult_PvPReward : MonoBehaviour
 		// The tier is divided by 100 before the lookup, e.g. tier 1250 gives 12.
 		List<RewardData.BattleGacha> rewardBattleGacha = GameBridge.GetRewardBattleGacha(_groupId, MainSystem.user.CurrentFactionId, num2 / 100);
 		rewardGrid.RemoveAllChild();
+		rewardItems.Clear();
 		scrollView.SetDragAmount(0f, 0f, updateScrollbars: false);
 		VictoryRewardStatusItem victoryRewardStatusItem = null;
 		Transform transform = null;
