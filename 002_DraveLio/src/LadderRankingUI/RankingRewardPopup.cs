@@ -34,7 +34,8 @@ namespace LadderRankingUI
             }
 
             grid.Reposition();
-            int id = GameBridge.GetRankingRewardData(ranking, percentage).REWARD_ID - 1;
+            var rewardData = GameBridge.GetRankingRewardData(ranking, percentage);
+            int id = (rewardData == null) ? 0 : rewardData.REWARD_ID - 1;
             // The first nine reward tiers (index 0..8) are shown from the top. Deeper tiers scroll
             // to that row, which assumes id is in range of rewardItemList.
             if (id <= 8)
