@@ -96,6 +96,7 @@ public class Lazer : MonoBehaviour
 			// Starts at the longest set with range (its ditance, infinity); IsResetLazer then
 			// steps down one set per frame until the range holds the real length.
 			int lastIdx = visualSets.Length - 1;
+			currentIdx = lastIdx;
 			distanceRange.x = visualSets[lastIdx].ditance;
 			distanceRange.y = float.MaxValue;
 
@@ -201,7 +202,7 @@ public class Lazer : MonoBehaviour
 			}
 			else
 			{
-				distanceRange.y = visualSets[currentIdx].ditance;
+				distanceRange.y = visualSets[currentIdx + 1].ditance;
 			}
 			texTile.y = visualSets[currentIdx].tile.y;
 
