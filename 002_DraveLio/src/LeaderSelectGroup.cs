@@ -230,6 +230,7 @@ public class LeaderSelectGroup : MonoBehaviour
         if (OnEnableLongPressAction != null) { _item.OnLongPressEvent -= OnEnableLongPressAction; }
 
         _item.OnClickEvent += OnDeckClick;
+        _item.OnLongPressEvent += OnDeckLongPress;
         OnEnableDeckClickAction = OnDeckClick;
         OnEnableLongPressAction = OnDeckLongPress;
 
