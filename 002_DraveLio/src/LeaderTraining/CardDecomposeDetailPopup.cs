@@ -65,9 +65,10 @@ namespace LeaderTraining
         {
             this.decomposeProperty = GameBridge.GetCardDecomposeProperty(cardItem.Grade);
             this.decomposeData = decomposeData;
+            int remainCount = decomposeProperty.DAY_LIMIT - (decomposeData != null ? decomposeData.Count : 0);
 
             //분해 가능 회수가 1이하일 때 or 보유카드가 1이하일 때
-            if (decomposeData == null || decomposeProperty.DAY_LIMIT - decomposeData.Count <= 1 || cardItem.Count <= 1)
+            if (remainCount <= 1 || cardItem.Count <= 1)
             {
                 sliderCount.enabled = false;
                 btnIncCount.enabled = false;
@@ -75,13 +76,19 @@ namespace LeaderTraining
                 btnDecCount.enabled = false;
                 btnDecCount.SetState(UIButtonColor.State.Disabled, true);
                 //분해 가능 회수가 0일 때라면
-                if(decomposeData == null || decomposeProperty.DAY_LIMIT - decomposeData.Count <= 0)
+                if(remainCount <= 0)
                 {
                     btnDecompose.enabled = false;
                     btnDecompose.SetState(UIButtonColor.State.Disabled, true);
                     disableDecompose.SetActive(true);
 
                     StartWaitRefreshTimeCoroutine();
+                }
+                else
+                {
+                    btnDecompose.enabled = true;
+                    btnDecompose.SetState(UIButtonColor.State.Normal, true);
+                    disableDecompose.SetActive(false);
                 }
             }
             else
@@ -119,7 +126,7 @@ namespace LeaderTraining
 
             // The cap is the smaller of owned cards and remaining daily uses, e.g. 5 owned with
             // limit 10 and 7 used gives 3.
-            canDecomposeCardCount = (int)MathExtension.Min(cardItem.Count, decomposeData == null ? 0 : decomposeProperty.DAY_LIMIT - decomposeData.Count);
+            canDecomposeCardCount = (int)MathExtension.Min(cardItem.Count, remainCount);
             selectDecomposeCardCount = 0;
             UpdateUI_Slider();
         }
@@ -230,7 +237,7 @@ namespace LeaderTraining
             // Maps slider 0..1 to 1..cap, e.g. cap 3 and value 0.5 gives round(1)+1 = 2; the
             // minimum selection is always 1.
             selectDecomposeCardCount = (int)MathExtension.Min(canDecomposeCardCount, Mathf.RoundToInt(sliderCount.value * (canDecomposeCardCount - 1)) + 1);
-            if(decomposeData == null || decomposeProperty.DAY_LIMIT - decomposeData.Count <= 0)
+            if(decomposeProperty.DAY_LIMIT - (decomposeData != null ? decomposeData.Count : 0) <= 0)
             {
                 labelSelectCount.text = StringTable.Get("CARD_DECOMPOSE_LIMIT");
                 labelRemainCount.gameObject.SetActive(false);
@@ -273,7 +280,7 @@ namespace LeaderTraining
         /// </summary>
         IEnumerator CheckUpdateImpl()
         {
-            while (decomposeData == null || decomposeProperty.DAY_LIMIT - decomposeData.Count <= 0)
+            while (decomposeProperty.DAY_LIMIT - ((decomposeData = MainSystem.user.GetDecomposeData(cardItem.Grade)) != null ? decomposeData.Count : 0) <= 0)
             {
                 yield return MainSystem.WaitSceneCoroutine(1);
             }
