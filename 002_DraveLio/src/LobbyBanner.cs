@@ -38,6 +38,7 @@ public class LobbyBanner : MonoBehaviour
     SWCoroutine timerEnumerator = null;
     SWCoroutine routine = null;
     float currentTime = 0;
+    int pendingCount = 0;
 
     Vector3 dragStartPix = Vector3.zero;
     Vector3 dragFinishedPix = Vector3.zero;
@@ -110,7 +111,11 @@ public class LobbyBanner : MonoBehaviour
             isLeft = Vector3.Normalize(dragFinishedPix - dragStartPix).x > 0;
         }
 
-        if (isLeft)
+        if (enableBannerIcons.Count <= 0)
+        {
+            select = 0;
+        }
+        else if (isLeft)
         {
             select--;
             if (select < 0) select = enableBannerIcons.Count - 1;
@@ -120,7 +125,7 @@ public class LobbyBanner : MonoBehaviour
         else
         {
             // Wraps forward, so from the last of 3 pages (select 2) the next is (2 + 1) % 3 = 0.
-            // This divides by zero if no icon is enabled.
+            // Only reached while at least one icon is enabled.
             select = (select + 1) % enableBannerIcons.Count;
             startOffset = 0;
             OrderSelect(select);
@@ -226,11 +231,12 @@ public class LobbyBanner : MonoBehaviour
                 {
                     // A pulled item stays out of enableBannerItems until its image loads, and only
                     // pooled spares are tracked in disableBannerItems. A fresh instance is never
-                    // added there, so the disable count does not track pending downloads.
+                    // added there, so pendingCount, not the disable count, tracks pending downloads.
                     GetBannerItem().SetData(item);
                     openCount++;
                 }
             }
+            pendingCount = openCount;
             // Fallback if downloads do not finish in BannerImageDownlodTime seconds: hide the
             // spinner and add the default banner alongside any that already loaded.
             timerEnumerator = SWCoroutineManager.StartSWCoroutine(gameObject, TimerCoroutine(BannerImageDownlodTime));
@@ -284,6 +290,7 @@ public class LobbyBanner : MonoBehaviour
     {
         int index = enableBannerItems.Count;
         disableBannerItems.Remove(item);
+        pendingCount--;
 
         item.transform.parent = bannerItemGrid.transform;
         item.transform.localPosition = Vector3.zero;
@@ -304,9 +311,9 @@ public class LobbyBanner : MonoBehaviour
         bannerIconGrid.Reposition();
 
         LoadingImageToggle.SetActive(false);
-        // Once the pool is empty, the timer is cancelled, the current page is shown, and rolling
+        // Once no download is pending, the timer is cancelled, the current page is shown, and rolling
         // is restarted.
-        if (disableBannerItems.Count <= 0)
+        if (pendingCount <= 0)
         {
             if (timerEnumerator != null)
             {
@@ -324,11 +331,12 @@ public class LobbyBanner : MonoBehaviour
     void OnLoadingFail(LobbyBannerItem item)
     {
         disableBannerItems.Remove(item);
+        pendingCount--;
         // Destroy is given the component, so only the LobbyBannerItem script is removed and its
         // GameObject remains.
         Destroy(item);
 
-        if (disableBannerItems.Count <= 0)
+        if (pendingCount <= 0)
         {
             if (timerEnumerator != null)
             {
