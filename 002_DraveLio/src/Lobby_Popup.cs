@@ -8,12 +8,20 @@ using UnityEngine;
 //****************************************************************************************
 public partial class Lobby
 {
+	IEnumerator showLobbyPopupIterator;
+
 	public void AbortShowingLobbyPopup()
 	{
 		// The field is not cleared, so the coroutine can be stopped again harmlessly.
 		if (showLobbyPopupCoroutine != null)
 		{
 			StopCoroutine(showLobbyPopupCoroutine);
+		}
+
+		var disposableIterator = showLobbyPopupIterator as System.IDisposable;
+		if (disposableIterator != null)
+		{
+			disposableIterator.Dispose();
 		}
 	}
 
@@ -22,7 +30,8 @@ public partial class Lobby
 		// Only one popup chain runs at a time; a new refresh restarts it from the beginning.
 		AbortShowingLobbyPopup();
 		MainSystem.alarm.ClearMenuGuideNews();
-		showLobbyPopupCoroutine = StartCoroutine(ShowLobbyPopupAsync(_response, _onIdleStartListener));
+		showLobbyPopupIterator = ShowLobbyPopupAsync(_response, _onIdleStartListener);
+		showLobbyPopupCoroutine = StartCoroutine(showLobbyPopupIterator);
 	}
 
 	IEnumerator ShowLobbyPopupAsync(WWWResponse.RefreshInfo _response, IOnIdleStartListener _onIdleStartListener)
