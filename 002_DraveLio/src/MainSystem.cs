@@ -629,6 +629,10 @@ public class MainSystem : MonoBehaviour
 			
             scene = SceneManager.GetSceneByPath(_current);
 
+            if (OnClearPrevScene != null)
+            {
+                OnClearPrevScene();
+            }
             ClearScene();
 
             ui.current.clearPrevScene = true;
