@@ -101,6 +101,13 @@ public class MakeScoreEffect : MonoBehaviour
 			ShowDelayEnumerator = null;
 			yield break;
 		}
+		if (HideDelayEnumerator != null)
+		{
+			StopCoroutine(HideDelayEnumerator);
+			HideDelayEnumerator = null;
+			projectileFX_red.SetActive(value: false);
+			projectileFX_blue.SetActive(value: false);
+		}
 		// Red marks a unit from the other team, blue one from the local team.
 		if (deaderTeam != UnitManager.MyTeam)
 		{
