@@ -329,8 +329,8 @@ public class Map : MonoBehaviour
 		int num3 = ((UnitManager.MyTeam != TeamType.Dark) ? TeamTypeExtension.ToInt(TeamType.Dark) : TeamTypeExtension.ToInt(TeamType.Light));
 		MainSystem.level.SetMode(battleEnum);
 		GameBridge.PrepareWorld(0, MainSystem.level.id, MainSystem.level.stageId, redTeamLV, blueTeamLV, (UnitManager.MyTeam != TeamType.Dark) ? TeamTypeExtension.ToInt(TeamType.Dark) : TeamTypeExtension.ToInt(TeamType.Light), TeamTypeExtension.ToInt(UnitManager.MyTeam), (int)MainSystem.level.mode, 0, BPPointMultiple);
-		// equipSkillList is read for its length, so it must not be null here.
-		GameBridge.ReceiveEntityList(0, num++, slotIndex++, handSlotCount, decks, 0, 0, TeamTypeExtension.ToInt(UnitManager.MyTeam), -1, trainingIndex, foilTrainingID, equipSkillList.Length, equipSkillList);
+		// A missing equipSkillList is passed as an empty list.
+		GameBridge.ReceiveEntityList(0, num++, slotIndex++, handSlotCount, decks, 0, 0, TeamTypeExtension.ToInt(UnitManager.MyTeam), -1, trainingIndex, foilTrainingID, (equipSkillList ?? new int[0]).Length, equipSkillList ?? new int[0]);
 		if (allyDecks != null)
 		{
 			for (int i = 0; i < allyDecks.Count; i++)
@@ -360,10 +360,10 @@ public class Map : MonoBehaviour
 		GameBridge.StartNavigation();
 		GameBridge.StartWorld(0);
 		// After the world starts, allies take slots from 1 (slot 0 is the player) and enemies take
-		// slots from 0. allyDecks and enemyDecks must not be null at this point.
+		// slots from 0. Null allyDecks or enemyDecks create no entities.
 		slotIndex = 1;
 		num = Test.PLAYER_USN + 1;
-		for (int m = 0; m < allyDecks.Count; m++)
+		for (int m = 0; allyDecks != null && m < allyDecks.Count; m++)
 		{
 			int num4 = Info.data[num2 - 1].slot_spawns.Length;
 			// The modulo wraps extra AIs onto earlier spawn slots. With 3 slots, slot 4 uses spawn
@@ -377,7 +377,7 @@ public class Map : MonoBehaviour
 			slotIndex++;
 		}
 		slotIndex = 0;
-		for (int n = 0; n < enemyDecks.Count; n++)
+		for (int n = 0; enemyDecks != null && n < enemyDecks.Count; n++)
 		{
 			int num5 = Info.data[num3 - 1].slot_spawns.Length;
 			Vector3 position2 = Info.data[num3 - 1].slot_spawns[slotIndex % num5].spawns[0].position;
@@ -385,6 +385,7 @@ public class Map : MonoBehaviour
 			AiInfoProperty aiInfo2 = GameBridge.GetAiInfo(1, enemyDecks[n][0] / 100, 2);
 			GameBridge.ActivateAiLeader_LevelofDifficulty(0, num, true, aiInfo2.FUNCTION_TYPE, aiInfo2.DIFFICULTY);
 			num++;
+			slotIndex++;
 		}
 	}
 
@@ -559,8 +560,8 @@ public class Map : MonoBehaviour
 		float num = float.MaxValue;
 		Vector3 result = dest;
 		Vector3 vec3q = area.points[area.points.Length - 1];
-		// The last edge, from the next-to-last point to the last point, is never tested.
-		for (int i = 0; i < area.points.Length - 1; i++)
+		// Every edge, including the closing edge from the last point to the first, is tested.
+		for (int i = 0; i < area.points.Length; i++)
 		{
 			Vector3 vec3q2 = area.points[i];
 			Vector3 intersection = Vector3.zero;
@@ -671,9 +672,9 @@ public class Map : MonoBehaviour
 		int num6 = area.points.Length - 1;
 		while (num5 < area.points.Length)
 		{
-			// The edge-crossing x is compared with dest.z and gets points[num5].z added, so it is
-			// not the same test as ContainsPoint.
-			if (area.points[num5].z > dest.z != area.points[num6].z > dest.z && dest.z < (area.points[num6].x - area.points[num5].x) * (dest.z - area.points[num5].z) / (area.points[num6].z - area.points[num5].z) + area.points[num5].z)
+			// The edge-crossing x is compared with dest.x, the same even-odd test as
+			// ContainsPoint.
+			if (area.points[num5].z > dest.z != area.points[num6].z > dest.z && dest.x < (area.points[num6].x - area.points[num5].x) * (dest.z - area.points[num5].z) / (area.points[num6].z - area.points[num5].z) + area.points[num5].x)
 			{
 				result = !result;
 			}
