@@ -128,9 +128,9 @@ public struct MatchUserData
 			this.cardId = currentDeckData2[0].CardId;
 			this.nickname = _info.nickname;
 		}
-		// Team comes from the first deck entry; for example 30125 / 1000 gives 3. When neither
-		// branch runs, decks is null here and this line throws.
-		this.team = (TeamType)(this.decks[0] / 1000);
+		// Team comes from the first deck entry; for example 120125 (card 1201 at level 25) / 100000
+		// gives 1. When neither branch runs, decks is null here and the player's own team is kept.
+		this.team = (this.decks != null) ? (TeamType)(this.decks[0] / 100000) : _info.team;
 	}
 
 	public MatchUserData(long _usn, string _nickname, TeamType _teamType, int[] _cardList)
@@ -155,8 +155,9 @@ public struct MatchUserData
 
 	public void SetCardData(List<int> deckInfo)
 	{
-		// The first entry is taken as the leader card and copied into cardId unchanged.
-		this.cardId = deckInfo[0];
+		// The first entry is taken as the leader card; dividing by 100 drops the level to leave
+		// the card id.
+		this.cardId = deckInfo[0] / 100;
 		this.decks = new int[deckInfo.Count];
 		for (int i = 0; i < deckInfo.Count; i++)
 		{

@@ -287,4 +287,22 @@ public class GameObjectPoolTests {
         }
     }
 }
+
+// A bot's deck comes again after a game as packed entries, card id times 100 plus level (Game's game over,
+// UnitManager.SyncBotUnitList -> MainSystem.ChangeUserDeckData): its leader card stays the plain card id.
+[Collection("Game")]
+public class MatchUserTests {
+    [Fact]
+    public void ABotsResentDeckKeepsItsPlainLeaderCard() {
+        MainSystem.ClearMatchUser();
+        try {
+            // Listed as AddMatchUser lists it (its unit tables are not loaded here).
+            MainSystem.matchUserList.Add(new MatchUserData(501, "bot", TeamType.Light, new[] { 210101 }));
+            Assert.True(MainSystem.ChangeUserDeckData(501, new List<int> { 210125, 220301 }));
+            Assert.True(MainSystem.GetMatchUserData(501, out MatchUserData? bot));
+            Assert.Equal(2101, bot.Value.cardId);
+        }
+        finally { MainSystem.ClearMatchUser(); }
+    }
+}
 }
