@@ -241,6 +241,9 @@ public class MaterialController : MaterialStateManager
 
         for (int i = 0; i < meshRendererList.Count; i++)
         {
+            mat = instanceData.materialData.FirstMaterial;
+            changeMainTex = instanceData.materialData.ChangeMainTex;
+            paramName = instanceData.materialData.ShaderName;
             Shader overrideShader = meshRendererList[i].currentShader = instanceData.materialData.OverrideShader;
             Material currentMaterial = meshRendererList[i].currMaterial;
 
@@ -290,7 +293,7 @@ public class MaterialController : MaterialStateManager
 
                 if (material != null)
                 {
-                    currentMaterial = material;
+                    currentMaterial = meshRendererList[i].currMaterial = material;
                     meshRendererList[i].meshRenderer.material = currentMaterial;
                 }
             }
