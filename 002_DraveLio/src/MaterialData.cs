@@ -9,7 +9,7 @@ public class MaterialData : EventData, ICloneable
         // cascadingData.Clone() is a shallow array copy, and the call throws when the array is
         // null.
         return new MaterialData() 
-        { FirstMaterial = FirstMaterial, ShaderName = ShaderName, factorSpeed = factorSpeed, materialCurve = materialCurve, name = name, EndEffectName = EndEffectName, effectTime = effectTime, cascadingData = cascadingData.Clone() as CascadingMaterialData[] };
+        { FirstMaterial = FirstMaterial, ShaderName = ShaderName, factorSpeed = factorSpeed, materialCurve = materialCurve, name = name, EndEffectName = EndEffectName, effectTime = effectTime, cascadingData = cascadingData.Clone() as CascadingMaterialData[], ChangeMainTex = ChangeMainTex, OverrideShader = OverrideShader };
     }
 
     public Shader OverrideShader;
