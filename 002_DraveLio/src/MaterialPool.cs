@@ -57,6 +57,7 @@ public class MaterialPool
             infos.Clear();
         }
         dic_pool.Clear();
+        key_list.Clear();
     }
 
     public Material GetPoolMaterial(Material mat) {
@@ -75,7 +76,7 @@ public class MaterialPool
 
         // When every copy is in use, capacity doubles, e.g. 4 grows to 8, and the lookup is
         // retried.
-        ReservePool(mat, list.Count * 2);
+        ReservePool(mat, Mathf.Max(1, list.Count * 2));
         return GetPoolMaterial(mat);
     }
 
