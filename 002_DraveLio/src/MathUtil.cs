@@ -87,8 +87,8 @@ public static class MathUtil
         Vector3 minPosition = _scroll.bounds.min;
 
         topRightPosition.x -= panel.clipSoftness.x;
-        minPosition.x += panel.baseClipRegion.w - panel.clipSoftness.x * 2.0f;
-        minPosition.y = Mathf.Min(topRightPosition.y, minPosition.y);
+        minPosition.x += panel.baseClipRegion.z - panel.clipSoftness.x * 2.0f;
+        minPosition.x = Mathf.Min(topRightPosition.x, minPosition.x);
 
         _position = cachedTransform.InverseTransformPoint(_position);
         _position.x = Mathf.Max(_position.x, minPosition.x);
