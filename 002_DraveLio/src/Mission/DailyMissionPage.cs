@@ -153,9 +153,9 @@ namespace Mission
 
             // Restarts the countdown so repeated UpdateUI calls never leave two timers writing the
             // label.
-            if (timerEnumerator != null && MainSystem.ui.current != null)
+            if (timerEnumerator != null)
             {
-                MainSystem.ui.current.StopCoroutine(timerEnumerator);
+                StopCoroutine(timerEnumerator);
             }
 
             timerEnumerator = StartCoroutine(TimerCoroutine((LeftTimer)wrapper.DisplayTime_End, StringTable.Get("MISSION_MSG_END")));
