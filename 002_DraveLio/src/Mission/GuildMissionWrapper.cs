@@ -35,8 +35,8 @@ namespace Mission
         public bool IsCurComplete
         {
             // True on the last step once its own goal is met. CurStepInfo is null when there are
-            // no steps, and this then throws.
-            get { return CurStep >= CurStepCount - 1 && CurValue >= CurStepInfo.MISSION_Value; }
+            // no steps, and this is then false.
+            get { return CurStep >= CurStepCount - 1 && CurStepInfo != null && CurValue >= CurStepInfo.MISSION_Value; }
         }
 
         // 지난 주 미션
@@ -60,7 +60,7 @@ namespace Mission
         }
         public bool IsPrevComplete
         {
-            get { return PrevStep >= PrevStepCount - 1 && PrevValue >= PrevStepInfo.MISSION_Value; }
+            get { return PrevStep >= PrevStepCount - 1 && PrevStepInfo != null && PrevValue >= PrevStepInfo.MISSION_Value; }
         }
 
         // 마지막에 클라이언트가 확인한 미션 정보
