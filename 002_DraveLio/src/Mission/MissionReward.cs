@@ -160,6 +160,8 @@ namespace Mission
 					// Wild cards show a portrait without a grade; other cards show grade and a
 					// different portrait.
 					var cardData = GameBridge.GetCardProperty(id);
+					if (cardData == null)
+						break;
 					bool AD = cardData.IsWildCard;
 
 					rewardGrade.gameObject.SetActive(!AD);
