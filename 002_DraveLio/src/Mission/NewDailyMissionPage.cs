@@ -115,7 +115,7 @@ namespace Mission
       bonusCompleteEnumerator = StartCoroutine(ShowBonusCompleteEffect(MainSystem.mission.CurrentDailyBonusMission));
 
       timerEnumerator = StartCoroutine(TimerCoroutine(dailyMission.DisplayTime_End,
-                                                      dailyMissionBonus.DisplayTime_End,
+                                                      MainSystem.mission.CurrentDailyBonusMission.DisplayTime_End,
                                                       StringTable.Get("MISSION_MSG_END"),
                                                       delegate ()
                                                       {
@@ -301,9 +301,9 @@ namespace Mission
 
       grid.Reposition();
 
-      if (null != timerEnumerator && null != MainSystem.ui.current)
+      if (null != timerEnumerator)
       {
-        MainSystem.ui.current.StopCoroutine(timerEnumerator);
+        StopCoroutine(timerEnumerator);
       }
     }
 
