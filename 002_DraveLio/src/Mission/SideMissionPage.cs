@@ -229,9 +229,9 @@ namespace Mission
 			UpdateMissionList( mission );
 
 			// 3. 남은 시간
-			if (timerEnumerator != null && MainSystem.ui.current != null)
+			if (timerEnumerator != null)
 			{
-				MainSystem.ui.current.StopCoroutine( timerEnumerator );
+				StopCoroutine( timerEnumerator );
 			}
 
 			if (_missionType == MissionGroupType.TimeLimit)
