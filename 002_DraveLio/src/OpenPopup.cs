@@ -826,13 +826,13 @@ public class OpenPopup : BasePopup
 				if (PersonalPackData != null)
 				{
 					CycleCount = PersonalPackData.GetCycle((int)_item.CountAfter);
-				}
-				amount = PersonalPackData.PERSONALIZE_CARD_MIN;
-				to = from + amount;
+					amount = PersonalPackData.PERSONALIZE_CARD_MIN;
+					to = from + amount;
 
-				_item.Slot.UpdateCardUI(_item.CardId, amount, _item.FoilId, true);
-				if (personalCard != null)
-					personalCard.UpdateCardUI(_item.CardId, amount, _item.FoilId, true);
+					_item.Slot.UpdateCardUI(_item.CardId, amount, _item.FoilId, true);
+					if (personalCard != null)
+						personalCard.UpdateCardUI(_item.CardId, amount, _item.FoilId, true);
+				}
 			}
 			StartCoroutine(GetCardAsync(from, to, position, duration, _item));
 
@@ -853,7 +853,7 @@ public class OpenPopup : BasePopup
  					}
 				}
 
-				if (_item.Slot.isPersonal && i < CycleCount)
+				if (_item.Slot.isPersonal && PersonalPackData != null && i < CycleCount)
 				{
 					amount = PersonalPackData.GetDirection(i);
 					from = to;
@@ -1111,7 +1111,7 @@ public class OpenPopup : BasePopup
 		{
 			int CardIndex = (int)_item.Slot.Grade;
 			//카드 이펙트
-			if (cardEffects.Length >= CardIndex)
+			if (CardIndex >= 1 && cardEffects.Length >= CardIndex)
 			{
 				// The effect index is grade minus one, so grade 0 would read index -1.
 				int cardEffectIndex = CardIndex - 1;
