@@ -378,7 +378,7 @@ public class PVEManyLeaderAiElement : GameBaseElement
         }
 
         userOrder = 0;
-        // The enemy loop never adds to userOrder, so every enemy uses slot 0 and order 0.
+        // The enemy order count starts again from 0, matching the orders LoadLevel gives.
         entityID = MainSystem.usn + 100;
 
         foreach (var enemyDeck in pveAssetData.enemyDecks)
@@ -407,6 +407,7 @@ public class PVEManyLeaderAiElement : GameBaseElement
                 aiInfo.DIFFICULTY);
 
             entityID++;
+            userOrder++;
         }
         
         #endregion
