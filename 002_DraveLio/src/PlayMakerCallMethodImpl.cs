@@ -119,12 +119,19 @@ public class PlayMakerCallMethodImpl : MonoBehaviour
 
         // Spawns one copy for each unit whose card matches, and none when no unit matches. The
         // offset is added to the unit's position and is not scaled by PosReverse.
+        GameObject group = null;
         for(int i = 0;  i < UnitManager.UnitList.Count; i++)
         {
             var unit = UnitManager.UnitList.GetAt(i);
             if(unit.property.CardId == targetCardId)
             {
-                var instance = ResourceManager.Instantiate(prefab, this.transform);
+                if(group == null)
+                {
+                    group = new GameObject(prefab.name);
+                    group.transform.SetParent(this.transform, false);
+                    instances.Add(id, group);
+                }
+                var instance = ResourceManager.Instantiate(prefab, group.transform);
                 instance.transform.SetPositionAndRotation(unit.position + pos, Quaternion.Euler(euler));
             }
         }
