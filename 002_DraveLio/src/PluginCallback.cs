@@ -31,6 +31,7 @@ public class PluginCallback : MonoBehaviour
 		}
 		else if (param == "OnReplayClose")
 		{
+			AudioManager.SetVideoRecording(false);
 			MainSystem.ui.main.Popup.CreateToast(StringTable.Get("OPTION_VIDEO_RECORDING_MSG_BGM_ON"));
 		}
 	}
