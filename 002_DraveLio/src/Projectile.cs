@@ -544,6 +544,7 @@ public class Projectile : MonoBehaviour
                         chainParam.isProcess = true;
                     }
                 }
+                chainParam.isProcess = true;
                 break;
         }
     }
@@ -715,7 +716,7 @@ public class Projectile : MonoBehaviour
             float   remain = Vector3.Distance(currentPosition, targetPosition) - (target == null ? 0 : target.radius) - (float)skill.PROJ_RADIUS;
             // Warns the reflect caster when the estimated time left is at most 0.2 s. Speed 0
             // divides to infinity, which suppresses the warning.
-            if((remain / speed - elapsedTime) <= JUST)
+            if((remain / speed) <= JUST)
             {
                 Unit caster = UnitManager.GetUnit(chainParam.chainCasterEntityID);
                 if (caster != null)
