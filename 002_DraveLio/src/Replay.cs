@@ -201,6 +201,8 @@ public class Replay : SingleModeGame
                 packetData = ReplaySystem.PacketData.GetData(++packetReadOffset);
             }
            
+            if (reload)
+                MainSystem.FocusUsn = cacheStartUsn;
             TeamType teamType = GetTeamTypeByUsn(MainSystem.FocusUsn);
             ReplaySystem.SetTeamType(teamType);
             MatchUserData? matchUserData;
