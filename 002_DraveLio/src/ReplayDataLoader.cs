@@ -514,9 +514,10 @@ public class ReplayDataParser_V1 : ReplayDataParserImpl
             PlayerData playerData = new PlayerData();
             playerData.usn = userInfo.usn;
             playerData.team = team;
-            // This indexes deckinfo[0] without checking it, so a first-seen user needs a non-empty
-            // deck here.
-            playerData.SetHeroID(userInfo.deckinfo[0], false);
+            if (userInfo.deckinfo.Count > 0)
+            {
+                playerData.SetHeroID(userInfo.deckinfo[0], false);
+            }
             playerData.slotIndex = userInfo.slot_idx;
             if (userInfo.level > 0)
             {
@@ -539,7 +540,10 @@ public class ReplayDataParser_V1 : ReplayDataParserImpl
             {
                 PktMatchUserSimpleInfo info = new PktMatchUserSimpleInfo();
                 info.usn = playerData.usn;
-                info.leaderCardId = userInfo.deckinfo[0];
+                if (userInfo.deckinfo.Count > 0)
+                {
+                    info.leaderCardId = userInfo.deckinfo[0];
+                }
                 info.foilID = 0;
                 info.nick = nickname;
                 info.faction = (int)team;

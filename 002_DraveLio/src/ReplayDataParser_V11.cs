@@ -91,7 +91,8 @@ public class ReplayDataParser_V11 : ReplayDataParser_V9
             PlayerData player_data = new PlayerData();
             player_data.usn = match_info.usn;
             player_data.team = type;
-            player_data.SetHeroID(match_info.deckinfo[0], false);
+            if (match_info.deckinfo.Count > 0)
+                player_data.SetHeroID(match_info.deckinfo[0], false);
             player_data.slotIndex = match_info.slot_idx;
             if (match_info.level > 0)
                 player_data.accountLevel = match_info.level;
@@ -113,7 +114,8 @@ public class ReplayDataParser_V11 : ReplayDataParser_V9
             {
                 PktMatchUserSimpleInfo match_sinfo = new PktMatchUserSimpleInfo();
                 match_sinfo.usn = player_data.usn;
-                match_sinfo.leaderCardId = match_info.deckinfo[0];
+                if (match_info.deckinfo.Count > 0)
+                    match_sinfo.leaderCardId = match_info.deckinfo[0];
                 match_sinfo.foilID = (int)match_info.foil_id;
                 match_sinfo.nick = nickname;
                 match_sinfo.faction = (int)type;

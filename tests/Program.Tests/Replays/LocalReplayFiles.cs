@@ -22,14 +22,14 @@ static class LocalReplayFiles {
     public static readonly long[] Ids = { 11, 22 };
     public static readonly string[] Names = { "Alpha", "Bravo" };
 
-    public static byte[] Recording(int version, int winner = 1) {
+    public static byte[] Recording(int version, int winner = 1, bool secondDeckEmpty = false) {
         var m = new Message();
         void Head(int type) { m.Write((byte)type); m.Write(0); }
         Head(0); m.Write(version);
         Head(1); m.Write(2);
         for (int i = 0; i < 2; i++) {
             var p = new PktMatchUserInfo { usn = Ids[i], leaderCard = Unit / 100, nick = Names[i], tierCode = 5, faction = i + 1 };
-            p.deckinfo.Add(Unit);
+            if (i == 0 || !secondDeckEmpty) p.deckinfo.Add(Unit);
             if (version >= 22) { grmar.Write(m, p); continue; }
             // The older layout (ReplayDataParser_V1.ReadRef): no foil id, training fields or era lists.
             m.Write(p.usn); m.Write(p.elo); m.Write(p.level); m.Write(p.ladder_rank); m.Write(p.leaderCard);

@@ -74,6 +74,16 @@ public class LocalReplayTests : IDisposable {
         Assert.Equal(Stage, MainSystem.level.stageId);
     }
 
+    // A player recorded with an empty deck list is still registered, in both layouts (V11 and V1's LoadUserInfo).
+    [Fact]
+    public void APlayerWithAnEmptyDeckListIsRegistered() {
+        ImportTables();
+        foreach (int version in new[] { 21, 23 }) {
+            Assert.True(ReplaySystem.LoadValidatedLocalReplay(Recording(version, secondDeckEmpty: true)));
+            Assert.Equal(Names, UnitManager.PlayerDatas.Select(p => p.nickname));
+        }
+    }
+
     [Fact]
     public void LoaderRefusesUnsupportedVersionsAndCutRecords() {
         ImportTables();
