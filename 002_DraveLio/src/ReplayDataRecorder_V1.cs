@@ -126,7 +126,7 @@ public class ReplayDataRecorder_V1 : ReplayDataRecorderImpl
 		int hostNetId = (int)datas[1];
 		float x = (float)datas[2];
 		float y = (float)datas[3];
-		float z = (float)datas[3];
+		float z = (float)datas[4];
 
 		// Dark is the fallback when no unit is found for hostNetId.
 		TeamType teamType = TeamType.Dark;
