@@ -203,7 +203,8 @@ public static class ResourceManager
 
 			IAsyncRequest res = new ResourceSyncRequest(asset);
 			create_request_list.Add(path, res);
-			cached_asset_list.Add(create_request_list[path].Asset, path);
+			if (!cached_asset_list.ContainsKey(res.Asset))
+				cached_asset_list.Add(res.Asset, path);
 		}
 
 		return create_request_list[path].Asset as T;
