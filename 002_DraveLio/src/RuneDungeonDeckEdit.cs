@@ -684,7 +684,9 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 
 	private void UpdateSortEvent()
 	{
-		// This starts a rebuild without stopping a running one.
+		// A running rebuild is stopped before the new one starts.
+		if (invenCoroutine != null)
+			StopCoroutine(invenCoroutine);
 		invenCoroutine = StartCoroutine(UpdateInvenCardUI(false, true));
 	}
 
