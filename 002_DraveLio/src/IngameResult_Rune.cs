@@ -39,10 +39,10 @@ public class IngameResult_Rune : PopupSystem
     /// </summary>
     public void SetData(WWWResponse.GameoverForPve res)
     {
-        var basicReward = res.reward_list.rune_list;
+        var basicReward = res.reward_list != null ? res.reward_list.rune_list : null;
         var missionReward = res.mission_reward_list.rune_list;
 
-        UpdateBasicRewardUI(res.reward_list.RewardGold, basicReward);
+        UpdateBasicRewardUI(res.reward_list != null ? res.reward_list.RewardGold : 0, basicReward);
         UpdateMissionRewardUI(missionReward);
     }
 
@@ -100,7 +100,7 @@ public class IngameResult_Rune : PopupSystem
             data.UpdateUI(ProductEnum.Gold, (int)gold);
         }
 
-        if (reward.equip != null)
+        if (reward != null && reward.equip != null)
         {
             for (int i = 0; i < reward.equip.Length; ++i)
             {
@@ -114,7 +114,7 @@ public class IngameResult_Rune : PopupSystem
             }
         }
 
-        if (reward.material != null)
+        if (reward != null && reward.material != null)
         {
             for (int i = 0; i < reward.material.Length; ++i)
             {

@@ -499,10 +499,10 @@ public class RuneGame : SingleModeGame
 			char resultTag = ((WinnerTeam == UnitManager.MyTeam) ? 'W' : ((WinnerTeam != TeamType.Neutral) ? 'L' : 'D'));
 			int resultValue = 0;
 			// The pre-reward amounts are the totals minus what this game granted.
-			long gameCurrencyAmount = res.reward_list.Gold - res.reward_list.RewardGold;
-			long gameRewardCurrencyAmount = res.reward_list.Gold;
-			long pvpCurrencyAmount = res.reward_list.Cash - res.reward_list.RewardCash;
-			long pvpRewardCurrencyAmount = res.reward_list.Cash;
+			long gameCurrencyAmount = (res.reward_list != null) ? (res.reward_list.Gold - res.reward_list.RewardGold) : 0L;
+			long gameRewardCurrencyAmount = (res.reward_list != null) ? res.reward_list.Gold : 0L;
+			long pvpCurrencyAmount = (res.reward_list != null) ? (res.reward_list.Cash - res.reward_list.RewardCash) : 0L;
+			long pvpRewardCurrencyAmount = (res.reward_list != null) ? res.reward_list.Cash : 0L;
 			int rate = MainSystem.user.DarkRankingPoint;
 			int new_rate = MainSystem.user.DarkRankingPoint;
 			int rate2 = MainSystem.user.LightRankingPoint;
