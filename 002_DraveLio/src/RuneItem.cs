@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -69,6 +70,7 @@ public class RuneItem : MonoBehaviour
     private float unlockTime = 1.5f;
     [SerializeField]
     private string unlockSFX_Path;
+    private readonly List<IEnumerator> unlockRoutines = new List<IEnumerator>();
     ///////////////////////////////////////////////
     // for DungeonUI
 
@@ -282,7 +284,23 @@ public class RuneItem : MonoBehaviour
     /// </summary>
     public void Update_UnlockUI_Effect(bool _isEnable, int i)
     {
-        StartCoroutine(Routine_Unlock(_isEnable, i));
+        var routine = Routine_Unlock(_isEnable, i);
+        unlockRoutines.Add(routine);
+        StartCoroutine(routine);
+    }
+
+    private void OnDisable()
+    {
+        for (int i = 0; i < unlockRoutines.Count; ++i)
+        {
+            StopCoroutine(unlockRoutines[i]);
+            var disposable = unlockRoutines[i] as System.IDisposable;
+            if (null != disposable)
+            {
+                disposable.Dispose();
+            }
+        }
+        unlockRoutines.Clear();
     }
 
     IEnumerator Routine_Unlock(bool _isEnable, int _slotIndex)

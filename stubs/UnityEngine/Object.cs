@@ -383,6 +383,7 @@ namespace UnityEngine
             return PlayerLoopHost.StartCoroutine(this, routine, methodName);
         }
         public void StopCoroutine(Coroutine routine) => PlayerLoopHost.StopCoroutines(this, c => c == routine);
+        public void StopCoroutine(IEnumerator routine) => PlayerLoopHost.StopCoroutines(this, c => c.root == routine);
         public void StopCoroutine(string methodName) => PlayerLoopHost.StopCoroutines(this, c => c.method == methodName);
         public void StopAllCoroutines() => PlayerLoopHost.StopCoroutines(this, c => true);
 
