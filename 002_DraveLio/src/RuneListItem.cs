@@ -77,9 +77,33 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
         }
     }
 
+    private void ShowContentUI()
+    {
+        if (null != titleLabel)
+        {
+            NGUITools.SetActiveSelf(titleLabel.gameObject, true);
+        }
+
+        if (null != optionLabel)
+        {
+            NGUITools.SetActiveSelf(optionLabel.gameObject, true);
+        }
+
+        if (null != optionValueLabel)
+        {
+            NGUITools.SetActiveSelf(optionValueLabel.gameObject, true);
+        }
+
+        if (null != emptyObject)
+        {
+            NGUITools.SetActiveSelf(emptyObject.gameObject, false);
+        }
+    }
+
     public void UpdateRuneUI(EquipInventory.ItemRune _data, bool newIcon = false)
     {
         data = _data;
+        ShowContentUI();
 
         if (null != titleLabel)
         {
@@ -109,6 +133,8 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
     public void UpdateMaterialUI(int MATERIAL_ID)
     {
         materialId = MATERIAL_ID;
+        this.data = null;
+        ShowContentUI();
 
         // MATERIAL_ID % 10 is used as the grade, so id 2013 gives grade 3 and
         // RUNE_PROMOTION_DESC_3.
@@ -136,8 +162,7 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
 
         if (null != titleToggle)
         {
-            // Unlike the material and rune paths, the index variant does not set the toggle and
-            // keeps the current data.
+            // Unlike the material and rune paths, the index variant does not set the toggle.
             titleToggle.value = false;
         }
 
@@ -147,6 +172,8 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
     public void UpdateMaterialUI_WithIndex(int MATERIAL_ID_INDEX, bool newIcon)
     {
         materialId = MATERIAL_ID_INDEX;
+        this.data = null;
+        ShowContentUI();
         // Index encodes the material id times 1000, so 2013005 gives id 2013 and grade 3.
         int _id = MATERIAL_ID_INDEX / 1000;
 
