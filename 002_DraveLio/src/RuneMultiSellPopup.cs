@@ -45,8 +45,9 @@ public class RuneMultiSellPopup : AlertPricePopup
         // count.
         int count = isn.Length;
         
-        // _list is never cleared, so calling this again on the same popup adds onto the earlier
+        // _list is cleared first, so calling this again on the same popup replaces the earlier
         // entries.
+        _list.Clear();
         for (int i = 0; i < count; ++i)
         {
             var item = InventorySystem.Equip.GetItem(EquipInventory.Type.Rune, isn[i].Value);
@@ -68,9 +69,9 @@ public class RuneMultiSellPopup : AlertPricePopup
         SellPrice = 0;
         for (int i = 0, max = RuneItemList.Count; i < max; ++i)
         {
-            // Checked against the number of selected items rather than _list, so if a rune was
-            // skipped, _list[i] can go out of range.
-            if (i < count)
+            // Checked against _list rather than the number of selected items, so skipped runes
+            // leave empty slots.
+            if (i < _list.Count)
             {
                 var item = _list[i];
 
