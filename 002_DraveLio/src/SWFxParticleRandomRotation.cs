@@ -12,7 +12,7 @@ public class SWFxParticleRandomRotation : MonoBehaviour
 
     void Awake()
     {
-        ps.GetComponent<ParticleSystem>();
+        if (ps == null) ps = GetComponent<ParticleSystem>();
     }
 
     void OnEnable()
