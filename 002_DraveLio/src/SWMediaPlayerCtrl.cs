@@ -22,6 +22,7 @@ public class SWMediaPlayerCtrl : MediaPlayerCtrl
 
     protected bool isOpen = false;
     protected bool firstPlay = true;
+    private bool isEnding = false;
 
     protected override void OnEnable()
     {
@@ -96,6 +97,12 @@ public class SWMediaPlayerCtrl : MediaPlayerCtrl
 
     public void End()
     {
+        if (isEnding)
+        {
+            return;
+        }
+        isEnding = true;
+
         Stop();
         if (isDestroy)
         {
@@ -119,6 +126,8 @@ public class SWMediaPlayerCtrl : MediaPlayerCtrl
         {
             InActive();
         }
+
+        isEnding = false;
     }
 
     void OnDestroy()
