@@ -137,7 +137,7 @@ public abstract class SceneUIRoot : MonoBehaviour
 
 		// Back goes first to the topmost popup and then to the scene's override. Only when both
 		// decline does it play a close sound and load the previous level.
-		PopupItem popup = MainSystem.ui.main.Popup.GetPeekPopup();
+		PopupItem popup = MainSystem.ui.main != null ? MainSystem.ui.main.Popup.GetPeekPopup() : null;
 
 		if(popup != null)
 		{
