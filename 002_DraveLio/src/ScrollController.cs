@@ -391,6 +391,7 @@ public class ScrollController<T> where T : MonoBehaviour, IScrollContollerItem {
             ReturnItem(list[i]);
 
         list.Clear();
+        dataTo = dataFrom;
     }
 
     /// <summary>
