@@ -1525,6 +1525,10 @@ public class ShopData
             i++;
         }
 
+        cachedRecommandList = null;
+        cachedCategoryTable.Clear();
+        cachedTypeTable.Clear();
+
         ReadFromResponse(_dataList, false);
     }
 
