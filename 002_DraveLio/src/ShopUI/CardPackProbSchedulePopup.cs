@@ -262,7 +262,7 @@ namespace ShopUI
                 checkTime = checkTime + chartItem.update_frequency;
 
                 // 이미 기간이 종료된 것은 보여주지 않음
-                if(endTime < TimerManager.currServerTime)
+                if(endTime <= TimerManager.currServerTime)
                 {
                     continue;
                 }
