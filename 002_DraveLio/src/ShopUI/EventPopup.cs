@@ -112,6 +112,13 @@ namespace ShopUI
 			// 아이템 추가
 			List<WWWResponse.Shop.Resource_Package> packageList = MainSystem.shop.GetPackage(packageID);
 
+			for (int i = 0; i < this.listItemList.Count; i++)
+			{
+				this.listItemList[i].transform.parent = null;
+				UnityEngine.Object.Destroy(this.listItemList[i].gameObject);
+			}
+			this.listItemList.Clear();
+
 			if (packageList != null)
 			{
 				for (int i = 0; i < packageList.Count; i++)
