@@ -84,9 +84,11 @@ namespace ShopUI
 				//스프라이트 다시 다운 받기.
 				string url = data.GetImageUrl();
 				// Adds "_Popup" before the extension, e.g. "banner.png" becomes
-				// "banner_Popup.png". Only the first two dot-separated parts are kept.
-				string[] urlToken = url.Split('.');
-				url = string.Format("{0}_Popup.{1}", urlToken[0], urlToken[1]);
+				// "banner_Popup.png". Without an extension, "_Popup" is appended.
+				int dot = url.LastIndexOf('.');
+				if (dot <= url.LastIndexOf('/'))
+					dot = url.Length;
+				url = url.Insert(dot, "_Popup");
 				productDownloader.Download(productSprite, url);
 			}
 		}
