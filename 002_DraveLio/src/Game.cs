@@ -1042,7 +1042,8 @@ public class Game : SingleModeGame, INetworkLatencySceneImpl
 			BackButtonScope.Use = false;
 			Loading.ShowFade(false);
 			Loading.ShowLoading(false);
-			introFSM.gameObject.SetActive(false);
+			if (introFSM != null)
+				introFSM.gameObject.SetActive(false);
 			observer.cardGroupRoot.SetActive(false);
 			yield return new WaitForSeconds(openResultDelayedTime);
 			observer.resultPopup.OpenPopup();
@@ -1060,7 +1061,8 @@ public class Game : SingleModeGame, INetworkLatencySceneImpl
 		}
 		Loading.ShowFade(false);
 		Loading.ShowLoading(false);
-		introFSM.gameObject.SetActive(false);
+		if (introFSM != null)
+			introFSM.gameObject.SetActive(false);
 		ingameResult.SetFinishedEventPlayerMaker(true);
 		yield return MainSystem.RunSceneCoroutine(OpenResultPopUp());
 		yield return null;

@@ -1584,8 +1584,8 @@ public class SingleModeGame : SceneUIRoot
             }
 
             Unit unitTower = null;
-            // Loops until the tower is found among live or removed units, and has no timeout.
-            while (unitTower == null)
+            // Loops until the tower is found among live or removed units; with no tower id it does not wait.
+            while (unitTower == null && towerEntityId != -1)
             {
                 unitTower = UnitManager.GetUnit(towerEntityId);
                 if (unitTower == null)
@@ -1740,7 +1740,8 @@ public class SingleModeGame : SceneUIRoot
             }
         }
         // introFSM is only created in Start when the team is not Neutral and the prefab loads.
-        this.introFSM.gameObject.SetActive(true);
+        if (this.introFSM != null)
+            this.introFSM.gameObject.SetActive(true);
         if (UnitManager.IsAT_Unit(MainSystem.level.stageConfig.ATAT_Id))
         {
             if (WinnerTeam == _myTeam)
@@ -1797,9 +1798,10 @@ public class SingleModeGame : SceneUIRoot
         {
             stringBuilder.Append("Draw");
         }
-        this.introFSM.SendEvent(stringBuilder.ToString());
+        if (this.introFSM != null)
+            this.introFSM.SendEvent(stringBuilder.ToString());
         // Waits until the FSM reports it is finished before running the next step.
-        while (!this.introFSM.Fsm.Finished)
+        while (this.introFSM != null && !this.introFSM.Fsm.Finished)
         {
             yield return null;
         }
@@ -1839,7 +1841,8 @@ public class SingleModeGame : SceneUIRoot
         Loading.ShowFade(false);
         Loading.ShowLoading(false);
 
-        this.introFSM.gameObject.SetActive(false);
+        if (this.introFSM != null)
+            this.introFSM.gameObject.SetActive(false);
 
         this.ingameResult.SetFinishedEventPlayerMaker(true);
         MainSystem.RunSceneCoroutine(this.OpenResultPopUp());
