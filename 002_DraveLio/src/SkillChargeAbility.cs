@@ -48,7 +48,7 @@ public class SkillChargeAbility : Ability
     {
       SingleModeGame singleModeGame = MainSystem.ui.Get<SingleModeGame>();
       // Repeats the OnEnter conditions, so it stops only the tweens that OnEnter started.
-      if ((Object) singleModeGame != (Object) null && ((Object) unit == (Object) UnitManager.GetPlayerUnit(true) || singleModeGame is Replay) && (int) GameBridge.GetAbility(this.GROUP_ID).ABIL_PARAM1.Value == 1)
+      if ((Object) singleModeGame != (Object) null && ((Object) unit == (Object) UnitManager.GetPlayerUnit(true) || singleModeGame is Replay) && GameBridge.GetAbility(this.GROUP_ID) != null && (int) GameBridge.GetAbility(this.GROUP_ID).ABIL_PARAM1.Value == 1)
       {
         for (int index = 0; index < singleModeGame.GetSkillControlSystem(unit.EntityID).chargeTweenList.Count; ++index)
         {
