@@ -588,8 +588,8 @@ public enum SettingGroup
 
 public enum SkillCastTargetType
 {
-    Position = 1,
-    PositionCount = 2,
+    Position = 5,
+    PositionCount = 9,
 }
 
 public enum SkillSubType
@@ -919,7 +919,7 @@ public enum eClanHistoryType
 public enum eEffectFollow
 {
     None = 0,
-    Position = 1,
+    Position = 5,
     Transform = 2,
 }
 

@@ -1093,9 +1093,9 @@ public class SkillUnit : MonoBehaviour
 			}
 			if (!this.notFoundSkillTarget)
 			{
-				// Here only type 5 casts at a position. Every other type goes through the unit-id
-				// path, even when it requires a position.
-				if ((int)this.property.property.CAST_TARGET_TYPE != 5)
+				// Skills that require a position cast at the computed position or direction.
+				// Every other skill goes through the unit-id path.
+				if (!this.property.property.IsRequirePositionTarget())
 				{
 					if (num == -1)
 					{
