@@ -38,10 +38,10 @@ public class StageRotationProperty : IProperty<int>
 		}
 
 		DateTime dateTime = DateTime.UtcNow;
-		// This uses minutes since UTC midnight modulo DURATION_MIN. Example: 14:05 is 845, and
-		// with 10 that gives index 5. DURATION_MIN must be nonzero and no larger than
-		// StageList.Count.
-		int index = ( 60 * dateTime.Hour + dateTime.Minute ) % DURATION_MIN.Value;
+		// This uses minutes since UTC midnight divided by DURATION_MIN, modulo StageList.Count.
+		// Example: 14:05 is 845, and with 10 that gives period 84. DURATION_MIN must be
+		// nonzero.
+		int index = ( ( 60 * dateTime.Hour + dateTime.Minute ) / DURATION_MIN.Value ) % StageList.Count;
 		return StageList[index];
 	}
 
