@@ -58,7 +58,7 @@ public abstract class StateManager : MonoBehaviour
 			Dictionary<int, List<RuntimeSignalData>> animationName = dict[EventAsset[i].animation];
 			for (var j = 0; j < frames.Length; j++)
 			{
-				RuntimeSignalData runtimeData = new RuntimeSignalData(EventAsset[i].type, param[Mathf.Min(j, param.Length - 1)], EventAsset[i].forced);
+				RuntimeSignalData runtimeData = new RuntimeSignalData(EventAsset[i].type, param.Length > 0 ? param[Mathf.Min(j, param.Length - 1)] : string.Empty, EventAsset[i].forced);
 				int frame;
 				if (int.TryParse(frames[j], out frame)) // 하나의 수치.
 				{
