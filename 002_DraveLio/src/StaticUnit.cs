@@ -238,7 +238,10 @@ public class StaticUnit : Unit
                 CantSummonArea.SetActive(false);
                 GameObjectPool.Delete(CantSummonArea);
                 CantSummonArea = null;
-                MainSystem.level.map.TowerArea.RefreshTexture();
+                if (MainSystem.level.map.TowerArea)
+                {
+                    MainSystem.level.map.TowerArea.RefreshTexture();
+                }
             }
             MainSystem.ui.Get<SingleModeGame>().ingameInfo.UpdateDestroyScore(team, UnitType, GetRevengeTarget(), this);
         }
