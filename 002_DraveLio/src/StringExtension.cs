@@ -32,8 +32,7 @@ public static class StringExtension
         => str.IndexOf(value, ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal) >= 0;
 
     /// <summary>
-    /// Each pass replaces every match with the format filled with the pass index, so only index 0
-    /// shows unless the first replacement text still matches the pattern.
+    /// Each match is replaced with the format filled with that match's own index.
     /// </summary>
     public static string Replace(string input, string pattern, string replace)
     {
@@ -42,8 +41,8 @@ public static class StringExtension
         {
             for (int idx = 0; idx < matches.Count; idx++)
             {
-                string replaceText = string.Format(replace, idx);
-                input = Regex.Replace(input, pattern, replaceText);
+                string replaceText = matches[matches.Count - idx - 1].Result(string.Format(replace, matches.Count - idx - 1));
+                input = input.Remove(matches[matches.Count - idx - 1].Index, matches[matches.Count - idx - 1].Length).Insert(matches[matches.Count - idx - 1].Index, replaceText);
             }
         }
         return input;
