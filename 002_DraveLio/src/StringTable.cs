@@ -171,6 +171,8 @@ public static class StringTable {
 		minimalDict = LoadMinimalTable();
 		if (File.Exists(text)) {
 			LoadTableFromFile(text);
+		} else {
+			Close();
 		}
 	}
 

@@ -132,6 +132,28 @@ public class StringTableTests : IClassFixture<StartedGame> {
         }
     }
 
+    // A switch to a language whose file is not extracted yet (Title loads the chosen language before it extracts the
+    // file) keeps none of the earlier language's rows: lookups fall back instead of showing the earlier language.
+    [Fact]
+    public void SwitchingToALanguageWithoutAFileDropsTheEarlierLanguagesRows() {
+        string dir = Path.Combine(MainSystem.GetDataPath(), "string", "language");
+        string english = Path.Combine(dir, StringTable.GetLanguageCode(Language.English).ToLower() + ".csv");
+        string german = Path.Combine(dir, StringTable.GetLanguageCode(Language.German).ToLower() + ".csv");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(english, "GREETING,Hello");
+        File.Delete(german);
+        try {
+            StringTable.LoadLanguage(Language.English);
+            Assert.Equal("Hello", StringTable.Get("GREETING"));
+            StringTable.LoadLanguage(Language.German);
+            Assert.Equal("GREETING", StringTable.Get("GREETING"));
+        }
+        finally {
+            StringTable.LoadLanguage(Language.English);
+            StringTable.Close();
+        }
+    }
+
     // An inbox ladder reward as NoticePopup shows it (MessageItem.UpdateUI): its title names the faction the
     // message's first parameter gives.
     [Fact]
