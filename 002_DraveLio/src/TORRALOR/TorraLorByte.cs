@@ -21,6 +21,7 @@ namespace TORRALOR
 		private void create(bool bIsSp)
 		{
 			this.m_bIsSp = bIsSp;
+			this.m_value = (byte)CTorraLorWrapper.getXorValue(0);
 			try
 			{
 				if (!this.m_bIsSp)
