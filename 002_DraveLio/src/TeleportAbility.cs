@@ -23,6 +23,6 @@ public class TeleportAbility : Ability
 
 
 
-        base.OnEnter();
+        base.OnExit();
     }
 }
