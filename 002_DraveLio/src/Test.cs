@@ -36,8 +36,8 @@ public class Test: MonoBehaviour
 
 		// 아군 팀 결정
 		TeamType myTeam = (TeamType)(TestSystem.instance.startHero / 100000);
-		// Reads UnitManager.MyTeam before ChooseTeam below sets it.
-		TeamType otherTeam = (TeamType)((UnitManager.MyTeam == TeamType.Dark)? 2: 1);
+		// Derived from myTeam, since ChooseTeam below has not set UnitManager.MyTeam yet.
+		TeamType otherTeam = (TeamType)((myTeam == TeamType.Dark)? 2: 1);
 		UnitManager.ChooseTeam (myTeam, TeamType.Unknown);
 
 		// 플레이어 정보.
@@ -115,7 +115,7 @@ public class Test: MonoBehaviour
 
         #endregion
         #region 적 플레이어 검증 AI 생성
-        // Same mapping as otherTeam, but based on myTeam.
+        // Same mapping as otherTeam.
         TeamType enemyTeam = (TeamType)((myTeam == TeamType.Dark)? 2: 1);
 		
 		List<List<int>> enemyDeck = new List<List<int>>();
