@@ -57,7 +57,7 @@ namespace Tile
             index += this.index;
 
             // Points outside the data read as not walkable, and writes to them are ignored.
-            if (index < 0 || index >= byteList.Length)
+            if (x < 0 || x >= sampleLine || index < 0 || index >= byteList.Length)
                 return false;
 
             return (byteList[index] & (0x80 >> shift)) > 0;
@@ -97,7 +97,7 @@ namespace Tile
             int index = (y * sampleLine + x) / 8;
             index += this.index;
 
-            if (index < 0 || index >= byteList.Length) return;
+            if (x < 0 || x >= sampleLine || index < 0 || index >= byteList.Length) return;
 
             var value = byteList[index];
 

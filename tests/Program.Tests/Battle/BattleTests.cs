@@ -160,6 +160,27 @@ public class BattleTests {
         }
     }
 
+    // The map's walkability bitmap (Map.Bitmap) as Bitmap.Load leaves it after a map's header: rows of sampleLine
+    // bits after 20 header bytes. A point past the end of a row is off the map, not the next row's first cell, for
+    // reads (summon placement, TileSearch) and for the writes a unit standing at the edge makes.
+    [Fact]
+    public void APointPastARowsEndIsOffTheMapNotInTheNextRow() {
+        var bitmap = new Tile.Bitmap();
+        void Set(string field, object value) => typeof(Tile.Bitmap).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bitmap, value);
+        byte[] data = new byte[22];
+        data[21] = 0xFF;                        // row 0 blocked, row 1 walkable
+        Set("byteList", data);
+        Set("index", 20);
+        Set("center", Vector2.zero);
+        Set("sampleUnit", 1);
+        Set("sampleLine", 8);
+
+        Assert.True(bitmap.GetValue(new Vector3(0f, 0f, -1f)));
+        Assert.False(bitmap.GetValue(new Vector3(-8f, 0f, 0f)));
+        bitmap.UpdateRect(new Vector3(-7f, 0f, 0f), 2f, 1f, true);
+        Assert.True(bitmap.GetValue(new Vector3(0f, 0f, -1f)));
+    }
+
     // The engine's failure lasts the session, so each case runs in a fresh copy of the game and its libraries.
     [Fact]
     public void WithoutAWorkingLibraryInResourcesLocalBattlesAreOff() {
