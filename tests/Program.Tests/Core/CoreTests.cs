@@ -86,6 +86,22 @@ public class DataTableTests {
         Assert.Equal((6, 5), (GameBridge.GetMissionInfoData(402).MISSION_Value, GameBridge.GetMissionInfoData(402).MISSION_Type));
         Assert.Equal(2, GameBridge.GetMissionInfos().Count);
     }
+
+    [Fact]
+    public void ARankPastEveryThresholdGetsTheLastRankingReward() {
+        FieldInfo field = typeof(GameBridge).GetField("rankingRewardDic", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = field.GetValue(null);
+        var table = new ListMap<int, RankingRewardData>();
+        foreach (var (id, rank) in new[] { (1, 1), (2, 10), (3, 100) })
+            table[id] = new RankingRewardData { REWARD_ID = id, RANK_TYPE = (int)RewardData.RankType.Number, RANK = rank };
+        field.SetValue(null, table);
+        try {
+            Assert.Equal(2, GameBridge.GetRankingRewardID(7, 0f));
+            Assert.Equal(3, GameBridge.GetRankingRewardID(500, 0f));
+            Assert.Equal(3, GameBridge.GetRankingRewardData(500, 0f).REWARD_ID);
+        }
+        finally { field.SetValue(null, old); }
+    }
 }
 
 // The extracted language file as Title loads it (StringTable.LoadLanguage): rows "TAG,text" indexed by byte
@@ -112,6 +128,28 @@ public class StringTableTests : IClassFixture<StartedGame> {
         }
         finally {
             Application.logMessageReceived -= onLog;
+            StringTable.Close();
+        }
+    }
+
+    // A switch to a language whose file is not extracted yet (Title loads the chosen language before it extracts the
+    // file) keeps none of the earlier language's rows: lookups fall back instead of showing the earlier language.
+    [Fact]
+    public void SwitchingToALanguageWithoutAFileDropsTheEarlierLanguagesRows() {
+        string dir = Path.Combine(MainSystem.GetDataPath(), "string", "language");
+        string english = Path.Combine(dir, StringTable.GetLanguageCode(Language.English).ToLower() + ".csv");
+        string german = Path.Combine(dir, StringTable.GetLanguageCode(Language.German).ToLower() + ".csv");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(english, "GREETING,Hello");
+        File.Delete(german);
+        try {
+            StringTable.LoadLanguage(Language.English);
+            Assert.Equal("Hello", StringTable.Get("GREETING"));
+            StringTable.LoadLanguage(Language.German);
+            Assert.Equal("GREETING", StringTable.Get("GREETING"));
+        }
+        finally {
+            StringTable.LoadLanguage(Language.English);
             StringTable.Close();
         }
     }
@@ -174,6 +212,119 @@ public class ParameterAndTimeTests {
             Assert.InRange(TimeUtil.GetRemainNextDay(), 86399, 86400);
         }
         finally { TimerManager.lastServerTime = saved; }
+    }
+
+    // The attendance refresh (GameEventData.ReserverNextAttandanceRewardByCached) waits as long as
+    // GetExpireTimeByCached says: a 7-day attendance that has ended, or never ends, has no expiry to wait for.
+    [Fact]
+    public void AnEndedOrEndlessAttendanceHasNoExpiryToRefreshAt() {
+        long saved = TimerManager.lastServerTime;
+        try {
+            TimerManager.lastServerTime = 1800000000;
+            var events = new GameEventData();
+            foreach (var (end, min, max) in new[] { (1800000600L, 599L, 600L), (1799999940L, 31536000L, 31536000L), (-1L, 31536000L, 31536000L) }) {
+                events.SevenDaysAttendance.ReadFromResponse(new WWWResponse.RefreshInfo.Event.Attendance {
+                    exist_event = 1, event_end_time = end, title_text = "title", event_msg = "message" });
+                Assert.InRange(events.GetExpireTimeByCached(), min, max);
+            }
+        }
+        finally { TimerManager.lastServerTime = saved; }
+    }
+}
+
+// Music as the screens change it (AudioManager.PlayBGM fades the playing track out, then the next one in); while a
+// video is recorded the music's level is 0.
+[Collection("Game")]
+public class MusicTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ATrackChangedWhileAVideoIsRecordedStillPlaysTheNextTrack() {
+        var manager = UnityEngine.Object.FindObjectOfType<AudioManager>();
+        var bgm = (AudioSource)typeof(AudioManager).GetField("bgmPlayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+        var lobby = new AudioClip { name = "lobby" };
+        var battle = new AudioClip { name = "battle" };
+        try {
+            AudioManager.PlayBGM(lobby);
+            for (int i = 0; i < 60; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+            Assert.Same(lobby, bgm.clip);
+            // Recording starts and the screen changes before the music's level was polled down to 0.
+            AudioManager.videoRecording = true;
+            AudioManager.PlayBGM(battle);
+            for (int i = 0; i < 60; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+            Assert.Same(battle, bgm.clip);
+            Assert.True(bgm.isPlaying);
+        }
+        finally {
+            AudioManager.videoRecording = false;
+            AudioManager.StopBGM();
+            for (int i = 0; i < 30; i++) UnityEngine.PlayerLoopHost.Step(1f / 30);
+        }
+    }
+}
+
+// In-game notices as a scripted PVE step posts them (Game_PVEMode.AddAletMessage -> AlertSystem): the messages show
+// in turn, and when one's tween ends (EndTweener) the callback it was posted with runs, so the step can go on.
+[Collection("Game")]
+public class AlertTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void EachQueuedMessageRunsItsOwnCallbackWhenItEnds() {
+        var go = new GameObject("alert");
+        var tween = new GameObject("tween");
+        tween.transform.parent = go.transform;
+        AlertSystem alert = go.AddComponent<AlertSystem>();
+        alert.m_AlertLabel = go.AddComponent<UILabel>();
+        alert.m_AlertTweener = tween.AddComponent<TweenAlpha>();
+        var ended = new List<string>();
+        try {
+            alert.SetAlertMessage("STEP_GOAL", Color.white, 0, () => ended.Add("goal"));
+            alert.SetAlertMessage("TOWER_HIT", Color.red, 1);
+            alert.EndTweener();
+            Assert.Equal(new[] { "goal" }, ended);
+            alert.EndTweener();
+            Assert.Equal(new[] { "goal" }, ended);
+        }
+        finally { UnityEngine.Object.DestroyImmediate(go); }
+    }
+}
+
+// The pool of game objects (GameObjectPool) as effects use it: an FX with a destroy delay (FX.cs) stays in use until
+// its delayed delete has run, also when it was already inactive when deleted.
+[Collection("Game")]
+public class GameObjectPoolTests {
+    [Fact]
+    public void AnInactiveObjectDeletedWithADelayIsNotHandedOutAgainAtOnce() {
+        var prefab = new GameObject("pooled fx");
+        bool quitting = MainSystem.isDestroyingApplication;     // an earlier test's Stop leaves the game quitting
+        MainSystem.isDestroyingApplication = false;
+        try {
+            GameObject fx = GameObjectPool.New(prefab);
+            GameObjectPool.SetDestroyDelayTime(fx, 1f);
+            fx.SetActive(false);
+            GameObjectPool.Delete(fx);
+            Assert.NotSame(fx, GameObjectPool.New(prefab));
+        }
+        finally {
+            GameObjectPool.Clear(prefab);
+            UnityEngine.Object.DestroyImmediate(prefab);
+            MainSystem.isDestroyingApplication = quitting;
+        }
+    }
+}
+
+// A bot's deck comes again after a game as packed entries, card id times 100 plus level (Game's game over,
+// UnitManager.SyncBotUnitList -> MainSystem.ChangeUserDeckData): its leader card stays the plain card id.
+[Collection("Game")]
+public class MatchUserTests {
+    [Fact]
+    public void ABotsResentDeckKeepsItsPlainLeaderCard() {
+        MainSystem.ClearMatchUser();
+        try {
+            // Listed as AddMatchUser lists it (its unit tables are not loaded here).
+            MainSystem.matchUserList.Add(new MatchUserData(501, "bot", TeamType.Light, new[] { 210101 }));
+            Assert.True(MainSystem.ChangeUserDeckData(501, new List<int> { 210125, 220301 }));
+            Assert.True(MainSystem.GetMatchUserData(501, out MatchUserData? bot));
+            Assert.Equal(2101, bot.Value.cardId);
+        }
+        finally { MainSystem.ClearMatchUser(); }
     }
 }
 }
