@@ -919,7 +919,7 @@ public enum eClanHistoryType
 public enum eEffectFollow
 {
     None = 0,
-    Position = 5,
+    Position = 1,
     Transform = 2,
 }
 
