@@ -1388,17 +1388,7 @@ public static class BundleManager
         string path = GetBundlePath(_request.Bundle);
 
         uint _crc32 = 0;
-        int offset = 0;
-        FileInfo info = new FileInfo(path);
         DirectoryUtility.CreateDirectory(path);
-
-        if (info.Exists)
-        {
-            byte[] data = File.ReadAllBytes(path);
-            int length = data.Length;
-            _crc32 = CRC32.Calculate(_crc32, data, 0, length);
-            offset = length;
-        }
 
         downloading++;
         _state.Counted = true;
@@ -1416,8 +1406,6 @@ public static class BundleManager
         {
             zip.Delete();
         }
-        offset = 0;
-        _crc32 = 0;
 
         _state.Stream = new FileStream(path, FileMode.Append);
 
@@ -1456,11 +1444,6 @@ public static class BundleManager
             _request.Http = _http;
 
             _http.AddHeader("Accept-Encoding", "identity");
-
-            if (offset > 0)
-            {
-                _http.SetRangeHeader(offset);
-            }
             _http.IsKeepAlive = false;
 
             if (_data.len <= 256 * 1024)
