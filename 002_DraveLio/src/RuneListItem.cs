@@ -56,47 +56,29 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
 
     public void UpdateEmptyUI()
     {
-        if (null != titleLabel)
-        {
-            NGUITools.SetActiveSelf(titleLabel.gameObject, false);
-        }
-
-        if (null != optionLabel)
-        {
-            NGUITools.SetActiveSelf(optionLabel.gameObject, false);
-        }
-
-        if (null != optionValueLabel)
-        {
-            NGUITools.SetActiveSelf(optionValueLabel.gameObject, false);
-        }
-
-        if (null != emptyObject)
-        {
-            NGUITools.SetActiveSelf(emptyObject.gameObject, true);
-        }
+        ShowContentUI(false);
     }
 
-    private void ShowContentUI()
+    private void ShowContentUI(bool _show = true)
     {
         if (null != titleLabel)
         {
-            NGUITools.SetActiveSelf(titleLabel.gameObject, true);
+            NGUITools.SetActiveSelf(titleLabel.gameObject, _show);
         }
 
         if (null != optionLabel)
         {
-            NGUITools.SetActiveSelf(optionLabel.gameObject, true);
+            NGUITools.SetActiveSelf(optionLabel.gameObject, _show);
         }
 
         if (null != optionValueLabel)
         {
-            NGUITools.SetActiveSelf(optionValueLabel.gameObject, true);
+            NGUITools.SetActiveSelf(optionValueLabel.gameObject, _show);
         }
 
         if (null != emptyObject)
         {
-            NGUITools.SetActiveSelf(emptyObject.gameObject, false);
+            NGUITools.SetActiveSelf(emptyObject.gameObject, !_show);
         }
     }
 
