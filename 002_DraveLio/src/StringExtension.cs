@@ -39,10 +39,12 @@ public static class StringExtension
         MatchCollection matches = Regex.Matches(input, pattern);
         if (matches.Count > 0)
         {
-            for (int idx = 0; idx < matches.Count; idx++)
+            // From the last match back, so the earlier matches' positions stay valid.
+            for (int idx = matches.Count - 1; idx >= 0; idx--)
             {
-                string replaceText = matches[matches.Count - idx - 1].Result(string.Format(replace, matches.Count - idx - 1));
-                input = input.Remove(matches[matches.Count - idx - 1].Index, matches[matches.Count - idx - 1].Length).Insert(matches[matches.Count - idx - 1].Index, replaceText);
+                var match = matches[idx];
+                string replaceText = match.Result(string.Format(replace, idx));
+                input = input.Remove(match.Index, match.Length).Insert(match.Index, replaceText);
             }
         }
         return input;
