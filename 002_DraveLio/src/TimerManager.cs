@@ -85,8 +85,8 @@ static public class TimerManager
 	/// </summary>
 	public static void updateLastServerTimeByMS(long serverMS)
 	{
-		lastServerTime = serverMS / 1000L;
-		_clientTime -= (float)(serverMS % 1000L) / 1000f;
+		_serverTime = serverMS / 1000L;
+		_clientTime = Time.realtimeSinceStartup - (float)(serverMS % 1000L) / 1000f;
 	}
 
 	private static float mElapsedTime;

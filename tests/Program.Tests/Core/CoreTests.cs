@@ -230,6 +230,19 @@ public class ParameterAndTimeTests {
         }
         finally { TimerManager.lastServerTime = saved; }
     }
+
+    // A time packet (UnitManager's time mode change) sets the server time in milliseconds; two within one second
+    // leave the clock in that second.
+    [Fact]
+    public void TwoServerTimesWithinOneSecondKeepTheClockInThatSecond() {
+        long saved = TimerManager.lastServerTime;
+        try {
+            TimerManager.updateLastServerTimeByMS(1800000000500L);
+            TimerManager.updateLastServerTimeByMS(1800000000600L);
+            Assert.Equal(1800000000L, TimerManager.currServerTime);
+        }
+        finally { TimerManager.lastServerTime = saved; }
+    }
 }
 
 // Music as the screens change it (AudioManager.PlayBGM fades the playing track out, then the next one in); while a
