@@ -583,7 +583,7 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 				// day.
 				System.DateTime _19700101 = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 				long lastUpdatePopupDate = DraveLioDK.GetGlobalLong("System.LastUpdatePopupDate");
-				System.DateTime lastUpdatePopupDateLocal = _19700101.AddSeconds(lastUpdatePopupDate).ToLocalTime().Date;
+				System.DateTime lastUpdatePopupDateLocal = _19700101.AddSeconds(lastUpdatePopupDate).Date;
 				System.DateTime _todayLocal = System.DateTime.Now.Date;
 
 				if (_todayLocal != lastUpdatePopupDateLocal)
