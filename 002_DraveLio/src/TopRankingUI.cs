@@ -220,6 +220,12 @@ public class TopRankingUI : MonoBehaviour
 		gameObject.SetActive(false);
 	}
 
+	private void OnDisable()
+	{
+		// Deactivation stops any running change coroutine, so the table is no longer held in place.
+		isRestrictTable = false;
+	}
+
 	public bool IsHideRanking(int _ranking)
 	{
 		if (_ranking < minRank || _ranking > maxRank)
