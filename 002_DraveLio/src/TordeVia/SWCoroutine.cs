@@ -381,7 +381,7 @@ namespace TordeVia
                 var item = coroutineList.GetAt(count);
                 // Entries whose object is gone are also removed here, whatever object was asked
                 // for.
-                var itemObj = item.gameObject.Target as UnityEngine.Object;
+                var itemObj = item.gameObject == null ? null : item.gameObject.Target as UnityEngine.Object;
                 if (item.IsEmptyGameObject || itemObj == obj)
                 {
                     item.Dispose();

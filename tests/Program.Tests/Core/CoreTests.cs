@@ -323,6 +323,25 @@ public class GameObjectPoolTests {
     }
 }
 
+// Coroutines run by TordeVia.SWCoroutineManager as screens use them (IngameResultPopup stops one by its handle, and
+// later all of its own): one stopped by its handle is still listed until the next Update, and stopping all skips it.
+[Collection("Game")]
+public class SWCoroutineTests {
+    [Fact]
+    public void StoppingAllAfterOneWasStoppedByItsHandleStopsTheRest() {
+        IEnumerator<object> Forever() { while (true) yield return null; }
+        var go = new GameObject("sw coroutines");
+        try {
+            TordeVia.SWCoroutine first = TordeVia.SWCoroutineManager.StartSWCoroutine(go, Forever());
+            TordeVia.SWCoroutine second = TordeVia.SWCoroutineManager.StartSWCoroutine(go, Forever());
+            TordeVia.SWCoroutineManager.StopSWCoroutine(go, first);
+            TordeVia.SWCoroutineManager.StopAllSWCoroutines(go);
+            Assert.True(second.IsDone);
+        }
+        finally { UnityEngine.Object.DestroyImmediate(go); }
+    }
+}
+
 // A bot's deck comes again after a game as packed entries, card id times 100 plus level (Game's game over,
 // UnitManager.SyncBotUnitList -> MainSystem.ChangeUserDeckData): its leader card stays the plain card id.
 [Collection("Game")]
