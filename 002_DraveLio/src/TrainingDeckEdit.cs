@@ -1741,6 +1741,13 @@ public class TrainingDeckEdit : SceneUIRoot
                 if (list == null)
                     list = GetDarkCardContainer(Dark_SortOrder.CIS_Common);
                 break;
+            case CardEraEnum.First_Order:
+                list = GetDarkCardContainer(Dark_SortOrder.First_Order_Epic);
+                if (list == null)
+                    list = GetDarkCardContainer(Dark_SortOrder.First_Order_Rare);
+                if (list == null)
+                    list = GetDarkCardContainer(Dark_SortOrder.First_Order_Common);
+                break;
             case CardEraEnum.Rebel_Alliance:
                 list = GetLightCardContainer(Light_SortOrder.Rebel_Alliance_Epic);
                 if (list == null)
@@ -1754,6 +1761,13 @@ public class TrainingDeckEdit : SceneUIRoot
                     list = GetLightCardContainer(Light_SortOrder.Galactic_Republic_Rare);
                 if (list == null)
                     list = GetLightCardContainer(Light_SortOrder.Galactic_Republic_Common);
+                break;
+            case CardEraEnum.Resistance:
+                list = GetLightCardContainer(Light_SortOrder.Resistance_Epic);
+                if (list == null)
+                    list = GetLightCardContainer(Light_SortOrder.Resistance_Rare);
+                if (list == null)
+                    list = GetLightCardContainer(Light_SortOrder.Resistance_Common);
                 break;
             case CardEraEnum.Dark_Side:
                 list = GetDarkCardContainer(Dark_SortOrder.Etc_Epic);
