@@ -499,7 +499,7 @@ namespace TrainingPvE
 
         public void CheckMessageQueue()
         {
-            // Called only right after an enqueue, so the queue is not empty. Dequeue throws on an
+            // Called only when the queue is not empty. Dequeue throws on an
             // empty queue.
             ReceiveMSG rs = TostMessage.Dequeue();
 
@@ -515,12 +515,16 @@ namespace TrainingPvE
         }
 
         /// <summary>
-        /// Clears the flag so the next ShowReceiveMessage starts a toast. Entries still queued stay
-        /// there until then.
+        /// Shows the next queued entry if there is one; otherwise clears the flag so the next
+        /// ShowReceiveMessage starts a toast.
         /// </summary>
         public void OnFinishReward()
         {
-            isShowMessage = false;
+            isShowMessage = TostMessage.Count > 0;
+            if (isShowMessage)
+            {
+                CheckMessageQueue();
+            }
 
             if(RewardCompleteEvent != null)
             {

@@ -359,4 +359,39 @@ public class MatchUserTests {
         finally { MainSystem.ClearMatchUser(); }
     }
 }
+
+// Reward toasts of a PvE chapter's missions (TrainingPvEChapterInfo.ShowReceiveMessage) on the popups' shared
+// MissionToast: a reward that comes while a toast shows waits in the queue and shows when that toast ends.
+[Collection("Game")]
+public class TrainingPvEChapterInfoTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ARewardThatComesWhileAToastShowsIsShownWhenThatToastEnds() {
+        var go = new GameObject("toast");
+        var toast = go.AddComponent<Mission.MissionToast>();
+        foreach (FieldInfo f in typeof(Mission.MissionToast).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            if (f.FieldType == typeof(GameObject)) f.SetValue(toast, new GameObject(f.Name));
+        toast.rewardIcon_Goods = go.AddComponent<UISprite>();
+        toast.rewardAmount = go.AddComponent<UILabel>();
+        toast.alpha = go.AddComponent<TweenAlpha>();
+        var popupRoot = new GameObject("Popup"); popupRoot.SetActive(false);
+        PopupManager popup = MainSystem.ui.main.Popup;
+        MainSystem.ui.main.Popup = popupRoot.AddComponent<PopupManager>();
+        MainSystem.ui.main.Popup.toastMission = toast;
+        var chapter = new GameObject("chapter").AddComponent<TrainingPvE.TrainingPvEChapterInfo>();
+        try {
+            chapter.ShowReceiveMessage(0, (int)ProductEnum.Gold, 100);
+            chapter.ShowReceiveMessage(0, (int)ProductEnum.Gold, 200);
+            toast.OnFinished();
+            Assert.True(toast.Enable);
+            toast.OnFinished();
+            Assert.False(toast.Enable);
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(chapter.gameObject);
+            MainSystem.ui.main.Popup = popup;
+            UnityEngine.Object.DestroyImmediate(popupRoot);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
 }
