@@ -192,10 +192,13 @@ public class TutorialMissionCheck: MonoBehaviour
 	{
 		// Replays whenever the mark or effect is hidden or the fade has not yet finished, so
 		// repeated max updates can restart the fade.
-		if (!this.completeMark.activeInHierarchy || !this.completeEffect.activeInHierarchy || !this.isFinishEffect)
+		if (!this.completeMark.activeInHierarchy || (this.completeEffect != null && !this.completeEffect.activeInHierarchy) || !this.isFinishEffect)
 		{
 			this.completeMark.SetActive(true);
-			this.completeEffect.SetActive(true);
+			if (this.completeEffect != null)
+			{
+				this.completeEffect.SetActive(true);
+			}
 			this.completeAlpha.enabled = true;
 			this.completeAlpha.ResetToBeginning();
 			this.completeAlpha.PlayForward();

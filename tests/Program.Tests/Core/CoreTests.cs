@@ -394,4 +394,37 @@ public class TrainingPvEChapterInfoTests : IClassFixture<StartedGame> {
         }
     }
 }
+
+// A tutorial checklist row as TutorialGame counts its mission up (TutorialMissionCheck.UpdateMission): at the
+// maximum the completion fade plays and, once it ends, completeEvent lets the tutorial go on. The completion effect
+// object is optional (Initialize, SetRenderQueue), so a row made without one completes too.
+[Collection("Game")]
+public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ARowWithoutACompletionEffectStillFadesInAndReportsItsCompletion() {
+        var go = new GameObject("mission row");
+        var mark = new GameObject("complete mark");
+        TutorialMissionCheck row = go.AddComponent<TutorialMissionCheck>();
+        row.maxCount = 1;
+        row.missionCount = go.AddComponent<UILabel>();
+        row.completeMark = mark;
+        row.completeAlpha = go.AddComponent<TweenAlpha>();
+        row.completeAlpha.duration = 0.2f;
+        row.updateEffect = go.AddComponent<TweenScale>();
+        int completed = 0;
+        row.completeEvent += () => completed++;
+        try {
+            row.Initialize();
+            row.UpdateMission(1);
+            PlayerLoopHost.Step(0.3f);
+            Assert.True(mark.activeSelf);
+            Assert.Equal(1, completed);
+            Assert.True(row.IsComplete());
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(mark);
+        }
+    }
+}
 }
