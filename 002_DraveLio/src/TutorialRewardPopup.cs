@@ -330,7 +330,7 @@ public class TutorialRewardPopup : OpenPopup
     public void OnStep4Finish()
     {
         // Raised by the position tween started in EquipMyCardDeck once a card reaches its deck
-        // slot.
+        // slot, or called by EquipMyCardDeck itself for a card past the deck slots.
         StartCoroutine(Step4Finish());
     }
 
@@ -484,7 +484,7 @@ public class TutorialRewardPopup : OpenPopup
     private void EquipMyCardDeck()
     {
         // Only the first maxSlot cards are moved into the deck; any later card gets no tween, so
-        // OnStep4Finish is never raised for it.
+        // it is hidden and OnStep4Finish is called directly.
         if (itemIndex < maxSlot)
         {
             Vector3 pos = Vector3.zero;
@@ -516,6 +516,11 @@ public class TutorialRewardPopup : OpenPopup
             // The tween calls OnStep4Finish by name through NGUI messaging, so renaming that
             // method stops the sequence.
             tp.callWhenFinished = "OnStep4Finish";
+        }
+        else
+        {
+            item.Slot.gameObject.SetActive(false);
+            OnStep4Finish();
         }
     }
 
