@@ -98,8 +98,8 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
                 for (int i = 0; i < unitInfoList.Length; ++i)
                 {
                     UnitInfo _temp = unitInfoList[i];
-                    // Unlike the setup loop, this does not skip entries with a null faceInfo.
-                    if (_temp.faceInfo.GetFactionId() != MainSystem.user.CurrentFactionId)
+                    // Like the setup loop, this skips entries with a null faceInfo.
+                    if (_temp.faceInfo != null && _temp.faceInfo.GetFactionId() != MainSystem.user.CurrentFactionId)
                     {
                         curFace = _temp.faceInfo;
                         curFace.OnState();
@@ -138,14 +138,16 @@ public class TutorialSelectUnit : SceneUIRoot, BundleManager.IPreparedScene
         long rand = TimerManager.currServerTime % startIDArray.Length;
 
         int id = 0;
-        if (int.TryParse(startIDArray[rand], out id))
+        for (int n = 0; n < startIDArray.Length; ++n)
         {
-            return id;
+            if (int.TryParse(startIDArray[(rand + n) % startIDArray.Length], out id))
+            {
+                return id;
+            }
         }
 
-        // A part that does not parse makes this call itself again; if the server time has not
-        // changed it picks the same part each time and never returns.
-        return GetDefaultCharacterID();
+        // A part that does not parse is passed over for the next one; if no part parses, 0 is used.
+        return 0;
     }
 
     public override IEnumerator PrevLoadLevel(bool isClickBtn = false)
