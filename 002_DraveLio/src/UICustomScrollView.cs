@@ -183,10 +183,10 @@ public class UICustomScrollView : UIScrollView
     /// </summary>
     public void UpdateItem()
     {
-        int minCount = Mathf.Min(m_DataListCount, m_MakeItemCount);
+        int minCount = m_UseItemList.Count;
         for (int i = 0; i < minCount; i++)
         {
-            mCallback_SetData(m_UseItemList[i], i);
+            mCallback_SetData(m_UseItemList[i], m_UseItemList[i].Index);
         }
     }
 
@@ -418,9 +418,9 @@ public class UICustomScrollView : UIScrollView
         }
 
         m_FirstTemplate.localPosition = Vector3.zero;
-        // Adds the remainder of the count by LinePerItem; for 10 items at 3 per line lastIndex is
-        // 11 and the template goes at index 8, line 2.
-        int lastIndex = m_DataListCount + ((m_DataListCount) % LinePerItem);
+        // Rounds the count up to whole lines; for 10 items at 3 per line lastIndex is
+        // 12 and the template goes at index 9, line 3.
+        int lastIndex = ((m_DataListCount + LinePerItem - 1) / LinePerItem) * LinePerItem;
 
         m_LastTemplate.localPosition = GetItemPosition(lastIndex - LinePerItem, 0);
 
@@ -685,9 +685,8 @@ public class UICustomScrollView : UIScrollView
             }
         }
 
-        // When no node matches, the last node checked is returned rather than null; null only for
-        // an empty list.
-        return ret;
+        // When no node matches, null is returned.
+        return null;
     }
 
     /// <summary>

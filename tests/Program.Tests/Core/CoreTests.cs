@@ -342,6 +342,36 @@ public class SWCoroutineTests {
     }
 }
 
+// A list that keeps a few row objects and hands each the index it shows (UICustomScrollView, as the clan pages use
+// it): a list that starts empty and then gets its data (AddItem) makes rows only up to the view minus two lines, and
+// UpdateItem refreshes the rows that exist, each with its own index.
+[Collection("Game")]
+public class CustomScrollViewTests {
+    [Fact]
+    public void RowsAddedToAnEmptyListAreRefreshedWithTheirOwnIndices() {
+        var view = new GameObject("scroll", typeof(UIPanel), typeof(UICustomScrollView));
+        var prefab = new GameObject("row");
+        try {
+            var scroll = view.GetComponent<UICustomScrollView>();
+            scroll.Grid = NGUITools.AddChild<UIGrid>(view);
+            scroll.Grid.cellWidth = 100f;       // 300 wide: 3 cells and 2 spare, rows made while fewer than 3
+            scroll.TemplatePrefab = prefab;
+            PlayerLoopHost.Step(0.02f);         // the panel starts
+            var shown = new List<(int row, int index)>();
+            scroll.Init(0, (node, index) => shown.Add((node.Index, index)));
+            scroll.AddItem(4);
+            shown.Clear();
+            scroll.UpdateItem();
+            Assert.Equal(3, shown.Count);
+            Assert.All(shown, s => Assert.Equal(s.row, s.index));
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(view);
+            UnityEngine.Object.DestroyImmediate(prefab);
+        }
+    }
+}
+
 // A bot's deck comes again after a game as packed entries, card id times 100 plus level (Game's game over,
 // UnitManager.SyncBotUnitList -> MainSystem.ChangeUserDeckData): its leader card stays the plain card id.
 [Collection("Game")]
