@@ -2293,12 +2293,12 @@ public class Unit : MonoBehaviour
 				num = Math.Min((float)MainSystem.level.stageConfig.Revive.StartReviveCoolTime + (float)MainSystem.level.stageConfig.Revive.ReviveCoolTimeIncrease * playerData.score.DeathCount - 1f, (float)MainSystem.level.stageConfig.Revive.MaxReviveCoolTime);
 			}
 			// The time already spent since the death was reserved is subtracted, so the unit
-			// revives at death_time plus the cool time. The wait passed in below also subtracts
+			// revives at death_time plus the cool time. That elapsed time already includes
 			// this coroutine's own wait.
 			float delay = num - (Time.time - death_time);
-			// The death wait `time` has already passed when this line runs, which is why it is
-			// taken off the revive delay.
-			wait_revive_coroutine = MainSystem.RunSceneCoroutine(UnitManager.WaitForReviveEntity(delay - time, this));
+			// The death wait `time` has already passed when this line runs, so it is already
+			// counted in the elapsed time above.
+			wait_revive_coroutine = MainSystem.RunSceneCoroutine(UnitManager.WaitForReviveEntity(delay, this));
 		}
 		else if (reserveRevive)
 		{
