@@ -112,9 +112,9 @@ public class UnitPreviewGame : SingleModeGame, BundleManager.IPreparedScene
         string prefab = string.Format("skill_intro/{0}.prefab", cardProperty.PREVIEW);
         ResourceManager.AsyncResource _output = new ResourceManager.AsyncResource();
         yield return ResourceManager.LoadAsync<GameObject>(prefab, _output);
-        // Waits until the illustration asset arrives; if it never loads, this loop never ends and
-        // the game never starts.
-        while (_output.asset == null)
+        // Gives the illustration asset one more frame; if it still has not loaded, the game starts
+        // without it.
+        if (_output.asset == null)
             yield return null;
 
         SetUnitStateUpdator();
