@@ -830,13 +830,16 @@ public class UnitStateUpdator_V1 : UnitStateUpdatorImpl
 
 					// The basic skill is the one with SubType 2. If several match, the last one
 					// found wins.
-					foreach (var skill in player.skillInfos.Values)
+					if (player != null)
 					{
-						if (skill.SubType == 2)
-							basicSkillId = skill.SkillId;
+						foreach (var skill in player.skillInfos.Values)
+						{
+							if (skill.SubType == 2)
+								basicSkillId = skill.SkillId;
+						}
 					}
 
-					if (player.skillInfos.ContainsKey(basicSkillId))
+					if (player != null && player.skillInfos.ContainsKey(basicSkillId))
 					{						
 						if (ingame.GetSkillControlSystem(tempId).IsChargeActiveSkill(basicSkillId))
 						{

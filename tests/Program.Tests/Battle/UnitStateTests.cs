@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static UnitStateUpdator_V1;
@@ -36,6 +37,30 @@ public class UnitStateTests {
             MainSystem.level.map = null;
             UnitManager.PlayerDatas.Remove(light);
             UnitManager.PlayerDatas.Remove(dark);
+            UnityEngine.Object.DestroyImmediate(scene);
+            UnityEngine.Object.DestroyImmediate(map);
+        }
+    }
+
+    // A reconnect's resync for the player's own entity can come while the player's leader is not on the map.
+    [Fact]
+    public void AReconnectResyncForAPlayerWithNoLeaderOnTheMapEndsWithoutError() {
+        var scene = new GameObject("SingleModeGame", typeof(SingleModeGame), typeof(SelectCardSystem));
+        var map = new GameObject("Map", typeof(Map));
+        typeof(SingleModeGame).GetField("selectCardSystem", BindingFlags.NonPublic | BindingFlags.Instance)
+            .SetValue(scene.GetComponent<SingleModeGame>(), scene.GetComponent<SelectCardSystem>());
+        MainSystem.level.map = map.GetComponent<Map>();
+        int player = UnitManager.playerEntityID;
+        UnitManager.InitPlayerEntityID(7);
+        MainSystem.isCurrentProcessReconnect = true;
+        try {
+            UnitManager.SetUnitStateUpdator(UnitStateUpdatorImpl.VERSION_CURRENT);
+            byte[] data = new byte[28];
+            Assert.Null(Record.Exception(() => UnitManager.ListenUpdateEntityImpl(0, 7, (int)EntityUpdateStateType.Update_ReconnectGameInfo_2U_3F, data, data.Length, true)));
+        } finally {
+            MainSystem.isCurrentProcessReconnect = false;
+            UnitManager.InitPlayerEntityID(player);
+            MainSystem.level.map = null;
             UnityEngine.Object.DestroyImmediate(scene);
             UnityEngine.Object.DestroyImmediate(map);
         }
