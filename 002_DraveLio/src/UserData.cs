@@ -3085,7 +3085,7 @@ public class UserData
 		{
 			if (MainSystem.usn == MainSystem.reconnect.deckinfo[j].usn)
 			{
-				for (int k = 0; k < MainSystem.reconnect.deckinfo.Length; k++)
+				for (int k = 0; k < MainSystem.reconnect.deckinfo[j].cards.Length; k++)
 				{
 					cardList.Add(MainSystem.reconnect.deckinfo[j].cards[k]);
 				}
@@ -3113,7 +3113,10 @@ public class UserData
 				{
 					DeckData deckData = deckInfo[j];
 					CardData card = GetCard(deckData.CardId);
-					cardList.Add(card.GetCardId() * 100 + card.GetLevel());
+					if (card != null)
+					{
+						cardList.Add(card.GetCardId() * 100 + card.GetLevel());
+					}
 				}
 			}
 			if (!leaderCardList.Contains(leaderCardID))
