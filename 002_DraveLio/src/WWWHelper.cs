@@ -217,6 +217,7 @@ public class WWWHelper : SingletonHideInstance<WWWHelper>
 			else if (_data.resultCode == -995)
 			{
 				MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "ERROR_MSG_5", false, MainSystem.ReturnToLogo);
+				break;
 			}
 			else if (WWWError.IsError(_data, PacketEnum.NeedUpdate))
 			{
