@@ -112,9 +112,9 @@ namespace WWWResponse
 			public AttendanceRewardDetailItem CurrentReward => null;
 
 			/// <summary>
-			/// The history base type has no end time and always reports 0.
+			/// The history base type has no end time and reports 0; subtypes with an end time override it.
 			/// </summary>
-			public long EndTime => 0L;
+			public virtual long EndTime => 0L;
 
 			public long NextTime => next_receive_time;
 		}
@@ -125,10 +125,10 @@ namespace WWWResponse
 			public long event_end_date;
 
 			/// <summary>
-			/// This hides Attendance.EndTime rather than overriding it. Through IAttendanceData or
-			/// an Attendance reference, the value is still 0.
+			/// This overrides Attendance.EndTime, so IAttendanceData and Attendance references also
+			/// see event_end_date.
 			/// </summary>
-			public new long EndTime => event_end_date;
+			public override long EndTime => event_end_date;
 		}
 
 		[Serializable]
@@ -141,10 +141,10 @@ namespace WWWResponse
 			public int AttendanceType => attendance_type;
 
 			/// <summary>
-			/// This also hides the base member, so interface callers see 0, not
+			/// This also overrides the base member, so interface callers see
 			/// attendance_end_date.
 			/// </summary>
-			public new long EndTime => attendance_end_date;
+			public override long EndTime => attendance_end_date;
 		}
 
 		public int attendance_id;
