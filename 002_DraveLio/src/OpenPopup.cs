@@ -1534,8 +1534,8 @@ public class OpenPopup : BasePopup
 	/// <summary>
 	/// Returns true when the wild card is being exchanged on the server first; the caller must then
 	/// show nothing, because the callback re-enters Show with the swapped list. Exchange only
-	/// happens when the drawn wild card (TYPE 100) matches no owned card and no other drawn card by
-	/// grade and faction, where a GRADE or FACTION of 0 matches any.
+	/// happens when the drawn wild card (TYPE 100) matches no enabled owned card and no other enabled
+	/// drawn card by grade and faction, where a GRADE or FACTION of 0 matches any.
 	/// </summary>
 	public static bool CheckNeedToAsync(string _resource, IRewardCardPack _reward)
 	{
@@ -1571,13 +1571,13 @@ public class OpenPopup : BasePopup
 
 			//출력될 Card들의 등급을 확인하여 Card Level UP 재료가 하나도 없으면 Change 후 새로운 OpenPopup 실행
 			ListMap<int, CardData> currentCardList = MainSystem.user.CardList;
-			// Any owned card, other than the wild card itself or another wild card, that fits the
-			// wild card's grade and faction means it can be used as level-up material, so no
+			// Any enabled owned card, other than the wild card itself or another wild card, that fits
+			// the wild card's grade and faction means it can be used as level-up material, so no
 			// exchange is needed.
 			for (int i = 0; i < currentCardList.Count; ++i)
 			{
 				CardProperty prop = currentCardList.GetAt(i).CardProp;
-				if (originWildCardProp.CARD_ID.Value == prop.CARD_ID.Value || prop.TYPE.Value == 100)
+				if (originWildCardProp.CARD_ID.Value == prop.CARD_ID.Value || prop.TYPE.Value == 100 || prop.IsDisabled)
 				{
 					continue;
 				}
@@ -1601,7 +1601,7 @@ public class OpenPopup : BasePopup
 					CardProperty Prop = GameBridge.GetCardProperty(Card.RewardCardId);
 					if (Prop != null)
 					{
-						if (Prop.TYPE != 100 && Prop.TYPE.Value != 100)
+						if (Prop.TYPE != 100 && Prop.TYPE.Value != 100 && !Prop.IsDisabled)
 						{
 							if (originWildCardProp.GRADE == 0 || originWildCardProp.GRADE.Value == Prop.GRADE.Value)
 							{

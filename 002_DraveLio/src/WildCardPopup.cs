@@ -119,8 +119,8 @@ public class WildCardPopup : BasePopup
 				}
 			});
 		}
-		// Waits one frame per pass. If the server callback never sets isDone, the coroutine never
-		// ends.
+		// Waits one frame per pass until the popup's choice or the server callback, on success or
+		// error, sets isDone.
 		while (!isDone)
 		{
 			yield return null;
@@ -128,9 +128,9 @@ public class WildCardPopup : BasePopup
 	}
 
 	/// <summary>
-	/// Returns false when the user owns at least one other non-wildcard card with a matching grade
-	/// and faction, so a choice popup is needed. Otherwise it sends a change request with 0 as the
-	/// second argument and returns true at once, before any response arrives.
+	/// Returns false when the user owns at least one other enabled non-wildcard card with a matching
+	/// grade and faction, so a choice popup is needed. Otherwise it sends a change request with 0 as
+	/// the second argument and returns true at once, before any response arrives.
 	/// </summary>
 	public static bool CheckNeedToAsync(int cardId)
 	{
@@ -139,7 +139,7 @@ public class WildCardPopup : BasePopup
 		for (int i = 0; i < cardList.Count; i++)
 		{
 			CardProperty cardProp = cardList.GetAt(i).CardProp;
-			if (cardProp != null && cardProperty.CARD_ID.Value != cardProp.CARD_ID.Value && (int)cardProp.TYPE != 100 && (((int)cardProperty.GRADE == 0 || cardProperty.GRADE.Value == cardProp.GRADE.Value) && ((int)cardProperty.FACTION == 0 || cardProperty.FACTION.Value == cardProp.FACTION.Value)))
+			if (cardProp != null && cardProperty.CARD_ID.Value != cardProp.CARD_ID.Value && (int)cardProp.TYPE != 100 && !cardProp.IsDisabled && (((int)cardProperty.GRADE == 0 || cardProperty.GRADE.Value == cardProp.GRADE.Value) && ((int)cardProperty.FACTION == 0 || cardProperty.FACTION.Value == cardProp.FACTION.Value)))
 			{
 				return false;
 			}
@@ -148,6 +148,7 @@ public class WildCardPopup : BasePopup
 		{
 			if (!WWWError.IsSuccess(response))
 			{
+				isDone = true;
 				switch (response.resultCode)
 				{
 				case -100:
