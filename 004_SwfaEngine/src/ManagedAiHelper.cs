@@ -43,8 +43,8 @@ namespace SwfaEngine
         /// </summary>
         static bool running;                        // the worker is inside a queued item
         /// <summary>
-        /// Only the first fault is kept until Deliver reports it. Later faults before then are
-        /// dropped.
+        /// Only the first fault is kept until Deliver reports it or Destroy drops it. Later faults
+        /// before then are dropped.
         /// </summary>
         static Exception workerFault;               // the step that killed the worker, until Deliver sees it
         static string workerFaultCall;              // which step that was
@@ -66,8 +66,8 @@ namespace SwfaEngine
         static volatile float elapsed0;             // AiHelper_ElapsedTime of world 0, taken after each step on the worker
 
         /// <summary>
-        /// Grown by Keep and reset to empty only by the outermost Deliver. Events store offsets
-        /// rather than pointers, so they stay valid when the block is reallocated.
+        /// Grown by Keep and reset to empty by the outermost Deliver and by Destroy. Events store
+        /// offsets rather than pointers, so they stay valid when the block is reallocated.
         /// </summary>
         static IntPtr arena;                        // copies of guest memory the queued events refer to
         static int arenaSize, arenaUsed;
@@ -741,6 +741,9 @@ namespace SwfaEngine
             try { rt.Call("AiHelper_Destroy"); } catch (GuestFault) { }
             rt.Dispose();
             rt = null;
+            lock (gate) { workerFault = null; workerFaultCall = null; }
+            events.Clear(); arenaUsed = 0;
+            keptBitmaps.Clear(); keptOld.Clear();
         }
 
         public static void Update(float delta)

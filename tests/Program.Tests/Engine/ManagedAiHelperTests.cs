@@ -94,6 +94,22 @@ public class ManagedAiHelperTests {
     }
 
     [Fact]
+    public void ALevelKeptBeforeARestartIsNotFreedInTheNewEngine() {
+        ManagedAiHelper.LibraryProvider = () => File.ReadAllBytes(EngineFiles.BattleLibraryPath);
+        try {
+            ManagedAiHelper.PrepareWorld(0, 3, 4, 1, 1, 1, 2, 0, 0, 1);
+            ManagedAiHelper.SetBitmapLevelData(4, new byte[64], 64);
+            ManagedAiHelper.Destroy();
+            // The block went with the old engine's heap; destroying the level after the restart frees nothing.
+            ManagedAiHelper.PrepareWorld(0, 3, 4, 1, 1, 1, 2, 0, 0, 1);
+            ManagedAiHelper.DestroyBitmapLevelData(4);
+            Assert.True(ManagedAiHelper.Started);
+        } finally {
+            ManagedAiHelper.Destroy();
+        }
+    }
+
+    [Fact]
     public void ABadLibraryOrAMissingExportEndsInAFault() {
         var notElf = new byte[256];
         Assert.Equal("not an ELF file", Assert.Throws<GuestFault>(() => new EngineRuntime(notElf)).Message);
