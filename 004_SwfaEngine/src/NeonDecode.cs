@@ -98,6 +98,7 @@ namespace SwfaEngine
                     else if ((iifLaneSel & 0x2) != 0) { d.X = 2; d.Y = (byte)(iifLaneSel >> 2); }
                     else if ((iifLaneSel & 0x4) != 0) { d.X = 4; d.Y = (byte)(iifLaneSel >> 3); }
                     else Undefined(w, ref d);
+                    if ((d.F & FQ) != 0 && (d.Rd & 1) != 0) Undefined(w, ref d);
                 }
                 else
                 {
@@ -380,6 +381,7 @@ namespace SwfaEngine
                 d.Op = Op.NCvt; d.Y = (byte)(h == 2 ? 0 : h == 3 ? 1 : h == 0 ? 2 : 3);
             }
             else Undefined(w, ref d);
+            if ((d.F & FQ) != 0 && !QAligned(ref d, true, false, true)) Undefined(w, ref d);
         }
 
         // ------------------------------------------------------------------
