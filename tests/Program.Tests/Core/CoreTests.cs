@@ -230,6 +230,19 @@ public class ParameterAndTimeTests {
         }
         finally { TimerManager.lastServerTime = saved; }
     }
+
+    // A time packet (UnitManager's time mode change) sets the server time in milliseconds; two within one second
+    // leave the clock in that second.
+    [Fact]
+    public void TwoServerTimesWithinOneSecondKeepTheClockInThatSecond() {
+        long saved = TimerManager.lastServerTime;
+        try {
+            TimerManager.updateLastServerTimeByMS(1800000000500L);
+            TimerManager.updateLastServerTimeByMS(1800000000600L);
+            Assert.Equal(1800000000L, TimerManager.currServerTime);
+        }
+        finally { TimerManager.lastServerTime = saved; }
+    }
 }
 
 // Music as the screens change it (AudioManager.PlayBGM fades the playing track out, then the next one in); while a
@@ -310,6 +323,55 @@ public class GameObjectPoolTests {
     }
 }
 
+// Coroutines run by TordeVia.SWCoroutineManager as screens use them (IngameResultPopup stops one by its handle, and
+// later all of its own): one stopped by its handle is still listed until the next Update, and stopping all skips it.
+[Collection("Game")]
+public class SWCoroutineTests {
+    [Fact]
+    public void StoppingAllAfterOneWasStoppedByItsHandleStopsTheRest() {
+        IEnumerator<object> Forever() { while (true) yield return null; }
+        var go = new GameObject("sw coroutines");
+        try {
+            TordeVia.SWCoroutine first = TordeVia.SWCoroutineManager.StartSWCoroutine(go, Forever());
+            TordeVia.SWCoroutine second = TordeVia.SWCoroutineManager.StartSWCoroutine(go, Forever());
+            TordeVia.SWCoroutineManager.StopSWCoroutine(go, first);
+            TordeVia.SWCoroutineManager.StopAllSWCoroutines(go);
+            Assert.True(second.IsDone);
+        }
+        finally { UnityEngine.Object.DestroyImmediate(go); }
+    }
+}
+
+// A list that keeps a few row objects and hands each the index it shows (UICustomScrollView, as the clan pages use
+// it): a list that starts empty and then gets its data (AddItem) makes rows only up to the view minus two lines, and
+// UpdateItem refreshes the rows that exist, each with its own index.
+[Collection("Game")]
+public class CustomScrollViewTests {
+    [Fact]
+    public void RowsAddedToAnEmptyListAreRefreshedWithTheirOwnIndices() {
+        var view = new GameObject("scroll", typeof(UIPanel), typeof(UICustomScrollView));
+        var prefab = new GameObject("row");
+        try {
+            var scroll = view.GetComponent<UICustomScrollView>();
+            scroll.Grid = NGUITools.AddChild<UIGrid>(view);
+            scroll.Grid.cellWidth = 100f;       // 300 wide: 3 cells and 2 spare, rows made while fewer than 3
+            scroll.TemplatePrefab = prefab;
+            PlayerLoopHost.Step(0.02f);         // the panel starts
+            var shown = new List<(int row, int index)>();
+            scroll.Init(0, (node, index) => shown.Add((node.Index, index)));
+            scroll.AddItem(4);
+            shown.Clear();
+            scroll.UpdateItem();
+            Assert.Equal(3, shown.Count);
+            Assert.All(shown, s => Assert.Equal(s.row, s.index));
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(view);
+            UnityEngine.Object.DestroyImmediate(prefab);
+        }
+    }
+}
+
 // A bot's deck comes again after a game as packed entries, card id times 100 plus level (Game's game over,
 // UnitManager.SyncBotUnitList -> MainSystem.ChangeUserDeckData): its leader card stays the plain card id.
 [Collection("Game")]
@@ -325,6 +387,74 @@ public class MatchUserTests {
             Assert.Equal(2101, bot.Value.cardId);
         }
         finally { MainSystem.ClearMatchUser(); }
+    }
+}
+
+// Reward toasts of a PvE chapter's missions (TrainingPvEChapterInfo.ShowReceiveMessage) on the popups' shared
+// MissionToast: a reward that comes while a toast shows waits in the queue and shows when that toast ends.
+[Collection("Game")]
+public class TrainingPvEChapterInfoTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ARewardThatComesWhileAToastShowsIsShownWhenThatToastEnds() {
+        var go = new GameObject("toast");
+        var toast = go.AddComponent<Mission.MissionToast>();
+        foreach (FieldInfo f in typeof(Mission.MissionToast).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+            if (f.FieldType == typeof(GameObject)) f.SetValue(toast, new GameObject(f.Name));
+        toast.rewardIcon_Goods = go.AddComponent<UISprite>();
+        toast.rewardAmount = go.AddComponent<UILabel>();
+        toast.alpha = go.AddComponent<TweenAlpha>();
+        var popupRoot = new GameObject("Popup"); popupRoot.SetActive(false);
+        PopupManager popup = MainSystem.ui.main.Popup;
+        MainSystem.ui.main.Popup = popupRoot.AddComponent<PopupManager>();
+        MainSystem.ui.main.Popup.toastMission = toast;
+        var chapter = new GameObject("chapter").AddComponent<TrainingPvE.TrainingPvEChapterInfo>();
+        try {
+            chapter.ShowReceiveMessage(0, (int)ProductEnum.Gold, 100);
+            chapter.ShowReceiveMessage(0, (int)ProductEnum.Gold, 200);
+            toast.OnFinished();
+            Assert.True(toast.Enable);
+            toast.OnFinished();
+            Assert.False(toast.Enable);
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(chapter.gameObject);
+            MainSystem.ui.main.Popup = popup;
+            UnityEngine.Object.DestroyImmediate(popupRoot);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
+
+// A tutorial checklist row as TutorialGame counts its mission up (TutorialMissionCheck.UpdateMission): at the
+// maximum the completion fade plays and, once it ends, completeEvent lets the tutorial go on. The completion effect
+// object is optional (Initialize, SetRenderQueue), so a row made without one completes too.
+[Collection("Game")]
+public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ARowWithoutACompletionEffectStillFadesInAndReportsItsCompletion() {
+        var go = new GameObject("mission row");
+        var mark = new GameObject("complete mark");
+        TutorialMissionCheck row = go.AddComponent<TutorialMissionCheck>();
+        row.maxCount = 1;
+        row.missionCount = go.AddComponent<UILabel>();
+        row.completeMark = mark;
+        row.completeAlpha = go.AddComponent<TweenAlpha>();
+        row.completeAlpha.duration = 0.2f;
+        row.updateEffect = go.AddComponent<TweenScale>();
+        int completed = 0;
+        row.completeEvent += () => completed++;
+        try {
+            row.Initialize();
+            row.UpdateMission(1);
+            PlayerLoopHost.Step(0.3f);
+            Assert.True(mark.activeSelf);
+            Assert.Equal(1, completed);
+            Assert.True(row.IsComplete());
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(mark);
+        }
     }
 }
 }
