@@ -837,17 +837,17 @@ public class UnitStateUpdator_V1 : UnitStateUpdatorImpl
 							if (skill.SubType == 2)
 								basicSkillId = skill.SkillId;
 						}
-					}
 
-					if (player != null && player.skillInfos.ContainsKey(basicSkillId))
-					{						
-						if (ingame.GetSkillControlSystem(tempId).IsChargeActiveSkill(basicSkillId))
-						{
-							ingame.GetSkillControlSystem(tempId).SyncChargingData(chargingSkillId, chargingSkillSpeedUp);
+						if (player.skillInfos.ContainsKey(basicSkillId))
+						{						
+							if (ingame.GetSkillControlSystem(tempId).IsChargeActiveSkill(basicSkillId))
+							{
+								ingame.GetSkillControlSystem(tempId).SyncChargingData(chargingSkillId, chargingSkillSpeedUp);
+							}
+							// The basic skill's cooldown is restarted with the remaining time from the
+							// server, so it matches after the reconnect.
+							ingame.GetSkillControlSystem(tempId).StartCoolTime(player.skillInfos[basicSkillId], hasc);
 						}
-						// The basic skill's cooldown is restarted with the remaining time from the
-						// server, so it matches after the reconnect.
-						ingame.GetSkillControlSystem(tempId).StartCoolTime(player.skillInfos[basicSkillId], hasc);
 					}
 
 					if (ingame.towerState != null)
