@@ -51,7 +51,7 @@ namespace Nettention.Proud
 		volatile int m_hostId;
 		volatile int m_lastPingMs;
 		volatile int m_recentPingMs;
-		volatile int m_maxMessageLength = 65536;
+		volatile int m_maxMessageLength = PnProtocol.DefaultMessageMaxLength;
 
 		int m_frameMoveCount;
 
@@ -672,18 +672,18 @@ namespace Nettention.Proud
 			{
 				switch (id)
 				{
-					case 5:
+					case PnProtocol.MT_NotifyStartupEnvironment:
 						return OnNotifyStartupEnvironment(msg);
 
-					case 13:
+					case PnProtocol.MT_NotifyServerConnectSuccess:
 						return OnNotifyServerConnectSuccess(msg);
 
-					case 11:
+					case PnProtocol.MT_NotifyProtocolVersionMismatch:
 						Drop(ErrorType.ErrorType_ProtocolVersionMismatch, ErrorType.ErrorType_Ok,
 							"The server rejected the protocol version (NotifyProtocolVersionMismatch).", 0, null);
 						return false;
 
-					case 12:
+					case PnProtocol.MT_NotifyServerDeniedConnection:
 					{
 						byte[] reply = null;
 						try
@@ -698,12 +698,12 @@ namespace Nettention.Proud
 						return false;
 					}
 
-					case 57:
+					case PnProtocol.MT_NotifyLicenseMismatch:
 						Drop(ErrorType.ErrorType_InvalidLicense, ErrorType.ErrorType_Ok,
 							"NotifyLicenseMismatch", 0, null);
 						return false;
 
-					case 4:
+					case PnProtocol.MT_ConnectServerTimedout:
 						Drop(ErrorType.ErrorType_ConnectServerTimeout, ErrorType.ErrorType_Ok,
 							"Remote detected no receive.", 0, null);
 						return false;
@@ -719,14 +719,14 @@ namespace Nettention.Proud
 
 			switch (id)
 			{
-				case 1:
+				case PnProtocol.MT_Rmi:
 					return OnRmi(msg);
 
-				case 35:
+				case PnProtocol.MT_UnreliablePong:
 					OnUnreliablePong(msg);
 					return true;
 
-				case 4:
+				case PnProtocol.MT_ConnectServerTimedout:
 					Drop(ErrorType.ErrorType_ConnectServerTimeout, ErrorType.ErrorType_Ok,
 						"Remote detected no receive.", 0, null);
 					return false;
@@ -789,13 +789,13 @@ namespace Nettention.Proud
 
 			// Connection request with the SDK version fields.
 			PnWriter w = new PnWriter(64);
-			w.U8(6)
-				.I32(0x40000015)
+			w.U8(PnProtocol.MT_ConnectionRequest)
+				.I32(PnProtocol.RuntimePlatform)
 				.Bool(false)                            // no encryption
 				.I32(suggestedHostId)
 				.ByteArray(null)
 				.Guid(m_protocolVersion)
-				.I32(0x30215);
+				.I32(PnProtocol.InternalNetVersion);
 			SendFrame(PnWriter.Frame(w.Buffer, 0, w.Length));
 			return true;
 		}
@@ -865,8 +865,8 @@ namespace Nettention.Proud
 
 			// Ids from 63000 up are reserved: 63000..63999 are handled here,
 			// higher ones are dropped.
-			if (rmiId >= 63000)
-				return rmiId > 63999 || OnProudS2C(rmiId, msg);
+			if (rmiId >= PnProtocol.InternalRmiFirst)
+				return rmiId > PnProtocol.S2C_Last || OnProudS2C(rmiId, msg);
 
 			lock (m_lock)
 			{
@@ -883,7 +883,7 @@ namespace Nettention.Proud
 				PnReader r = new PnReader(msg, 3);
 				switch (rmiId)
 				{
-					case 63008:   // ping report from the server
+					case PnProtocol.S2C_ReliablePong:   // ping report from the server
 					{
 						int serverMidpointTime = r.I32();
 						// Half of local time minus the echoed value. The clock is cut to 32 bits,
@@ -893,7 +893,7 @@ namespace Nettention.Proud
 						return true;
 					}
 
-					case 63013:   // server confirms the user's close
+					case PnProtocol.S2C_ShutdownTcpAck:   // server confirms the user's close
 						// When the user started the close, this confirmation just ends the loop.
 						// Drop would queue nothing anyway.
 						if (m_userClosed)
@@ -902,12 +902,12 @@ namespace Nettention.Proud
 							"User called Disconnect().", 0, null);
 						return false;
 
-					case 63014:   // server orders the connection closed
+					case PnProtocol.S2C_RequestAutoPrune:   // server orders the connection closed
 						Drop(ErrorType.ErrorType_DisconnectFromRemote, ErrorType.ErrorType_TCPConnectFailure,
 							"VIA-AP", 0, null);
 						return false;
 
-					case 63019:   // server applies a new no-receive timeout
+					case PnProtocol.S2C_NotifyChangedTimeoutTime:   // server applies a new no-receive timeout
 					{
 						int timeoutMs = r.I32();
 						if (timeoutMs >= 1000)
@@ -970,8 +970,8 @@ namespace Nettention.Proud
 			double frameRate = elapsed > 0 ? frameCount * 1000.0 / elapsed : 0;
 
 			PnWriter w = new PnWriter(40);
-			w.U8(1)
-				.U16(64001)
+			w.U8(PnProtocol.MT_Rmi)
+				.U16(PnProtocol.C2S_ReliablePing)
 				.F64(frameRate)
 				.I32((int)now)
 				.I32(0)
@@ -990,7 +990,7 @@ namespace Nettention.Proud
 			m_lastRateSampleMs = now;
 
 			PnWriter w = new PnWriter(32);
-			w.U8(33)
+			w.U8(PnProtocol.MT_UnreliablePing)
 				.I64(now)
 				.I32(m_recentPingMs)
 				.Scalar(bps)
@@ -1001,8 +1001,8 @@ namespace Nettention.Proud
 		static byte[] BuildShutdownTcp()
 		{
 			PnWriter w = new PnWriter(16);
-			w.U8(1)
-				.U16(64006)
+			w.U8(PnProtocol.MT_Rmi)
+				.U16(PnProtocol.C2S_ShutdownTcp)
 				.ByteArray(null)
 				.EmptyFieldMap();
 			return PnWriter.Frame(w.Buffer, 0, w.Length);

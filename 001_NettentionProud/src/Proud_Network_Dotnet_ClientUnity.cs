@@ -84,7 +84,7 @@ internal sealed class PnWriter
         f[0] = 0x13; f[1] = 0x57;
         System.Buffer.BlockCopy(sc.filledBlock, 0, f, 2, sc.filledBlockLength);
         int o = 2 + sc.filledBlockLength;
-        f[o] = 0x01;
+        f[o] = PnProtocol.MT_Rmi;
         System.Buffer.BlockCopy(payload, 0, f, o + 1, count);
         return f;
     }
@@ -231,11 +231,11 @@ internal sealed class PnFrameDecoder
         int p = m_start + 2;
         // This splitter carries 4 extra bytes that are skipped unchecked. At least 6 bytes must be
         // buffered before the length can be read.
-        if (splitter == 22292) {                    /* 带 4 字节 */
+        if (splitter == PnProtocol.SplitterWithMessageId) {                    /* 带 4 字节 */
             if (avail < 6) return false;
             p += 4;
         }
-        else if (splitter != 22291) {
+        else if (splitter != PnProtocol.Splitter) {
             throw new PnFormatException(ErrorType.ErrorType_InvalidPacketFormat,
                 "Received stream from TCP server became inconsistent! (splitter 0x" + splitter.ToString("x4") + ")");
         }
@@ -274,7 +274,7 @@ internal sealed class PnFrameDecoder
         return true;
     }
 
-    public int MaxMessageLength = 65536;
+    public int MaxMessageLength = PnProtocol.DefaultMessageMaxLength;
 }
 
 internal sealed class PnNetSettings
@@ -351,7 +351,7 @@ public class NativeNetClient : IDisposable
         System.GC.SuppressFinalize(this);
     }
 
-    public virtual int GetInternalVersion() { return 197141; }
+    public virtual int GetInternalVersion() { return PnProtocol.InternalNetVersion; }
     public virtual HostID GetLocalHostID() {
         PnSession s = m_session;
         return s==null ? HostID.HostID_None : s.LocalHostID;
