@@ -493,7 +493,7 @@ namespace Nettention.Proud
 			// The count is captured at the start, so stubs attached by a handler during this
 			// dispatch are not tried for this message. The live Count check stops the loop if
 			// Dispose clears the list part-way through.
-			for (int rmiStubIdx = m_stubList.Count, i = 0; i < rmiStubIdx && i < m_stubList.Count; i++)
+			for (int stubCount = m_stubList.Count, i = 0; i < stubCount && i < m_stubList.Count; i++)
             {
                 RmiStub stub = m_stubList[i];
 
