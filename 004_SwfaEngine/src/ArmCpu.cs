@@ -209,8 +209,8 @@ public sealed unsafe partial class ArmCpu : IDisposable
     {
         // Guest memory is one 256 MiB window at 0x40000000; after the subtraction, addresses below
         // the base wrap to large values and fail the same single bound check.
-        uint o = a - 0x40000000u;
-        if (o >= 0x10000000u) throw MemFault(a);
+        uint o = a - GuestMemory.Base;
+        if (o >= GuestMemory.Size) throw MemFault(a);
         return M + o;
     }
 
@@ -358,14 +358,14 @@ public sealed unsafe partial class ArmCpu : IDisposable
         var sb = new System.Text.StringBuilder();
         // The offset from 0x40000000 is shown so addresses can be matched against the library
         // image mapped at the window start.
-        sb.Append($"pc=0x{PC:x8} (lib+0x{PC - 0x40000000u:x}) {(T ? "Thumb" : "ARM")} it=0x{IT:x2} ");
+        sb.Append($"pc=0x{PC:x8} (lib+0x{PC - Layout.LibBase:x}) {(T ? "Thumb" : "ARM")} it=0x{IT:x2} ");
         sb.Append($"nzcv={(N ? 'N' : '-')}{(Z ? 'Z' : '-')}{(C ? 'C' : '-')}{(V ? 'V' : '-')}\n");
         for (int i = 0; i < RZ; i++)
         {
             sb.Append($"r{i}=0x{R[i]:x8}");
             sb.Append(i % 4 == 3 ? '\n' : ' ');
         }
-        sb.Append($"lr=lib+0x{R[14] - 0x40000000u:x} insns={Insns}");
+        sb.Append($"lr=lib+0x{R[14] - Layout.LibBase:x} insns={Insns}");
         return sb.ToString();
     }
 
@@ -391,7 +391,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
             bytes = "?";
         }
         return new GuestFault($"undefined or unimplemented instruction {d.Op} ({bytes}) at 0x{pc:x8} "
-            + $"(lib+0x{pc - 0x40000000u:x}, {(thumb ? "Thumb" : "ARM")})", false);
+            + $"(lib+0x{pc - Layout.LibBase:x}, {(thumb ? "Thumb" : "ARM")})", false);
     }
 
     // ---- interpreter loop ----
@@ -419,7 +419,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
                 // Addresses from 0x40800000 up to 0x40802020 are special: before any fetch the
                 // loop saves its state, returns if this is the stop address, and otherwise hands
                 // control to OnSpecial.
-                if (pc - 0x40800000u < 0x2020u)
+                if (pc - Layout.StubBase < Layout.SpecialEnd - Layout.StubBase)
                 {
                     PC = pc; T = thumb; Insns = insns;
                     if (pc == stop) return;

@@ -20,7 +20,7 @@ public sealed class GuestMemory : IDisposable
         block = Marshal.AllocHGlobal((nint)(Size + Slack));
         Host = (byte*)block;
         // Zeroes 1 MiB at 0x4080_0000; the rest of the block is left as allocated.
-        Clear(0x4080_0000, 0x100000);
+        Clear(Layout.StubBase, 0x100000);
     }
 
     public void Dispose()

@@ -32,7 +32,7 @@ public sealed class EngineRuntime : IDisposable
             // Exports that have a managed implementation run that instead of the guest code; only exports the library
             // actually has are hooked.
             foreach (var kv in InterceptTable.ByExport)
-                if (G.Img.Exports.TryGetValue(kv.Key, out uint off)) G.Cpu.AddIntercept(0x4000_0000u + off, kv.Value);
+                if (G.Img.Exports.TryGetValue(kv.Key, out uint off)) G.Cpu.AddIntercept(Layout.LibBase + off, kv.Value);
             // Hooks go in after loading, so blocks already decoded must be flushed for the
             // intercepts to take effect.
             G.Cpu.FlushCache(); // the library is already loaded and relocated, so invalidate its cached blocks

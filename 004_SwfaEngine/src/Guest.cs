@@ -42,11 +42,11 @@ public sealed class Guest : IDisposable
         if (Img.Size > 0x80_0000) throw new GuestFault("library image too large for the layout");
         Mem = new GuestMemory();
         // The heap spans 0x4120_0000 to 0x5000_0000, above the guest stack top at 0x4110_0000.
-        Heap = new(Mem, 0x4120_0000u, 0x5000_0000u);
-        Cpu = new ArmCpu(Mem, 0x4000_0000u, Img.Size) { OnSpecial = OnSpecial };
+        Heap = new(Mem, Layout.HeapBase, Layout.HeapEnd);
+        Cpu = new ArmCpu(Mem, Layout.LibBase, Img.Size) { OnSpecial = OnSpecial };
         // This word is the depth-0 return pad that Call64 uses as its stop address, outside the
         // stub index range checked in OnSpecial.
-        Mem.W32(0x4080_2010u, BxLr);
+        Mem.W32(Layout.ReturnStub, BxLr);
 
         // Return address for nested guest calls; the guest reaching it outside one is a fault.
         ContinuationStub = AddStub("<continuation>", (g, a0, a1, a2, a3, sp) =>
@@ -57,8 +57,8 @@ public sealed class Guest : IDisposable
 
     public (int relative, int symbolic) Load(Func<string, bool, uint> resolve)
     {
-        var loaded = Img.Relocate(0x4000_0000u, resolve);
-        Mem.Write(0x4000_0000u, loaded);
+        var loaded = Img.Relocate(Layout.LibBase, resolve);
+        Mem.Write(Layout.LibBase, loaded);
         Cpu.FlushCache(); // drop blocks decoded from whatever this address held before
         return (Img.Relative.Count, Img.Symbolic.Count);
     }
@@ -71,7 +71,7 @@ public sealed class Guest : IDisposable
             // Entries of 0 and -1 are list sentinels, not functions.
             if (f == 0 || f == 0xFFFFFFFF) continue;
             // Unrelocated entries are image offsets; relocated ones are already absolute.
-            Call(f < 0x4000_0000u ? 0x4000_0000u + f : f, 0, 0, 0);
+            Call(f < Layout.LibBase ? Layout.LibBase + f : f, 0, 0, 0);
             ran++;
         }
         return ran;
@@ -80,16 +80,16 @@ public sealed class Guest : IDisposable
     public uint Export(string name)
     {
         if (!Img.Exports.TryGetValue(name, out uint off)) throw new GuestFault("no export " + name);
-        return 0x4000_0000u + off;
+        return Layout.LibBase + off;
     }
 
     /// <summary>An HLE'd function: address in the stub area, so a call to it counts as a call and no ELF symbol is needed.</summary>
     public uint AddStub(string name, StubHandler handler)
     {
         int i = stubs.Count;
-        if (i >= 2048) throw new GuestFault("too many stubs");
+        if (i >= Layout.StubCount) throw new GuestFault("too many stubs");
         // Each stub is one 4-byte bx lr slot; 2048 slots fill 0x4080_0000 to 0x4080_2000.
-        uint addr = 0x4080_0000u + (uint)(4 * i);
+        uint addr = Layout.StubBase + (uint)(4 * i);
         Mem.W32(addr, BxLr);
         stubs.Add(new Stub { Name = name, Handler = handler });
         stubByName[name] = addr;
@@ -104,7 +104,7 @@ public sealed class Guest : IDisposable
             if (s.Count > 0) yield return (s.Name, s.Count);
     }
 
-    uint dataTop = 0x4081_0000u;
+    uint dataTop = Layout.DataBase;
 
     /// <summary>Bump-allocate a block in the HLE data area; it is never freed and never moves.</summary>
     public uint DataAlloc(uint size, uint align = 8, byte[] init = null)
@@ -112,7 +112,7 @@ public sealed class Guest : IDisposable
         // align must be a power of two for this rounding; e.g. dataTop 0x4081_0003 with align 8
         // gives 0x4081_0008.
         uint p = (dataTop + align - 1) & ~(align - 1);
-        if (p + size > 0x4090_0000u) throw new GuestFault("HLE data area full");
+        if (p + size > Layout.DataEnd) throw new GuestFault("HLE data area full");
         dataTop = p + size;
         if (init != null) Mem.Write(p, init);
         return p;
@@ -142,8 +142,8 @@ public sealed class Guest : IDisposable
 
     unsafe void OnSpecial(ArmCpu cpu, uint pc)
     {
-        uint idx = (pc - 0x4080_0000u) >> 2;
-        if (pc >= 0x4080_2000u || (pc & 3) != 0 || idx >= (uint)stubs.Count)
+        uint idx = (pc - Layout.StubBase) >> 2;
+        if (pc >= Layout.StubEnd || (pc & 3) != 0 || idx >= (uint)stubs.Count)
             throw new GuestFault($"jump to 0x{pc:x8} in the stub area (no stub there)");
         var stub = stubs[(int)idx];
         stub.Count++;
@@ -184,8 +184,8 @@ public sealed class Guest : IDisposable
         uint sp, ret;
         if (depth == 0)
         {
-            sp = 0x4110_0000u;          // top of the guest stack
-            ret = 0x4080_2010u;         // the bx-lr pad: a direct return from the guest needs no stub at all
+            sp = Layout.StackTop;       // top of the guest stack
+            ret = Layout.ReturnStub;    // the bx-lr pad: a direct return from the guest needs no stub at all
         }
         else
         {
@@ -211,7 +211,7 @@ public sealed class Guest : IDisposable
         finally { depth--; if (depth == 0) Cpu.StopAtInsn = stopSaved; }
 
         // Stopping anywhere other than the return address means the budget ran out.
-        if (Cpu.PC != ret) throw new GuestFault($"guest call to 0x{fn:x8} (lib+0x{fn - 0x4000_0000u:x}) did not return within " +
+        if (Cpu.PC != ret) throw new GuestFault($"guest call to 0x{fn:x8} (lib+0x{fn - Layout.LibBase:x}) did not return within " +
                                                 $"{MaxInstructionsPerCall} instructions (runaway loop?)\n{Cpu.Dump()}", true);
         return (ulong)r[1] << 32 | r[0];
     }
