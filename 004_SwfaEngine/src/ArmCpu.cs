@@ -237,7 +237,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
             d.Size = 2;
             // Flag bit 32 records Thumb mode in the decoded op, matching what the normal decode
             // paths set.
-            d.F = thumb ? (byte)32 : (byte)0;
+            d.F = thumb ? DF.Thumb : (byte)0;
             return;
         }
         if (thumb)
@@ -254,7 +254,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
             {
                 T32.Decode16(pc, hw1, ref d);
             }
-            d.F |= 32;
+            d.F |= DF.Thumb;
         }
         else
         {
@@ -262,7 +262,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
             // fault instead of being executed.
             if ((pc & 3) != 0) throw new GuestFault($"ARM execution at unaligned address 0x{pc:x8}", false);
             A32.Decode(pc, *(uint*)At(pc), ref d);
-            d.F = (byte)(d.F & ~32);
+            d.F = (byte)(d.F & ~DF.Thumb);
         }
         Specialize(ref d);
     }
@@ -326,7 +326,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
         {
             if (hw1OrWord >> 11 >= 0b11101) T32.Decode32(pc, hw1OrWord, hw2, ref d);
             else T32.Decode16(pc, hw1OrWord, ref d);
-            d.F |= 32;
+            d.F |= DF.Thumb;
         }
         else
         {
@@ -882,8 +882,8 @@ public sealed unsafe partial class ArmCpu : IDisposable
                     default:
                         // The op numbers are split into ranges: 93 to 126 are VFP and 127 and up
                         // are NEON.
-                        if ((int)d.Op >= 93 && (int)d.Op < 127) ExecVfp(ref d);
-                        else if ((int)d.Op >= 127) ExecNeon(ref d);
+                        if (d.Op >= Op.VMovImm && d.Op < Op.NBitwise) ExecVfp(ref d);
+                        else if (d.Op >= Op.NBitwise) ExecNeon(ref d);
                         else throw Unimplemented(ref d, pc, thumb);
                         break;
                 }
