@@ -1100,7 +1100,7 @@ public sealed unsafe partial class ArmCpu : IDisposable
     {
         uint* r = R;
         InterceptCalls++;
-        var op = (Intercept)(byte)kind;
+        var op = (Intercept)kind;
         switch (op)
         {
             case Intercept.UDiv32:

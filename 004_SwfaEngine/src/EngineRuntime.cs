@@ -88,8 +88,8 @@ public sealed class EngineRuntime : IDisposable
     public uint Call(string name) => G.Call(Export(name));
 
     /// <summary>Reinterpret a guest softfp float return word as the float it always was.</summary>
-    public static unsafe float BitsToFloat(uint bits) { var u = bits; return *(float*)&u; }
-    public static unsafe uint FloatToBits(float f) { var v = f; return *(uint*)&v; }
+    public static unsafe float BitsToFloat(uint bits) { return *(float*)&bits; }
+    public static unsafe uint FloatToBits(float f) { return *(uint*)&f; }
 
     /// <summary>Copy a buffer into guest heap memory and return its guest pointer; release it with <see cref="Free"/>.</summary>
     public uint Alloc(byte[] data, bool nul = false) => G.AllocBytes(data, nul);

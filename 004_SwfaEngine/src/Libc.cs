@@ -402,9 +402,7 @@ public sealed class Libc
         // actually calls it, so unused imports do not stop loading.
         if (!handlers.TryGetValue(name, out var h))
         {
-            // The name is copied into a local so each lambda reports its own import.
-            string n1 = name;
-            h = (_, _, _, _, _, _) => throw new HleFault($"import {n1} not implemented");
+            h = (_, _, _, _, _, _) => throw new HleFault($"import {name} not implemented");
         }
 
         return g.AddStub(name, h);
