@@ -318,7 +318,7 @@ public sealed class Libc
     // guest memory
     private unsafe byte* Avail(uint addr, out uint avail)
     {
-        // The subtraction is unsigned, so an address below EngineBase wraps to a huge offset and
+        // The subtraction is unsigned, so an address below GuestMemory.Base wraps to a huge offset and
         // fails the same range check as one past the end.
         uint o = addr - GuestMemory.Base;
         if (o >= GuestMemory.Size)
