@@ -32,7 +32,7 @@ public sealed class EngineRuntime : IDisposable
             // Exports that have a managed implementation run that instead of the guest code; only exports the library
             // actually has are hooked.
             foreach (var kv in InterceptTable.ByExport)
-                if (G.Img.Exports.TryGetValue(kv.Key, out uint off)) G.Cpu.AddIntercept(0x4000_0000u + off, kv.Value);
+                if (G.Img.Exports.TryGetValue(kv.Key, out uint off)) G.Cpu.AddIntercept(Layout.LibBase + off, kv.Value);
             // Hooks go in after loading, so blocks already decoded must be flushed for the
             // intercepts to take effect.
             G.Cpu.FlushCache(); // the library is already loaded and relocated, so invalidate its cached blocks
@@ -88,8 +88,8 @@ public sealed class EngineRuntime : IDisposable
     public uint Call(string name) => G.Call(Export(name));
 
     /// <summary>Reinterpret a guest softfp float return word as the float it always was.</summary>
-    public static unsafe float BitsToFloat(uint bits) { var u = bits; return *(float*)&u; }
-    public static unsafe uint FloatToBits(float f) { var v = f; return *(uint*)&v; }
+    public static unsafe float BitsToFloat(uint bits) { return *(float*)&bits; }
+    public static unsafe uint FloatToBits(float f) { return *(uint*)&f; }
 
     /// <summary>Copy a buffer into guest heap memory and return its guest pointer; release it with <see cref="Free"/>.</summary>
     public uint Alloc(byte[] data, bool nul = false) => G.AllocBytes(data, nul);

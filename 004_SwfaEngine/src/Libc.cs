@@ -318,7 +318,7 @@ public sealed class Libc
     // guest memory
     private unsafe byte* Avail(uint addr, out uint avail)
     {
-        // The subtraction is unsigned, so an address below EngineBase wraps to a huge offset and
+        // The subtraction is unsigned, so an address below GuestMemory.Base wraps to a huge offset and
         // fails the same range check as one past the end.
         uint o = addr - GuestMemory.Base;
         if (o >= GuestMemory.Size)
@@ -402,9 +402,7 @@ public sealed class Libc
         // actually calls it, so unused imports do not stop loading.
         if (!handlers.TryGetValue(name, out var h))
         {
-            // The name is copied into a local so each lambda reports its own import.
-            string n1 = name;
-            h = (_, _, _, _, _, _) => throw new HleFault($"import {n1} not implemented");
+            h = (_, _, _, _, _, _) => throw new HleFault($"import {name} not implemented");
         }
 
         return g.AddStub(name, h);
