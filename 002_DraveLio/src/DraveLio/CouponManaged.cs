@@ -9,7 +9,7 @@ namespace DraveLio
         {
             VERSION = "1.0.1.4000";
             // 21001 is the location that UIViewManaged opens on the coupon page.
-            COUPON = 21001;
+            COUPON = Locations.Coupon;
         }
     }
 }

@@ -8,11 +8,11 @@ namespace DraveLio
         /// <summary>
         /// Codes 12001 to 12005 must stay within the range UIViewManaged sends to the consult page.
         /// </summary>
-        public int HOME { get { return 12001; } }
-        public int FAQ { get { return 12002; } }
-        public int INQUIRY { get { return 12003; } }
-        public int GUIDE { get { return 12004; } }
-        public int INQUIRY_HISTORY { get { return 12005; } }
+        public int HOME { get { return Locations.SupportHome; } }
+        public int FAQ { get { return Locations.SupportFaq; } }
+        public int INQUIRY { get { return Locations.SupportInquiry; } }
+        public int GUIDE { get { return Locations.SupportGuide; } }
+        public int INQUIRY_HISTORY { get { return Locations.SupportHistory; } }
         /// <summary>
         /// The view configuration is accepted and discarded.
         /// </summary>

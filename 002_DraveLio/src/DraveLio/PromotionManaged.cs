@@ -7,8 +7,8 @@ namespace DraveLio
         /// MAIN, EVENT and ETC are offsets from BASE: 1, 2 and 3. UIViewManaged has no case for
         /// them, so they get FAILED.
         /// </summary>
-        public int BASE { get { return 1; } }
-        public int UPPER { get { return 1000; } }
+        public int BASE { get { return Locations.PromotionBase; } }
+        public int UPPER { get { return Locations.PromotionUpper; } }
         public int MAIN { get { return BASE; } }
         public int EVENT { get { return BASE + 1; } }
         public int ETC { get { return BASE + 2; } }

@@ -6,7 +6,7 @@ namespace DraveLio
         /// <summary>
         /// UIViewManaged has no case for 14001, so showing it always reports FAILED.
         /// </summary>
-        public int REVIEW { get { return 14001; } }
+        public int REVIEW { get { return Locations.Review; } }
         public void SetViewConfiguration(string configuration) { }
     }
 }

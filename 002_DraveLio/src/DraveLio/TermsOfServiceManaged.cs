@@ -6,8 +6,8 @@ namespace DraveLio
         {
             // These codes must match the cases in UIViewManaged.Show.
             VERSION = "1.1.1.4000";
-            TERMS_OF_SERVICE = 11001;
-            LOCATION_INFO = 11002;
+            TERMS_OF_SERVICE = Locations.TermsOfService;
+            LOCATION_INFO = Locations.LocationInfo;
         }
     }
 }

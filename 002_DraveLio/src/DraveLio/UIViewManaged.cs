@@ -12,23 +12,23 @@ namespace DraveLio
             {
                 // Nothing is opened for these locations; the callback only reports whether the
                 // constants could be loaded.
-                case 11001:
-                case 11002:
+                case Locations.TermsOfService:
+                case Locations.LocationInfo:
                 {
                     // Terms of service and location info.
                     ManagedSdk.EnsureConstants(ok => callback(ok ? UIViewState.OPENED : UIViewState.FAILED));
                     break;
                 }
 
-                case 12001:
-                case 12002:
-                case 12003:
-                case 12004:
-                case 12005:
+                case Locations.SupportHome:
+                case Locations.SupportFaq:
+                case Locations.SupportInquiry:
+                case Locations.SupportGuide:
+                case Locations.SupportHistory:
                 {
                     // Only GUIDE (12004) gets the "guide" section; every other support location
                     // opens the FAQ.
-                    string section = location == 12004 ? "guide" : "faq";
+                    string section = location == Locations.SupportGuide ? "guide" : "faq";
                     string consult = ManagedSdk.Url("consultUrl");
                     // An empty consultUrl becomes null, so OpenExternal reports FAILED.
                     ManagedSdk.OpenExternal(string.IsNullOrEmpty(consult) ? null : consult + "?urlparam=" + section, callback,
@@ -36,7 +36,7 @@ namespace DraveLio
                     break;
                 }
 
-                case 21001:
+                case Locations.Coupon:
                 {
                     string couponUrl = ManagedSdk.Url("couponUrl");
                     ManagedSdk.OpenExternal(string.IsNullOrEmpty(couponUrl) ? null : couponUrl + "/coupon/events?ext=1", callback,
@@ -60,7 +60,7 @@ namespace DraveLio
     public class CommonWebViewManaged : ICommonWebView
     {
         public string VERSION { get { return "1.3.0.4007.4"; } }
-        public int COMMON_WEBVIEW { get { return 17001; } }
+        public int COMMON_WEBVIEW { get { return Locations.CommonWebView; } }
 
         public void Show(string url, UIView.UIViewDelegate callback)
         {
