@@ -46,7 +46,7 @@ namespace SWFA.Port {
                 CheckExtra(data, local+30+localName, localExtra); CheckExtra(data, pos+46+nameLength, extraLength);
                 // Offset now points at the payload, past the local header. The size caps are 8 MiB
                 // for metadata, 31 MiB for the recording and exactly 64 bytes for the signature.
-                entry.Offset=local+30+localName+localExtra; int maxSize = name=="metadata.json"?8388608:name=="replay.rpl"?32505856:64; Require(entry.Size>0 && entry.Size<=maxSize && (name!="signature.bin"||entry.Size==64),"ZIP entry size limit."); entries.Add(name,entry); pos += 46+nameLength+extraLength+commentLength; }
+                entry.Offset=local+30+localName+localExtra; int maxSize = name=="metadata.json"?JALVAVIO.Replays.ZrplSignature.MaxMetadata:name=="replay.rpl"?JALVAVIO.Replays.ZrplSignature.MaxReplay:64; Require(entry.Size>0 && entry.Size<=maxSize && (name!="signature.bin"||entry.Size==64),"ZIP entry size limit."); entries.Add(name,entry); pos += 46+nameLength+extraLength+commentLength; }
             Require(pos==eocd && entries.ContainsKey("metadata.json") && entries.ContainsKey("replay.rpl"), "Missing replay metadata/recording.");
             // Payloads are walked in file order from byte 0. Each local header must sit right
             // where the previous payload ended.
@@ -146,7 +146,7 @@ namespace SWFA.Port {
         public static ZrplPreview ReadRaw(string path, bool retainPayload) {
             // A raw file has the same 31 MiB cap as a recording inside a package. Reading must
             // return exactly the length seen at open.
-            byte[] raw; using (FileStream stream=File.OpenRead(path)){Check(stream.Length>0&&stream.Length<=32505856);raw=new byte[(int)stream.Length];int count=0,r;while(count<raw.Length&&(r=stream.Read(raw,count,raw.Length-count))>0)count+=r;Check(count==raw.Length&&stream.ReadByte()==-1);}
+            byte[] raw; using (FileStream stream=File.OpenRead(path)){Check(stream.Length>0&&stream.Length<=JALVAVIO.Replays.ZrplSignature.MaxReplay);raw=new byte[(int)stream.Length];int count=0,r;while(count<raw.Length&&(r=stream.Read(raw,count,raw.Length-count))>0)count+=r;Check(count==raw.Length&&stream.ReadByte()==-1);}
             ZrplPreview result=new ZrplPreview{FilePath=path,IsRawRpl=true,MatchUtc=0,Metadata=new LitJson.JsonData()};
             byte[] validated=JALVAVIO.Replays.ZrplCompression.InflateBounded(raw,MaxRaw);
             // The hash is of the file bytes as stored, not the inflated records.

@@ -48,7 +48,7 @@ namespace SWFA.Port.PcControls
             var skill = skillControl != null ? skillControl.PcSkillUnit : null;
             // No skill hint in modes without a leader.
             if (skill != null && skill.defaultIconSprite != null && !MainSystem.level.mode.IsNoLeader())
-                Ensure(skill.gameObject, skill.defaultIconSprite, map.Hint(4));
+                Ensure(skill.gameObject, skill.defaultIconSprite, map.Hint(PcKeymap.Ability));
         }
 
         void FindFont(SingleModeGame game)
