@@ -96,7 +96,7 @@ namespace SWFA.Port
             // parameter.
             int nativeStage; Stage(GameBridge.FindStageId(BattleEnum.Off_Training, TimerManager.currServerTime, out nativeStage));
 
-            UIButton battle = Button("OnClick_Training"), deck = Button("OnClick_SwitchDeck"), sort = Button("OnClick_SortMenu");
+            UIButton battle = Button("OnClick_Training"), switchButton = Button("OnClick_SwitchDeck"), sortButton = Button("OnClick_SortMenu");
             UIWidget battleWidget = battle.GetComponent<UIWidget>();
             // All three controls are anchored to the battle button's original left-anchor target,
             // so they share one coordinate frame.
@@ -120,8 +120,6 @@ namespace SWFA.Port
             label.fontSize = 30; label.maxLineCount = 2; label.overflowMethod = UILabel.Overflow.ShrinkContent; label.alignment = NGUIText.Alignment.Center;
             Hit(battle, battle.GetComponentInChildren<UISprite>(true));
 
-            UIButton sortButton = sort;
-            UIButton switchButton = deck;
             UIWidget switchWidget = switchButton.GetComponent<UIWidget>();
             switchWidget.transform.localScale = Vector3.one;
             switchWidget.SetAnchor(root, 1f, -345, 0.50f, 247, 1f, -85, 0.50f, 375);
