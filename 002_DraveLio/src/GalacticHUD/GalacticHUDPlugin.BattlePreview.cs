@@ -82,7 +82,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
             Rect r=TrayChildPreviewRect(p,c,background); if(r.width<2||r.height<2)continue;
             Color col=c.Hidden?new Color(.98f,.35f,.35f,.9f):i==_selectedTrayChild?new Color(.96f,.75f,.24f,1):new Color(.64f,.81f,.94f,.65f);
             Outline(r,col,i==_selectedTrayChild?2f:1f);
-            if(i==_selectedTrayChild) StableHudLabel(new Rect(Mathf.Clamp(r.x,2,background.width-100),Mathf.Max(25,r.y-19),SettingsTrainingTimeout,19),c.Label+(c.Unlocked?" [FREE]":" [LOCK]"));
+            if(i==_selectedTrayChild) StableHudLabel(new Rect(Mathf.Clamp(r.x,2,background.width-100),Mathf.Max(25,r.y-19),120,19),c.Label+(c.Unlocked?" [FREE]":" [LOCK]"));
         }
     }
     void DrawTrayChildrenOnlyPreview(HudPart p,Rect viewport){

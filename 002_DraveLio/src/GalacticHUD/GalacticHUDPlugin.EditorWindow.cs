@@ -46,7 +46,7 @@ namespace GalacticHUD
                 }
                 else ResetSelected(false);
             }
-            if (GUI.Button(new Rect(RefMapAllyY, y, 154f, 27f), _confirmResetAll ? "CONFIRM RESET ALL" : "Reset whole layout"))
+            if (GUI.Button(new Rect(259f, y, 154f, 27f), _confirmResetAll ? "CONFIRM RESET ALL" : "Reset whole layout"))
             {
                 // Reset of the whole layout takes two clicks; the first only arms the
                 // confirmation.

@@ -81,7 +81,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
             y += 54;
             if (Action(new Rect(23, y, 110, 46), "Left", false)) Nudge(-nudge, 0);
             if (Action(new Rect(141, y, 110, 46), "Right", false)) Nudge(nudge, 0);
-            if (Action(new Rect(RefMapAllyY, y, 110, 46), "Up", false)) Nudge(0, -nudge);
+            if (Action(new Rect(259, y, 110, 46), "Up", false)) Nudge(0, -nudge);
             if (Action(new Rect(377, y, 110, 46), "Down", false)) Nudge(0, nudge);
             y += 54;
             // The nudge step cycles 1 → 4 → 16 → 1 px.
