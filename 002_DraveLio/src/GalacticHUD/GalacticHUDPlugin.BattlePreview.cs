@@ -126,7 +126,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
         // Ten segments are stacked bottom-up, with i=0 at the bottom. The lowest eight are bright,
         // which matches the "8" label drawn above the bar.
         for(int i=0;i<10;i++){ float y=by+(9-i)*bh/10f; Fill(new Rect(bx,y,bw,Mathf.Max(2,bh/10-1)),i<8?new Color(.91f,.72f,.1f,.98f):new Color(.23f,.20f,.10f,.85f)); }
-        StableHudLabel(new Rect(bx-4,by-Mathf.Max(15,24*background.height/1151f),bw+14,20),"8");
+        StableHudLabel(new Rect(bx-4,by-Mathf.Max(15,24*background.height/RefHeight),bw+14,20),"8");
     }
     static bool ScoreSpriteBounds(Transform root,out Rect r){
         r=new Rect(); if(root==null||!root.gameObject.activeInHierarchy)return false;

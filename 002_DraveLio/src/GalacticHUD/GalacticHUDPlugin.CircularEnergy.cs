@@ -50,7 +50,7 @@ namespace GalacticHUD
             var scale = 2.2933333f;
             return new Rect(
                 ringRect.x - ringRect.width * ApprovedRingOriginX / ApprovedRingDiameter,
-                ringRect.y - ringRect.height * 282f / ApprovedRingDiameter,
+                ringRect.y - ringRect.height * ApprovedRingOriginY / ApprovedRingDiameter,
                 ringRect.width * scale,
                 ringRect.height * ApprovedArtHeight / ApprovedRingDiameter);
         }

@@ -346,7 +346,7 @@ namespace GalacticHUD
             float w = p.Width * viewport.width * p.Scale, h = p.Height * viewport.height * p.Scale;
             // In smart vertical layout the tray and scoreboard take fixed reference sizes instead
             // of their horizontal width and height, so the preview box matches the rotated column.
-            if (p.Orientation == 1 && p.Id == "CardTrayGroup") { w = 230f / 2048f * viewport.width * p.Scale; h = 900.0f / RefHeight * viewport.height * p.Scale; }
+            if (p.Orientation == 1 && p.Id == "CardTrayGroup") { w = 230f / RefWidth * viewport.width * p.Scale; h = 900.0f / RefHeight * viewport.height * p.Scale; }
             else if (p.Orientation == 1 && p.Id == "Score") { w = 210f / RefWidth * viewport.width * p.Scale; h = 650f / RefHeight * viewport.height * p.Scale; }
             float cx = (SmartCenterX(p) + (p.Orientation != 0 ? p.SmartPreviewCorrectionX : 0f)) * viewport.width; float cy = (SmartCenterY(p) + (p.Orientation != 0 ? p.SmartPreviewCorrectionY : 0f)) * viewport.height;
             return new Rect(cx - w * .5f, cy - h * .5f, w, h);
