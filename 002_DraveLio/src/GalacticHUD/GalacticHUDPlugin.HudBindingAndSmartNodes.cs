@@ -22,7 +22,7 @@ namespace GalacticHUD
             if (part == null || !ReadLiveBounds(part)) return false;
             part.MeasuredXSetting.Value = part.MeasuredCenterX;
             part.MeasuredYSetting.Value = part.MeasuredCenterY;
-            part.MeasuredAspectSetting.Value = (float)Screen.width / (float)Screen.height;
+            part.MeasuredAspectSetting.Value = (float)Screen.width / Screen.height;
             Config.Save();
             Logger.LogInfo("Live preview linked to rendered widget bounds for " + part.Label + ": " + part.LiveBounds.ToString("F1"));
             return true;

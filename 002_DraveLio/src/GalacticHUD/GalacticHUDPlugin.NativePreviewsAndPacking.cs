@@ -274,7 +274,7 @@ namespace GalacticHUD
                 visual.color = new Color(color.r * hiddenScale, color.g * hiddenScale, color.b * hiddenScale, alpha * (hidden ? 0.32f : item.Part.Visibility == 1 ? 0.7f : 1f));
                 // Timer and countdown labels get placeholder text, "2x" or "10", because their
                 // live text may be empty while they are not shown.
-                if (visual is UILabel visualLabel) visualLabel.text = item.Part.Id == "Emotes" || item.Part.Id == "QuickCommand" ? ((UILabel)(object)source).text : item.Part.Id == "EnergyBoost" ? "2x" : (IsNativePreviewPart(item.Part) || IsScoreTimerWidget(item.Part, source) ? "10" : ((UILabel)(object)source).text);
+                if (visual is UILabel visualLabel) visualLabel.text = item.Part.Id == "Emotes" || item.Part.Id == "QuickCommand" ? ((UILabel)source).text : item.Part.Id == "EnergyBoost" ? "2x" : (IsNativePreviewPart(item.Part) || IsScoreTimerWidget(item.Part, source) ? "10" : ((UILabel)source).text);
                 var sourceSprite = source as UISprite; var visualSprite = visual as UISprite;
                 if (sourceSprite != null && visualSprite != null)
                 {
