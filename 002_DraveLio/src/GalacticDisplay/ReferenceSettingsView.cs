@@ -327,14 +327,14 @@ namespace GalacticDisplay {
             DrawSettingsFrame();
             GUI.Label(new Rect(208, 179, 550, 46), "//  " + SettingsLanguage.Label("AUDIO & DEVICE"), label);
             GUI.Label(new Rect(876, 179, 550, 46), "//  " + SettingsLanguage.Label("ALERTS & ACCOUNT"), label);
-            bool androidControls = Application.isMobilePlatform;
+            bool mobileControls = Application.isMobilePlatform;
             bool landscapeRotation = Application.platform == RuntimePlatform.Android;
             bool recordingAvailable = MainSystem.server.feature.recording_yn;
             bool nightAvailable = DraveLioDK.CountryCode == "KR";
             // compactGeneral is computed here, before any Row call, because Row reads it for
             // layout. With any optional row present the general tab uses the tighter pitch so the
             // extra rows fit.
-            compactGeneral = androidControls || landscapeRotation || recordingAvailable || nightAvailable;
+            compactGeneral = mobileControls || landscapeRotation || recordingAvailable || nightAvailable;
             int leftRow = 0;
             Row(true, leftRow++, "Music", r => Slider(r, settings.Music, v => settings.Music = v));
             Row(true, leftRow++, "Sound effects", r => Slider(r, settings.Sound, v => settings.Sound = v));
@@ -343,7 +343,7 @@ namespace GalacticDisplay {
             Row(true, leftRow++, "Skip Fenreto intro", r => Switch(r, StartupPresentation.SkipFenreto, delegate { StartupPresentation.SkipFenreto = !StartupPresentation.SkipFenreto; }));
             Row(true, leftRow++, "Hide splash text", r => Switch(r, StartupPresentation.HideSplashText, delegate { StartupPresentation.HideSplashText = !StartupPresentation.HideSplashText; }));
             Row(true, leftRow++, "Keep screen awake", r => Switch(r, StartupPresentation.KeepScreenAwake, delegate { StartupPresentation.KeepScreenAwake = !StartupPresentation.KeepScreenAwake; }));
-            if (androidControls)
+            if (mobileControls)
                 Row(true, leftRow++, "Notch padding", r => Switch(r, Util.SafeArea.EnableSafeArea, settings.ToggleNotch));
             if (landscapeRotation)
                 Row(true, leftRow++, "Landscape auto-rotate", r => Switch(r, StartupPresentation.LandscapeAutoRotate, delegate { StartupPresentation.LandscapeAutoRotate = !StartupPresentation.LandscapeAutoRotate; }));
