@@ -312,21 +312,21 @@ namespace GalacticHUD
                 c = TrayPlannedCenter(part, "Energy");
                 c += new Vector2(part.SmartPreviewCorrectionX, part.SmartPreviewCorrectionY);
                 diameterPx = CircularEnergyDiameter(Screen.height, part.Scale);
-                Rect next, trayCard;
+                Rect card3Rect, abilityRect;
                 var card3 = Tray("Card3");
                 var ability = Tray("Ability");
                 var screen = new Rect(0f, 0f, Screen.width, Screen.height);
                 if (card3 != null && ability != null &&
-                    TryTrayLiveRect(part, card3, screen, out next) && TryTrayLiveRect(part, ability, screen, out trayCard))
+                    TryTrayLiveRect(part, card3, screen, out card3Rect) && TryTrayLiveRect(part, ability, screen, out abilityRect))
                 {
                     var gap = 6f * Screen.height / 1440f * part.Scale;
                     // A tray on the right half puts the ring to the left of the cards; the gap and
                     // side extent keep the bolt art clear of them.
                     var left = SmartCenterX(part) > 0.5f;
                     var artX = left
-                        ? Mathf.Min(next.xMin, trayCard.xMin) - gap - diameterPx * CircularEnergySideExtent(true)
-                        : Mathf.Max(next.xMax, trayCard.xMax) + gap + diameterPx * CircularEnergySideExtent(false);
-                    c = new Vector2(artX / Screen.width, (trayCard.center.y - trayCard.height * 0.15f) / Screen.height);
+                        ? Mathf.Min(card3Rect.xMin, abilityRect.xMin) - gap - diameterPx * CircularEnergySideExtent(true)
+                        : Mathf.Max(card3Rect.xMax, abilityRect.xMax) + gap + diameterPx * CircularEnergySideExtent(false);
+                    c = new Vector2(artX / Screen.width, (abilityRect.center.y - abilityRect.height * 0.15f) / Screen.height);
                 }
                 if (_open && energyPart != null && circularPlacementSetting != null)
                 {
@@ -389,7 +389,7 @@ namespace GalacticHUD
                             Mathf.RoundToInt(ringRegen * 500f) * 503 +
                             Mathf.RoundToInt(ringCost * 100f) * 253009;
             signature ^= ringTint.GetHashCode() ^ ringCostTint.GetHashCode();
-            if (ringTexture != null && ringTextureCount == signature) return;
+            if (ringTexture != null && ringTextureSignature == signature) return;
             EnsureEnergyBoltTexture();
             if (approvedRingArt == null) return;
 
@@ -453,7 +453,7 @@ namespace GalacticHUD
             energyTextureBuilds++;
             ringTexture.SetPixels32(ringArtPixels);
             ringTexture.Apply(useHudBitmapQuality, false);
-            ringTextureCount = signature;
+            ringTextureSignature = signature;
         }
 
         void CacheRingGeometry()
@@ -653,7 +653,7 @@ namespace GalacticHUD
             boltTexture = texture;
             // Forces BuildEnergyRingTexture to rebuild once the ring art exists, because the
             // signature check would otherwise skip it.
-            ringTextureCount = -1;
+            ringTextureSignature = -1;
         }
     }
 }

@@ -121,14 +121,14 @@ namespace GalacticHUD
             StableHudLabel(new Rect(x, cy, width, 24f), "SELECTED: " + (part ? child.Label : p.Label)); cy += 28f;
             StableHudLabel(new Rect(x, cy, width, 36f), part ? "Child of Card Tray | " + (child.Unlocked ? "Independent" : "Locked to parent") : (p.RuntimeStatus ?? "Not connected")); cy += 39f;
             float half = (width - 8f) * .5f;
-            bool healthMovAux = !part && (p.Id == "CardTrayGroup" || p.Id == "Score");
+            bool smartVerticalAllowed = !part && (p.Id == "CardTrayGroup" || p.Id == "Score");
             bool wasEnabled = GUI.enabled;
             // Controls are disabled rather than hidden so the layout keeps the same rows;
             // GUI.enabled is restored to its earlier value afterwards so nested disables are
             // respected.
-            GUI.enabled = wasEnabled && healthMovAux;
-            bool smartVertical = GUI.Toggle(new Rect(x, cy, half, 26f), healthMovAux && p.Orientation == 1, "Smart Vertical");
-            if (healthMovAux && smartVertical != (p.Orientation == 1)) { SetOrientation(p, smartVertical ? 1 : 0); }
+            GUI.enabled = wasEnabled && smartVerticalAllowed;
+            bool smartVertical = GUI.Toggle(new Rect(x, cy, half, 26f), smartVerticalAllowed && p.Orientation == 1, "Smart Vertical");
+            if (smartVerticalAllowed && smartVertical != (p.Orientation == 1)) { SetOrientation(p, smartVertical ? 1 : 0); }
             GUI.enabled = wasEnabled;
             // The ability piece can only be freed when the tray has at least two bound nodes;
             // other children can always be freed.

@@ -210,8 +210,8 @@ namespace GalacticHUD
                 // edge. Width deviation from 0.0537*width subtracts up to 20 per 100% of
                 // deviation.
                 float score = 160f - 100f * (distance / Mathf.Max(1f, maxDistance));
-                float aspectPixels = 0.053710938f * Screen.width;
-                score -= 20f * Mathf.Abs(b.width-aspectPixels) / Mathf.Max(1f, aspectPixels);
+                float expectedWidth = 0.053710938f * Screen.width;
+                score -= 20f * Mathf.Abs(b.width-expectedWidth) / Mathf.Max(1f, expectedWidth);
                 if (lower.Contains("name") || lower.Contains("nick") || lower.Contains("label") || lower.Contains("view") || lower.Contains("show")) score += 32;
                 if (owner2.GetComponent("UIButton") != null) score += 10;
                 if (owner2.GetComponent("UIEventTrigger") != null) score += 8;

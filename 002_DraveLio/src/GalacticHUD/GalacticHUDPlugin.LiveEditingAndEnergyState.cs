@@ -11,48 +11,48 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
     {
         if (Action(new Rect(23, 185, 225, 46), "Position", !preciseMove)) preciseMove = false;
         if (Action(new Rect(261, 185, 225, 46), "Size / precise", preciseMove)) preciseMove = true;
-        TrayChild transform = SelectedChild;
+        TrayChild child = SelectedChild;
         float y = 239;
-        if (transform != null) { if (Wide(y, transform.Unlocked ? "Unlocked · lock to parent" : "Locked to parent · unlock", transform.Unlocked)) UnlockChild(); y += 54; }
+        if (child != null) { if (Wide(y, child.Unlocked ? "Unlocked · lock to parent" : "Locked to parent · unlock", child.Unlocked)) UnlockChild(); y += 54; }
         // The caller's GUI.enabled is saved and restored at the end, so the disabled state applies
         // only to these controls.
-        bool editable = GUI.enabled;
+        bool wasEnabled = GUI.enabled;
         GUI.enabled = Editable;
         if (preciseMove)
         {
-            if (transform != null)
+            if (child != null)
             {
                 if (Wide(y, independentResize ? "Resize: independent width / height" : "Resize: keep proportions", !independentResize)) independentResize = !independentResize;
                 y += 54;
                 StableHudLabel(new Rect(23, y, 225, 30), "X px / Y px", liveNote);
                 StableHudLabel(new Rect(261, y, 225, 30), "Width % / Height %", liveNote);
                 y += 32;
-                transform.TypedX = GUI.TextField(new Rect(23, y, 108, 46), transform.TypedX, 12);
-                transform.TypedY = GUI.TextField(new Rect(140, y, 108, 46), transform.TypedY, 12);
-                transform.TypedSX = GUI.TextField(new Rect(261, y, 108, 46), transform.TypedSX, 8);
-                transform.TypedSY = GUI.TextField(new Rect(378, y, 108, 46), transform.TypedSY, 8);
+                child.TypedX = GUI.TextField(new Rect(23, y, 108, 46), child.TypedX, 12);
+                child.TypedY = GUI.TextField(new Rect(140, y, 108, 46), child.TypedY, 12);
+                child.TypedSX = GUI.TextField(new Rect(261, y, 108, 46), child.TypedSX, 8);
+                child.TypedSY = GUI.TextField(new Rect(378, y, 108, 46), child.TypedSY, 8);
                 y += 54;
                 if (Wide(y, "Apply exact values", false))
                 {
-                    CultureInfo number = CultureInfo.InvariantCulture;
+                    CultureInfo culture = CultureInfo.InvariantCulture;
                     // All four fields must parse. Offsets may not exceed the screen size in either
                     // direction, and both percentages must be 30–300. Otherwise nothing is
                     // applied.
-                    if (int.TryParse(transform.TypedX, out int newX) && int.TryParse(transform.TypedY, out int newY)
-                        && float.TryParse(transform.TypedSX, NumberStyles.Float, number, out float newScaleX)
-                        && float.TryParse(transform.TypedSY, NumberStyles.Float, number, out float newScaleY)
+                    if (int.TryParse(child.TypedX, out int newX) && int.TryParse(child.TypedY, out int newY)
+                        && float.TryParse(child.TypedSX, NumberStyles.Float, culture, out float newScaleX)
+                        && float.TryParse(child.TypedSY, NumberStyles.Float, culture, out float newScaleY)
                         && Mathf.Abs(newX) <= Screen.width && Mathf.Abs(newY) <= Screen.height
                         && newScaleX >= 30 && newScaleX <= 300 && newScaleY >= 30 && newScaleY <= 300)
                     {
                         // Typed pixels become screen fractions and percentages become factors. For
                         // example, 192 px on a 1920 px wide screen gives 0.1, and 150% gives 1.5.
-                        transform.X = newX / (float)Screen.width;
-                        transform.Y = newY / (float)Screen.height;
-                        transform.ScaleX = newScaleX * .01f;
-                        transform.ScaleY = newScaleY * .01f;
+                        child.X = newX / (float)Screen.width;
+                        child.Y = newY / (float)Screen.height;
+                        child.ScaleX = newScaleX * .01f;
+                        child.ScaleY = newScaleY * .01f;
                         // A loose ability copy is kept in step with its tray child after every
                         // change to the child.
-                        if (transform.Key == "Ability") SyncLooseAbilityFromChild(transform);
+                        if (child.Key == "Ability") SyncLooseAbilityFromChild(child);
                     }
                     else _message = "Use screen-sized offsets and width/height from 30–300%.";
                 }
@@ -75,8 +75,8 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
         }
         else
         {
-            float liveX = transform != null ? transform.X : Selected.DX;
-            float liveY = transform != null ? transform.Y : Selected.DY;
+            float liveX = child != null ? child.X : Selected.DX;
+            float liveY = child != null ? child.Y : Selected.DY;
             RowLabel(y, "Position   X " + Mathf.RoundToInt(liveX * Screen.width) + "   Y " + Mathf.RoundToInt(liveY * Screen.height) + " px");
             y += 54;
             if (Action(new Rect(23, y, 110, 46), "Left", false)) Nudge(-nudge, 0);
@@ -96,7 +96,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
             if (Action(new Rect(23, y, 225, 46), "Center X", false)) SnapSelection(4);
             if (Action(new Rect(261, y, 225, 46), "Center Y", false)) SnapSelection(5);
         }
-        GUI.enabled = editable;
+        GUI.enabled = wasEnabled;
     }
 
     private void DrawAppearance()
@@ -116,8 +116,8 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
             }
             y += 54;
             if (!circularEnergy) { if (Wide(y, _energyHorizontalLock ? "Meter held horizontal" : "Meter follows tray orientation", _energyHorizontalLock)) { _energyHorizontalLock = !_energyHorizontalLock; _energyHorizontalLockSetting.Value = _energyHorizontalLock; } y += 54; }
-            TrayChild i = SelectedChild;
-            if (i != null && i.Key == "Backdrop") { if (Wide(y, i.Detached ? "Backing detached" : "Backing follows tray", !i.Detached)) { i.Detached = !i.Detached; } y += 54; }
+            TrayChild child = SelectedChild;
+            if (child != null && child.Key == "Backdrop") { if (Wide(y, child.Detached ? "Backing detached" : "Backing follows tray", !child.Detached)) { child.Detached = !child.Detached; } y += 54; }
         }
         if (SelectedChild == null && Selected.Orientation == 1)
         {

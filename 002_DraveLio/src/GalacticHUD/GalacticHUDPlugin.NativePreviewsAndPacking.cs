@@ -316,8 +316,8 @@ namespace GalacticHUD
             var game = MainSystem.ui.current as SingleModeGame;
             if (game != null)
             {
-                var minimap = item.Part.Id == "EnemyRespawn" || (FindRevivePortraitRoot(true) != null && item.Source.transform.IsChildOf(FindRevivePortraitRoot(true)));
-                var color = minimap ? game.preset.MinimapEnemy : game.preset.MinimapSquadMy;
+                var revivesEnemy = item.Part.Id == "EnemyRespawn" || (FindRevivePortraitRoot(true) != null && item.Source.transform.IsChildOf(FindRevivePortraitRoot(true)));
+                var color = revivesEnemy ? game.preset.MinimapEnemy : game.preset.MinimapSquadMy;
                 var hidden = WidgetHidden(item.Part, item.Source);
                 var scale = hidden ? 0.45f : 1f;
                 visual.color = new Color(color.r * scale, color.g * scale, color.b * scale, hidden ? 0.32f : 1f);

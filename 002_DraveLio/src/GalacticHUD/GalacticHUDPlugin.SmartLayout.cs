@@ -79,8 +79,8 @@ namespace GalacticHUD {
    if(p.Nodes.Count==0){p.SmartStatus="No live HUD binding";return;}
    if(p.Id=="CardTrayGroup"){
     if(p.Nodes.Count<2){p.SmartStatus="Card/ability roots not found";return;}
-    Transform root=p.Nodes[0].Target,power=p.Nodes[1].Target,units=ChildDeep(root,"UnitRoot"),next=ChildDeep(root,"NextCard"),group=ChildDeep(root,"PowerGroup"),naxtLabel=ChildDeep(root,"Naxt (Label)"),bg=GetVisualBackdrop(ChildOrNull(root,"Bg"));
-    if(units==null||next==null||group==null||power==null){p.SmartStatus="Waiting for complete card group";return;}
+    Transform root=p.Nodes[0].Target,ability=p.Nodes[1].Target,units=ChildDeep(root,"UnitRoot"),next=ChildDeep(root,"NextCard"),group=ChildDeep(root,"PowerGroup"),naxtLabel=ChildDeep(root,"Naxt (Label)"),bg=GetVisualBackdrop(ChildOrNull(root,"Bg"));
+    if(units==null||next==null||group==null||ability==null){p.SmartStatus="Waiting for complete card group";return;}
     var cards=new List<Transform>();for(int i=0;i<units.childCount;i++){Transform c=units.GetChild(i);if(c.name.StartsWith("CardUnit",StringComparison.Ordinal))cards.Add(c);}
     if(cards.Count!=3){p.SmartStatus="Expected 3 card objects; found "+cards.Count;return;}
     foreach(Transform card in cards)RememberSmartX(p,card);
@@ -94,7 +94,7 @@ namespace GalacticHUD {
     Vector2 nextC=TrayPlannedCenter(p,"Next");bool moved=MoveTrayChild(p,"Next",next,nextC.x,nextC.y);
     if(naxtLabel!=null)moved&=SmartMove(p,naxtLabel,nextC.x,cy-.33f*gap*p.Scale);
     for(int i=0;i<3;i++){Vector2 sc=TrayPlannedCenter(p,"Card"+(i+1));moved&=MoveTrayChild(p,"Card"+(i+1),cards[i],sc.x,sc.y);}
-    Vector2 abilityC=TrayPlannedCenter(p,"Ability");moved&=MoveTrayChild(p,"Ability",power,abilityC.x,abilityC.y);
+    Vector2 abilityC=TrayPlannedCenter(p,"Ability");moved&=MoveTrayChild(p,"Ability",ability,abilityC.x,abilityC.y);
     Vector2 gC=TrayPlannedCenter(p,"Energy");moved&=MoveTrayChild(p,"Energy",group,gC.x,gC.y,90);
     bool energyNumber=FindEnergyNumber(group)!=null;
     // A detached backdrop goes to a fixed screen-fraction point shifted by the part offset,

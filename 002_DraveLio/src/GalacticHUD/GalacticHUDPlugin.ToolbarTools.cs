@@ -63,7 +63,7 @@ namespace GalacticHUD
                         // The fill fades from 0.11 at the top of the disc to 0.025 at the bottom,
                         // across its 80 px height.
                         float fill = Mathf.Lerp(0.11f, 0.025f, Mathf.Clamp01((localY - iconCenter.y + 40f) / 80f));
-                        Color couplingColor = new Color(fill, fill, fill, back.a / 255f);
+                        Color discColor = new Color(fill, fill, fill, back.a / 255f);
                         // The glyph sheet holds two 71 px cells side by side, 142 px in all; index
                         // 6 takes the second cell and every other tile takes the first.
                         int cameraMode = index == 6 ? 1 : 0;
@@ -72,8 +72,8 @@ namespace GalacticHUD
                         // gx and gy span an 86 px window centred on the icon, so the glyph
                         // overflows the 80 px disc slightly and is clamped at its edges.
                         Color glyph = nativeCameraGlyphs.GetPixelBilinear((cameraMode * 71f + gx * 70f + .5f) / 142f, gy);
-                        couplingColor = Color.Lerp(couplingColor, new Color(glyph.r, glyph.g, glyph.b, couplingColor.a), glyph.a);
-                        color = couplingColor;
+                        discColor = Color.Lerp(discColor, new Color(glyph.r, glyph.g, glyph.b, discColor.a), glyph.a);
+                        color = discColor;
                     }
                     // Output rows are written bottom first to match the row order SetPixels32
                     // expects.

@@ -155,7 +155,7 @@ namespace GalacticHUD
         private int ringRasterSize = 256;
         private int energyRefineFrame = -1;
         private bool circularEnergy = true;
-        private int ringTextureCount = -1;
+        private int ringTextureSignature = -1;
         private int ringPulseFrame = -1;
         private Color ringTint = Color.white, ringCostTint = Color.red, ringNumberTint = Color.white;
         private readonly Dictionary<UIWidget, float> ringAlphas = new Dictionary<UIWidget, float>();
