@@ -46,7 +46,7 @@ namespace GalacticHUD
                 }
                 else ResetSelected(false);
             }
-            if (GUI.Button(new Rect(RefMapAllyY, y, 154f, 27f), _confirmResetAll ? "CONFIRM RESET ALL" : "Reset whole layout"))
+            if (GUI.Button(new Rect(259f, y, 154f, 27f), _confirmResetAll ? "CONFIRM RESET ALL" : "Reset whole layout"))
             {
                 // Reset of the whole layout takes two clicks; the first only arms the
                 // confirmation.
@@ -121,14 +121,14 @@ namespace GalacticHUD
             StableHudLabel(new Rect(x, cy, width, 24f), "SELECTED: " + (part ? child.Label : p.Label)); cy += 28f;
             StableHudLabel(new Rect(x, cy, width, 36f), part ? "Child of Card Tray | " + (child.Unlocked ? "Independent" : "Locked to parent") : (p.RuntimeStatus ?? "Not connected")); cy += 39f;
             float half = (width - 8f) * .5f;
-            bool healthMovAux = !part && (p.Id == "CardTrayGroup" || p.Id == "Score");
+            bool smartVerticalAllowed = !part && (p.Id == "CardTrayGroup" || p.Id == "Score");
             bool wasEnabled = GUI.enabled;
             // Controls are disabled rather than hidden so the layout keeps the same rows;
             // GUI.enabled is restored to its earlier value afterwards so nested disables are
             // respected.
-            GUI.enabled = wasEnabled && healthMovAux;
-            bool smartVertical = GUI.Toggle(new Rect(x, cy, half, 26f), healthMovAux && p.Orientation == 1, "Smart Vertical");
-            if (healthMovAux && smartVertical != (p.Orientation == 1)) { SetOrientation(p, smartVertical ? 1 : 0); }
+            GUI.enabled = wasEnabled && smartVerticalAllowed;
+            bool smartVertical = GUI.Toggle(new Rect(x, cy, half, 26f), smartVerticalAllowed && p.Orientation == 1, "Smart Vertical");
+            if (smartVerticalAllowed && smartVertical != (p.Orientation == 1)) { SetOrientation(p, smartVertical ? 1 : 0); }
             GUI.enabled = wasEnabled;
             // The ability piece can only be freed when the tray has at least two bound nodes;
             // other children can always be freed.
@@ -346,7 +346,7 @@ namespace GalacticHUD
             float w = p.Width * viewport.width * p.Scale, h = p.Height * viewport.height * p.Scale;
             // In smart vertical layout the tray and scoreboard take fixed reference sizes instead
             // of their horizontal width and height, so the preview box matches the rotated column.
-            if (p.Orientation == 1 && p.Id == "CardTrayGroup") { w = 230f / 2048f * viewport.width * p.Scale; h = 900.0f / RefHeight * viewport.height * p.Scale; }
+            if (p.Orientation == 1 && p.Id == "CardTrayGroup") { w = 230f / RefWidth * viewport.width * p.Scale; h = 900.0f / RefHeight * viewport.height * p.Scale; }
             else if (p.Orientation == 1 && p.Id == "Score") { w = 210f / RefWidth * viewport.width * p.Scale; h = 650f / RefHeight * viewport.height * p.Scale; }
             float cx = (SmartCenterX(p) + (p.Orientation != 0 ? p.SmartPreviewCorrectionX : 0f)) * viewport.width; float cy = (SmartCenterY(p) + (p.Orientation != 0 ? p.SmartPreviewCorrectionY : 0f)) * viewport.height;
             return new Rect(cx - w * .5f, cy - h * .5f, w, h);

@@ -82,7 +82,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
             Rect r=TrayChildPreviewRect(p,c,background); if(r.width<2||r.height<2)continue;
             Color col=c.Hidden?new Color(.98f,.35f,.35f,.9f):i==_selectedTrayChild?new Color(.96f,.75f,.24f,1):new Color(.64f,.81f,.94f,.65f);
             Outline(r,col,i==_selectedTrayChild?2f:1f);
-            if(i==_selectedTrayChild) StableHudLabel(new Rect(Mathf.Clamp(r.x,2,background.width-100),Mathf.Max(25,r.y-19),SettingsTrainingTimeout,19),c.Label+(c.Unlocked?" [FREE]":" [LOCK]"));
+            if(i==_selectedTrayChild) StableHudLabel(new Rect(Mathf.Clamp(r.x,2,background.width-100),Mathf.Max(25,r.y-19),120,19),c.Label+(c.Unlocked?" [FREE]":" [LOCK]"));
         }
     }
     void DrawTrayChildrenOnlyPreview(HudPart p,Rect viewport){
@@ -126,7 +126,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour {
         // Ten segments are stacked bottom-up, with i=0 at the bottom. The lowest eight are bright,
         // which matches the "8" label drawn above the bar.
         for(int i=0;i<10;i++){ float y=by+(9-i)*bh/10f; Fill(new Rect(bx,y,bw,Mathf.Max(2,bh/10-1)),i<8?new Color(.91f,.72f,.1f,.98f):new Color(.23f,.20f,.10f,.85f)); }
-        StableHudLabel(new Rect(bx-4,by-Mathf.Max(15,24*background.height/1151f),bw+14,20),"8");
+        StableHudLabel(new Rect(bx-4,by-Mathf.Max(15,24*background.height/RefHeight),bw+14,20),"8");
     }
     static bool ScoreSpriteBounds(Transform root,out Rect r){
         r=new Rect(); if(root==null||!root.gameObject.activeInHierarchy)return false;
