@@ -79,7 +79,7 @@ public class MissionChangedAlarm : MonoBehaviour
 	private float effAreaEaseTime = 1f;
 
 	[SerializeField]
-	private Ease effAreaMoveEaseType = (Ease)9;
+	private Ease effAreaMoveEaseType = Ease.OutCubic;
 
 	public void Start()
 	{
