@@ -962,7 +962,7 @@ public class PVPClient : TCPClientBase
 		// buffer is open. It never enters the queue in those modes.
 		if(MainSystem.reConnectGame == true || MainSystem.IsObserver == true)
 		{
-			if(int2 == 15)
+			if(int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_GameTime_Mode)
 			{
 				UnitManager.ListenUpdateEntity(0, int1, int2, data);
 				return true;
@@ -971,7 +971,7 @@ public class PVPClient : TCPClientBase
 
 		// Properties 59 and 63 always skip the buffer, in every mode. They are applied
 		// immediately, ahead of any updates still queued.
-		if (int2 == 59 || int2 == 63)
+		if (int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Training || int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Equip)
 		{
 			UnitManager.ListenUpdateEntity(0, int1, int2, data);
 			return true;

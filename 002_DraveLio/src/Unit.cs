@@ -763,7 +763,7 @@ public class Unit : MonoBehaviour
 	{
 		if (Util.IsNetworkGame() && Util.UseLocalPathFinding() && isPlayableEntity() && ShouldSyncToServerPos())
 		{
-			GameBridge.UpdateEntity(0, EntityID, 44, null);
+			GameBridge.UpdateEntity(0, EntityID, (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_StopMove, null);
 		}
 	}
 

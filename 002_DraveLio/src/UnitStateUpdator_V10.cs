@@ -12,7 +12,7 @@ public class UnitStateUpdator_V10 : UnitStateUpdator_V9
     SingleModeGame ui = MainSystem.ui.Get<SingleModeGame>();
     if ((UnityEngine.Object) ui == (UnityEngine.Object) null || ui.isGameOver)
       return;
-    if (updatState == 20)
+    if (updatState == (int)EntityUpdateStateType.Update_BattlePoint_1U)
     {
       // The first int packs two values: the hundreds digit flags animation and the low two digits
       // are the gauge value, so 137 means animate and set 37.

@@ -7,7 +7,7 @@ public class UnitStateUpdator_V2 : UnitStateUpdator_V1
     SingleModeGame ui = MainSystem.ui.Get<SingleModeGame>();
     if ((UnityEngine.Object) ui == (UnityEngine.Object) null || ui.isGameOver)
       return;
-    if (updatState == 18)
+    if (updatState == (int)EntityUpdateStateType.Update_Push_1U_2F_1U)
     {
       int targetId = System.BitConverter.ToInt32(buf, 0);
       // Layout: target id at 0, force at 4, direction x/y/z at 8 to 16, duration at 20, property

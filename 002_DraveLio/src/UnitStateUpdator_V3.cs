@@ -10,7 +10,7 @@ public class UnitStateUpdator_V3 : UnitStateUpdator_V2
 		SingleModeGame singleModeGame = MainSystem.ui.Get<SingleModeGame>();
 		if (!(singleModeGame == null) && !singleModeGame.isGameOver)
 		{
-			if (updatState == 36)
+			if (updatState == (int)EntityUpdateStateType.Update_BlockSkill_3U)
 			{
 				// Payload: an unused int, then source id and target id at offsets 4 and 8.
 				BitConverter.ToInt32(buf, 0);
