@@ -21,7 +21,7 @@ public class ReplayDataParser_V11 : ReplayDataParser_V9
         // setup get 101 instead of the recorded mode.
         if (matchMode == eMatchMode.MentalManagement || matchMode == eMatchMode.MatchingDelayAi)
 		{
-            mode = 101;
+            mode = (int)BattleEnum.On_1vs1;
 		}
 
         // The packet takes the remapped mode, so playback sees the same value that SetMode

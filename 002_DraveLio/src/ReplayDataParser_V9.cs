@@ -17,7 +17,7 @@ public class ReplayDataParser_V9 : ReplayDataParser_V7
         eMatchMode matchMode = (eMatchMode)mode;
         if (matchMode == eMatchMode.MentalManagement || matchMode == eMatchMode.MatchingDelayAi)
 		{
-            mode = 101;
+            mode = (int)BattleEnum.On_1vs1;
 		}
 
         packetData.Begin(IngamePacketData.DataType.LoadLevel, occurTime);
