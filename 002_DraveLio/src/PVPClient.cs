@@ -905,11 +905,11 @@ public class PVPClient : TCPClientBase
 		return true;
 	}
 
-	bool OnAiCreateEntity(HostID remote, RmiContext rmi_context, int int1, int int2, int int3, int int4, float float1, float float2, float float3, float float4, float float5, float float6, float float7, PktEntityCreateData createData)
+	bool OnAiCreateEntity(HostID remote, RmiContext rmi_context, int parentId, int entityId, int teamType, int unitId, float x, float y, float z, float dirX, float dirY, float dirZ, float skillCoolTime, PktEntityCreateData createData)
 	{
 		if (MainSystem.config.isSaveAndPlayReplay)
 		{
-			ReplaySystem.Recorder.Record_AiCreateEntity(int1, int2, int3, int4, float1, float2, float3, float4, float5, float6, float7, createData);
+			ReplaySystem.Recorder.Record_AiCreateEntity(parentId, entityId, teamType, unitId, x, y, z, dirX, dirY, dirZ, skillCoolTime, createData);
 		}
 
 		// Unit events are queued rather than applied while the buffer is Open or Processing. Each
@@ -927,17 +927,17 @@ public class PVPClient : TCPClientBase
 			// The kind tags are 0 for create, 1 for update and 2 for destroy. They must stay
 			// distinct across the three handlers.
 			PacketBuffer.Add(0);
-			PacketBuffer.Add(int1);
-			PacketBuffer.Add(int2);
-			PacketBuffer.Add(int3);
-			PacketBuffer.Add(int4);
-			PacketBuffer.Add(float1);
-			PacketBuffer.Add(float2);
-			PacketBuffer.Add(float3);
-			PacketBuffer.Add(float4);
-			PacketBuffer.Add(float5);
-			PacketBuffer.Add(float6);
-			PacketBuffer.Add(float7);
+			PacketBuffer.Add(parentId);
+			PacketBuffer.Add(entityId);
+			PacketBuffer.Add(teamType);
+			PacketBuffer.Add(unitId);
+			PacketBuffer.Add(x);
+			PacketBuffer.Add(y);
+			PacketBuffer.Add(z);
+			PacketBuffer.Add(dirX);
+			PacketBuffer.Add(dirY);
+			PacketBuffer.Add(dirZ);
+			PacketBuffer.Add(skillCoolTime);
 			PacketBuffer.Add(createData.hp);
 			PacketBuffer.Add(createData.maxHP);
 			PacketBuffer.Add(createData.secondHP);
@@ -947,33 +947,33 @@ public class PVPClient : TCPClientBase
 			return true;
 		}
 
-		UnitManager.ListenCreateEntity(0, int1, int2, int3, int4, float1, float2, float3, float4, float5, float6, float7, createData);
+		UnitManager.ListenCreateEntity(0, parentId, entityId, teamType, unitId, x, y, z, dirX, dirY, dirZ, skillCoolTime, createData);
 		return true;
 	}
 
-	bool OnAiUpdateEntity(HostID remote, RmiContext rmi_context, int int1, int int2, ByteArray data)
+	bool OnAiUpdateEntity(HostID remote, RmiContext rmi_context, int entityId, int updateState, ByteArray data)
 	{
 		if (MainSystem.config.isSaveAndPlayReplay)
 		{
-			ReplaySystem.Recorder.Record_AiUpdateEntity(int1, int2, data);
+			ReplaySystem.Recorder.Record_AiUpdateEntity(entityId, updateState, data);
 		}
 
 		// During a reconnect or while observing, property 15 is applied at once even while the
 		// buffer is open. It never enters the queue in those modes.
 		if(MainSystem.reConnectGame == true || MainSystem.IsObserver == true)
 		{
-			if(int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_GameTime_Mode)
+			if(updateState == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_GameTime_Mode)
 			{
-				UnitManager.ListenUpdateEntity(0, int1, int2, data);
+				UnitManager.ListenUpdateEntity(0, entityId, updateState, data);
 				return true;
 			}
 		}
 
 		// Properties 59 and 63 always skip the buffer, in every mode. They are applied
 		// immediately, ahead of any updates still queued.
-		if (int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Training || int2 == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Equip)
+		if (updateState == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Training || updateState == (int)UnitStateUpdator_V1.EntityUpdateStateType.Update_Equip)
 		{
-			UnitManager.ListenUpdateEntity(0, int1, int2, data);
+			UnitManager.ListenUpdateEntity(0, entityId, updateState, data);
 			return true;
 		}
 
@@ -983,23 +983,23 @@ public class PVPClient : TCPClientBase
 			// An update record is: timestamp, tag 1, entity id, property, then the raw payload.
 			PacketBuffer.Add(Time.time);
 			PacketBuffer.Add(1);
-			PacketBuffer.Add(int1);
-			PacketBuffer.Add(int2);
+			PacketBuffer.Add(entityId);
+			PacketBuffer.Add(updateState);
 			PacketBuffer.Add(data);
 			PacketBuffer.PacketCount++;
 
 			return true;
 		}
 
-		UnitManager.ListenUpdateEntity(0, int1, int2, data);
+		UnitManager.ListenUpdateEntity(0, entityId, updateState, data);
 		return true;
 	}
 
-	bool OnAiDestroyEntity(HostID remote, RmiContext rmi_context, int int1)
+	bool OnAiDestroyEntity(HostID remote, RmiContext rmi_context, int entityId)
 	{
 		if (MainSystem.config.isSaveAndPlayReplay)
 		{
-			ReplaySystem.Recorder.Record_AiDestroyEntity(int1);
+			ReplaySystem.Recorder.Record_AiDestroyEntity(entityId);
 		}
 
 		if (PacketBuffer.Mode == PacketBuffer.PackBufferMode.PacketBufferOpen ||
@@ -1008,13 +1008,13 @@ public class PVPClient : TCPClientBase
 			// A destroy record is: timestamp, tag 2, entity id.
 			PacketBuffer.Add(Time.time);
 			PacketBuffer.Add(2);
-			PacketBuffer.Add(int1);
+			PacketBuffer.Add(entityId);
 			PacketBuffer.PacketCount++;
 
 			return true;
 		}
 
-		UnitManager.ListenDestroyEntity(0, int1);
+		UnitManager.ListenDestroyEntity(0, entityId);
 		return true;
 	}
 
