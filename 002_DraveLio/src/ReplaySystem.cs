@@ -182,17 +182,17 @@ public class ReplaySystem
 			{
 				PktEntityCreateData createData = new PktEntityCreateData();
 
-				int startEntityId = IngamePacketData.dataToInt(stream, index++);
-				int team = IngamePacketData.dataToInt(stream, index++);
+				int parentId = IngamePacketData.dataToInt(stream, index++);
+				int entityId = IngamePacketData.dataToInt(stream, index++);
+				int teamType = IngamePacketData.dataToInt(stream, index++);
 				int unitId = IngamePacketData.dataToInt(stream, index++);
-				int operType = IngamePacketData.dataToInt(stream, index++);
 
 				float pos_x = IngamePacketData.dataToFloat(stream, index++);
 				float pos_y = IngamePacketData.dataToFloat(stream, index++);
 				float pos_z = IngamePacketData.dataToFloat(stream, index++);
-				float pos_yaw = IngamePacketData.dataToFloat(stream, index++);
-				float pos_pitch = IngamePacketData.dataToFloat(stream, index++);
-				float pos_roll = IngamePacketData.dataToFloat(stream, index++);
+				float dir_x = IngamePacketData.dataToFloat(stream, index++);
+				float dir_y = IngamePacketData.dataToFloat(stream, index++);
+				float dir_z = IngamePacketData.dataToFloat(stream, index++);
 
 				// Before version 7 maxHP, and for version 6 maxSecondHP, come before the cool
 				// time; from version 7 all four HP values come after it. Swapping these blocks
@@ -214,7 +214,7 @@ public class ReplaySystem
 					createData.maxSecondHP = IngamePacketData.dataToFloat(stream, index++);
 				}
 
-				UnitManager.ListenCreateEntity(EntityTypeEnum.Ai, startEntityId, team, unitId, operType, pos_x, pos_y, pos_z, pos_yaw, pos_pitch, pos_roll, skillCoolTime, createData);
+				UnitManager.ListenCreateEntity(EntityTypeEnum.Ai, parentId, entityId, teamType, unitId, pos_x, pos_y, pos_z, dir_x, dir_y, dir_z, skillCoolTime, createData);
 
 				// The trace list is built once, on the first entity creation after every player
 				// has a unit. With no players the loop leaves allLoaded true, so it is built at
@@ -238,17 +238,17 @@ public class ReplaySystem
 			break;
 		case IngamePacketData.DataType.AiUpdateEntity:
 			{
-				int startEntityId = IngamePacketData.dataToInt(stream, index++);
-				int team = IngamePacketData.dataToInt(stream, index++);
+				int entityId = IngamePacketData.dataToInt(stream, index++);
+				int updateState = IngamePacketData.dataToInt(stream, index++);
 				ByteArray byteArray = IngamePacketData.dataToByteArray(stream, index++);
 
-				UnitManager.ListenUpdateEntity(EntityTypeEnum.Ai, startEntityId, team, byteArray);
+				UnitManager.ListenUpdateEntity(EntityTypeEnum.Ai, entityId, updateState, byteArray);
 			}
 			break;
 		case IngamePacketData.DataType.AiDestroyEntity:
 			{
-				int startEntityId = IngamePacketData.dataToInt(stream, index++);
-				UnitManager.ListenDestroyEntity(EntityTypeEnum.Ai, startEntityId);
+				int entityId = IngamePacketData.dataToInt(stream, index++);
+				UnitManager.ListenDestroyEntity(EntityTypeEnum.Ai, entityId);
 			}
 			break;
 		case IngamePacketData.DataType.LevelResourceData:
