@@ -13,8 +13,7 @@ public class ProjectileEventAsset : ScriptableObject, IEventItem {
 	/// </summary>
 	public IEventData[] events {
 		get {
-			IEventData[] events = eventDatas;
-			return events;
+			return eventDatas;
 		}
 	}
 
