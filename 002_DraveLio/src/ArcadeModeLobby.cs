@@ -46,7 +46,7 @@ public class ArcadeModeLobby : SceneUIRoot
         /// ClearPickCardData must use this same set.
         /// </summary>
         public ListMap<string, int> pickCardList = new ListMap<string, int>();
-        public int[] selectCard = new int[(int)MainSystem.CARD_IN_DECK_MAX_COUNT];
+        public int[] selectCard = new int[MainSystem.CARD_IN_DECK_MAX_COUNT];
 
         public void InitData()
         {
@@ -174,7 +174,7 @@ public class ArcadeModeLobby : SceneUIRoot
             else
             {
                 // -1 means no entry exists, which is not the same as a stored 0.
-                return (int)(-1);
+                return -1;
             }
         }
 

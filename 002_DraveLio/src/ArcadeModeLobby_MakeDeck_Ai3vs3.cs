@@ -779,7 +779,7 @@ public class ArcadeModeLobby_MakeDeck_Ai3vs3 : ArcadeModeLobby_Base
 
         CardInfoPopup.Show(_card, _type);
 
-        MainSystem.alarm.Card.Clear((int)_card.CardId);
+        MainSystem.alarm.Card.Clear(_card.CardId);
     }
 
     private void OnCardPress(CardItem _card)

@@ -52,13 +52,13 @@ public class DonationInfo
 		// becomes 300 seconds.
 		int num = (int)GameBridge.Setting.DONATION_COOLTIME * 60;
 		// Values longer than the full cooldown are treated as no cooldown.
-		if ((long)_info.require_init_time > num)
+		if (_info.require_init_time > num)
 		{
 			require_init_time = 0L;
 		}
 		else
 		{
-			require_init_time = (long)_info.require_init_time + TimerManager.currServerTime;
+			require_init_time = _info.require_init_time + TimerManager.currServerTime;
 		}
 		SetDailyData(_info.donation_stack_value, _info.donation_max_stack_value, _info.donation_init_time);
 		// A null list keeps the current entries.

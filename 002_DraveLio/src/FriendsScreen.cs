@@ -453,7 +453,7 @@ public static class FriendsScreen
             UnityEngine.BoxCollider2D box = input.gameObject.AddComponent<UnityEngine.BoxCollider2D>();
             UnityEngine.Transform background = inputTransform.Find("BTN_BG (Sprite)");
             UIWidget widget = background == null ? null : background.GetComponent<UIWidget>();
-            box.offset = background == null ? (UnityEngine.Vector2)UnityEngine.Vector2.zero : (UnityEngine.Vector2)background.localPosition;
+            box.offset = background == null ? UnityEngine.Vector2.zero : (UnityEngine.Vector2)background.localPosition;
             box.size = widget == null
                 ? new UnityEngine.Vector2(630f, 61f)
                 : new UnityEngine.Vector2(widget.width, widget.height);

@@ -202,7 +202,7 @@ namespace LadderRankingUI
 			switch((ProductEnum)_itemType)
 			{
 			case ProductEnum.Gold:
-				UpdateRewardMinMax(goldLabel, (int)_itemCount, (int)_itemCount);
+				UpdateRewardMinMax(goldLabel, _itemCount, _itemCount);
 				
 				goldToggle.value = true;
 				cashToggle.value = false;
@@ -213,7 +213,7 @@ namespace LadderRankingUI
 				else goldAddedValueLabel.text = string.Empty;
 				break;
 			case ProductEnum.Cash:
-				UpdateRewardMinMax(cashLabel, (int)_itemCount, (int)_itemCount);
+				UpdateRewardMinMax(cashLabel, _itemCount, _itemCount);
 
 				goldToggle.value = false;
 				cashToggle.value = true;
