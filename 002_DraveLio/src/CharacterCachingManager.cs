@@ -125,8 +125,8 @@ public class CharacterCachingManager
         if (_object == null)
             yield break;
 
-        var pribject = _object.GetComponent<Actor>();
-        _path = GetAnimationClipPath(pribject);
+        var _actor = _object.GetComponent<Actor>();
+        _path = GetAnimationClipPath(_actor);
         if (!string.IsNullOrEmpty(_path))
         {
             // The same output holder is reused; only the prefab result is read afterwards.
@@ -234,8 +234,8 @@ public class CharacterCachingManager
         if (_object == null)
             return;
 
-        var pribject = _object.GetComponent<Actor>();
-        _path = GetAnimationClipPath(pribject);
+        var _actor = _object.GetComponent<Actor>();
+        _path = GetAnimationClipPath(_actor);
         if (!string.IsNullOrEmpty(_path))
         {
             ResourceManager.Load<AnimationClip>(_path, false);
@@ -264,8 +264,8 @@ public class CharacterCachingManager
             }
         }
         // Effect caching runs only when the server feature flag is on.
-        if (MainSystem.server.feature.fxcaching_yn && pribject != null)
-            FxCaching(pribject);
+        if (MainSystem.server.feature.fxcaching_yn && _actor != null)
+            FxCaching(_actor);
         if (MainSystem.IsPvPMode())
         {
             NMLogSender.MatchingPvPSequence(204000000 + _cardId);
