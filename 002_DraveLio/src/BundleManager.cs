@@ -548,7 +548,7 @@ public static class BundleManager
                 {
                     DownloadBundleRequest downloadBundle = this.downloadList[i];
                     if (downloadBundle.IsDone) {
-                        if (downloadBundle.Code == 0) {
+                        if (downloadBundle.Code == BundleProcessCode.SUCCESS) {
                             var job = new DecompressJob(checksum, downloadBundle);
 
                             JobHandler.AddJob(job);
@@ -997,7 +997,7 @@ public static class BundleManager
     private static bool IsLocalFileAvailable(string _bundle)
     {
         DownloadBundleRequest downloadBundle = null;
-        return !downloadTable.TryGetValue(_bundle, out downloadBundle) || (downloadBundle.IsDone && downloadBundle.Code == 0);
+        return !downloadTable.TryGetValue(_bundle, out downloadBundle) || (downloadBundle.IsDone && downloadBundle.Code == BundleProcessCode.SUCCESS);
     }
 
     private static bool CheckNecessaryResource(string _json, CheckResourceRequest _request)
@@ -1142,7 +1142,7 @@ public static class BundleManager
         _bundle = _bundle.ToLower();
         if (downloadTable.TryGetValue(_bundle, out downloadBundle))
         {
-            if (downloadBundle.IsDone && downloadBundle.Code != 0)
+            if (downloadBundle.IsDone && downloadBundle.Code != BundleProcessCode.SUCCESS)
             {
                 requestDownload = true;
             }
@@ -1182,7 +1182,7 @@ public static class BundleManager
 
         if ( downloadedBundle.IsDone )
         {
-            if ( downloadedBundle.Code == 0 )
+            if ( downloadedBundle.Code == BundleProcessCode.SUCCESS )
             {
                 try
                 {
