@@ -104,7 +104,7 @@ public class BoardGameEventIcon : EventIconBase
             {
                 // Error code 54 is shown with the event-end popup instead of the generic error
                 // popup; both paths refresh the icon state.
-                if (WWWError.IsError(_response, 54))
+                if (WWWError.IsError(_response, WWWError.Expired))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "COIN_EVENT_END", true, null, null, null, null);
                     this.UpdateState(this.IsOn());

@@ -809,7 +809,7 @@ public partial class Lobby : SceneUIRoot, INetworkLatencySceneImpl, BundleManage
 
             return true;
         }
-        else if (WWWError.IsError(_response, 34))
+        else if (WWWError.IsError(_response, WWWError.DuplicatedNickname))
         {
             MainSystem.ui.main.Popup.CreateToast("NICKNAME_MSG_OVERLAP");
             return true;

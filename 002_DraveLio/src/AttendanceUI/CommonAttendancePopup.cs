@@ -434,19 +434,19 @@ namespace AttendanceUI
 						ProcessAttendanceReward(_flag, _response);
 						return true;
 					}
-					if (WWWError.IsError(_response, 26))
+					if (WWWError.IsError(_response, WWWError.NoNewReturnUser))
 					{
 						return true;
 					}
-					if (WWWError.IsError(_response, 27))
+					if (WWWError.IsError(_response, WWWError.EventInfomationNotExist))
 					{
 						return true;
 					}
-					if (WWWError.IsError(_response, 28))
+					if (WWWError.IsError(_response, WWWError.RewardDataNotExist))
 					{
 						return true;
 					}
-					return WWWError.IsError(_response, 52);
+					return WWWError.IsError(_response, WWWError.NoMoreReward);
 				});
 				while (!request.IsDone)
 				{
@@ -461,19 +461,19 @@ namespace AttendanceUI
 						ProcessAttendanceReward(_flag, _response);
 						return true;
 					}
-					if (WWWError.IsError(_response, 26))
+					if (WWWError.IsError(_response, WWWError.NoNewReturnUser))
 					{
 						return true;
 					}
-					if (WWWError.IsError(_response, 27))
+					if (WWWError.IsError(_response, WWWError.EventInfomationNotExist))
 					{
 						return true;
 					}
-					if (WWWError.IsError(_response, 28))
+					if (WWWError.IsError(_response, WWWError.RewardDataNotExist))
 					{
 						return true;
 					}
-					return WWWError.IsError(_response, 52);
+					return WWWError.IsError(_response, WWWError.NoMoreReward);
 				});
 				while (!request.IsDone)
 				{

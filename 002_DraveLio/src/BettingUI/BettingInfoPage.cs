@@ -433,23 +433,23 @@ namespace BettingUI
 					OnBackClick();
 					return true;
 				}
-				if (WWWError.IsError(_response, 5))
+				if (WWWError.IsError(_response, WWWError.InvalidParameter))
 				{
 					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_GRADE_ERROR", _isCloseable: true);
 					return true;
 				}
-				if (WWWError.IsError(_response, 54))
+				if (WWWError.IsError(_response, WWWError.Expired))
 				{
 					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_3", _isCloseable: true);
 					OnErrorOccur();
 					return true;
 				}
-				if (WWWError.IsError(_response, 56))
+				if (WWWError.IsError(_response, WWWError.Lack))
 				{
 					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ENTRY_FEE_CHOICE_ERROR", _isCloseable: true);
 					return true;
 				}
-				if (WWWError.IsError(_response, 57))
+				if (WWWError.IsError(_response, WWWError.Duplicated))
 				{
 					MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "PICK_WINNER_ERROR_2", _isCloseable: true);
 					OnErrorOccur();

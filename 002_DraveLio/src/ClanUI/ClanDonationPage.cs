@@ -647,7 +647,7 @@ namespace ClanUI
                         {
                             // Result code 13 closes the content and sends the player back to the
                             // lobby instead of showing the failure toast.
-                            if (WWWError.IsError(_response, 13))
+                            if (WWWError.IsError(_response, WWWError.ClosedContents))
                             {
                                 MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "CONTENT_CLOSE_MSG_2", false,
                                     () =>

@@ -475,7 +475,7 @@ namespace LadderRankingUI
                             _pageData = _arg0;
                             return true;
                         }
-                        else if (WWWError.IsError(_arg0, 72))
+                        else if (WWWError.IsError(_arg0, WWWError.SeasonBreakTime))
                         {
                             Close();
                             MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "TIER_LAST_SEASON_CALCULATE_DESC");

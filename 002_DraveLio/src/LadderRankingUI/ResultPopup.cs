@@ -135,11 +135,11 @@ namespace LadderRankingUI
                     ResultPopup popup = MainSystem.ui.main.Popup.CreatePopup<ResultPopup>();
                     popup.UpdateUI(_response, reward);
                 }
-                else if (WWWError.IsError(_response, 44))
+                else if (WWWError.IsError(_response, WWWError.AlreadyReward))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "RECORD_MSG_COMPLETE");
                 }
-                else if (WWWError.IsError(_response, 72))
+                else if (WWWError.IsError(_response, WWWError.SeasonBreakTime))
 				{
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, "TIER_LAST_SEASON_CALCULATE_DESC");
                 }
