@@ -1065,7 +1065,7 @@ public class ArcadeModeLobby_TotalWarDeckEdit : ArcadeModeLobby_Base
             {
                 isAvailable = false;
             }
-            else if (_response.mode != 207)
+            else if (_response.mode != (int)BattleEnum.Arcade_TotalWar)
             {
                 isAvailable = false;
             }

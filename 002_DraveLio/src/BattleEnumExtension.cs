@@ -130,7 +130,7 @@ public static class BattleEnumExtension
 		case BattleEnum.Observer:
 			// Observer compares the raw mode number. A null targetGameInfo counts as having a
 			// leader.
-			if (MainSystem.observerInfo.targetGameInfo != null && MainSystem.observerInfo.targetGameInfo.mode == 207)
+			if (MainSystem.observerInfo.targetGameInfo != null && MainSystem.observerInfo.targetGameInfo.mode == (int)BattleEnum.Arcade_TotalWar)
 			{
 				return true;
 			}
