@@ -159,14 +159,14 @@ public class RuneDungeonUseClearticketPopup : BasePopup
             }
             else
             {
-                // Errors 4 and 45 are handled here with a popup and count as handled; 45 resyncs
+                // NoData and CanNotStart are handled here with a popup and count as handled; CanNotStart resyncs
                 // the dungeon info after the alert.
-                if (WWWError.IsError(_response, 4))
+                if (WWWError.IsError(_response, WWWError.NoData))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get( "DUNGEON_NOTICE_NOT_USE_CLEARTICKET"), true);
                     return true;
                 }
-                else if (WWWError.IsError(_response, 45))
+                else if (WWWError.IsError(_response, WWWError.CanNotStart))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get( "DUNGEON_NOTICE_CHANGE"), true, () =>
                     {

@@ -125,12 +125,12 @@ public static class TeamPlay
         int code = _response.resultCode;
         return code == -995
             || code == 5034
-            || WWWError.IsError(_response, 9)
-            || WWWError.IsError(_response, 10)
-            || WWWError.IsError(_response, 12)
-            || WWWError.IsError(_response, 14)
-            || WWWError.IsError(_response, 33)
-            || WWWError.IsError(_response, 36);
+            || WWWError.IsError(_response, WWWError.DuplicatedLogin)
+            || WWWError.IsError(_response, WWWError.SessionExpired)
+            || WWWError.IsError(_response, WWWError.ClosedServer)
+            || WWWError.IsError(_response, WWWError.InvalidVersion)
+            || WWWError.IsError(_response, WWWError.SecurityError)
+            || WWWError.IsError(_response, WWWError.AlreadyInBattle);
     }
 
     /// <summary>True when the request itself did not reach the server.</summary>

@@ -743,9 +743,9 @@ public class Title : SceneUIRoot, INetworkLatencySceneImpl
 				return true;
 			}
 
-			// Error code 23 from IdentifyPID marks a new player. Any other failure leaves userType
+			// UnregisteredPID from IdentifyPID marks a new player. Any other failure leaves userType
 			// at NONE.
-			if (WWWError.IsError(response, 23))
+			if (WWWError.IsError(response, WWWError.UnregisteredPID))
 			{
 				this.userType = UserEnum.NEW;
 				
