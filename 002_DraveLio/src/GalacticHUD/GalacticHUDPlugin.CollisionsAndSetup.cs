@@ -108,7 +108,7 @@ namespace GalacticHUD
         private void ApplyHudTransparency()
         {
             // Only visible parts with Visibility 1 are faded; other states keep their own alpha.
-            foreach(HudPart p in _parts){if(p.Hidden||p.Visibility!=1)continue;
+            foreach(HudPart p in _parts){if(p.Hidden||p.Visibility!=Vis.Faded)continue;
                 // In the second Score orientation, the second node is left opaque.
                 foreach(HudNode n in p.Nodes){if(n.Target==null)continue;if(p.Id=="Score"&&p.Orientation==1&&p.Nodes.Count>1&&n==p.Nodes[1])continue;
                     // In the second CardTrayGroup orientation, the original backdrop sprite keeps
@@ -194,7 +194,7 @@ namespace GalacticHUD
             // drawn only while the editor is open in the late preview pass.
             if(IsNativePreviewPart(part)||part.Hidden){Rect frame;return TryNativePreviewBounds(part,out frame);}if(!_open||!previewLate||part.Id!="Emotes")return false;
             SingleModeGame game=MainSystem.ui!=null?MainSystem.ui.current as SingleModeGame:null;UISprite button=game!=null&&game.emotionController!=null?game.emotionController.ChatBtnImage:null;Rect target;
-            if(button!=null&&WidgetRect(button,out target))return AtlasPicture(button.atlas,button.spriteName,target,part.Hidden?.32f:part.Visibility==1?.7f:1f);
+            if(button!=null&&WidgetRect(button,out target))return AtlasPicture(button.atlas,button.spriteName,target,part.Hidden?.32f:part.Visibility==Vis.Faded?.7f:1f);
             return false;
         }
 

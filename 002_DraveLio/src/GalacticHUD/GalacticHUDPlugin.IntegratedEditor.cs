@@ -81,7 +81,7 @@ namespace GalacticHUD
                         // The mode falls back to 0 when the part allows no visibility changes, or
                         // when the mode is 2 (hidden) and the part may not be hidden.
                         part.Visibility = VisibilityAllowed(part.Id) && (HideAllowed(part.Id) || mode != 2) ? mode : 0;
-                        part.Hidden = part.Visibility == 2;
+                        part.Hidden = part.Visibility == HudVisibility.Hidden;
                         part.VisibilitySetting.Value = part.Visibility;
                     }
                 }
@@ -328,7 +328,7 @@ namespace GalacticHUD
             foreach (var part in _parts) {
                 part.DX = part.OffsetX.Value; part.DY = part.OffsetY.Value; part.Scale = part.Zoom.Value;
                 part.Visibility = part.VisibilitySetting.Value;
-                part.Hidden = part.Visibility == 2; part.Orientation = part.OrientationSetting.Value;
+                part.Hidden = part.Visibility == HudVisibility.Hidden; part.Orientation = part.OrientationSetting.Value;
             }
             foreach (var child in _trayChildren) { child.Unlocked = child.UnlockSetting.Value; child.Hidden = child.HideSetting.Value; child.Detached = child.DetachSetting.Value; child.X = child.XSetting.Value; child.Y = child.YSetting.Value; child.ScaleX = child.ScaleXSetting.Value; child.ScaleY = child.ScaleYSetting.Value; SyncTrayInputs(child); }
             ReadControlSettings();

@@ -23,7 +23,7 @@ public sealed partial class GalacticHUDPlugin : MonoBehaviour
         // visibility 2 the first time this key is created.
         part.VisibilitySetting = Config.Bind(id, "Visibility_v2", part.HiddenSetting.Value ? 2 : 0, "0 show, 1 translucent, 2 hidden.");
         part.Visibility = Mathf.Clamp(part.VisibilitySetting.Value, 0, 2);
-        part.Hidden = part.Visibility == 2;
+        part.Hidden = part.Visibility == HudVisibility.Hidden;
         part.OrientationSetting = Config.Bind(id, "Orientation_v060", 0, "0 original; card/score: 1 smart vertical; minimap: 1 vertical or 2 horizontal (legacy numeric IDs unchanged).");
         // Only the minimap has two alternate orientations; score and card tray have one, and every
         // other part is forced back to 0.

@@ -271,7 +271,7 @@ namespace GalacticHUD
                 var hiddenScale = hidden ? 0.45f : 1f;
                 // Hidden parts are darkened to 45% with 32% alpha, and parts with Visibility 1 are
                 // shown at 70% alpha.
-                visual.color = new Color(color.r * hiddenScale, color.g * hiddenScale, color.b * hiddenScale, alpha * (hidden ? 0.32f : item.Part.Visibility == 1 ? 0.7f : 1f));
+                visual.color = new Color(color.r * hiddenScale, color.g * hiddenScale, color.b * hiddenScale, alpha * (hidden ? 0.32f : item.Part.Visibility == Vis.Faded ? 0.7f : 1f));
                 // Timer and countdown labels get placeholder text, "2x" or "10", because their
                 // live text may be empty while they are not shown.
                 if (visual is UILabel visualLabel) visualLabel.text = item.Part.Id == "Emotes" || item.Part.Id == "QuickCommand" ? ((UILabel)source).text : item.Part.Id == "EnergyBoost" ? "2x" : (IsNativePreviewPart(item.Part) || IsScoreTimerWidget(item.Part, source) ? "10" : ((UILabel)source).text);

@@ -85,7 +85,7 @@ namespace GalacticHUD
         }
         private void ResetSelected(bool unbind)
         {
-            HudPart p = _parts[_selected]; Restore(p); p.DX = p.DY = 0; p.Scale = 1f; p.Hidden = false; p.Visibility = 0; p.Orientation = 0;
+            HudPart p = _parts[_selected]; Restore(p); p.DX = p.DY = 0; p.Scale = 1f; p.Hidden = false; p.Visibility = HudVisibility.Default; p.Orientation = 0;
             if (p.Id == "CardTrayGroup") { _looseAbility = false; _looseAbilityX = -0.88f; _looseAbilityY = -0.02f; _looseAbilityScale = 1f; _cardVerticalSpacing = 1.08f; RestoreTrayChildren(); foreach (TrayChild c in _trayChildren) ResetTrayChild(c); }
             if (p.Id == "Score") _scoreVerticalSpacing = 1f;
             if (p.Id == "Minimap") _minimapAngleTrim = 0f;
@@ -117,7 +117,7 @@ namespace GalacticHUD
                 p.DX = p.DY = 0f;
                 p.Scale = 1f;
                 p.Hidden = false;
-                p.Visibility = 0;
+                p.Visibility = HudVisibility.Default;
                 p.Orientation = 0;
                 p.HorizontalX.Value = 0f; p.HorizontalY.Value = 0f; p.HorizontalScale.Value = 1f;
                 p.VerticalX.Value = (p.Id == "Score" ? 0.92f : 0.085f) - p.CenterX; p.VerticalY.Value = (p.Id == "Score" ? 0.47f : 0.52f) - p.CenterY; p.VerticalScale.Value = 1f;

@@ -233,7 +233,7 @@ namespace GalacticHUD
             // Visibility is 1 (transparent), otherwise state 4.
             if (index == 2 && !SelectionHidden)
             {
-                art = conceptDisabledStates[Selected.Visibility == 1 ? 5 : 4];
+                art = conceptDisabledStates[Selected.Visibility == Vis.Faded ? 5 : 4];
             }
             if (index == 3)
             {
@@ -245,7 +245,7 @@ namespace GalacticHUD
             }
             if (index == 4) { art = conceptDisabledStates[CameraConceptStateIndex(autoCamera, lockedCamera)]; }
             GUI.DrawTexture(ConceptToolArtRect(index), art);
-            if (index == 2 && !SelectionHidden && Selected.Visibility == 1) { ConceptStateCaption(conceptButtons[2], "TRANSPARENT"); }
+            if (index == 2 && !SelectionHidden && Selected.Visibility == Vis.Faded) { ConceptStateCaption(conceptButtons[2], "TRANSPARENT"); }
         }
         /// <summary>
         /// Maps the camera flags to a tile: 6 is fixed (follow), 1 is locked free, and 3 is
@@ -333,7 +333,7 @@ namespace GalacticHUD
             if (_open && index != 5 && index != 6) { GalacticDisplay.SettingsTheme.Click(false); }
             if (index == 0) { defaultConfirmation = true; conceptMenuOpen = false; SetConceptTip("DEFAULT", "Restore the original HUD after confirmation."); }
             else if (index == 1) { RotateSelection(); SetConceptTip("ROTATE", "Cycle horizontal / vertical layout."); }
-            else if (index == 2) { HideSelection(); SetConceptTip(Selected.Hidden ? "HIDE" : (Selected.Visibility == 1 ? "TRANSPARENT" : "SHOW"), Selected.Hidden ? "Hidden and non-interactive. Select Show to restore." : (Selected.Visibility == 1 ? "This HUD item is semi-transparent in battle." : "This HUD item is fully visible in battle.")); }
+            else if (index == 2) { HideSelection(); SetConceptTip(Selected.Hidden ? "HIDE" : (Selected.Visibility == Vis.Faded ? "TRANSPARENT" : "SHOW"), Selected.Hidden ? "Hidden and non-interactive. Select Show to restore." : (Selected.Visibility == Vis.Faded ? "This HUD item is semi-transparent in battle." : "This HUD item is fully visible in battle.")); }
             else if (index == 3)
             {
                 var zoom = FindPart("MinimapZoom");

@@ -444,8 +444,8 @@ namespace GalacticHUD
             // single Hide/Show concept states.
             if (!SelectionHidden) {
                 LoadConceptStates();
-                GUI.DrawTexture(conceptShowRect, Selected.Visibility == 1 ? conceptStateArt[5] : conceptStateArt[4]);
-                if (Selected.Visibility == 1) ConceptStateCaption(conceptButtons[2], "TRANSPARENT");
+                GUI.DrawTexture(conceptShowRect, Selected.Visibility == Vis.Faded ? conceptStateArt[5] : conceptStateArt[4]);
+                if (Selected.Visibility == Vis.Faded) ConceptStateCaption(conceptButtons[2], "TRANSPARENT");
             }
             DrawConceptToggleStates();
             if (conceptTipTitle != "ROTATE" || conceptTipText != "Cycle horizontal / vertical layout.") {
