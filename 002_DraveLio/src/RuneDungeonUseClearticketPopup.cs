@@ -159,8 +159,8 @@ public class RuneDungeonUseClearticketPopup : BasePopup
             }
             else
             {
-                // NoData and CanNotStart are handled here with a popup and count as handled; CanNotStart resyncs
-                // the dungeon info after the alert.
+                // NoData and CanNotStart are handled here with a popup and count as handled;
+                // CanNotStart resyncs the dungeon info after the alert.
                 if (WWWError.IsError(_response, WWWError.NoData))
                 {
                     MainSystem.ui.main.Popup.CreatePopup(AlertEnum.OK, StringTable.Get( "DUNGEON_NOTICE_NOT_USE_CLEARTICKET"), true);
