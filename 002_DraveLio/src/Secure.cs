@@ -66,8 +66,8 @@ public class NmDouble : NmDoubleImpl
 }
 
 /// <summary>
-/// Double values go through the CTorraLorWrapper handle when isSecurity is set, otherwise through the
-/// plain data field.
+/// Double values go through the CTorraLorWrapper handle when the holder was made with one, otherwise
+/// through the plain data field.
 /// </summary>
 public abstract class NmDoubleImpl : NmValue<Double, Double>
 {
@@ -78,7 +78,7 @@ public abstract class NmDoubleImpl : NmValue<Double, Double>
 
     protected override double GetInternal()
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.getdvl(handle);
         else
             return data;
@@ -89,7 +89,7 @@ public abstract class NmDoubleImpl : NmValue<Double, Double>
     /// </summary>
     protected override bool SetInternal(Double _value)
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.setdvl(handle, _value);
         else
         {
@@ -100,7 +100,7 @@ public abstract class NmDoubleImpl : NmValue<Double, Double>
 
     protected override bool AddInternal(Double _value)
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.dvlad(handle, _value);
         else
         {
@@ -111,7 +111,7 @@ public abstract class NmDoubleImpl : NmValue<Double, Double>
 
     protected override bool SubInternal(double _value)
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.dvlsu(handle, _value);
         else
         {
@@ -158,7 +158,7 @@ public abstract class NmFloatImpl : NmValue<Single, Single>
 
     protected override Single GetInternal()
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.getfvl(handle);
         else
             return data;
@@ -166,7 +166,7 @@ public abstract class NmFloatImpl : NmValue<Single, Single>
 
     protected override bool SetInternal(Single _value)
     {
-        if(isSecurity)
+        if(handle != 0)
             return CTorraLorWrapper.setfvl(handle, _value);
         else
         {
@@ -177,7 +177,7 @@ public abstract class NmFloatImpl : NmValue<Single, Single>
 
     protected override bool AddInternal(Single _value)
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.fvlad(handle, _value);
         else
         {
@@ -188,7 +188,7 @@ public abstract class NmFloatImpl : NmValue<Single, Single>
 
     protected override bool SubInternal(Single _value)
     {
-        if (isSecurity)
+        if (handle != 0)
             return CTorraLorWrapper.fvlsu(handle, _value);
         else
         {

@@ -12,9 +12,8 @@ namespace TORRALOR
 
 		protected override long GetInternal()
 		{
-			// The store is chosen on every call from the current server flag. If the flag changes
-			// after construction, reads may switch between handle and data.
-			if (NmValue<A, long>.isSecurity)
+			// The store is the one chosen at construction: the handle if one was made, else data.
+			if (this.handle != 0L)
 			{
 				return CTorraLorWrapper.getnvl(this.handle);
 			}
@@ -23,11 +22,11 @@ namespace TORRALOR
 
 		protected override bool SetInternal(long _value)
 		{
-			if (NmValue<A, long>.isSecurity)
+			if (this.handle != 0L)
 			{
 				return CTorraLorWrapper.setnvl(this.handle, _value);
 			}
-			// Without security, the plain long field holds the value and every operation reports
+			// Without a handle, the plain long field holds the value and every operation reports
 			// success.
 			this.data = _value;
 			return true;
@@ -35,7 +34,7 @@ namespace TORRALOR
 
 		protected override bool AddInternal(long _value)
 		{
-			if (NmValue<A, long>.isSecurity)
+			if (this.handle != 0L)
 			{
 				return CTorraLorWrapper.nvlad(this.handle, _value);
 			}
@@ -45,7 +44,7 @@ namespace TORRALOR
 
 		protected override bool SubInternal(long _value)
 		{
-			if (NmValue<A, long>.isSecurity)
+			if (this.handle != 0L)
 			{
 				return CTorraLorWrapper.nvlsu(this.handle, _value);
 			}

@@ -2,7 +2,7 @@ namespace TORRALOR
 {
 	/// <summary>
 	/// Base holder for a value of type A kept in storage of type B. This is either a secure handle
-	/// or the plain data field, chosen by isSecurity.
+	/// (made only when isSecurity is on as the holder is made, and 0 for none) or the plain data field.
 	/// </summary>
 	public abstract class NmValue<A, B> where A : struct where B : struct
 	{
@@ -54,10 +54,8 @@ namespace TORRALOR
 
 		~NmValue()
 		{
-			if (NmValue<A, B>.isSecurity)
+			if (this.handle != 0L)
 			{
-				// The release uses the flag as it is at finalization, not at creation, so it can
-				// release a handle of 0 or skip a real one.
 				CTorraLorWrapper.rlsvar(this.handle);
 			}
 		}

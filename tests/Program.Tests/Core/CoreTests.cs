@@ -189,6 +189,27 @@ public class StringTableTests : IClassFixture<StartedGame> {
     }
 }
 
+// A table's numbers are kept in the secure holders (NmInt, NmFloat, ...) that CSV.Read fills: in the anti-cheat
+// store when the server info had security on as they were made, else in the holder itself.
+[Collection("Game")]
+public class SecureValueTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ATableReadBeforeSecurityTurnsOnKeepsItsValues() {
+        bool security = MainSystem.server.security_yn;
+        try {
+            MainSystem.server.security_yn = false;
+            CSV.Read("FORM_ID,TIME_INTERVAL\n4,1.5\n", out FormationProperty[] rows);
+            // The server info after login turns security on.
+            MainSystem.server.security_yn = true;
+            Assert.Equal(4, rows[0].GetKey());
+            Assert.Equal(1.5f, rows[0].TIME_INTERVAL.Value);
+            Assert.True(rows[0].FORM_ID.Add(1));
+            Assert.Equal(5, rows[0].FORM_ID.Value);
+        }
+        finally { MainSystem.server.security_yn = security; }
+    }
+}
+
 // Action codes are the animator hashes of the actions' animation names (Actor_Common compares codes, SimpleActor
 // plays Parameter.ToString(code)); days turn at 00:00 UTC of the server time.
 [Collection("Game")]
