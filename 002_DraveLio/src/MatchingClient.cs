@@ -868,7 +868,7 @@ public class MatchingClient : TCPClient_
 		}
 		if (lastPingSec <= (double)MainSystem.server.match_feature.latency)
 		{
-			num2 = 100 + (int)((double)MainSystem.server.match_feature.latency - lastPingSec) * 1000;
+			num2 = 100 + (int)(((double)MainSystem.server.match_feature.latency - lastPingSec) * 1000.0);
 		}
 		else
 		{
