@@ -13,11 +13,11 @@ public class UnitStateUpdator_V11 : UnitStateUpdator_V10
     {
       case UnitStateUpdator_V1.EntityUpdateStateType.Update_ReduceCostInfo:
         PlayerData playerData = UnitManager.GetPlayerDataByEntityID(entityId);
-        if (playerData.reduceCostList == null)
-          playerData.reduceCostList = new Dictionary<int, int>();
-        playerData.reduceCostList.Clear();
         if (playerData != null)
         {
+          if (playerData.reduceCostList == null)
+            playerData.reduceCostList = new Dictionary<int, int>();
+          playerData.reduceCostList.Clear();
           // Entries are 8 bytes each: an int card key and an int reduction. Keys of zero or below
           // are skipped, and a repeated key throws on Add.
           for (int index = 0; index < dataSize; index += 4 + 4)

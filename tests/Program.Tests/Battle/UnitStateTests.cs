@@ -66,6 +66,26 @@ public class UnitStateTests {
         }
     }
 
+    // A card cost reduction can come for an entity that is no player's unit: it changes no player and ends without error.
+    [Fact]
+    public void ACostReductionForAnEntityOfNoPlayerEndsWithoutError() {
+        var scene = new GameObject("SingleModeGame", typeof(SingleModeGame));
+        var map = new GameObject("Map", typeof(Map));
+        MainSystem.level.map = map.GetComponent<Map>();
+        try {
+            byte[] data = new[] { 1001, 2 }.SelectMany(BitConverter.GetBytes).ToArray();
+            // Versions 11 and 20 read the reduction list without the leading flag that version 21 brought.
+            foreach (int version in new[] { 11, 20 }) {
+                UnitManager.SetUnitStateUpdator(version);
+                Assert.Null(Record.Exception(() => UnitManager.ListenUpdateEntityImpl(0, 99, (int)EntityUpdateStateType.Update_ReduceCostInfo, data, data.Length, true)));
+            }
+        } finally {
+            MainSystem.level.map = null;
+            UnityEngine.Object.DestroyImmediate(scene);
+            UnityEngine.Object.DestroyImmediate(map);
+        }
+    }
+
     // While the scene cannot apply the game room's events, PacketBuffer keeps them as PVPClient writes them and plays
     // them back to UnitManager with their original spacing, also when more arrive during the playback.
     [Fact]
