@@ -1093,16 +1093,11 @@ public class ReplayDataLoader
                 {
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
-                        using (StreamReader srDecrypt = new StreamReader(csDecrypt))
-                        {
-
-                            // Read the decrypted bytes from the decrypting stream
-                            // and place them in a string.
-                            string plaintext = srDecrypt.ReadToEnd();
-                            // The plaintext goes through a text reader and is then encoded back as
-                            // UTF-8 before being wrapped in a stream.
-                            return new MemoryStream(Encoding.UTF8.GetBytes(plaintext));
-                        }
+                        // Read the decrypted bytes from the decrypting stream
+                        // as they are, since they are packed or binary data.
+                        MemoryStream plaintext = new MemoryStream();
+                        csDecrypt.CopyTo(plaintext);
+                        return plaintext;
                     }
                 }
             }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using Program.Tests.Clients;
 using Program.Tests.Engine;
 using SWFA.Port;
 using UnityEngine;
@@ -92,6 +94,20 @@ public class LocalReplayTests : IDisposable {
         byte[] raw = Recording(23);
         Assert.False(ReplaySystem.LoadValidatedLocalReplay(raw.Take(raw.Length - 2).ToArray()));
         Assert.True(ReplaySystem.LoadValidatedLocalReplay(raw));
+    }
+
+    // A recording encrypted with AES in CBC mode is read with packing off.
+    [Fact]
+    public void AnEncryptedRecordingIsDecrypted() {
+        byte[] key = new byte[16], iv = new byte[16];
+        key[0] = 7; iv[0] = 9;
+        using var aes = Aes.Create();
+        aes.Key = key;
+        using (new StartedGame()) {
+            ImportTables();
+            Assert.True(ReplaySystem.LoadReplayFromStream(aes.EncryptCbc(Recording(23), iv), false, true, key, iv));
+            Assert.Equal(Names, UnitManager.PlayerDatas.Select(p => p.nickname));
+        }
     }
 }
 }
