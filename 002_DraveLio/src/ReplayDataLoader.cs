@@ -757,7 +757,7 @@ public class ReplayDataLoader
 
             if (zipEncoded)
             {
-                memoryStream = DecompressionData(data);
+                memoryStream = DecompressionData(memoryStream.ToArray());
                 memoryStream.Seek(0, SeekOrigin.Begin);
             }
         }

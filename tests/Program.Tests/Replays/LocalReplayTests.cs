@@ -96,9 +96,10 @@ public class LocalReplayTests : IDisposable {
         Assert.True(ReplaySystem.LoadValidatedLocalReplay(raw));
     }
 
-    // A recording encrypted with AES in CBC mode is read with packing off.
+    // The loader's default flags read a recording packed and then encrypted (AES in CBC mode); one only encrypted
+    // is read with packing off.
     [Fact]
-    public void AnEncryptedRecordingIsDecrypted() {
+    public void AnEncryptedRecordingIsDecryptedAndThenUnpacked() {
         byte[] key = new byte[16], iv = new byte[16];
         key[0] = 7; iv[0] = 9;
         using var aes = Aes.Create();
@@ -106,6 +107,8 @@ public class LocalReplayTests : IDisposable {
         using (new StartedGame()) {
             ImportTables();
             Assert.True(ReplaySystem.LoadReplayFromStream(aes.EncryptCbc(Recording(23), iv), false, true, key, iv));
+            Assert.Equal(Names, UnitManager.PlayerDatas.Select(p => p.nickname));
+            Assert.True(ReplaySystem.LoadReplayFromStream(aes.EncryptCbc(Zlib(Recording(23)), iv), true, true, key, iv));
             Assert.Equal(Names, UnitManager.PlayerDatas.Select(p => p.nickname));
         }
     }
