@@ -37,7 +37,6 @@ public class AlertPopup : BasePopup
         // _addString is appended verbatim after the table lookup; only _key goes through
         // StringTable.
         defaultLabel.text = StringTable.Get(_key) + (!string.IsNullOrEmpty(_addString) ? _addString : string.Empty);
-		buttonGrid.Reposition();
 
         // An AlertEnum value not listed here leaves both toggles and labels as they were.
         switch (_buttonType)
@@ -73,6 +72,7 @@ public class AlertPopup : BasePopup
                 cancelLabel.text = StringTable.Get("BTN_NO");
                 break;
         }
+		buttonGrid.Reposition();
 
 		if (null != _onOkEvent)
 		{

@@ -299,6 +299,37 @@ public class AlertTests : IClassFixture<StartedGame> {
     }
 }
 
+// The alert popup as PopupManager.CreatePopup fills it (AlertPopup.UpdateUI): its button grid is laid out for the
+// buttons the alert type shows, also when a shown alert is filled again with one button instead of two, or two
+// instead of one.
+[Collection("Game")]
+public class AlertPopupTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void TheButtonGridIsLaidOutForTheButtonsOfTheTypeShown() {
+        var go = new GameObject("alert");
+        AlertPopup alert = go.AddComponent<AlertPopup>();
+        void Set(string field, object value) => typeof(AlertPopup).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(alert, value);
+        UIGrid grid = NGUITools.AddChild<UIGrid>(go);
+        grid.pivot = UIWidget.Pivot.Center;
+        UILabel ok = NGUITools.AddChild<UILabel>(grid.gameObject), cancel = NGUITools.AddChild<UILabel>(grid.gameObject);
+        Set("childPanelList", new UIPanel[0]);
+        Set("defaultLabel", NGUITools.AddChild<UILabel>(go));
+        Set("buttonGrid", grid);
+        Set("okToggle", ok.gameObject);
+        Set("okLabel", ok);
+        Set("cancelToggle", cancel.gameObject);
+        Set("cancelLabel", cancel);
+        try {
+            PlayerLoopHost.Step(0.02f);     // shown: the grid has laid out both buttons
+            alert.UpdateUI(AlertEnum.OK, "MSG_OK", true);
+            Assert.Equal(0f, ok.transform.localPosition.x);
+            alert.UpdateUI(AlertEnum.YES_NO, "MSG_YES_NO", true);
+            Assert.Equal((-100f, 100f), (ok.transform.localPosition.x, cancel.transform.localPosition.x));
+        }
+        finally { UnityEngine.Object.DestroyImmediate(go); }
+    }
+}
+
 // The pool of game objects (GameObjectPool) as effects use it: an FX with a destroy delay (FX.cs) stays in use until
 // its delayed delete has run, also when it was already inactive when deleted.
 [Collection("Game")]
