@@ -44,10 +44,9 @@ public class CardProductData : ProductData
 			case ProductEnum.Gold:
 				return StringTable.GetGoldSprite( ProductCount );
 			case ProductEnum.Cash:
-			// Extended cards use the cash sprite sized by count.
-			case ProductEnum.ExtendCard:
 				return StringTable.GetCashSprite( ProductCount );
 			case ProductEnum.Card:
+			case ProductEnum.ExtendCard:
 				return StringTable.GetCardName( ProductValue );
 			case ProductEnum.Pack:
 				return StringTable.GetCardPackName( ProductValue );

@@ -330,6 +330,19 @@ public class AlertPopupTests : IClassFixture<StartedGame> {
     }
 }
 
+// A shop slot's product (CardProductData, as ShopData reads the card tab's slots): an extended card is shown by its
+// card image, as a card is and as its name is read for both.
+[Collection("Game")]
+public class CardProductDataTests {
+    [Fact]
+    public void AnExtendedCardSlotShowsTheCardsImage() {
+        var goods = new WWWResponse.Shop.Resource_ShopGoods();
+        var card = new CardProductData(new WWWResponse.Shop.Product { goods_value = 2101, item_type = (int)ProductEnum.Card, item_qty = 3000 }, goods);
+        var extended = new CardProductData(new WWWResponse.Shop.Product { goods_value = 2101, item_type = (int)ProductEnum.ExtendCard, item_qty = 3000 }, goods);
+        Assert.Equal(card.ProductImage, extended.ProductImage);
+    }
+}
+
 // The pool of game objects (GameObjectPool) as effects use it: an FX with a destroy delay (FX.cs) stays in use until
 // its delayed delete has run, also when it was already inactive when deleted.
 [Collection("Game")]
