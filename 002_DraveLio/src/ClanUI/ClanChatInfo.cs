@@ -59,8 +59,7 @@ namespace ClanUI
 		}
 
 		/// <summary>
-		/// Arcade 1vs1 uses the team layout and free match uses the 1vs1 layout here. GetPrefabType
-		/// maps these the other way, so keep both in step.
+		/// The layouts match what GetPrefabType gives each message type, so keep both in step.
 		/// </summary>
 		public ClanChatInfo(PktClanMemberBattleInfo info)
 		{
@@ -79,7 +78,7 @@ namespace ClanUI
 			else if (info.mode == eMatchMode.Arcade_1vs1)
 			{
 				messageType = MessageType.Chat_Arcade_1vs1;
-				prefabType = ChatPrefabType.Team_Battle;
+				prefabType = ChatPrefabType.Battle_1vs1;
 			}
 			else if (info.mode == eMatchMode.Arcade_2vs2)
 			{

@@ -132,4 +132,17 @@ public class ClanClientTests : IClassFixture<StartedGame>, IDisposable {
         return codes;
     }
 }
+
+// A clan battle's chat entry as UserData.AddClanBattle builds it from the server's packet: it takes the layout that
+// its message type gives to entries read from chat (GetPrefabType), one on one for an arcade 1vs1 or free match.
+[Collection("Game")]
+public class ClanBattleChatTests {
+    [Fact]
+    public void ABattleEntryTakesTheLayoutOfItsMessageType() {
+        foreach (eMatchMode mode in new[] { eMatchMode.Clan_1vs1, eMatchMode.Clan_2vs2, eMatchMode.Arcade_1vs1, eMatchMode.Arcade_2vs2, eMatchMode.Arcade_FreeMatch, eMatchMode.Clan_PvP }) {
+            var chat = new ClanUI.ClanChatInfo(new PktClanMemberBattleInfo { mode = mode, battleKey = 5 });
+            Assert.Equal(ClanUI.ClanChatInfo.GetPrefabType(chat.messageType, 0), chat.prefabType);
+        }
+    }
+}
 }
