@@ -141,8 +141,8 @@ public class Loading : MonoBehaviour
 		{
 			MainSystem.KillSystemCoroutine(fadeRoutine);
 		}
-		// The completion callback clears the handle and hides the fade, both when the routine
-		// finishes and, presumably, when it is killed.
+		// The callback runs only when the routine is stopped before its end (a later fade or
+		// ShowFade takes over); a finished fade-in leaves the screen covered for the next fade-out.
 		fadeRoutine = MainSystem.RunSystemCoroutine(_FadeInTransitionImpl(stayTime, fadeTime, showLoading), delegate
 		{
 			fadeRoutine = null;
