@@ -67,17 +67,15 @@ public class RuneDungeonAdditionalRewardPopup : BasePopup
                     // gives grade 3.
                     rewardStart = ((int)rewardList[0].EQUIP_VALUE % 100);
                     rewardFinish = ((int)rewardList[rewardList.Length - 1].EQUIP_VALUE % 100);
-                }
 
-                // rewardList[0] is read outside the length check, so this needs at least one
-                // reward entry.
-                goodsTypeName = StringTable.GetProductName((ProductEnum)rewardList[0].GOODS_TYPE.Value, 0);
-                // Each call adds a new rune icon under runeRoot, and old ones are not removed.
-                RuneItem comp = Instantiate(runePrefab);
-                CommonItemProperty property = GameBridge.GetCommonItemProperty(rewardList[0].EQUIP_VALUE.Value);
-                comp.UpdateMaterial(property.ICON_RESOURCE, 0);
-                comp.transform.parent = runeRoot;
-                comp.transform.localScale = Vector3.one;
+                    goodsTypeName = StringTable.GetProductName((ProductEnum)rewardList[0].GOODS_TYPE.Value, 0);
+                    // Each call adds a new rune icon under runeRoot, and old ones are not removed.
+                    RuneItem comp = Instantiate(runePrefab);
+                    CommonItemProperty property = GameBridge.GetCommonItemProperty(rewardList[0].EQUIP_VALUE.Value);
+                    comp.UpdateMaterial(property.ICON_RESOURCE, 0);
+                    comp.transform.parent = runeRoot;
+                    comp.transform.localScale = Vector3.one;
+                }
             }
 
             string stringStart = StringTable.Get(string.Format("DUNGEON_TEXT_GRADE_{0}", rewardStart));

@@ -457,4 +457,35 @@ public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
         }
     }
 }
+
+// The rune dungeon's reward guide as RuneDungeonLobby.OnClick_Reward opens it (SetRewardGuideMode, UpdateUI): a reward
+// table with no rows still gives the guide its text.
+[Collection("Game")]
+public class RuneDungeonAdditionalRewardPopupTests {
+    [Fact]
+    public void TheGuideOfAnEmptyRewardTableStillGetsItsText() {
+        FieldInfo table = typeof(GameBridge).GetField("runeDungeonRewardList", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = table.GetValue(null);
+        CSV.Read("DUNGEON_REWARD_ID,GOODS_TYPE,EQUIP_VALUE,DUNGEON_REWARD_AMOUNT\n", out RuneDungeonData.Reward[] rewards);
+        table.SetValue(null, rewards);
+        // The popup's serialized parts, as its prefab holds them.
+        var go = new GameObject("reward popup");
+        go.SetActive(false);
+        var popup = go.AddComponent<RuneDungeonAdditionalRewardPopup>();
+        void Set(string field, object value) => typeof(RuneDungeonAdditionalRewardPopup).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, value);
+        UILabel label = go.AddComponent<UILabel>();
+        Set("rewardInfoLabel", label);
+        Set("rewardInfo", new GameObject("info"));
+        Set("rewardResult", new GameObject("result"));
+        try {
+            popup.SetRewardGuideMode(true);
+            popup.UpdateUI();
+            Assert.Equal("DUNGEON_TEXT_ADDITIONAL_REWARD_DESC", label.text);
+        }
+        finally {
+            table.SetValue(null, old);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
 }
