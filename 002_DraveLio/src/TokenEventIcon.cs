@@ -100,9 +100,9 @@ public class TokenEventIcon : EventIconBase
 			yield return StartCoroutine(TordeVia.SWCoroutineManager.WaitForSeconds(1f));
 		}
 		while (!_timer.IsComplete);
-		// UpdateUI starts a new timer, so clearing the field afterwards drops that new handle.
-		UpdateUI();
+		// The field is cleared before UpdateUI, which starts a new timer and keeps its handle.
 		timerCoroutine = null;
+		UpdateUI();
 	}
 
 	public void OnEventIconClick()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using DraveLio;
@@ -485,6 +486,56 @@ public class RuneDungeonAdditionalRewardPopupTests {
         finally {
             table.SetValue(null, old);
             UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
+
+// The token event's lobby icon (TokenEventIcon.UpdateUI): when its countdown runs out it starts the next timer itself,
+// and a later refresh of the icon replaces that timer instead of running a second one beside it.
+[Collection("Game")]
+public class TokenEventIconTests : IClassFixture<StartedGame> {
+    // The icon's countdowns (TimerAsync) still running on the player loop.
+    static int Countdowns(MonoBehaviour icon) {
+        FieldInfo Field(string name) => typeof(Coroutine).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        var running = (System.Collections.IEnumerable)typeof(PlayerLoopHost).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        return running.Cast<Coroutine>().Count(c => Field("owner").GetValue(c) == (object)icon && !(bool)Field("done").GetValue(c)
+            && Field("root").GetValue(c).GetType().Name.StartsWith("<TimerAsync>"));
+    }
+
+    [Fact]
+    public void ARefreshAfterTheCountdownRanOutLeavesOneTimer() {
+        long saved = TimerManager.lastServerTime;
+        var go = new GameObject("token icon");
+        go.SetActive(false);
+        TokenEventIcon icon = go.AddComponent<TokenEventIcon>();
+        void Set(string field, object value) => typeof(TokenEventIcon).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icon, value);
+        Set("eventToggle", go.AddComponent<UIToggle>());
+        Set("iconEnableToggle", go.AddComponent<UIToggle>());
+        Set("iconImage", go.AddComponent<UISprite>());
+        Set("iconTitleLabel", go.AddComponent<UILabel>());
+        Set("iconTimeLabel", go.AddComponent<UILabel>());
+        icon.bannerTitleLabel = new UILabel[0];
+        go.SetActive(true);
+        // The events as the login's answer leaves them (UserData.Init).
+        PropertyInfo events = typeof(UserData).GetProperty("GameEvent");
+        object loggedIn = events.GetValue(MainSystem.user);
+        events.SetValue(MainSystem.user, new GameEventData());
+        try {
+            TimerManager.lastServerTime = 1800000000;
+            GameEventData.TokenEvent token = MainSystem.user.GameEvent.Token.CurrentEvent;
+            token.StartTime = 1800000000 - 100;
+            token.EndTime = 1800000000 + 1;
+            icon.UpdateUI();
+            TimerManager.lastServerTime = 1800000010;       // the event has ended
+            for (int i = 0; i < 10; i++) PlayerLoopHost.Step(0.5f);
+            Assert.Equal(1, Countdowns(icon));
+            icon.UpdateUI();
+            Assert.Equal(1, Countdowns(icon));
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            events.SetValue(MainSystem.user, loggedIn);
+            TimerManager.lastServerTime = saved;
         }
     }
 }
