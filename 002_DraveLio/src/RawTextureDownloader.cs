@@ -8,17 +8,23 @@ public class RawTextureDownloader : MonoBehaviour
 {
 	private Coroutine downloadCoroutine;
 
+	private UISprite indicator;
+
 	/// <summary>
 	/// Clears the old image first so a stale banner is not shown while loading.
 	/// </summary>
 	public void DownloadBanner(UITexture _texture, string _filename, System.Action completeAction, System.Action failAction)
 	{
 		_texture.mainTexture = null;
-		// Stopping the earlier coroutine skips its indicator cleanup, so its busy sprite can stay
-		// attached.
+		// Stopping the earlier coroutine skips its indicator cleanup, so its busy sprite is
+		// destroyed here.
 		if (downloadCoroutine != null)
 		{
 			StopCoroutine(downloadCoroutine);
+			if (indicator != null)
+			{
+				Object.Destroy(indicator.gameObject);
+			}
 		}
 		downloadCoroutine = StartCoroutine(DownloadBannerAsync(_texture, _filename, completeAction, failAction));
 	}
@@ -31,12 +37,12 @@ public class RawTextureDownloader : MonoBehaviour
 		if (MainSystem.config.IsBundleEnabled)
 		{
 			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", instant: false);
-			UISprite _indicator = AttachSprite(_texture, indicatorSprite);
+			indicator = AttachSprite(_texture, indicatorSprite);
 			BinaryManager.BinaryData _binary = new BinaryManager.BinaryData();
 			yield return BinaryManager.LoadBannerAsync(_binary, _filename);
-			if (_indicator != null)
+			if (indicator != null)
 			{
-				Object.Destroy(_indicator.gameObject);
+				Object.Destroy(indicator.gameObject);
 			}
 			resultTexture = _binary.GetTexture2D();
 		}
@@ -69,6 +75,10 @@ public class RawTextureDownloader : MonoBehaviour
 		if (downloadCoroutine != null)
 		{
 			StopCoroutine(downloadCoroutine);
+			if (indicator != null)
+			{
+				Object.Destroy(indicator.gameObject);
+			}
 		}
 		downloadCoroutine = StartCoroutine(DownloadAsync(_texture, _filename));
 	}
@@ -79,15 +89,15 @@ public class RawTextureDownloader : MonoBehaviour
 		if (MainSystem.config.IsBundleEnabled)
 		{
 			UISprite indicatorSprite = ResourceManager.Load<UISprite>("UI/Downloader/Downloading.prefab", instant: false);
-			UISprite _indicator = AttachSprite(_texture, indicatorSprite);
+			indicator = AttachSprite(_texture, indicatorSprite);
 			BinaryManager.BinaryData _binary = new BinaryManager.BinaryData();
 			// Bundle paths are lowercase under the gameresource folder; banners use their own
 			// loader.
 			string path = $"assets/_bundle/gameresource/{_filename}";
 			yield return BinaryManager.LoadAsync(_binary, path);
-			if (_indicator != null)
+			if (indicator != null)
 			{
-				Object.Destroy(_indicator.gameObject);
+				Object.Destroy(indicator.gameObject);
 			}
 			resultTexture = _binary.GetTexture2D();
 		}

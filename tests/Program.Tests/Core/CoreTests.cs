@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using DraveLio;
 using Program.Tests.Clients;
+using Program.Tests.Sdk;
 using UnityEngine;
 using Xunit;
 
@@ -455,6 +456,46 @@ public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
         finally {
             UnityEngine.Object.DestroyImmediate(go);
             UnityEngine.Object.DestroyImmediate(mark);
+        }
+    }
+}
+
+// A lobby banner as LobbyBanner hands it a new image (LobbyBannerItem.SetData -> RawTextureDownloader.DownloadBanner):
+// a request that comes while the last one still loads stops it, and no busy sprite of either stays on the banner,
+// here when the CDN can't be reached and the second shows its failed marker.
+[Collection("Game")]
+public class RawTextureDownloaderTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ABannerRequestedWhileTheLastStillLoadsLeavesNoBusySprite() {
+        // The start's change away from the main scene drops the loaded assets (MainSystem.ClearScene) in its first
+        // frames; the indicator prefabs, which the bundles would hold, are loaded after it.
+        for (int i = 0; i < 10; i++) PlayerLoopHost.Step();
+        var prefabs = (ListMap<string, ResourceManager.IAsyncRequest>)typeof(ResourceManager).GetField("create_request_list", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var sprites = new[] { new GameObject("Downloading"), new GameObject("Failed") };
+        foreach (GameObject sprite in sprites)
+            prefabs.Add("UI/Downloader/" + sprite.name + ".prefab", new ResourceManager.ResourceSyncRequest(sprite.AddComponent<UISprite>()));
+        string cdn = MainSystem.server.cdn_server;
+        MainSystem.server.cdn_server = "http://127.0.0.1:" + GameRun.ClosedPort();
+        var go = new GameObject("banner");
+        UITexture banner = go.AddComponent<UITexture>();
+        RawTextureDownloader downloader = go.AddComponent<RawTextureDownloader>();
+        bool failed = false;
+        try {
+            downloader.DownloadBanner(banner, Guid.NewGuid().ToString("N") + ".png", null, null);
+            downloader.DownloadBanner(banner, Guid.NewGuid().ToString("N") + ".png", null, () => failed = true);
+            Assert.True(LocalServer.Until(() => failed));
+            PlayerLoopHost.Step();
+            var shown = new List<string>();
+            foreach (Transform child in banner.transform) shown.Add(child.name);
+            Assert.Equal(new[] { "Failed" }, shown.Select(n => n.Replace("(Clone)", "")));
+        }
+        finally {
+            MainSystem.server.cdn_server = cdn;
+            foreach (GameObject sprite in sprites) {
+                prefabs.Remove("UI/Downloader/" + sprite.name + ".prefab");
+                UnityEngine.Object.DestroyImmediate(sprite);
+            }
+            UnityEngine.Object.DestroyImmediate(go);
         }
     }
 }
