@@ -56,10 +56,11 @@ namespace Mission
 			int reward_ID = curMissionInfo.REWARD_ID;
 			int reward_VALUE = curMissionInfo.REWARD_VALUE;
 			// Type 10 hands off to the card-pack selection screen, which makes its own request.
-			// isDone is not set here, so Close is still refused.
+			// isDone is set before Close, as on the other branches, or the override refuses it.
 			if (reward_TYPE == 10)
 			{
 				MissionSelectCardPack.Show_Join(currentGuildJoinMission, reward_ID);
+				ClanFirstJoinRewardPopup.isDone = true;
 				this.Close();
 				return;
 			}
