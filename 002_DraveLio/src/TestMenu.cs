@@ -36,11 +36,11 @@ public class TestMenu : MonoBehaviour
 		if(popupList.items.Count > 0)
 		{
 			this.levelText.text = popupList.items[0];
-			this.retryBtn.SetActive(true);
 		}
 		else
 		{
 			this.statusMsg.text = "맵 데이터 로드 실패";
+			this.retryBtn.SetActive(true);
 		}
 	}
 

@@ -531,6 +531,33 @@ public class RuneDungeonAdditionalRewardPopupTests {
     }
 }
 
+// The map selection screen (TestMenu): when the map data does not load, the list stays empty and the failure shows
+// with the retry button.
+[Collection("Game")]
+public class TestMenuTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void AFailedMapLoadOffersTheRetryButton() {
+        var go = new GameObject("map menu");
+        go.SetActive(false);
+        TestMenu menu = go.AddComponent<TestMenu>();
+        menu.popupList = go.AddComponent<UIPopupList>();
+        menu.levelText = go.AddComponent<UILabel>();
+        menu.statusMsg = go.AddComponent<UILabel>();
+        menu.retryBtn = new GameObject("retry");
+        try {
+            go.SetActive(true);
+            PlayerLoopHost.Step();
+            Assert.Empty(menu.popupList.items);
+            Assert.NotEqual(string.Empty, menu.statusMsg.text);
+            Assert.True(menu.retryBtn.activeSelf);
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(menu.retryBtn);
+        }
+    }
+}
+
 // The token event's lobby icon (TokenEventIcon.UpdateUI): when its countdown runs out it starts the next timer itself,
 // and a later refresh of the icon replaces that timer instead of running a second one beside it.
 [Collection("Game")]
