@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using DraveLio;
 using Program.Tests.Clients;
+using Program.Tests.Sdk;
 using UnityEngine;
 using Xunit;
 
@@ -519,6 +521,154 @@ public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
         finally {
             UnityEngine.Object.DestroyImmediate(go);
             UnityEngine.Object.DestroyImmediate(mark);
+        }
+    }
+}
+
+// A lobby banner as LobbyBanner hands it a new image (LobbyBannerItem.SetData -> RawTextureDownloader.DownloadBanner):
+// a request that comes while the last one still loads stops it, and no busy sprite of either stays on the banner,
+// here when the CDN can't be reached and the second shows its failed marker.
+[Collection("Game")]
+public class RawTextureDownloaderTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ABannerRequestedWhileTheLastStillLoadsLeavesNoBusySprite() {
+        // The start's change away from the main scene drops the loaded assets (MainSystem.ClearScene) in its first
+        // frames; the indicator prefabs, which the bundles would hold, are loaded after it.
+        for (int i = 0; i < 10; i++) PlayerLoopHost.Step();
+        var prefabs = (ListMap<string, ResourceManager.IAsyncRequest>)typeof(ResourceManager).GetField("create_request_list", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var sprites = new[] { new GameObject("Downloading"), new GameObject("Failed") };
+        foreach (GameObject sprite in sprites)
+            prefabs.Add("UI/Downloader/" + sprite.name + ".prefab", new ResourceManager.ResourceSyncRequest(sprite.AddComponent<UISprite>()));
+        string cdn = MainSystem.server.cdn_server;
+        MainSystem.server.cdn_server = "http://127.0.0.1:" + GameRun.ClosedPort();
+        var go = new GameObject("banner");
+        UITexture banner = go.AddComponent<UITexture>();
+        RawTextureDownloader downloader = go.AddComponent<RawTextureDownloader>();
+        bool failed = false;
+        try {
+            downloader.DownloadBanner(banner, Guid.NewGuid().ToString("N") + ".png", null, null);
+            downloader.DownloadBanner(banner, Guid.NewGuid().ToString("N") + ".png", null, () => failed = true);
+            Assert.True(LocalServer.Until(() => failed));
+            PlayerLoopHost.Step();
+            var shown = new List<string>();
+            foreach (Transform child in banner.transform) shown.Add(child.name);
+            Assert.Equal(new[] { "Failed" }, shown.Select(n => n.Replace("(Clone)", "")));
+        }
+        finally {
+            MainSystem.server.cdn_server = cdn;
+            foreach (GameObject sprite in sprites) {
+                prefabs.Remove("UI/Downloader/" + sprite.name + ".prefab");
+                UnityEngine.Object.DestroyImmediate(sprite);
+            }
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
+
+// The rune dungeon's reward guide as RuneDungeonLobby.OnClick_Reward opens it (SetRewardGuideMode, UpdateUI): a reward
+// table with no rows still gives the guide its text.
+[Collection("Game")]
+public class RuneDungeonAdditionalRewardPopupTests {
+    [Fact]
+    public void TheGuideOfAnEmptyRewardTableStillGetsItsText() {
+        FieldInfo table = typeof(GameBridge).GetField("runeDungeonRewardList", BindingFlags.NonPublic | BindingFlags.Static);
+        object old = table.GetValue(null);
+        CSV.Read("DUNGEON_REWARD_ID,GOODS_TYPE,EQUIP_VALUE,DUNGEON_REWARD_AMOUNT\n", out RuneDungeonData.Reward[] rewards);
+        table.SetValue(null, rewards);
+        // The popup's serialized parts, as its prefab holds them.
+        var go = new GameObject("reward popup");
+        go.SetActive(false);
+        var popup = go.AddComponent<RuneDungeonAdditionalRewardPopup>();
+        void Set(string field, object value) => typeof(RuneDungeonAdditionalRewardPopup).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, value);
+        UILabel label = go.AddComponent<UILabel>();
+        Set("rewardInfoLabel", label);
+        Set("rewardInfo", new GameObject("info"));
+        Set("rewardResult", new GameObject("result"));
+        try {
+            popup.SetRewardGuideMode(true);
+            popup.UpdateUI();
+            Assert.Equal("DUNGEON_TEXT_ADDITIONAL_REWARD_DESC", label.text);
+        }
+        finally {
+            table.SetValue(null, old);
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+}
+
+// The map selection screen (TestMenu): when the map data does not load, the list stays empty and the failure shows
+// with the retry button.
+[Collection("Game")]
+public class TestMenuTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void AFailedMapLoadOffersTheRetryButton() {
+        var go = new GameObject("map menu");
+        go.SetActive(false);
+        TestMenu menu = go.AddComponent<TestMenu>();
+        menu.popupList = go.AddComponent<UIPopupList>();
+        menu.levelText = go.AddComponent<UILabel>();
+        menu.statusMsg = go.AddComponent<UILabel>();
+        menu.retryBtn = new GameObject("retry");
+        try {
+            go.SetActive(true);
+            PlayerLoopHost.Step();
+            Assert.Empty(menu.popupList.items);
+            Assert.NotEqual(string.Empty, menu.statusMsg.text);
+            Assert.True(menu.retryBtn.activeSelf);
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(menu.retryBtn);
+        }
+    }
+}
+
+// The token event's lobby icon (TokenEventIcon.UpdateUI): when its countdown runs out it starts the next timer itself,
+// and a later refresh of the icon replaces that timer instead of running a second one beside it.
+[Collection("Game")]
+public class TokenEventIconTests : IClassFixture<StartedGame> {
+    // The icon's countdowns (TimerAsync) still running on the player loop.
+    static int Countdowns(MonoBehaviour icon) {
+        FieldInfo Field(string name) => typeof(Coroutine).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+        var running = (System.Collections.IEnumerable)typeof(PlayerLoopHost).GetField("coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        return running.Cast<Coroutine>().Count(c => Field("owner").GetValue(c) == (object)icon && !(bool)Field("done").GetValue(c)
+            && Field("root").GetValue(c).GetType().Name.StartsWith("<TimerAsync>"));
+    }
+
+    [Fact]
+    public void ARefreshAfterTheCountdownRanOutLeavesOneTimer() {
+        long saved = TimerManager.lastServerTime;
+        var go = new GameObject("token icon");
+        go.SetActive(false);
+        TokenEventIcon icon = go.AddComponent<TokenEventIcon>();
+        void Set(string field, object value) => typeof(TokenEventIcon).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icon, value);
+        Set("eventToggle", go.AddComponent<UIToggle>());
+        Set("iconEnableToggle", go.AddComponent<UIToggle>());
+        Set("iconImage", go.AddComponent<UISprite>());
+        Set("iconTitleLabel", go.AddComponent<UILabel>());
+        Set("iconTimeLabel", go.AddComponent<UILabel>());
+        icon.bannerTitleLabel = new UILabel[0];
+        go.SetActive(true);
+        // The events as the login's answer leaves them (UserData.Init).
+        PropertyInfo events = typeof(UserData).GetProperty("GameEvent");
+        object loggedIn = events.GetValue(MainSystem.user);
+        events.SetValue(MainSystem.user, new GameEventData());
+        try {
+            TimerManager.lastServerTime = 1800000000;
+            GameEventData.TokenEvent token = MainSystem.user.GameEvent.Token.CurrentEvent;
+            token.StartTime = 1800000000 - 100;
+            token.EndTime = 1800000000 + 1;
+            icon.UpdateUI();
+            TimerManager.lastServerTime = 1800000010;       // the event has ended
+            for (int i = 0; i < 10; i++) PlayerLoopHost.Step(0.5f);
+            Assert.Equal(1, Countdowns(icon));
+            icon.UpdateUI();
+            Assert.Equal(1, Countdowns(icon));
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            events.SetValue(MainSystem.user, loggedIn);
+            TimerManager.lastServerTime = saved;
         }
     }
 }
