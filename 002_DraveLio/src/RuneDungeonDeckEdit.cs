@@ -964,7 +964,8 @@ public class RuneDungeonDeckEdit : SceneUIRoot
 
 		// Cash is sent only when plays beyond the base amount are being paid for. A negative price
 		// becomes 0.
-		int payCashAtStart = (CalcPlayableCash() > 0) ? CalcPlayableCash() : 0;
+		bool isExtraPlay = MainSystem.user.runeDungeon.playInfo.play_count >= GameBridge.Setting.DUNGEON_PLAY_AMOUNT;
+		int payCashAtStart = (isExtraPlay && CalcPlayableCash() > 0) ? CalcPlayableCash() : 0;
 
 		WWWHelper.GamestartForPve(dungeonStages[randomIndex].DUNGEON_STAGE_ID, (int)RewardContents.Rune_Dungeon, payCashAtStart, (res) => {
 			if (WWWError.IsSuccess(res))

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BestHTTP;
 using DraveLio;
 using Xunit;
@@ -61,6 +62,49 @@ public class WebTests : IDisposable {
             Assert.Equal(WWWError.Make(2, 9010 + (int)HTTPRequestStates.TimedOut), Ask<WWWResponse.IdentifyPID>(cb => WWWHelper.IdentifyPID("p", cb)).resultCode);
         }
         finally { HTTPManager.RequestTimeout = timeout; }
+    }
+
+    // A rune dungeon battle started from its deck screen (RuneDungeonDeckEdit.OnClick_BattleStart): a play within the
+    // day's free plays sends no cash, however the price of an extra play is set.
+    [Fact]
+    public void ARuneDungeonPlayWithinTheFreePlaysSendsNoCash() {
+        using var server = new LocalServer(r => r.Path == "/SW/gamestartforpve" ? null : (404, ""));
+        MainSystem.server.encreq_yn = false;
+        var bridge = typeof(GameBridge);
+        const BindingFlags Static = BindingFlags.NonPublic | BindingFlags.Static;
+        string[] tables = { "settingList", "runeDungeonListDic", "runeDungeonStageList", "commonItemDic" };
+        object[] saved = tables.Select(t => bridge.GetField(t, Static).GetValue(null)).ToArray();
+        CSV.Read("DUNGEON_PLAY_AMOUNT,DUNGEON_PLAY_ADD_BASE,DUNGEON_PLAY_ADD\n5,100,10", out SettingProperty[] setting);
+        CSV.Read("DUNGEON_ID,DUNGEON_ERA\n7,3", out RuneDungeonData.List[] dungeons);
+        CSV.Read("DUNGEON_ID,DUNGEON_STAGE_ID\n7,701", out RuneDungeonData.Stage[] stages);
+        var dungeonList = new ListMap<int, RuneDungeonData.List>();
+        dungeonList[7] = dungeons[0];
+        object[] loaded = { setting, dungeonList, stages, new ListMap<int, CommonItemProperty>() };
+        for (int i = 0; i < tables.Length; i++) bridge.GetField(tables[i], Static).SetValue(null, loaded[i]);
+        int runeMax = InventorySystem.RuneMaxCount;
+        InventorySystem.RuneMaxCount = 10;
+        RuneDungeon dungeon = MainSystem.user.runeDungeon;
+        var screen = new UnityEngine.GameObject("deck edit");
+        screen.SetActive(false);
+        try {
+            // The day's third play of five, whose price as an extra play would be 100 + (2 - 5) * 10 = 70; then the
+            // seventh, one of two bought, at 100 + (6 - 5) * 10.
+            foreach (var (played, cash) in new[] { (2, 0), (6, 110) }) {
+                MainSystem.user.runeDungeon = new RuneDungeon { dungeonId = 7, playInfo = new RuneDungeon.PlayInfo { play_count = played, use_cash_count = 2 } };
+                int sent = server.At("/SW/gamestartforpve").Length;
+                screen.AddComponent<RuneDungeonDeckEdit>().OnClick_BattleStart();
+                Assert.True(LocalServer.Until(() => server.At("/SW/gamestartforpve").Length > sent, 8));
+                Assert.Contains("use_cash_amount=" + cash + "&", server.At("/SW/gamestartforpve").Last().Query);
+                WWWHelper.Abort();
+            }
+        }
+        finally {
+            for (int i = 0; i < tables.Length; i++) bridge.GetField(tables[i], Static).SetValue(null, saved[i]);
+            InventorySystem.RuneMaxCount = runeMax;
+            MainSystem.user.runeDungeon = dungeon;
+            MainSystem.level.SetMode(BattleEnum.Off_None);
+            UnityEngine.Object.DestroyImmediate(screen);
+        }
     }
 
     [Fact]
