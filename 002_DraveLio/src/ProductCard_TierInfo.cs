@@ -29,6 +29,8 @@ public class ProductCard_TierInfo : MonoBehaviour
     [SerializeField]
     private GameObject openEffectPrefab;
 
+    private bool isCameraEventLocked;
+
     public void UpdateUI(int _slotNo)
     {	
         int openTier = ShopData.GetOpenTierInSlot(_slotNo);
@@ -89,6 +91,7 @@ public class ProductCard_TierInfo : MonoBehaviour
         // Camera input stays locked while the gauge fills, so the player cannot interact
         // mid-animation.
         DisableCameraEventScope.Lock();
+        isCameraEventLocked = true;
 
         openTweener.PlayForward();
         unlockGaugeObject.SetActive(true);
@@ -110,6 +113,7 @@ public class ProductCard_TierInfo : MonoBehaviour
 
         // The lock is released and the callback runs before the effect's 3-second lifetime ends,
         // so the caller continues while the effect is still playing.
+        isCameraEventLocked = false;
         DisableCameraEventScope.Release();
 
         if (_onFinish != null)
@@ -120,5 +124,15 @@ public class ProductCard_TierInfo : MonoBehaviour
         // The effect may already have been destroyed along with its parent during the wait.
         if (openEffect != null)
             Destroy(openEffect);
+    }
+
+    void OnDisable()
+    {
+        // Hiding or destroying the card stops the routine before it releases its lock.
+        if (isCameraEventLocked)
+        {
+            isCameraEventLocked = false;
+            DisableCameraEventScope.Release();
+        }
     }
 }

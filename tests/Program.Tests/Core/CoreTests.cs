@@ -457,4 +457,33 @@ public class TutorialMissionCheckTests : IClassFixture<StartedGame> {
         }
     }
 }
+
+// A shop slot's unlock animation (Product.UpdateUI -> ProductCard_TierInfo.OpenEvent) holds the UI camera's input while
+// its gauge fills; a card hidden before the gauge is full gives the input back.
+[Collection("Game")]
+public class ProductCardTierInfoTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void ACardHiddenWhileItsGaugeFillsGivesTheCameraInputBack() {
+        var go = new GameObject("tier info");
+        var gauge = new GameObject("gauge");
+        ProductCard_TierInfo info = go.AddComponent<ProductCard_TierInfo>();
+        void Set(string field, object value) => typeof(ProductCard_TierInfo).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(info, value);
+        Set("openTweener", go.AddComponent<TweenAlpha>());
+        Set("unlockGaugeObject", gauge);
+        Set("unlockGaugeImg", go.AddComponent<UISprite>());
+        try {
+            DisableCameraEventScope.Clear();     // no lock of the boot left, only the card's own
+            info.OpenEvent(null);
+            PlayerLoopHost.Step(0.1f);
+            Assert.False(MainSystem.ui.camera.IsEnableEventMask());
+            go.SetActive(false);
+            Assert.True(MainSystem.ui.camera.IsEnableEventMask());
+        }
+        finally {
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(gauge);
+            DisableCameraEventScope.Clear();
+        }
+    }
+}
 }
