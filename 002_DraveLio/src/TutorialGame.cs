@@ -234,10 +234,8 @@ public class TutorialGame : SingleModeGame, BundleManager.IPreparedScene
             if (null != camera)
             {
                 camera.Teamtype = myTeamType;
+                camera.SetLimitZoomMode(FollowCamera.eMode.Max);
             }
-
-            // camera is not checked for null here, unlike the line above.
-            camera.SetLimitZoomMode(FollowCamera.eMode.Max);
 
             // The saved step is the phase that was just entered, not the phase that will be played
             // next.
