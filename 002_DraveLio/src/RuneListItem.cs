@@ -41,6 +41,7 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
 
     private EquipInventory.ItemRune data;
     private int materialId = -1;
+    private int materialItemId = -1;
     public System.Action<int, long> OnClickEvent;
     public event System.Action<RuneListItem, long> OnReleaseEvent;
     public event System.Action<RuneListItem> OnPressEvent;
@@ -115,6 +116,7 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
     public void UpdateMaterialUI(int MATERIAL_ID)
     {
         materialId = MATERIAL_ID;
+        materialItemId = MATERIAL_ID;
         this.data = null;
         ShowContentUI();
 
@@ -158,6 +160,7 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
         ShowContentUI();
         // Index encodes the material id times 1000, so 2013005 gives id 2013 and grade 3.
         int _id = MATERIAL_ID_INDEX / 1000;
+        materialItemId = _id;
 
         var data = InventorySystem.Common.GetItem(_id).Property;
 
@@ -193,12 +196,12 @@ public class RuneListItem : MonoBehaviour, IScrollContollerItem
     {
         if (OnClickEvent != null)
         {
-            // Material rows have no rune data, so they report the id and the encoded value
-            // instead.
+            // Material rows have no rune data, so they report the material id and the value the
+            // row was filled with instead.
             if (data == null)
             {
                 // 기사단장 재료데이터가 넘어와 변경이 필요함으로 위의 함수가 호출되지 않는 것을 이용한다.
-                OnClickEvent(materialId / 1000, materialId);
+                OnClickEvent(materialItemId, materialId);
             }
             else
             {

@@ -486,4 +486,48 @@ public class ProductCardTierInfoTests : IClassFixture<StartedGame> {
         }
     }
 }
+
+// A rune upgrade's material list (RuneUpgradePopup fills each row with RuneListItem.UpdateMaterialUI and takes its
+// clicks): a row filled with a plain material id reports that id when clicked.
+[Collection("Game")]
+public class RuneListItemTests : IClassFixture<StartedGame> {
+    [Fact]
+    public void AMaterialRowFilledWithItsIdReportsThatIdWhenClicked() {
+        const BindingFlags Static = BindingFlags.NonPublic | BindingFlags.Static, Instance = BindingFlags.NonPublic | BindingFlags.Instance;
+        FieldInfo items = typeof(GameBridge).GetField("commonItemDic", Static), runes = typeof(GameBridge).GetField("runeInfoList", Static);
+        object savedItems = items.GetValue(null), savedRunes = runes.GetValue(null);
+        CSV.Read("ITEM_ID,GOODS_TYPE,TEXT_KEY\n20103,31,RUNE_UPGRADE_3", out CommonItemProperty[] rows);
+        var table = new ListMap<int, CommonItemProperty>();
+        table[20103] = rows[0];
+        items.SetValue(null, table);
+        runes.SetValue(null, new ListMap<int, RuneInfoProperty>());
+        var go = new GameObject("material row");
+        RuneListItem row = go.AddComponent<RuneListItem>();
+        // The row's nested slot, with the widgets its prefab holds.
+        RuneItem slot = new GameObject("slot").AddComponent<RuneItem>();
+        foreach (FieldInfo f in typeof(RuneItem).GetFields(Instance))
+            if (f.FieldType == typeof(GameObject)) f.SetValue(slot, new GameObject(f.Name));
+            else if (f.FieldType == typeof(UISprite)) f.SetValue(slot, new GameObject(f.Name).AddComponent<UISprite>());
+        typeof(RuneItem).GetField("gradeOn", Instance).SetValue(slot, new GameObject[0]);
+        typeof(RuneListItem).GetField("slot", Instance).SetValue(row, slot);
+        var clicked = new List<(int, long)>();
+        row.OnClickEvent = (id, key) => clicked.Add((id, key));
+        try {
+            InventorySystem.Common.SetItem(20103, 2);
+            row.UpdateMaterialUI(20103);
+            go.SendMessage("OnClick");
+            // The rune management list fills its rows with the id times 1000 plus an index (UpdateMaterialUI_WithIndex).
+            row.UpdateMaterialUI_WithIndex(20103005, false);
+            go.SendMessage("OnClick");
+            Assert.Equal(new[] { (20103, 20103L), (20103, 20103005L) }, clicked);
+        }
+        finally {
+            InventorySystem.Common[CommonInventory.Type.RuneUpgrade].Remove(20103);
+            items.SetValue(null, savedItems);
+            runes.SetValue(null, savedRunes);
+            UnityEngine.Object.DestroyImmediate(go);
+            UnityEngine.Object.DestroyImmediate(slot.gameObject);
+        }
+    }
+}
 }
