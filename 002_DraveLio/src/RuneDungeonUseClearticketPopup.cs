@@ -87,7 +87,8 @@ public class RuneDungeonUseClearticketPopup : BasePopup
         long beforeGold = MainSystem.user.Gold;
         int beforeClearTicketCount = InventorySystem.Common.GetItemCount(10301);
         // The price is never sent as negative; it is zero while free plays remain.
-        int consumeCash = CalcPlayableCash() > 0 ? CalcPlayableCash() : 0;
+        bool isExtraPlay = MainSystem.user.runeDungeon.playInfo.play_count >= GameBridge.Setting.DUNGEON_PLAY_AMOUNT;
+        int consumeCash = (isExtraPlay && CalcPlayableCash() > 0) ? CalcPlayableCash() : 0;
 
         WWWHelper.DungeonClearPass(dungeonId, consumeCash, (_response) =>
         {

@@ -64,11 +64,12 @@ public class WebTests : IDisposable {
         finally { HTTPManager.RequestTimeout = timeout; }
     }
 
-    // A rune dungeon battle started from its deck screen (RuneDungeonDeckEdit.OnClick_BattleStart): a play within the
-    // day's free plays sends no cash, however the price of an extra play is set.
+    // A rune dungeon battle started from its deck screen (RuneDungeonDeckEdit.OnClick_BattleStart), or cleared with a
+    // clear ticket (RuneDungeonUseClearticketPopup.RequestUseClearTicket): a play within the day's free plays sends no
+    // cash, however the price of an extra play is set.
     [Fact]
     public void ARuneDungeonPlayWithinTheFreePlaysSendsNoCash() {
-        using var server = new LocalServer(r => r.Path == "/SW/gamestartforpve" ? null : (404, ""));
+        using var server = new LocalServer(r => r.Path == "/SW/gamestartforpve" || r.Path == "/SW/dungeonclearpass" ? null : (404, ""));
         MainSystem.server.encreq_yn = false;
         var bridge = typeof(GameBridge);
         const BindingFlags Static = BindingFlags.NonPublic | BindingFlags.Static;
@@ -95,6 +96,11 @@ public class WebTests : IDisposable {
                 screen.AddComponent<RuneDungeonDeckEdit>().OnClick_BattleStart();
                 Assert.True(LocalServer.Until(() => server.At("/SW/gamestartforpve").Length > sent, 8));
                 Assert.Contains("use_cash_amount=" + cash + "&", server.At("/SW/gamestartforpve").Last().Query);
+                WWWHelper.Abort();
+                sent = server.At("/SW/dungeonclearpass").Length;
+                screen.AddComponent<RuneDungeonUseClearticketPopup>().RequestUseClearTicket(7);
+                Assert.True(LocalServer.Until(() => server.At("/SW/dungeonclearpass").Length > sent, 8));
+                Assert.Contains("use_cash_amount=" + cash + "&", server.At("/SW/dungeonclearpass").Last().Query);
                 WWWHelper.Abort();
             }
         }
