@@ -72,11 +72,13 @@ namespace Mission
 				}
 				MainSystem.user.ApplyResource(res, 0L, 0L, 0L);
 				MainSystem.user.Ticket = res.mission_point;
-				// Pack rewards open the pack popup and return without setting isDone or closing
-				// this popup.
+				// Pack rewards open the pack popup, and this popup is marked done and closed as on
+				// the other branches.
 				if (reward_TYPE == 7 || reward_TYPE == 33)
 				{
 					OpenPopup.Show(reward_ID, res, ProductEnum.Pack, null);
+					ClanFirstJoinRewardPopup.isDone = true;
+					this.Close();
 					return;
 				}
 				if (reward_TYPE == 6)
